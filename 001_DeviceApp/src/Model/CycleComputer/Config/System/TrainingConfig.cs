@@ -1,0 +1,54 @@
+using System;
+using System.Threading.Tasks;
+using DeviceApp.Common;
+using DeviceApp.Model.CycleComputer.Communication;
+using CacheDataProvider;
+using CacheDataProvider.Table;
+
+using ERROR_CODE = DeviceApp.Model.BLE.CycleComputer.ERROR_CODE;
+
+namespace DeviceApp.Model.CycleComputer.Config.System
+{
+    /// <summary>
+    /// Training settings, read and written over Bluetooth with no account sync.
+    /// </summary>
+    public class TrainingConfig : SyncableTableBase<TrainingConfigTable>
+	{
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.CONFIG_TYPE_TRAINING;
+
+        public TrainingConfig(int cycomId, string bleId) : base(cycomId, bleId)
+        {
+        }
+
+        public override async Task<TrainingConfigTable> ReadCharacteristicAsync()
+		{
+			try
+			{
+				return await BleAccessor.ReadTrainingSettingAsync(BleID);
+			}
+			catch (Exception e)
+			{
+				Logger.LogException(e);
+			}
+			return null;
+		}
+
+		public override async Task<ERROR_CODE> WriteCharacteristicAsync()
+		{
+			try
+			{
+				// A false result from the device and a thrown error both map to
+				// FAILED_COMMUNICATION.
+				if (await BleAccessor.WriteTrainingSettingAsync(BleID, Value))
+				{
+					return ERROR_CODE.NO_ERROR;
+				}
+			}
+			catch (Exception e)
+			{
+				Logger.LogException(e);
+			}
+			return ERROR_CODE.FAILED_COMMUNICATION;
+		}
+	}
+}

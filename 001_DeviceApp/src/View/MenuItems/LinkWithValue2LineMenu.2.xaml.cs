@@ -1,0 +1,6 @@
+namespace DeviceApp.View.MenuItems
+{
+    public partial class LinkWithValue2LineMenu
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace CacheDataProvider
+{
+	/// <summary>
+	/// Has no members beyond an empty constructor.
+	/// </summary>
+	public class LayoutDataXMLReader
+	{
+		public LayoutDataXMLReader ()
+		{
+		}
+	}
+}
