@@ -24,11 +24,9 @@ using DeviceApp.Model.CycleComputer.Config;
 using DeviceApp.Model.SyvoTor;
 using DeviceApp.Model.DeviceApp;
 using DeviceApp.Model.PMS;
-using DeviceApp.View.Content;
 using Xamarin.Auth;
 using CacheDataProvider;
 using CacheDataProvider.Table;
-using CacheDataProvider.Query;
 using DeviceApp.Model.TrainingPeaks;
 using DeviceApp.Model.RideWithGps;
 

@@ -696,13 +696,13 @@ namespace CacheDataProvider
             if (isCredential)
             {
                 query = from t in db.Table<SyvoTorAccountTable>()
-                        where ((int)t.AccountType) == (int)ACCOUNT_TYPE.CREDENTIAL
+                        where ((int)t.AccountType) == (int)ACCOUNT_TYPE.CLIENT_CREDENTIALS
                         select t;
             }
             else
             {
                 query = from t in db.Table<SyvoTorAccountTable>()
-                        where ((int)t.AccountType) != (int)ACCOUNT_TYPE.CREDENTIAL
+                        where ((int)t.AccountType) != (int)ACCOUNT_TYPE.CLIENT_CREDENTIALS
                         select t;
             }
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using DeviceApp.View;
 
-namespace DeviceApp.Command
+namespace DeviceApp.Commands
 {
     /// <summary>
     /// --- C-012
@@ -27,8 +27,8 @@ namespace DeviceApp.Command
 
         public void Execute(object parameter)
         {
-            // A Continent parameter opens C013 for it; any other parameter type passes null.
-            NavigationU.PushPage_Defult(null, new C013(parameter as DeviceApp.Model.ContinentManage.Continent));
+            // A Continent parameter opens C013 for its code; any other parameter type passes null.
+            _ = NavigationU.SafePushAsync(Xamarin.Forms.Application.Current.MainPage.Navigation, new C013((parameter as CacheDataProvider.Map.Continent)?.Code));
         }
 
         #endregion

@@ -29,14 +29,14 @@ namespace DeviceApp.Common
         /// Matches by underlying value; an undefined value returns default(T), which is
         /// indistinguishable from a real member equal to zero.
         /// </summary>
-        public static T FindFirstOrDefault<T>(int value) where T : struct =>
+        public static T FindFirstOrDefault<T>(this int value) where T : struct =>
             Enum.GetValues(typeof(T)).Cast<T>().FirstOrDefault(v => v.Equals(Enum.ToObject(typeof(T), value)));
 
         /// <summary>
         /// Index follows Enum.GetValues order, which is sorted by underlying value, not declaration
         /// order.
         /// </summary>
-        public static T FindFirstIndexOrDefault<T>(int index) where T : struct =>
+        public static T FindFirstIndexOrDefault<T>(this int index) where T : struct =>
             Enum.GetValues(typeof(T)).Cast<T>().Select((v, i) => new
             {
                 Value = v,
@@ -47,11 +47,15 @@ namespace DeviceApp.Common
         /// Returns -1 when the value is not a defined member, e.g. a value cast from an
         /// out-of-range int.
         /// </summary>
-        public static int IndexOf<T>(T type) where T : struct => Enum.GetValues(typeof(T)).Cast<T>().Select((v, i) => new
+        public static int IndexOf<T>(this T type) where T : struct => Enum.GetValues(typeof(T)).Cast<T>().Select((v, i) => new
         {
             Value = v,
             Index = i
         }).FirstOrDefault(pair => pair.Value.Equals(type))?.Index ?? -1;
+
+        public static T FindFirstOrDefault<T>(this byte value) where T : struct => FindFirstOrDefault<T>((int)value);
+
+        public static T FindFirstIndexOrDefault<T>(this byte index) where T : struct => FindFirstIndexOrDefault<T>((int)index);
 
         public static IEnumerable<T> AsEnumerable<T>() where T : struct => Enum.GetValues(typeof(T)).Cast<T>();
     }

@@ -69,7 +69,7 @@ namespace DeviceApp.Common
             return Print(LOG_PREFIX_INF, log, filePath, methodName, lineNumber);
         }
 
-        public static string D(string log, [CallerFilePath] string filePath = "", [CallerMemberName] string methodName = "", [CallerLineNumber] int lineNumber = 0)
+        public static string D(string log = "", [CallerFilePath] string filePath = "", [CallerMemberName] string methodName = "", [CallerLineNumber] int lineNumber = 0)
         {
             return Print(LOG_PREFIX_DBG, log, filePath, methodName, lineNumber);
         }

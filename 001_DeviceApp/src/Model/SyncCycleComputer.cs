@@ -10,7 +10,6 @@ using DeviceApp.Model.CycleComputer.Config.Map;
 using DeviceApp.Model.BLE.CycleComputer;
 using DeviceApp.Model.BLE.CycleComputer.Data;
 using DeviceApp.Common;
-using DeviceApp.Model.CycleComputer.Action.File;
 
 using Xamarin.Forms;
 using DeviceApp.Model.Strava;
@@ -18,11 +17,8 @@ using DeviceApp.Model.TrainingPeaks;
 using CacheDataProvider;
 using DeviceApp.Model.CycleComputer.Config;
 using DeviceApp.Model.ServiceProvider;
-using DeviceApp.Model.CycleComputer.Action.LiveData;
-using DeviceApp.Model.LiveSensor;
 using System.Threading.Tasks;
 using DeviceApp.Resource;
-using DeviceApp.Model.Device;
 using DeviceApp.Model.AGPS;
 
 namespace DeviceApp.Model {

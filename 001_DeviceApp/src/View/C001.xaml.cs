@@ -9,7 +9,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static DeviceApp.Model.CycleComputer.CycleComputerAccessor;
-using static CacheDataProvider;
+using CacheDataProvider;
 using DeviceApp.Resource;
 using DeviceApp.Properties;
 
@@ -534,7 +534,7 @@ namespace DeviceApp.View
 
             // The wizard is started before the C018 page is pushed. OnAppearing checks
             // IsWizardRunning, so this page pops itself when it appears again.
-            await WizardManage.StartWizard(cycleComputer);
+            await WizardManage.StartWizard(cycleComputer, true);
             IsBackground = true;
             await NavigationU.SafePushModalAsync(Navigation, new C018(), true);
             this.IsEnabled = true;

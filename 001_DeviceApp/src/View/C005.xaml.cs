@@ -4,15 +4,12 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using DeviceApp.Common;
-using DeviceApp.Common.DataField;
 using DeviceApp.Model;
 using DeviceApp.Model.DataField;
 using DeviceApp.Resource;
 using DeviceApp.ViewModel;
 using DeviceApp.ViewModel.Types;
-using DeviceApp.ValueConverters;
 using DeviceApp.Model.CycleComputer;
-using DeviceApp.Common.Constants;
 
 using Plugin.Connectivity;
 using DeviceApp.View.Controls;
@@ -22,7 +19,6 @@ using CacheDataProvider;
 using DeviceApp.View.ValueConverters;
 using DeviceApp.Model.CycleComputer.Config.System;
 
-using DeviceApp.ViewConfig.DataField;
 
 namespace DeviceApp.View
 {

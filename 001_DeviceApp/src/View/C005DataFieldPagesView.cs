@@ -2,8 +2,6 @@ using Xamarin.Forms;
 
 using DeviceApp.Model;
 using DeviceApp.Model.DataField;
-using DeviceApp.Pages.Popup.DataField;
-using DeviceApp.Util;
 using DeviceApp.View.Controls;
 using Page = DeviceApp.Model.DataField.Page;
 

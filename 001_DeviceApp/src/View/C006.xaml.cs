@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DeviceApp.Resource;
-using DeviceApp.Value;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

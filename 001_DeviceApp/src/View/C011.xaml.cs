@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 using DeviceApp.Model;
 using DeviceApp.Model.CycleComputer;
-using DeviceApp.Model.MultiLanguage;
 using DeviceApp.Resource;
 using DeviceApp.View.Controls;
 using DeviceApp.ViewModel;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DeviceApp.Common.Constants;
-using DeviceApp.Common.Pioneer;
 using DeviceApp.Resource;
 using DeviceApp.ViewModel;
 

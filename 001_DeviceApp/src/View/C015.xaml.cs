@@ -7,7 +7,6 @@ using DeviceApp.Resource;
 using DeviceApp.View.Controls;
 using DeviceApp.Model;
 using DeviceApp.Common;
-using DeviceApp.Common.Device.Request;
 
 namespace DeviceApp.View
 {

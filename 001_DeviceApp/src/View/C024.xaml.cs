@@ -2,7 +2,6 @@ using DeviceApp.Common;
 using DeviceApp.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using StaticTrans = DeviceApp.Resource.English.Resource;
 
 namespace DeviceApp.View
 {

@@ -69,7 +69,7 @@ namespace DeviceApp.View
         /// <param name="e"></param>
         private async void StartWifiSetting(object sender, EventArgs e)
         {
-            await NavigationU.SafePushAsync(Navigation, new C026(), true);
+            await NavigationU.SafePushAsync(Navigation, new C026(false), true);
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using Plugin.BLE.Abstractions;
 using System.Threading.Tasks;
 using System.Timers;
 using DeviceApp.Model;
-using lorbebex.deviceapp.common;
 using System.Runtime.CompilerServices;
 using Plugin.BLE.Abstractions.Exceptions;
 using DeviceApp.Resource;

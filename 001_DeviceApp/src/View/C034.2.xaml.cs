@@ -2,11 +2,7 @@ using System.Globalization;
 
 using Xamarin.Forms;
 
-using DeviceApp.Common.Http;
-using DeviceApp.Common.Util;
-using DeviceApp.Constant;
 using DeviceApp.Model;
-using DeviceApp.ModeSp.TcpModel;
 using DeviceApp.View.Controls;
 using DeviceApp.ViewModel;
 

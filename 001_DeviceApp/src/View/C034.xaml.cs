@@ -1,5 +1,4 @@
 using DeviceApp.Common;
-using DeviceApp.Resources;
 using DeviceApp.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using DeviceApp.Common;
-using DeviceApp.Common.BLE.MessageInfo;
 using DeviceApp.Model;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config.Device;

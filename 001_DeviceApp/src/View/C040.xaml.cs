@@ -13,7 +13,6 @@ using DeviceApp.Common;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config;
 using DeviceApp.Model.CycleComputer.Config.Bikes;
-using DeviceApp.Model.CycleComputer.Sensors;
 using DeviceApp.ViewModel.Types;
 
 namespace DeviceApp.View

@@ -5,7 +5,6 @@ using DeviceApp.Resource;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DeviceApp.Common.Constant;
 
 namespace DeviceApp.View
 {

@@ -4,13 +4,8 @@ using DeviceApp.Model;
 using DeviceApp.View.Controls;
 using DeviceApp.View.MenuItems;
 using DeviceApp.Common;
-using DeviceApp.Common.CyclingAnalytics;
-using DeviceApi.Common.Analytics;
-using DeviceApp.Common.Localize;
 using DeviceApp.ViewModel;
 using DeviceApp.Model.CycleComputer.Config.Bikes;
-using DeviceApiCs;
-using DBAccess;
 
 namespace DeviceApp.View {
     [XamlCompilation(XamlCompilationOptions.Compile)]

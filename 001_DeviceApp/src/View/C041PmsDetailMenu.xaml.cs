@@ -3,7 +3,6 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using DeviceApp.Model.CycleComputer.Config.Bikes;
 using DeviceApp.ViewModel;
-using DeviceApp.Model.CycleComputer.Config.State;
 
 namespace DeviceApp.View
 {

@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
-using DeviceApp.CacheDataProvider;
 using DeviceApp.ViewModel;
 using DeviceApp.View.MenuItems;
 using DeviceApp.Resource;
-using DeviceApp.Resource.Json;
-using DeviceApp.Brd;
 
 namespace DeviceApp.View
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DeviceApp.Frameworks;
 using DeviceApp.ViewModel;
 
 using DeviceApp.Resource;

@@ -1,4 +1,3 @@
-using DeviceApp.Helper;
 using DeviceApp.Model;
 using DeviceApp.ViewModel;
 using Plugin.BLE.Abstractions.Contracts;

@@ -211,7 +211,7 @@ namespace DeviceApp.View
             internal string JumpToItemName { get; set; } = string.Empty;
 
             internal Dictionary<string, Element> JumpToDictionary { get; set; }
-            internal ScrollView ScrollViewForJumpTo { get; set; }
+            internal Xamarin.Forms.ScrollView ScrollViewForJumpTo { get; set; }
             /// <summary>
             /// Complete only with a non-empty name, a non-empty dictionary and a scroll view.
             /// </summary>

@@ -1,8 +1,4 @@
-using DeviceApp.Data;
-using DeviceApp.Service;
-using DeviceApp.Service.Utility;
 using DeviceApp.View.Controls;
-using DeviceSdk.Model;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;

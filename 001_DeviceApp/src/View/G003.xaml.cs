@@ -1,6 +1,7 @@
 using CacheDataProvider;
 using CacheDataProvider.Table;
 using DeviceApp.Common;
+using DeviceApp.Model;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config;
 using DeviceApp.Model.CycleComputer.Config.Log;
@@ -15,21 +16,12 @@ using System.Threading.Tasks;
 using Plugin.Clipboard;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DeviceApp.Control;
-using DeviceApp.Base;
 using DeviceApp.Model.Common;
-using DeviceApp.Model.WPS;
+
+using PedallingMonitorSensor = DeviceApp.Model.PMS.PedallingMonitorSensor;
 
 namespace DeviceApp.View
 {
-    public enum DeviceType
-    {
-        CycleComputer,
-        PMS_R,
-        PMS_L,
-        PMS_LR,
-    };
-
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class G003 : ControlAppContentPage
     {
@@ -236,7 +228,7 @@ namespace DeviceApp.View
 
                         Application.Current.Properties[PropertiesKey.UpdateTargetCycleComputer] = argPms;
                         await Application.Current.SavePropertiesAsync();
-                        await NavigationU.SafePushModalAsync(Navigation, new S004PMSFirmwareUpdate(pms)); //S004(PMSアップデート)へ
+                        await NavigationU.SafePushModalAsync(Navigation, new S004PMSFirmwareUpdate(pms, false)); //S004(PMSアップデート)へ
                         break;
                     }
                     // Only the partner needs an update; the pair is still passed, with the first
@@ -249,7 +241,7 @@ namespace DeviceApp.View
                         }
                         Application.Current.Properties[PropertiesKey.UpdateTargetCycleComputer] = argPms;
                         await Application.Current.SavePropertiesAsync();
-                        await NavigationU.SafePushModalAsync(Navigation, new S004PMSFirmwareUpdate(pms)); //S004(PMSアップデート)へ
+                        await NavigationU.SafePushModalAsync(Navigation, new S004PMSFirmwareUpdate(pms, false)); //S004(PMSアップデート)へ
                         break;
                     }
                 }

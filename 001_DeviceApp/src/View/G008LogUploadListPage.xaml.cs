@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DeviceApp.Resource;
-using DeviceApp.PageMove.Base;
 using DeviceApp.View.Controls;
 using DeviceApp.ViewModel;
 using DeviceApp.View.Popup;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DeviceApp.ViewModel;
-using DeviceCore.Define;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -11,19 +11,12 @@ using SkiaSharp;
 using Rg.Plugins.Popup.Extensions;
 using DeviceApp.Resource;
 using Plugin.BLE.Abstractions.Contracts;
-using DeviceApp.Model.Common.BleEvent;
-using DeviceApp.Model.Crank;
 using DeviceApp.View.Controls;
 using DeviceApp.View.Popup;
 using DeviceApp.ViewModel;
-using DeviceApp.Model.Workout;
 using Rg.Plugins.Popup.Pages;
-using DeviceApp.Pairing;
-using DeviceApp.Model.ErrorLog;
 using System.Net.Http;
 using Plugin.Connectivity.Abstractions;
-using DeviceApp.Model.HR;
-using DeviceApp.Model.MS;
 
 namespace DeviceApp.View
 {

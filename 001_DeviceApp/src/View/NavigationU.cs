@@ -58,17 +58,17 @@ namespace DeviceApp.View
 			}
 		}
 
-		public static async Task SafePushAsyncWithIndicator(INavigation navigation, Page page, bool animated = false, Func<Task> action = null)
+		public static async Task SafePushAsyncWithIndicator(this INavigation navigation, Page page, bool animated = false, Func<Task> action = null)
 		{
 			await DoSafePushAsync(navigation, page, true, false, animated, action);
 		}
 
-		public static async Task SafePushAsync(INavigation navigation, Page page, bool animated = false, Func<Task> action = null)
+		public static async Task SafePushAsync(this INavigation navigation, Page page, bool animated = false, Func<Task> action = null)
 		{
 			await DoSafePushAsync(navigation, page, false, false, animated, action);
 		}
 
-		public static async Task SafePushSelfAsync(INavigation navigation, Page page, bool animated = false, Func<Task> action = null)
+		public static async Task SafePushSelfAsync(this INavigation navigation, Page page, bool animated = false, Func<Task> action = null)
 		{
 			await DoSafePushAsync(navigation, page, false, true, animated, action);
 		}
@@ -113,17 +113,17 @@ namespace DeviceApp.View
 			}
 		}
 
-		public static async Task SafePopAsyncWithIndicator(INavigation navigation, Type popPageType, Func<Task> action = null, bool animated = true)
+		public static async Task SafePopAsyncWithIndicator(this INavigation navigation, Type popPageType, Func<Task> action = null, bool animated = true)
 		{
 			await DoSafePopAsync(navigation, popPageType, true, action, animated);
 		}
 
-		public static async Task SafePopAsync(INavigation navigation, Type popPageType, Func<Task> action = null, bool animated = true)
+		public static async Task SafePopAsync(this INavigation navigation, Type popPageType, Func<Task> action = null, bool animated = true)
 		{
 			await DoSafePopAsync(navigation, popPageType, false, action, animated);
 		}
 
-		public static async Task SafePushModalAsync(INavigation navigation, Page page, bool animated = false, Func<Task> action = null)
+		public static async Task SafePushModalAsync(this INavigation navigation, Page page, bool animated = false, Func<Task> action = null)
 		{
 			if (doingAction)
 			{
@@ -147,7 +147,7 @@ namespace DeviceApp.View
 			await navigation.PushModalAsync(new ControlAppNavigationPage(page), animated);
 		}
 
-		public static async Task SafePopModalAsync(INavigation navigation, Type popPageType, bool animated = true, Func<Task> action = null)
+		public static async Task SafePopModalAsync(this INavigation navigation, Type popPageType, bool animated = true, Func<Task> action = null)
 		{
 			if (doingAction)
 			{

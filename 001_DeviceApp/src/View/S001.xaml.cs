@@ -14,6 +14,8 @@ using System;
 using System.Collections.Generic;
 using DeviceApp.View.Popup;
 
+using PedallingMonitorSensor = DeviceApp.Model.PMS.PedallingMonitorSensor;
+
 namespace DeviceApp.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

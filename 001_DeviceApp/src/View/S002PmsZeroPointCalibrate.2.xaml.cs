@@ -12,8 +12,6 @@ using DeviceApp.Common;
 using DeviceApp.Resource;
 using DeviceApp.View.Controls;
 using DeviceApp.View.Popup;
-using DeviceApp.View.Popup.PmsPopup;
-using DeviceApp.Model.BLE.Utility;
 using DeviceApp.Model.BLE;
 using DeviceApp.Model.PMS;
 

@@ -18,6 +18,8 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System.Runtime.CompilerServices;
 
+using PedallingMonitorSensor = DeviceApp.Model.PMS.PedallingMonitorSensor;
+
 namespace DeviceApp.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

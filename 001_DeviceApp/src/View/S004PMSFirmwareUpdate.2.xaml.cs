@@ -1,5 +1,4 @@
 using DeviceApp.Common;
-using DeviceApp.Common.DFU;
 using DeviceApp.Model.SyvoTor;
 using DeviceApp.Model.PMS;
 using DeviceApp.Resource;
@@ -10,7 +9,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DeviceApp.Model.Common;
 using Rg.Plugins.Popup.Extensions;
-using DeviceApp.View.Communication.MenuItems;
 using DeviceApp.View.MenuItems;
 using DeviceApp.View.Controls;
 

@@ -1,19 +1,10 @@
 using DeviceApp.View.Controls;
-using DeviceApp.ViewModel.PMS;
 using DeviceApp.Model.PMS;
-using DeviceApp.Common.Constants;
-using DeviceApp.Common.Utils;
 using DeviceApp.Resource;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DeviceApp.Common.CommManager;
-using DeviceApp.Common.Efento;
 using Plugin.BLE.Abstractions.Contracts;
 using Newtonsoft.Json;
-using DeviceApp.Common.Devices.PMS;
-using DeviceApp.Common.Devices;
-using DeviceApp.Control.Popup;
-using static DeviceApp.Model.PMS.FirmwareModel.Firmware;
 
 namespace DeviceApp.View
 {

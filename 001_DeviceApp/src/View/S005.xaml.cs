@@ -14,7 +14,6 @@ using DeviceApp.View.Popup;
 using static DeviceApp.Model.Common.BLEConnector;
 using DeviceApp.Model;
 using DeviceApp.Resource;
-using DeviceApp.Model.Common.Cache;
 using System.Threading.Tasks;
 
 namespace DeviceApp.View

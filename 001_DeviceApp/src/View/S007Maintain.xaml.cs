@@ -9,6 +9,8 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+using PedallingMonitorSensor = DeviceApp.Model.PMS.PedallingMonitorSensor;
+
 namespace DeviceApp.View
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -5,7 +5,6 @@ using DeviceApp.Properties;
 using DeviceApp.Resource;
 using DeviceApp.View;
 using DeviceApp.View.Popup;
-using DeviceApp.ViewModel.Map;
 using Rg.Plugins.Popup.Services;
 
 using CacheDataProvider.Map;
@@ -13,8 +12,6 @@ using CacheDataProvider.Table;
 
 using Xamarin.Forms;
 
-using DeviceApp.Common.DeviceInfo;
-using DeviceApp.Common.Map;
 using DeviceApp.Model.CycleComputer;
 using System.ComponentModel;
 using System.Windows.Input;
@@ -22,6 +19,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System;
 using System.Linq;
+
+using Region = CacheDataProvider.Map.Region;
 
 namespace DeviceApp.ViewModel
 {

@@ -1,5 +1,4 @@
 using DeviceApp.Common;
-using DeviceApp.Common.DeviceInfo;
 using DeviceApp.Model.AGPS;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config.System;
@@ -8,7 +7,7 @@ using DeviceApp.Resource;
 using DeviceApp.View.Popup;
 using System.Net.Http;
 using Xamarin.Forms;
-using static DeviceApp.Model.BLE.CycleComputer;
+using DeviceApp.Model.BLE.CycleComputer;
 
 namespace DeviceApp.ViewModel
 {

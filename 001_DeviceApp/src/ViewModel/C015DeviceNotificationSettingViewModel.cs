@@ -1,5 +1,4 @@
 using DeviceApp.Common;
-using DeviceApp.Common.DeviceInfo;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using When = System.Windows.Input.ICommand;
 using Xamarin.Forms;
 using System.Windows.Input;
-using DeviceApp.View.Menu;
 
 namespace DeviceApp.ViewModel
 {

@@ -3,11 +3,9 @@ using DeviceApp.Common;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config.Bikes;
 using DeviceApp.Model.CycleComputer.Config.System;
-using DeviceApp.Model.WirelessComms.CycleComputerManage;
 using DeviceApp.Resource;
 using DeviceApp.View;
 using DeviceApp.View.Popup;
-using DeviceApp.ViewModel.Manager;
 using DeviceApp.ViewModel.Types;
 using Rg.Plugins.Popup.Services;
 using System;
@@ -17,17 +15,11 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 
-using static CacheDataProvider.CacheDataProvider;
+using CacheDataProvider;
 using static DeviceApp.Common.EnumUtility;
 using static DeviceApp.Common.CacheDataDefineExtends;
-using Report = CacheDataProvider.CacheDataProvider.Table.ReportConfig.BikeGraphType;
 using static DeviceApp.View.Popup.PopupUtility;
-using DeviceApp.Theme;
-using DeviceApp.Model.CycleComputer.Config.Version;
-using DeviceApp.View.Cloud;
 using DeviceApp.Model;
-using DeviceApp.View.Cloud.Routes;
-using DeviceApp.View.Pages.Menu.Setting.Notification;
 
 
 namespace DeviceApp.ViewModel

@@ -132,7 +132,7 @@ namespace DeviceApp.ViewModel
             if ((await CycleComp.ReadDeviceStatusAsync())?.IsLogging ?? false)
             {
                 await PopupNavigation.Instance.RemovePageAsync(popup);
-                _ = PopupUtility.PushAndRemovePage(AppResources.CannotChangeInLogging, async () => await NavigationU.SafePopAsync(Navigation, typeof(C026)));
+                PopupUtility.PushAndRemovePage(AppResources.CannotChangeInLogging, async () => await NavigationU.SafePopAsync(Navigation, typeof(C026)));
                 return;
             }
 
@@ -169,7 +169,7 @@ namespace DeviceApp.ViewModel
                 // Applied after the read back, so on failure the local value is set back to what
                 // it was before the request.
                 WifiConf.Value.Validation = previousStatus;
-                _ = PopupUtility.PushAndRemovePage(string.Format(AppResources.FailedToChange, result));
+                PopupUtility.PushAndRemovePage(string.Format(AppResources.FailedToChange, result));
             }
             OnPropertyChanged(nameof(IsWifiEnabled));
         }
@@ -277,7 +277,7 @@ namespace DeviceApp.ViewModel
                 var LoggingStatus = await CycleComp.ReadDeviceStatusAsync();
                 if (LoggingStatus?.IsLogging ?? false)
                 {
-                    _ = PopupUtility.PushAndRemovePage(AppResources.CannotChangeInLogging, async () => await NavigationU.SafePopAsync(Navigation, typeof(C026)));
+                    PopupUtility.PushAndRemovePage(AppResources.CannotChangeInLogging, async () => await NavigationU.SafePopAsync(Navigation, typeof(C026)));
                 }
                 else if (await DicWifiApSavedIndex[WifiAP.SSID].WifiApAccessor.DeleteAsync() == ERROR_CODE.NO_ERROR)
                 {
@@ -289,7 +289,7 @@ namespace DeviceApp.ViewModel
                 }
                 else
                 {
-                    _ = PopupUtility.PushAndRemovePage(AppResources.C011DeleteMapFailed);
+                    PopupUtility.PushAndRemovePage(AppResources.C011DeleteMapFailed);
                 }
             }
 
@@ -362,12 +362,12 @@ namespace DeviceApp.ViewModel
             {
                 // The password is cleared after a failed or refused connect.
                 wifiApAccessor.Password = string.Empty;
-                _ = PopupUtility.PushAndRemovePage(AppResources.CannotChangeInLogging, async () => await NavigationU.SafePopAsync(Navigation, typeof(C026)));
+                PopupUtility.PushAndRemovePage(AppResources.CannotChangeInLogging, async () => await NavigationU.SafePopAsync(Navigation, typeof(C026)));
             }
             else
             {
                 wifiApAccessor.Password = string.Empty;
-                _ = PopupUtility.PushAndRemovePage(AppResources.ConnectingWifiIsFailure);
+                PopupUtility.PushAndRemovePage(AppResources.ConnectingWifiIsFailure);
             }
         }
 

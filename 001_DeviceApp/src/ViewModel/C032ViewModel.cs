@@ -10,6 +10,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
+using Page = DeviceApp.Model.DataField.Page;
+
 namespace DeviceApp.ViewModel
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using CacheDataProvider;
-using DeviceApp.Common.Constants;
 using DeviceApp.Model.DataField;
 using DeviceApp.Resource;
 using DeviceApp.View;

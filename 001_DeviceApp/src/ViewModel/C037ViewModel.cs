@@ -12,7 +12,6 @@ using DeviceApp.Properties;
 using DeviceApp.Resource;
 using DeviceApp.View;
 using DeviceApp.View.DataFieldLayouts;
-using DeviceApp.ViewModel.Interface;
 using DeviceApp.ViewModel.Types;
 using Xamarin.Forms;
 

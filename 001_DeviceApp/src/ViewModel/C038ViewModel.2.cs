@@ -12,7 +12,6 @@ using DeviceApp.Resource;
 using DeviceApp.View;
 using DeviceApp.View.DataFieldLayouts;
 using DeviceApp.View.Popup;
-using DeviceApp.ViewModel.ListItemAdapter;
 using DeviceApp.ViewModel.Types;
 using Plugin.BLE.Abstractions.Contracts;
 using Xamarin.Forms;

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DeviceApp.Common;
-using static DeviceApp.Model.BLE.CycleComputer;
+using DeviceApp.Model.BLE.CycleComputer;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config;
 using DeviceApp.Resource;

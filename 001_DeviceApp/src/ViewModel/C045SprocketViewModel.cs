@@ -5,7 +5,7 @@ using System.Windows.Input;
 using CacheDataProvider;
 using Xamarin.Forms;
 using static DeviceApp.View.NumberPickerListMaker;
-using static DeviceApp.ViewModel.Types;
+using DeviceApp.ViewModel.Types;
 
 namespace DeviceApp.ViewModel
 {

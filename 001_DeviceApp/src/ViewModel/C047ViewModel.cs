@@ -7,7 +7,7 @@ using DeviceApp.Model.CycleComputer.Config.Bikes;
 using DeviceApp.Resource;
 using System;
 using Xamarin.Forms;
-using static DeviceApp.ViewModel.Types;
+using DeviceApp.ViewModel.Types;
 using BACK_LIGHT_TIMER = CacheDataProvider.BACK_LIGHT_TIMER;
 
 namespace DeviceApp.ViewModel

@@ -2,7 +2,6 @@ using DeviceApp.Common;
 using DeviceApp.Model;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config.System;
-using DeviceApp.Model.CycleComputer.Interface;
 using DeviceApp.Resource;
 using System;
 using System.Collections.Generic;
@@ -15,9 +14,7 @@ using DeviceApp.Model.BLE.CycleComputer.EventArgs;
 using Plugin.BLE.Abstractions.Exceptions;
 using DeviceApp.Model.BLE.CycleComputer.Data;
 using CacheDataProvider;
-using DeviceApp.View.Specification;
 using Plugin.BLE.Abstractions.EventArgs;
-using DeviceApp.View.Help;
 
 namespace DeviceApp.ViewModel
 {

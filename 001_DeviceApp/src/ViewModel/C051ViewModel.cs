@@ -3,7 +3,6 @@ using DeviceApp.Common;
 using DeviceApp.Model;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config.System;
-using DeviceApp.Model.CycleComputer.Data.System;
 using DeviceApp.Resource;
 using DeviceApp.View;
 using DeviceApp.ViewModel.Types;

@@ -5,7 +5,6 @@ using DeviceApp.Model.BLE.CycleComputer.Data;
 using DeviceApp.Model.BLE.CycleComputer.EventArgs;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config.System;
-using DeviceApp.Model.CycleComputer.Interface;
 using DeviceApp.Resource;
 using DeviceApp.View;
 using DeviceApp.ViewModel.Types;

@@ -5,11 +5,11 @@ using System.Windows.Input;
 using Xamarin.Forms;
 
 using CacheDataProvider;
-using DeviceApp.Command;
+using DeviceApp.Commands;
 using DeviceApp.Common;
 using DeviceApp.Resource;
 using DeviceApp.View;
-using DeviceApp.View.Popup.NumberPicker1Plus1;
+using static DeviceApp.View.Popup.NumberPicker1Plus1;
 using DeviceApp.View.Popup;
 using Rg.Plugins.Popup.Services;
 
@@ -437,12 +437,12 @@ namespace DeviceApp.ViewModel
 					var isOk = await Application.Current.MainPage.DisplayAlert("", AppResources.C001FwUpdateRequired, AppResources.OK, AppResources.Cancel);
 					if(isOk)
 					{
-						await NavigationU.SafePushModalAsync(navi, new C016(), animation: true);
+						await NavigationU.SafePushModalAsync(navi, new C016(), animated: true);
 					}
 				}
 				else
 				{
-					await NavigationU.SafePushAsync(navi, new C057(), animation: true);
+					await NavigationU.SafePushAsync(navi, new C057(), animated: true);
 				}
             });
 			this.PowerLevelCommand = new Command(() =>
@@ -461,7 +461,7 @@ namespace DeviceApp.ViewModel
 
 			this.NextCommand = new Command(async () =>
 			{
-				await NavigationU.SafePushAsync(navi, new C021(), animation: true);
+				await NavigationU.SafePushAsync(navi, new C021(), animated: true);
             });
 
             this.NameCommand = new Command(() => this.Name_Tapped());

@@ -12,8 +12,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.View.Popup;
-using DeviceApp.ViewModel.NumberPicker;
-using DeviceApp.PageModel;
 using DeviceApp.Model.CycleComputer.Config.Device;
 using static Xamarin.Forms.Label;
 

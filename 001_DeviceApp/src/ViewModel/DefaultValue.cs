@@ -8,9 +8,9 @@ namespace DeviceApp.ViewModel
     public class DefaultValue
     {
         // 日付表記
-        public const DATE_TYPE DateType = DATE_TYPE.yyyy_MM_dd;
+        public const DATE_TYPE DateType = DATE_TYPE.YYYYMMDD;
         // 単位設定（kg, lb）
-        public const WEIGHT_UNIT WeightUnit = WEIGHT_UNIT.kg;
+        public const WEIGHT_UNIT WeightUnit = WEIGHT_UNIT.KG;
 
         // 生年月日MIN値
         public const String BirthdayMin = "1900/1/1";

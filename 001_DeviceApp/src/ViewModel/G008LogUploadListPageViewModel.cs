@@ -15,7 +15,6 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using DeviceApp.ViewModel.Types;
 using CacheDataProvider;
-using CacheDataProvider.HTTP;
 using System.Collections.ObjectModel;
 
 namespace DeviceApp.ViewModel

@@ -1,7 +1,7 @@
 using System;
 using DeviceApp.Common;
 using DeviceApp.Model;
-using DeviceApp.Model.Common.BLEConnector;
+using static DeviceApp.Model.Common.BLEConnector;
 using CacheDataProvider;
 using DeviceApp.Model.PMS;
 using DeviceApp.Resource;

@@ -1,10 +1,9 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using DeviceApp.Model.Common.BLEConnector;
+using static DeviceApp.Model.Common.BLEConnector;
 using DeviceApp.Model.PMS;
 using Xamarin.Forms;
-using Device = CacheDataProvider.Table.Device;
 using DeviceApp.Resource;
 using DeviceApp.View;
 

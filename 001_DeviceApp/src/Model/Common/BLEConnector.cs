@@ -6,8 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using CacheDataProvider;
 using DeviceApp.Common;
-using DeviceApp.Model.BLE.Accessor;
-using DeviceApp.Model.BLE.PMS.Data;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.DataProvider;
 using DeviceApp.Model.PMS;

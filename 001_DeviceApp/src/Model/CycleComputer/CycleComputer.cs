@@ -17,7 +17,7 @@ using DeviceApp.Model.CycleComputer.Config.Map;
 using DeviceApp.Model.CycleComputer.Config.Bikes;
 using DeviceApp.Model.DataProvider;
 using DeviceApp.Model.DeviceApp;
-using DeviceApp.View.FirmwareVersionChecker;
+using static DeviceApp.View.FirmwareVersionChecker;
 using DeviceApp.Properties;
 using DeviceApp.Model.BLE.CycleComputer.EventArgs;
 using CacheDataProvider.Table;

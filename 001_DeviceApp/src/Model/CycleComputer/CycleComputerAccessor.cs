@@ -6,10 +6,8 @@ using DeviceApp.Model.BLE.CycleComputer.Data;
 using DeviceApp.Model.BLE.CycleComputer.EventArgs;
 using DeviceApp.Model.CycleComputer.Config.Log;
 using DeviceApp.Model.CycleComputer.Config.System;
-using DeviceApp.Model.CycleComputer.User;
 using DeviceApp.Model.SyvoTor;
 using DeviceApp.Model.SyvoTor.JSON;
-using DeviceApp.Model.SyvoTor.UserListCacheManager;
 using DeviceApp.Model.DataProvider;
 using DeviceApp.Model.DeviceApp;
 using Newtonsoft.Json;
@@ -20,7 +18,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Utility;
 
 namespace DeviceApp.Model.CycleComputer
 {

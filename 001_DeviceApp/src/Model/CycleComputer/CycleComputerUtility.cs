@@ -3,7 +3,7 @@ using DeviceApp.Model.BLE.CycleComputer.Data;
 using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using DeviceApp.View.FirmwareVersionChecker;
+using static DeviceApp.View.FirmwareVersionChecker;
 
 namespace DeviceApp.Model.CycleComputer
 {

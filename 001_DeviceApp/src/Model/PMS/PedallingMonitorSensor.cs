@@ -229,7 +229,7 @@ namespace DeviceApp.Model.PMS
             return string.Empty;
         }
 
-        public MaintenanceInfo GetMaintenanceInfo(bool isReal, [CallerFilePath]string filePath = "", [CallerMemberName]string methodName = "", [CallerLineNumber]int lineNumber = 0)
+        public MaintenanceInfo GetMaintenanceInfo(bool isReal = true, [CallerFilePath]string filePath = "", [CallerMemberName]string methodName = "", [CallerLineNumber]int lineNumber = 0)
         {
             DebugModeUtility.WriteDLog($"Get maintenance info [{DeviceID}] : isReal[{isReal}]", false, filePath, methodName, lineNumber);
             MaintenanceInfo mi = null;

@@ -60,7 +60,7 @@ namespace DeviceApp.Model.Strava {
         /// is awaited outside it. The method always returns true; failures are only logged.
         /// </summary>
         public static async Task<bool> DownloadAndTransmit() {
-            Common.Logger.D("[S]DownloadAndTransmit");
+            global::DeviceApp.Common.Logger.D("[S]DownloadAndTransmit");
             await SyncCycleComputer.SemaphoreForBLE.WaitAsync().ConfigureAwait(false);
             Cts = new CancellationTokenSource();
             try {
@@ -71,7 +71,7 @@ namespace DeviceApp.Model.Strava {
                 }
             }
             catch (Exception e) {
-                Common.Logger.W(e.ToString());
+                global::DeviceApp.Common.Logger.W(e.ToString());
             }
             Cts = null;
             SyncCycleComputer.SemaphoreForBLE.Release();
@@ -80,9 +80,9 @@ namespace DeviceApp.Model.Strava {
                 await SyncCycleComputer.CourseTransmitToCycleComputer();
             }
             catch (Exception e) {
-                Common.Logger.W(e.ToString());
+                global::DeviceApp.Common.Logger.W(e.ToString());
             }
-            Common.Logger.D("[E]DownloadAndTransmit");
+            global::DeviceApp.Common.Logger.D("[E]DownloadAndTransmit");
             return true;
         }
 
@@ -91,7 +91,7 @@ namespace DeviceApp.Model.Strava {
         /// here.
         /// </summary>
         public static async Task<bool> Download(bool doNotRefreshToken = false) {
-            Common.Logger.D("[S]Download");
+            global::DeviceApp.Common.Logger.D("[S]Download");
             await SyncCycleComputer.SemaphoreForBLE.WaitAsync().ConfigureAwait(false);
             Cts = new CancellationTokenSource();
             try {
@@ -100,15 +100,15 @@ namespace DeviceApp.Model.Strava {
                 }
             }
             catch (Exception e) {
-                Common.Logger.W(e.ToString());
+                global::DeviceApp.Common.Logger.W(e.ToString());
             }
             Cts = null;
             SyncCycleComputer.SemaphoreForBLE.Release();
-            Common.Logger.D("[E]Download");
+            global::DeviceApp.Common.Logger.D("[E]Download");
             return true;
         }
         public static void Cancel() {
-            Common.Logger.D("Cancel,CourseManager");
+            global::DeviceApp.Common.Logger.D("Cancel,CourseManager");
             if (Cts != null) {
                 Cts.Cancel();
             }
@@ -116,11 +116,11 @@ namespace DeviceApp.Model.Strava {
 
         // 保存済みのコースを削除する strava関係のみ
         private static bool DeleteAll() {
-            Common.Logger.D("DeleteAll");
+            global::DeviceApp.Common.Logger.D("DeleteAll");
             bool changed = false;
             foreach (Course c in Course.GetCourseList()) {
                 if (c.Sourse == CacheDataProvider.COURSE_SOURCE.STRAVA) {
-                    Common.Logger.I("delete course:" + c.FileName);
+                    global::DeviceApp.Common.Logger.I("delete course:" + c.FileName);
                     Course.DeleteCourse(c);
                     changed = true;
                 }
@@ -130,7 +130,7 @@ namespace DeviceApp.Model.Strava {
 
         private static async Task<DOWNLOAD_RESULT> DownloadInternal() {
             if (!App.GetDeviceAppConfigAccessor().CanDownload()) {
-                Common.Logger.D("invalid network");
+                global::DeviceApp.Common.Logger.D("invalid network");
                 return DOWNLOAD_RESULT.FAILURE;
             }
             var account = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.STRAVA);
@@ -191,7 +191,7 @@ namespace DeviceApp.Model.Strava {
                     }
                     if (!find) {
                         // starがはずれたコースの削除
-                        Common.Logger.I("delete course:" + stravaCourseId + ":" + c.FileName);
+                        global::DeviceApp.Common.Logger.I("delete course:" + stravaCourseId + ":" + c.FileName);
                         Course.DeleteCourse(c);
                         changed = true;
                     }
@@ -226,7 +226,7 @@ namespace DeviceApp.Model.Strava {
 
             var response = await MyHttpClient.GetAsync(URL_STRAVA_ATHLETE, Cts.Token);
             if (response.StatusCode != System.Net.HttpStatusCode.OK) {
-                Common.Logger.E("response code ng:" + response.StatusCode.ToString() + ":" + URL_STRAVA_ATHLETE);
+                global::DeviceApp.Common.Logger.E("response code ng:" + response.StatusCode.ToString() + ":" + URL_STRAVA_ATHLETE);
                 if (!doNotRefreshToken) {
                     // アクセストークンの期限切れ対応。
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized) {
@@ -244,18 +244,18 @@ namespace DeviceApp.Model.Strava {
                 // responseのJSONパース/エラーチェック
                 JObject json = JObject.Parse(responseStr);
                 if (!json.ContainsKey("id")) {
-                    Common.Logger.W("not found id:" + responseStr);
+                    global::DeviceApp.Common.Logger.W("not found id:" + responseStr);
                     return -1;
                 }
                 JValue id = (JValue)json["id"];
                 if ((id.Type != JTokenType.Integer)) {
-                    Common.Logger.W("illegal json data:" + responseStr);
+                    global::DeviceApp.Common.Logger.W("illegal json data:" + responseStr);
                     return -1;
                 }
                 return (long)id.Value;
             }
             catch {
-                Common.Logger.W("json parse failure:" + URL_STRAVA_ATHLETE + ":" + responseStr);
+                global::DeviceApp.Common.Logger.W("json parse failure:" + URL_STRAVA_ATHLETE + ":" + responseStr);
                 return -1;
             }
         }
@@ -281,7 +281,7 @@ namespace DeviceApp.Model.Strava {
                 string url = string.Format(URL_STRAVA_ROUTES_LIST, athleteId, page);
                 var response = await MyHttpClient.GetAsync(url, Cts.Token);
                 if (response.StatusCode != System.Net.HttpStatusCode.OK) {
-                    Common.Logger.E("response code ng:" + response.StatusCode.ToString() + ":" + url);
+                    global::DeviceApp.Common.Logger.E("response code ng:" + response.StatusCode.ToString() + ":" + url);
                     return null;
                 }
                 var responseStr = await response.Content.ReadAsStringAsync();
@@ -291,20 +291,20 @@ namespace DeviceApp.Model.Strava {
                     jarray = JArray.Parse(responseStr);
                 }
                 catch {
-                    Common.Logger.W("json parse failure:" + responseStr);
+                    global::DeviceApp.Common.Logger.W("json parse failure:" + responseStr);
                     return null;
                 }
 
-                Common.Logger.D("array count=" + jarray.Count.ToString());
+                global::DeviceApp.Common.Logger.D("array count=" + jarray.Count.ToString());
                 if (jarray.Count == 0) {
-                    Common.Logger.D("GetCourseList:complete");
+                    global::DeviceApp.Common.Logger.D("GetCourseList:complete");
                     break;
                 }
                 foreach (JObject j in jarray) {
                     if (!j.ContainsKey("id") || !j.ContainsKey("name")
                         || !j.ContainsKey("distance") || !j.ContainsKey("elevation_gain")
                         || !j.ContainsKey("updated_at") || !j.ContainsKey("starred")) {
-                        Common.Logger.W("not found (id|name|distance|elevation_gain|updated_at|starred):" + responseStr);
+                        global::DeviceApp.Common.Logger.W("not found (id|name|distance|elevation_gain|updated_at|starred):" + responseStr);
                         return null;
                     }
                     JValue jId = (JValue)j["id"];
@@ -319,7 +319,7 @@ namespace DeviceApp.Model.Strava {
                         || jElevationGain.Type != JTokenType.Float
                         || jUpdate_at.Type != JTokenType.Date
                         || jStarred.Type != JTokenType.Boolean) {
-                        Common.Logger.W("illegal json data:" + responseStr);
+                        global::DeviceApp.Common.Logger.W("illegal json data:" + responseStr);
                         return null;
                     }
                     long id = (long)jId.Value;
@@ -331,7 +331,7 @@ namespace DeviceApp.Model.Strava {
                     // The starred flag is checked only after all fields are validated, so a
                     // malformed unstarred item still fails the list.
                     if (!(bool)jStarred.Value) {
-                        Common.Logger.D("not starred:" + id.ToString());
+                        global::DeviceApp.Common.Logger.D("not starred:" + id.ToString());
                         continue;
                     }
                     string fileDir = DeviceAppPath.GetCourseDirectory();
@@ -386,17 +386,17 @@ namespace DeviceApp.Model.Strava {
                 // UpdatedAt is compared as a string, so any change in the text of the date
                 // triggers a new download.
                 if (registeredCourse != null && registeredCourse.UpdatedAt.Equals(course.UpdatedAt)) {
-                    Common.Logger.D("skip:" + course.FileName);
+                    global::DeviceApp.Common.Logger.D("skip:" + course.FileName);
                     continue;
                 }
 
-                Common.Logger.D("Download Course:" + course.FileName);
+                global::DeviceApp.Common.Logger.D("Download Course:" + course.FileName);
 
                 // コースファイルのダウンロード
                 string routeDownloadUrl = string.Format(URL_STRAVA_ROUTE_DOWNLOAD, stravaCourseId);
                 var routeResponse = await MyHttpClient.GetAsync(routeDownloadUrl, Cts.Token);
                 if (routeResponse.StatusCode != System.Net.HttpStatusCode.OK) {
-                    Common.Logger.E("response code ng:" + routeResponse.StatusCode.ToString() + ":" + routeDownloadUrl);
+                    global::DeviceApp.Common.Logger.E("response code ng:" + routeResponse.StatusCode.ToString() + ":" + routeDownloadUrl);
                     continue;
                 }
                 var courseStr = await routeResponse.Content.ReadAsStringAsync();

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using View;
 
 namespace DeviceApp.Model.Strava
 {

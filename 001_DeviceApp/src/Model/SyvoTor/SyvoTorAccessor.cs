@@ -579,10 +579,10 @@ namespace DeviceApp.Model.SyvoTor
 			switch (Device.RuntimePlatform)
 			{
 				case Device.iOS:
-                    appID = DeviceApp.View.OAuthAccountSignIn.Constants.iOSFacebookAppID;
+                    appID = global::DeviceApp.View.OAuthAccountSignIn.Constants.iOSFacebookAppID;
 					break;
 				case Device.Android:
-                    appID = DeviceApp.View.OAuthAccountSignIn.Constants.AndroidFacebookAppID;
+                    appID = global::DeviceApp.View.OAuthAccountSignIn.Constants.AndroidFacebookAppID;
 					break;
 			}
 
@@ -725,7 +725,7 @@ namespace DeviceApp.Model.SyvoTor
 		/// 現在のアカウント情報を取得する
 		/// </summary>
 		/// <returns></returns>
-		public Account GetAccount(bool isCredential)
+		public Account GetAccount(bool isCredential = false)
 		{
 			// No credential row is saved for the VERI server, so none is read back; callers then
 			// sign in again with client_credentials.
@@ -801,7 +801,7 @@ namespace DeviceApp.Model.SyvoTor
 		/// 使用者情報を取得する
 		/// </summary>
 		/// <returns>使用者情報</returns>
-		public async Task<Users> GetUsersAsync(bool isSyncToCycleComputer)
+		public async Task<Users> GetUsersAsync(bool isSyncToCycleComputer = false)
 		{
 			var uri = new UriBuilder(CYCLO_SPHERE_RESOURCES_URI + CYCLO_SPHERE_USERS);
 			var query = HttpUtility.ParseQueryString(string.Empty);
@@ -889,7 +889,7 @@ namespace DeviceApp.Model.SyvoTor
 		/// 使用者情報を変更する
 		/// </summary>
 		/// <returns>結果</returns>
-		public async Task<Users> PutUsers(Users users, bool isSyncToCycleComputer)
+		public async Task<Users> PutUsers(Users users, bool isSyncToCycleComputer = false)
 		{
 			try
 			{

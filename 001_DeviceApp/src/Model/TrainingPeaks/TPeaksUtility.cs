@@ -17,16 +17,16 @@ namespace DeviceApp.Model.TrainingPeaks {
         /// </summary>
         public static async System.Threading.Tasks.Task<bool> TokenRefresh(System.Threading.CancellationTokenSource cts) {
             if (!App.GetDeviceAppConfigAccessor().CanDownload()) {
-                Common.Logger.D("invalid network");
+                global::DeviceApp.Common.Logger.D("invalid network");
                 return false;
             }
 
-            Common.Logger.D("start TokenRefresh:");
+            global::DeviceApp.Common.Logger.D("start TokenRefresh:");
             var client = new HttpClient();
             var tpeaksAccount = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.TRAINING_PEAKS);
 
             if (tpeaksAccount == null || string.IsNullOrEmpty(tpeaksAccount.AccessToken)) {
-                Common.Logger.E("not saved access token");
+                global::DeviceApp.Common.Logger.E("not saved access token");
                 return false;
             }
             var accessToken = tpeaksAccount.AccessToken;
@@ -59,7 +59,7 @@ namespace DeviceApp.Model.TrainingPeaks {
 
             var response = await client.PostAsync(OAuthAccountSignIn.Constants.TrainingPeaksAccessTokenUrl, formData, cts.Token);
             if (response.StatusCode != System.Net.HttpStatusCode.OK) {
-                Common.Logger.W("refresh token failure:" + response.StatusCode.ToString());
+                global::DeviceApp.Common.Logger.W("refresh token failure:" + response.StatusCode.ToString());
                 return false;
             }
             var responseStr = await response.Content.ReadAsStringAsync();
@@ -77,7 +77,7 @@ namespace DeviceApp.Model.TrainingPeaks {
                 // Only the refresh token's type is checked; the access token is cast as it comes
                 // and a non-string makes the cast throw into the catch below.
                 if ((resRefreshToken.Type != JTokenType.String)) {
-                    Common.Logger.W("illegal json data #1");
+                    global::DeviceApp.Common.Logger.W("illegal json data #1");
                     return false;
                 }
                 var accessTokenString = (string)resAccessToken.Value;
@@ -89,10 +89,10 @@ namespace DeviceApp.Model.TrainingPeaks {
                 App.GetServiceProviderAccessor().SaveAccount(tpeaksAccount);
             }
             catch {
-                Common.Logger.W("json parse failure");
+                global::DeviceApp.Common.Logger.W("json parse failure");
                 return false;
             }
-            Common.Logger.I("refresh token success");
+            global::DeviceApp.Common.Logger.I("refresh token success");
             return true;
         }
 
@@ -118,7 +118,7 @@ namespace DeviceApp.Model.TrainingPeaks {
             Match m = Regex.Match(fileName, "_trainingpeaks[0-9]+.fit", RegexOptions.IgnoreCase);
             if (!m.Success) {
                 var msg = "illegal file name:" + fileName;
-                Common.Logger.W(msg);
+                global::DeviceApp.Common.Logger.W(msg);
                 return "";
             }
             // Digits are taken from the matched piece only, so digits in the title or day cannot
@@ -126,7 +126,7 @@ namespace DeviceApp.Model.TrainingPeaks {
             Match m2 = Regex.Match(m.Value, "[0-9]+", RegexOptions.IgnoreCase);
             if (!m2.Success) {
                 var msg = "illegal file name:" + fileName;
-                Common.Logger.W(msg);
+                global::DeviceApp.Common.Logger.W(msg);
                 return "";
             }
             return m2.Value;
@@ -139,14 +139,14 @@ namespace DeviceApp.Model.TrainingPeaks {
             Match m = Regex.Match(fileName, "_[0-9]{8}_trainingpeaks", RegexOptions.IgnoreCase);
             if (!m.Success) {
                 var msg = "illegal file name:" + fileName;
-                Common.Logger.W(msg);
+                global::DeviceApp.Common.Logger.W(msg);
                 return "";
             }
 
             Match m2 = Regex.Match(m.Value, "[0-9]{8}", RegexOptions.IgnoreCase);
             if (!m2.Success) {
                 var msg = "illegal file name:" + fileName;
-                Common.Logger.W(msg);
+                global::DeviceApp.Common.Logger.W(msg);
                 return "";
             }
             return m2.Value;

@@ -1,6 +1,3 @@
-using DeviceApp.Util;
-using DeviceApp.Util.Cache;
-using DeviceApp.ViewModel.DB.Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

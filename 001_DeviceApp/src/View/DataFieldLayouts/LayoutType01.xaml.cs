@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DeviceApp.Models;
 
 namespace DeviceApp.View.DataFieldLayouts
 {

@@ -1,4 +1,3 @@
-using DeviceApp.Model.Vehicle;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -5,7 +5,6 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
 
 using DeviceApp.ViewModel;
-using DeviceApp.Common.Extensions;
 using System.Net.Http;
 
 namespace DeviceApp.View.Popup

@@ -7,7 +7,6 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
 
 using DeviceApp.ViewModel;
-using DeviceApp.Common.Extensions;
 
 namespace DeviceApp.View.Popup
 {

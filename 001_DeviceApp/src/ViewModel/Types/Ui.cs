@@ -6,7 +6,6 @@ using DeviceApp.Model.CycleComputer.Config.Log;
 using DeviceApp.Model.CycleComputer.Config;
 using DeviceApp.Model.Common;
 using DeviceApp.Model.CycleComputer.Config.Partner;
-using DeviceApp.Model.CycleComputer.Config.Sensors;
 using Xamarin.Forms;
 
 namespace DeviceApp.ViewModel.Types

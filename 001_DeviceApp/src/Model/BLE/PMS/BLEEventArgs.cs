@@ -1,6 +1,5 @@
 using System;
 using CacheDataProvider;
-using DeviceApp.Common.LanguageConverter;
 
 namespace DeviceApp.Model.BLE.PMS
 {

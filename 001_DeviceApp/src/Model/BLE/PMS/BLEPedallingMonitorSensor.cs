@@ -6,7 +6,6 @@ using Plugin.BLE.Abstractions.Contracts;
 using DeviceApp.Model.BLE.PMS.Service;
 using CacheDataProvider;
 using CacheDataProvider.Table;
-using CacheDataProvider.Command;
 
 
 namespace DeviceApp.Model.BLE.PMS

@@ -16,6 +16,6 @@ namespace DeviceApp.Model.CycleComputer.Config
         /// <summary>
         /// 本体からデータベースへ読み込み、モデルを更新します
         /// </summary>
-        System.Threading.Tasks.Task<bool> ReadAndRegisterAsync();
+        global::System.Threading.Tasks.Task<bool> ReadAndRegisterAsync();
     }
 }

@@ -71,7 +71,7 @@ namespace DeviceApp.Model.CycleComputer.Config
 
                 return ret;
             }
-            catch (System.Exception ex)
+            catch (global::System.Exception ex)
             {
                 Logger.LogException(ex);
                 return ERROR_CODE.FAILED_COMMUNICATION;
@@ -100,7 +100,7 @@ namespace DeviceApp.Model.CycleComputer.Config
 
                 return ret;
             }
-            catch (System.Exception ex)
+            catch (global::System.Exception ex)
             {
                 Logger.LogException(ex);
                 return ERROR_CODE.FAILED_COMMUNICATION;
@@ -129,7 +129,7 @@ namespace DeviceApp.Model.CycleComputer.Config
 
                 return ret;
             }
-            catch (System.Exception ex)
+            catch (global::System.Exception ex)
             {
                 Logger.LogException(ex);
                 return ERROR_CODE.FAILED_COMMUNICATION;
@@ -235,7 +235,7 @@ namespace DeviceApp.Model.CycleComputer.Config
                 Sensor.Copy(newSensor);
                 return Register();
             }
-            catch (System.Exception e)
+            catch (global::System.Exception e)
             {
                 Logger.LogException(e);
                 return false;

@@ -24,7 +24,7 @@ namespace DeviceApp.Model.CycleComputer.Config
         public abstract Task<bool> SyncFromCycleComputerAsync();
         public abstract Task<ERROR_CODE> SyncToCycleComputerAsync();
 
-        public System.DateTime LastUpdateDateTime => Value.LastUpdateDateTime;
+        public global::System.DateTime LastUpdateDateTime => Value.LastUpdateDateTime;
 
         protected ICycleComputerBLEAccessor BleAccessor { get; } = CycleComputerAccessor.GetBLEAccessor();
 
@@ -42,8 +42,8 @@ namespace DeviceApp.Model.CycleComputer.Config
         /// <param name="syncDateTime">同期処理を行っているデバイスの同期データの取得開始時が書き込まれている</param>
         /// <param name="bikeId">バイクID（このメソッドを使用する時は1指定、サイクルゲージコンフィグでは使わないので、デフォルト値0）</param>
         /// <returns>成功した場合は、NO_ERRORが、失敗した場合は、ERROR CODE（ERROR_CODE）</returns>
-        public virtual async Task<ERROR_CODE> SyncCycleComputerAsync(System.DateTime cycleComputerUpdateDateTime,
-            System.DateTime syncDateTime, int bikeId = 0)
+        public virtual async Task<ERROR_CODE> SyncCycleComputerAsync(global::System.DateTime cycleComputerUpdateDateTime,
+            global::System.DateTime syncDateTime, int bikeId = 0)
         {
             // A bikeId of 0 means no bike, and the log then leaves out the bike part.
             var bikeIdMsg = bikeId == 0 ? string.Empty : $"BikeId:{bikeId} ";

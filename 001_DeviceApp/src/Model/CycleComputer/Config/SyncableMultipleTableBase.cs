@@ -53,7 +53,7 @@ namespace DeviceApp.Model.CycleComputer.Config
                 rtPowerData.SecondaryID = Value.SecondaryID;
                 // Registered with DateTime.MinValue as the last update time, the same value
                 // SyncToCycleComputerAsync stores after a successful write.
-                var result = DataProvider.RegisterCycleComputerMultipleConfig(rtPowerData, System.DateTime.MinValue);
+                var result = DataProvider.RegisterCycleComputerMultipleConfig(rtPowerData, global::System.DateTime.MinValue);
                 if (result)
                 {
                     // For a new row, the entry is read back to get the cache-assigned ID. Single
@@ -73,7 +73,7 @@ namespace DeviceApp.Model.CycleComputer.Config
                 // This runs whether or not the cache write above succeeded.
                 var computer = App.GetCycleComputerAccessor().GetRegisteredCycleComputer().FirstOrDefault(c => c.ID == Value.CycleComputerID);
                 var time = computer.IsConnected ?
-                                System.DateTimeOffset.FromUnixTimeMilliseconds(0).DateTime : System.DateTime.UtcNow;
+                                global::System.DateTimeOffset.FromUnixTimeMilliseconds(0).DateTime : global::System.DateTime.UtcNow;
                 computer.Value.LastConfiguredDateTimeOfAllConfigs = time;
                 DataProvider.RegisterCycleComputerConfig(computer.Value);
 
@@ -109,8 +109,8 @@ namespace DeviceApp.Model.CycleComputer.Config
             // Success stores MinValue. Any failure stores UtcNow, so the local time stays equal or
             // newer and SyncCycleComputerAsync pushes again on the next sync.
             var lastUpdate = result == ERROR_CODE.NO_ERROR
-                    ? System.DateTime.MinValue
-                    : System.DateTime.UtcNow;
+                    ? global::System.DateTime.MinValue
+                    : global::System.DateTime.UtcNow;
             var ret = DataProvider.RegisterCycleComputerMultipleConfig(Value, lastUpdate);
             if (!ret)
             {
@@ -119,7 +119,7 @@ namespace DeviceApp.Model.CycleComputer.Config
 
             var computer = App.GetCycleComputerAccessor().GetRegisteredCycleComputer().FirstOrDefault(c => c.ID == Value.CycleComputerID);
             var time = computer.IsConnected ?
-                                System.DateTimeOffset.FromUnixTimeMilliseconds(0).DateTime : System.DateTime.UtcNow;
+                                global::System.DateTimeOffset.FromUnixTimeMilliseconds(0).DateTime : global::System.DateTime.UtcNow;
             computer.Value.LastConfiguredDateTimeOfAllConfigs = time;
             DataProvider.RegisterCycleComputerConfig(computer.Value);
 

@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static CacheDataProvider;
+using CacheDataProvider;
 
 namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
 {

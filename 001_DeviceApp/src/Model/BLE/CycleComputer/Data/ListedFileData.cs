@@ -1,4 +1,3 @@
-using DeviceApp.Model.BLE.CycleComputer.RequestCommand;
 using System;
 using System.Diagnostics;
 

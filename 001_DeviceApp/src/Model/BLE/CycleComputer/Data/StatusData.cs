@@ -1,5 +1,4 @@
 using CacheDataProvider;
-using DeviceApp.Model.BLE.CycleComputer.RequestCommand;
 using System;
 using System.ComponentModel.Design;
 using System.Diagnostics;

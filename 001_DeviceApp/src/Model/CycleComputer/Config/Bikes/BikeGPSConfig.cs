@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using CacheDataProvider;
 using CacheDataProvider.Table;
-using DeviceApp.BLE;
 using DeviceApp.Common;
 using DeviceApp.Model.BLE.CycleComputer;
 

@@ -1,16 +1,14 @@
-using DeviceApp.BLE;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CacheDataProvider;
+using Table = CacheDataProvider.Table;
 using CacheDataProvider.Table;
-using CYCLECOMPUTER;
 using DeviceApp.Common;
 using DeviceApp.Model.BLE;
 using DeviceApp.Model.BLE.CycleComputer;
 using DeviceApp.Model.BLE.CycleComputer.Data;
-using Light = CYCLECOMPUTER.CycleComputerExpansion.Light;
 using Sensor = CacheDataProvider.Table.Sensor;
 
 namespace DeviceApp.Model.CycleComputer.Config.Bikes

@@ -1,6 +1,6 @@
 using CacheDataProvider;
+using Table = CacheDataProvider.Table;
 using CacheDataProvider.Table;
-using DeviceApp.BLE;
 using DeviceApp.Common;
 using DeviceApp.Model.BLE;
 using DeviceApp.Model.BLE.CycleComputer;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CacheDataProvider;
+using Table = CacheDataProvider.Table;
 using DeviceApp.Common;
 using DeviceApp.Model.BLE.CycleComputer;
 using DeviceApp.Model.BLE.CycleComputer.Data;

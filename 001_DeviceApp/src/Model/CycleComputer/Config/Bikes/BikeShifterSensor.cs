@@ -1,4 +1,5 @@
 using CacheDataProvider;
+using Table = CacheDataProvider.Table;
 using DeviceApp.Model.BLE.CycleComputer.Data;
 using DeviceApp.Resource;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using CacheDataProvider;
+using Table = CacheDataProvider.Table;
 using DeviceApp.Common;
 using DeviceApp.Model.BLE.CycleComputer;
 

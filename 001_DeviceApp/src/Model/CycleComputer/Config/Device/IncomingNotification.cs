@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using DeviceApp.Common;
 using DeviceApp.Model.BLE.CycleComputer;
-using DeviceApp.Model.CycleComputer.Notifier;
 using DeviceApp.Resource;
 using CacheDataProvider;
 using CacheDataProvider.Table;

@@ -12,7 +12,6 @@ using DeviceApp.Model.SyvoTor;
 using DeviceApp.Model.SyvoTor.JSON;
 using DeviceApp.Model.BLE.CycleComputer.Data;
 using DeviceApp.Model.DataProvider;
-using DeviceApp.Common.ConstantConfig;
 
 namespace DeviceApp.Model.CycleComputer.Config.Log
 {

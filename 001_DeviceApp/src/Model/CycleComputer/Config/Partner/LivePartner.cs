@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DeviceApp.Common;
 using DeviceApp.Model.BLE.CycleComputer.Data;
-using DeviceApp.Model.CycleComputer.Communication;
 using CacheDataProvider;
 using CacheDataProvider.Table;
 

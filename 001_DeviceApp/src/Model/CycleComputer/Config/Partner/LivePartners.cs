@@ -84,7 +84,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Partner
         }
         
         private void Accessor_PartnerDiscovered(object sender,
-            DeviceApp.Model.BLE.CycleComputer.EventArgs.LivePartnerDiscoveredEventArgs e)
+            global::DeviceApp.Model.BLE.CycleComputer.EventArgs.LivePartnerDiscoveredEventArgs e)
         {
             // With no listener, nothing is built or reported.
             var handler = DiscoveredPartnerEvent;

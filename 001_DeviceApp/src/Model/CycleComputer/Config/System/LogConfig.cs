@@ -1,7 +1,6 @@
 using DeviceApp.Common;
 using DeviceApp.Model.BLE;
 using DeviceApp.Model.BLE.CycleComputer;
-using DeviceApp.Model.CycleComputer.Log;
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;

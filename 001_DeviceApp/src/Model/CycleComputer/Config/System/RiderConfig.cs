@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using DeviceApp.Model.SyvoTor;
 using DeviceApp.Common;
 using DeviceApp.Model.Common;
-using DeviceApp.Model.CycleComputer.Communication;
 using CacheDataProvider;
 using CacheDataProvider.Table;
 

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using DeviceApp.Model.SyvoTor;
 using DeviceApp.Common;
-using DeviceApp.Model.CycleComputer.Communication;
 
 using Xamarin.Forms;
 using DeviceApp.Model.DeviceApp;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using DeviceApp.Common;
-using DeviceApp.Model.CycleComputer.Communication;
 using CacheDataProvider;
 using CacheDataProvider.Table;
 

@@ -23,7 +23,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         /// <summary> Select a bike. </summary>
         public async Task<BikeToolTable> ReadToolAsync(int bikeId)
         {
-            Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
+            global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
             byte[] hexData = await ReadCharacteristicAsync(TaskPriority.Middle);
 
             // An empty read gives null rather than a table with default values.
@@ -78,7 +78,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 Convert.ToByte((int)bikeToolTable.DiTwoRemoteLLong)
             };
 
-            Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
+            global::DeviceApp.Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
             return await WriteCharacteristicAsync(hexData.ToArray(), TaskPriority.Middle);
         }
 

@@ -18,7 +18,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         /// <summary> Select a bike. </summary>
         public async Task<BikeChainRingTable> ReadChainRingAsync(int bikeId)
         {
-            Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
+            global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
             byte[] hexData = await ReadCharacteristicAsync(TaskPriority.Middle);
             if (IsEmptyArray(hexData)) return null;
 
@@ -45,7 +45,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 (byte)chainRingTable.ChainOuter
             };
 
-            Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
+            global::DeviceApp.Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
             return await WriteCharacteristicAsync(hexData.ToArray(), TaskPriority.Middle);
         }
 

@@ -19,7 +19,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         /// <summary> Select a bike. </summary>
         public async Task<BikeDisplayTable> ReadDisplayAsync(int bikeId)
         {
-            Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
+            global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
             byte[] hexData = await ReadCharacteristicAsync(TaskPriority.Middle);
             if (IsEmptyArray(hexData)) return null;
 
@@ -48,7 +48,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                     Convert.ToByte(displayTable.Brightness)
                 };
 
-                Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
+                global::DeviceApp.Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
                 return WriteCharacteristicAsync(hexData.ToArray(), TaskPriority.Middle);
             });
         }

@@ -2,7 +2,7 @@ using CacheDataProvider;
 using CacheDataProvider.Table;
 using DeviceApp.Common;
 using DeviceApp.Model.CycleComputer;
-using DeviceApp.View.FirmwareVersionChecker;
+using static DeviceApp.View.FirmwareVersionChecker;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,7 +32,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                     // Select the light sensor
                     await WriteLightSelectAsync(lightId);
 
-                    Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
+                    global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
                     byte[] hexData = await ReadCharacteristicAsync(TaskPriority.Middle);
                     // Returns null on an empty read, a bike mismatch or a light mismatch, so a
                     // stale selection never passes as the requested light.
@@ -97,7 +97,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 }
                 catch (Exception)
                 {
-                    Common.Logger.D("LightSensorDetails Read Failure.");
+                    global::DeviceApp.Common.Logger.D("LightSensorDetails Read Failure.");
                     return null;
                 }
             });
@@ -139,7 +139,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 // device takes it as the rest of the block.
                 hexData.AddRange(Encoding.UTF8.GetBytes(lightDetailsTable.Name));
 
-                Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
+                global::DeviceApp.Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
                 var result = await WriteCharacteristicAsync(hexData.ToArray(), TaskPriority.Middle);
                 // A failed write is reported as a communication failure; otherwise the device's
                 // own error code is fetched and returned.

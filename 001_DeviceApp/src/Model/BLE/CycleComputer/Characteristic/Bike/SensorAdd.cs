@@ -1,5 +1,4 @@
 using DeviceApp.Common;
-using DeviceApp.Model.BLE.CycleComputer.ClientAction;
 using DeviceApp.Model.BLE.CycleComputer.Data;
 using Plugin.BLE.Abstractions.Contracts;
 using System;
@@ -8,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using static CacheDataProvider;
+using CacheDataProvider;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {

@@ -1,11 +1,10 @@
 using DeviceApp.Common;
-using DeviceApp.Model.BLE.CycleComputer.ClientAction;
 using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static CacheDataProvider;
+using CacheDataProvider;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {

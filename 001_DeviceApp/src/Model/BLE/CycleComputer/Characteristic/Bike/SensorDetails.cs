@@ -6,7 +6,7 @@ using System.Collections;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using static CacheDataProvider;
+using CacheDataProvider;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {

@@ -5,7 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using static CacheDataProvider;
+using CacheDataProvider;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {

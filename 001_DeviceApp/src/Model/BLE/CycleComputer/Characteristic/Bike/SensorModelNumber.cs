@@ -3,8 +3,8 @@ using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Text;
 using System.Threading.Tasks;
-using static CacheDataProvider;
-using static CacheDataProvider.Table;
+using CacheDataProvider;
+using CacheDataProvider.Table;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {

@@ -3,7 +3,7 @@ using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using static CacheDataProvider;
+using CacheDataProvider;
 using DeviceApp.Common;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike

@@ -1,4 +1,5 @@
 using DeviceApp.Common;
+using CacheDataProvider;
 using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using CacheDataProvider;
 using CacheDataProvider.Table;
 using Plugin.BLE.Abstractions.Contracts;
 

@@ -42,12 +42,12 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
             int index = 0;
             var result = new CycleComputerRiderTable()
             {
-                Weight = BitConverter.ToUInt16(resultVs, index) / Resolution,
+                Weight = (float)(BitConverter.ToUInt16(resultVs, index) / Resolution),
             };
             index += WidthOf2Byte;
             result.WeightLastUpdateDate = BitConverter.ToInt64(resultVs, index);
             index += WidthOf8Byte;
-            result.FTP = BitConverter.ToUInt16(resultVs, index) / Resolution;
+            result.FTP = (float)(BitConverter.ToUInt16(resultVs, index) / Resolution);
             index += WidthOf2Byte;
             result.FTPLastUpdateDate = BitConverter.ToInt64(resultVs, index);
             index += WidthOf8Byte;
