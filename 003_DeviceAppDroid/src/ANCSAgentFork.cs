@@ -13,6 +13,8 @@ using DeviceApp.Model.CycleComputer.Config;
 using DeviceApp.Model.CycleComputer.Config.Device;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DeviceApp.Droid.ANCSAgentFork))]
+
 namespace DeviceApp.Droid
 {
     public class ANCSAgentFork : IANCSFork, MyNotificationReceiver.INotificationListener

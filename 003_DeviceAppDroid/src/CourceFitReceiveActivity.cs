@@ -16,10 +16,6 @@ using Android.Support.V4.View;
 using Android.Support.V4.Content;
 using Android.Graphics.Drawables;
 using Android.Net;
-using DeviceApp.View.BluetoothDeviceML;
-using DeviceApp.View.BluetoothDeviceML.Abstraction;
-using DeviceApp.View.BluetoothDeviceML.Model;
-using DeviceApp.View.BluetoothDeviceML.Impl;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using Rg.Plugins.Popup;
@@ -57,8 +53,8 @@ namespace DeviceApp.Droid
         {
             base.OnCreate(savedInstanceState);
             SavedInstanceState = savedInstanceState;
-            TabLayoutResource = Resource.Layout.Tabbar;
-            ToolbarResource = Resource.Layout.Toolbar;
+            TabLayoutResource = Resource.Layout._tabs;
+            ToolbarResource = Resource.Layout._toolbar;
 
             // MainActivityが起動していない場合または、アプリケーションのキャッシュがない場合
             if (MainActivity.app == null || LocalApp == null)
@@ -66,7 +62,8 @@ namespace DeviceApp.Droid
                 Forms.Init(this, savedInstanceState);
                 Xamarin.Auth.Presenters.XamarinAndroid.AuthenticationConfiguration.Init(this, savedInstanceState);
 
-                LocalApp = new App();
+                // The App that MainActivity loaded is reused, so no second App starts.
+                LocalApp = MainActivity.app ?? LocalApp ?? new App();
             }
             // Popup is initialised on every launch because it binds to this activity instance.
             Popup.Init(this, savedInstanceState);

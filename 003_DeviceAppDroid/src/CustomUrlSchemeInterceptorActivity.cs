@@ -22,7 +22,9 @@ namespace DeviceApp.Droid
             "com.googleusercontent.apps.YOUR_GOOGLE_CLIENT_ID",
             "fbYOUR_FACEBOOK_APP_ID_1",
             "fbYOUR_FACEBOOK_APP_ID_2",
-            "cys-control" },
+            "cys-control",
+            "sample-control",
+            "galtavel-control" },
         DataPaths = new[] {
             "/oauth2redirect",
             "//authorize" })]

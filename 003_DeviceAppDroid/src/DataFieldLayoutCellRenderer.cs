@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using DeviceApp.Model.Cell;
 using DeviceApp.View;
 using Xamarin.Forms.Platform.Android;
 

@@ -58,7 +58,7 @@ namespace DeviceApp.Droid
         /// Pages are the views themselves, so the instantiated object is compared directly to the
         /// view.
         /// </summary>
-        public override bool IsViewFromObject(View view, Java.Lang.Object @object)
+        public override bool IsViewFromObject(Android.Views.View view, Java.Lang.Object @object)
         {
             return @object.Equals(view);
         }

@@ -7,6 +7,8 @@ using Android.Support.V4.Content;
 using Xamarin.Forms;
 using DeviceApp.Resource;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DeviceApp.Droid.LocationValidator))]
+
 namespace DeviceApp.Droid
 {
     internal class LocationValidator : ILocationValidator

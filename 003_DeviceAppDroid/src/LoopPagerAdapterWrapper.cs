@@ -33,7 +33,7 @@ namespace DeviceApp.Droid
         {
             BoundaryCaching = flag;
         }
-        public override bool IsViewFromObject(View view, Java.Lang.Object @object)
+        public override bool IsViewFromObject(Android.Views.View view, Java.Lang.Object @object)
         {
             return Adapter.IsViewFromObject(view, @object);
         }

@@ -7,9 +7,11 @@ using System.Collections.Generic;
 namespace DeviceApp.Droid
 {
     [BroadcastReceiver(Enabled = true, Exported = false)]
-    [IntentFilter(new[] { "jp.pioneer.valronor.devicecontrol.NOTIFICATION" })]
+    [IntentFilter(new[] { ACTION_NOTIFICATION })]
     public class MyNotificationReceiver : BroadcastReceiver
     {
+        public const string ACTION_NOTIFICATION = "jp.pioneer.valronor.devicecontrol.NOTIFICATION";
+
         public interface INotificationListener
         {
             void Notify(ANCS_CATEGORY category, string title, string content, string displayName);
@@ -61,7 +63,7 @@ namespace DeviceApp.Droid
             {
                 if (!string.IsNullOrEmpty(title))
                 {
-                    type = ANCS_CATEGORY.CALL;
+                    type = ANCS_CATEGORY.INCOMING_CALL;
                     content = text;
                 }
             }
@@ -86,7 +88,7 @@ namespace DeviceApp.Droid
             {
                 if (!string.IsNullOrEmpty(title) && !string.IsNullOrEmpty(text))
                 {
-                    type = ANCS_CATEGORY.EVENT;
+                    type = ANCS_CATEGORY.SCHEDULE;
                     content = text;
                 }
             }

@@ -11,6 +11,8 @@ using Android.Views;
 using System;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DeviceApp.Droid.NativeNavigateServices))]
+
 namespace DeviceApp.Droid
 {
     public class NativeNavigateServices : INativeNavigateService

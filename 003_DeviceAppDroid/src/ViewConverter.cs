@@ -5,7 +5,7 @@ namespace DeviceApp.Droid
 {
     class ViewConverter
     {
-        public static Android.Views.ViewGroup ConvertFormsToNative(View view, Rectangle size)
+        public static Android.Views.ViewGroup ConvertFormsToNative(Xamarin.Forms.View view, Rectangle size)
         {
             // Obtains the renderer's native view before laying out the Forms view, so the layout
             // is applied to a view that already has a renderer.

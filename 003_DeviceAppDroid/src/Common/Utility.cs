@@ -39,13 +39,13 @@ namespace DeviceApp.Droid.Common
         {
             switch(fontStyle)
             {
-                case FONT_STYLE.REGULAR:
+                case FONT_STYLE.Regular:
                     return Android.Graphics.Typeface.Create(Android.Graphics.Typeface.SansSerif, Android.Graphics.TypefaceStyle.Normal);
-                case FONT_STYLE.LIGHT:
+                case FONT_STYLE.Light:
                     return Android.Graphics.Typeface.Create("sans-serif-light", Android.Graphics.TypefaceStyle.Normal);
-                case FONT_STYLE.MEDIUM:
+                case FONT_STYLE.Medium:
                     return Android.Graphics.Typeface.Create("sans-serif-medium", Android.Graphics.TypefaceStyle.Normal);
-                case FONT_STYLE.BOLD:
+                case FONT_STYLE.Bold:
                     return Android.Graphics.Typeface.Create(Android.Graphics.Typeface.SansSerif, Android.Graphics.TypefaceStyle.Bold);
             }
             // Any value not handled above falls back to regular sans-serif.
