@@ -1,4 +1,5 @@
 using DeviceApp.ViewModel;
+using DeviceApp.Resource;
 using DeviceApp.View.Controls;
 using DeviceApp.View.MenuItems;
 using Rg.Plugins.Popup.Services;
@@ -9,9 +10,9 @@ using Xamarin.Forms.Xaml;
 
 namespace DeviceApp.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class C001 : ControlAppContentPage, TabBarPage.IPageChangeListener
     {
+#if C001_2_OTHER_VERSION // another version's constructor and OnPageChanged: C001.xaml.cs holds this version's
         public C001()
         {
             // Registers before the UI is built, so OnPageChanged may be called while these
@@ -53,14 +54,15 @@ namespace DeviceApp.View
             }
         }
 
+#endif
         /// <summary>
-        /// Builds the whole layout in code and assigns the static controls; it must run before
+        /// Builds the whole layout in code and assigns the controls; it must run before
         /// anything reads them.
         /// </summary>
         private void InitializeComponent()
         {
             NavigationPage.SetBackButtonTitle(this, "");
-            Title = Resx.AppResource.C001Title;
+            Title = AppResources.C001Title;
 
             var resources = Application.Current.Resources;
 
@@ -175,7 +177,7 @@ namespace DeviceApp.View
             };
 
             connectSwitch = new SwitchMenu();
-            connectSwitch.Title = Resx.AppResource.C001ConnectToCycleComputer;
+            connectSwitch.Title = AppResources.C001ConnectToCycleComputer;
             connectSwitch.Toggled += OnToggled;
             menuLayout.Children.Add(connectSwitch);
 
@@ -220,7 +222,7 @@ namespace DeviceApp.View
             var searchLabel = new CustomLabel();
             searchLabel.TextColor = (Color)resources["Text002Color"];
             searchLabel.FontSize = 17;
-            searchLabel.Text = Resx.AppResource.Search;
+            searchLabel.Text = AppResources.Search;
             searchLabel.VerticalOptions = LayoutOptions.Center;
             SearchLayout.Children.Add(searchLabel);
 
@@ -232,89 +234,89 @@ namespace DeviceApp.View
             menuLayout.Children.Add(borderForSearchBar);
 
             cycleComputerSettings = new LinkMenu();
-            cycleComputerSettings.Title = Resx.AppResource.C001CycleComputerSettings;
+            cycleComputerSettings.Title = AppResources.C001CycleComputerSettings;
             menuLayout.Children.Add(cycleComputerSettings);
 
             borderForCycleComputerSettings = new BoxView { Style = (Style)resources["Border1Style"] };
             menuLayout.Children.Add(borderForCycleComputerSettings);
 
             logUploadSettings = new LinkMenu();
-            logUploadSettings.Title = Resx.AppResource.C001LogDataUpdateSettings;
+            logUploadSettings.Title = AppResources.C001LogDataUpdateSettings;
             menuLayout.Children.Add(logUploadSettings);
 
             menuLayout.Children.Add(new BoxView { Style = (Style)resources["Border1Style"] });
 
             DataFeildSettingsId = new LinkMenu();
-            DataFeildSettingsId.Title = Resx.AppResource.C001DataFieldSettings;
+            DataFeildSettingsId.Title = AppResources.C001DataFieldSettings;
             menuLayout.Children.Add(DataFeildSettingsId);
 
             menuLayout.Children.Add(new BoxView { Style = (Style)resources["Border1Style"] });
 
             livePartnerSettings = new LinkMenu();
-            livePartnerSettings.Title = Resx.AppResource.C001LivePartnerSettings;
+            livePartnerSettings.Title = AppResources.C001LivePartnerSettings;
             menuLayout.Children.Add(livePartnerSettings);
 
             borderForLivePartnerSettings = new BoxView { Style = (Style)resources["Border1Style"] };
             menuLayout.Children.Add(borderForLivePartnerSettings);
 
             wiFiSettings = new LinkMenu();
-            wiFiSettings.Title = Resx.AppResource.WiFiSettings;
+            wiFiSettings.Title = AppResources.WiFiSettings;
             menuLayout.Children.Add(wiFiSettings);
 
             borderForWiFiSettings = new BoxView { Style = (Style)resources["Border1Style"] };
             menuLayout.Children.Add(borderForWiFiSettings);
 
             MapManagement = new LinkMenu();
-            MapManagement.Title = Resx.AppResource.C001MapControl;
+            MapManagement.Title = AppResources.C001MapControl;
             menuLayout.Children.Add(MapManagement);
 
             menuLayout.Children.Add(new BoxView { Style = (Style)resources["Border1Style"] });
 
             agpsSetting = new LinkWithValue1LineMenu();
-            agpsSetting.Title = Resx.AppResource.C001AgpsSettings;
+            agpsSetting.Title = AppResources.C001AgpsSettings;
             menuLayout.Children.Add(agpsSetting);
 
             menuLayout.Children.Add(new BoxView { Style = (Style)resources["Border1Style"] });
 
             getWindInformation = new LinkWithValue1LineMenu();
-            getWindInformation.Title = Resx.AppResource.C061Title;
+            getWindInformation.Title = AppResources.C061Title;
             menuLayout.Children.Add(getWindInformation);
 
             menuLayout.Children.Add(new BoxView { Style = (Style)resources["Border1Style"] });
 
             deviceNotification = new LinkWithValue1LineMenu();
-            deviceNotification.Title = Resx.AppResource.C001DeviceNotificationSettings;
+            deviceNotification.Title = AppResources.C001DeviceNotificationSettings;
             menuLayout.Children.Add(deviceNotification);
 
             menuLayout.Children.Add(new BoxView { Style = (Style)resources["Border1Style"] });
 
             updateFirmware = new LinkMenu();
-            updateFirmware.Title = Resx.AppResource.C001FirmwareUpdate;
+            updateFirmware.Title = AppResources.C001FirmwareUpdate;
             menuLayout.Children.Add(updateFirmware);
 
             menuLayout.Children.Add(new BoxView { Style = (Style)resources["Border1Style"] });
 
             dateTimeUnit = new LinkMenu();
-            dateTimeUnit.Title = Resx.AppResource.C020Title;
+            dateTimeUnit.Title = AppResources.C020Title;
             menuLayout.Children.Add(dateTimeUnit);
 
             borderForDateTimeUnit = new BoxView { Style = (Style)resources["Border1Style"] };
             menuLayout.Children.Add(borderForDateTimeUnit);
 
             deviceInfo = new LinkMenu();
-            deviceInfo.Title = Resx.AppResource.C001DeviceInformation;
+            deviceInfo.Title = AppResources.C001DeviceInformation;
             menuLayout.Children.Add(deviceInfo);
 
             menuLayout.Children.Add(new BoxView { Style = (Style)resources["Border1Style"] });
 
             SetupWizard = new LinkMenu();
-            SetupWizard.Title = Resx.AppResource.C001SetupWizard;
+            SetupWizard.Title = AppResources.C001SetupWizard;
             menuLayout.Children.Add(SetupWizard);
 
             menuLayout.Children.Add(new BoxView { Style = (Style)resources["Border1Style"] });
 
             Manual = new LinkMenu();
-            Manual.Title = Resx.AppResource.C001Manual;
+            Manual.Title = AppResources.C001Manual;
             menuLayout.Children.Add(Manual);
 
             scrollView.Content = menuLayout;
@@ -342,7 +344,7 @@ namespace DeviceApp.View
             Grid.SetRow(deleteDeviceButton, 0);
             deleteDeviceButton.Clicked += DeleteDeviceButton_Clicked;
             deleteDeviceButton.Margin = new Thickness(11, 8, 11, 7);
-            deleteDeviceButton.Text = Resx.AppResource.C001DeleteDevice;
+            deleteDeviceButton.Text = AppResources.C001DeleteDevice;
             footerGrid.Children.Add(deleteDeviceButton);
 
             footerLayout.Children.Add(footerGrid);
@@ -351,36 +353,32 @@ namespace DeviceApp.View
             Content = rootLayout;
         }
 
-        /// <summary>
-        /// All controls are static, so each new C001 replaces the previous instance's controls
-        /// here; code reading them elsewhere sees only the most recently built page.
-        /// </summary>
-        public static CustomLabel modelName;
-        public static CustomLabel deviceId;
-        public static ActivityIndicator deviceStatusIndicator;
-        public static Image deviceStatus;
-        public static CustomLabel deviceStatusText;
-        public static BatteryView BatteryViewId;
-        public static SwitchMenu connectSwitch;
-        public static StackLayout SearchLayout;
-        public static BoxView borderForSearchBar;
-        public static LinkMenu cycleComputerSettings;
-        public static BoxView borderForCycleComputerSettings;
-        public static LinkMenu logUploadSettings;
-        public static LinkMenu DataFeildSettingsId;
-        public static LinkMenu livePartnerSettings;
-        public static BoxView borderForLivePartnerSettings;
-        public static LinkMenu wiFiSettings;
-        public static BoxView borderForWiFiSettings;
-        public static LinkMenu MapManagement;
-        public static LinkWithValue1LineMenu agpsSetting;
-        public static LinkWithValue1LineMenu getWindInformation;
-        public static LinkWithValue1LineMenu deviceNotification;
-        public static LinkMenu updateFirmware;
-        public static LinkMenu dateTimeUnit;
-        public static BoxView borderForDateTimeUnit;
-        public static LinkMenu deviceInfo;
-        public static LinkMenu SetupWizard;
-        public static LinkMenu Manual;
+        private CustomLabel modelName;
+        private CustomLabel deviceId;
+        private ActivityIndicator deviceStatusIndicator;
+        private Image deviceStatus;
+        private CustomLabel deviceStatusText;
+        private BatteryView BatteryViewId;
+        private SwitchMenu connectSwitch;
+        private StackLayout SearchLayout;
+        private BoxView borderForSearchBar;
+        private LinkMenu cycleComputerSettings;
+        private BoxView borderForCycleComputerSettings;
+        private LinkMenu logUploadSettings;
+        private LinkMenu DataFeildSettingsId;
+        private LinkMenu livePartnerSettings;
+        private BoxView borderForLivePartnerSettings;
+        private LinkMenu wiFiSettings;
+        private BoxView borderForWiFiSettings;
+        private LinkMenu MapManagement;
+        private LinkWithValue1LineMenu agpsSetting;
+        private LinkWithValue1LineMenu getWindInformation;
+        private LinkWithValue1LineMenu deviceNotification;
+        private LinkMenu updateFirmware;
+        private LinkMenu dateTimeUnit;
+        private BoxView borderForDateTimeUnit;
+        private LinkMenu deviceInfo;
+        private LinkMenu SetupWizard;
+        private LinkMenu Manual;
     }
 }

@@ -8,6 +8,13 @@ namespace DeviceApp.View
     public partial class C002 : ControlAppContentPage
     {
         #region # Instance variables
+        private ScrollView scrollView;
+        private SwitchMenu sAutoSelect, sAutoPage, sCourseOutAlert, sNavigation, sCueAlert, sAutoCornerScale, sNorthUp, sAutoCuePoint;
+        private SettingButtonMenu2Line SelectBike, BikeName;
+        private LinkMenu sensor, sltool, sldisplay, slsound, slgear, slalert, slcyclo, sllivesegment, slsystem, sldevice, sllog, slrider, slaverage;
+        private LinkWithValue1LineMenu GPS, WiFi;
+        private SettingButtonMenu TirePerimeter, BikeTotalDistance, BikeTotalTime, CountDownTime;
+        private StatusMenu TotalDistance, TotalTime;
         #endregion
 
         #region # Public method

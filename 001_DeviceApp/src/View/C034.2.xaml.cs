@@ -3,6 +3,7 @@ using System.Globalization;
 using Xamarin.Forms;
 
 using DeviceApp.Model;
+using DeviceApp.Resource;
 using DeviceApp.View.Controls;
 using DeviceApp.ViewModel;
 
@@ -19,8 +20,6 @@ namespace DeviceApp.View
             InitializeComponent();
 
             Title = AppResources.C034Title;
-            // Cleared on every page construction, before any selection is made.
-            AppInformationManager.TempSettingsFlag = false;
 
             ToolbarItem cancelButton = new ToolbarItem
             {
@@ -40,6 +39,8 @@ namespace DeviceApp.View
             // effect only once a view model exposing these command names is assigned.
             cancelButton.SetBinding(ToolbarItem.CommandProperty, new Binding("CancelCommand"));
             checkButton.SetBinding(ToolbarItem.CommandProperty, new Binding("CompletionCommand"));
+
+            BindingContext = new C034ViewModel(Navigation);
         }
 
         private void InitializeComponent()

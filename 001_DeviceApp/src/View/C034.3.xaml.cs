@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DeviceApp.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class C034 : ControlAppContentPage
     {
         /// <summary>
@@ -13,6 +12,8 @@ namespace DeviceApp.View
         {
             C033,
             C035,
+            // The multi-select sample-pattern choice opened from C033, as C034ViewModel names it.
+            C018 = C033,
         }
     }
 }

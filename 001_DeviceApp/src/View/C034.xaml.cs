@@ -14,13 +14,6 @@ namespace DeviceApp.View
         /// </summary>
         public static C034TransitionSource TransitionSource { get; set; }
 
-        public C034()
-        {
-            InitializeComponent();
-
-            BindingContext = new C034ViewModel(Navigation);
-        }
-
         protected override void OnAppearing()
         {
             // Runs on each appearance, not once, so returning to this page restarts the view

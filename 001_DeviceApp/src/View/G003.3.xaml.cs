@@ -10,12 +10,17 @@ namespace DeviceApp.View
 {
     public partial class G003 : ControlAppContentPage
     {
+        private StackLayout noDeviceLabel;
+        private ListView list;
+
+#if G003_3_OTHER_VERSION // another product's constructor: G003.xaml.cs and G003.2 hold this version's
         public G003()
         {
             InitializeComponent();
             // Overrides the title set inside InitializeComponent.
             Title = Translate.G003NoDevice.Device;
         }
+#endif
 
         private void InitializeComponent()
         {
@@ -55,10 +60,7 @@ namespace DeviceApp.View
             list.SetBinding(ListView.ItemsSourceProperty, new Binding("."));
             list.ItemTapped += List_ItemTapped;
 
-            var deviceTemplate = new DeviceListTemplate { root = this };
-            var itemTemplate = new DataTemplate(deviceTemplate.LoadDataTemplate);
-            deviceTemplate.parentValues = new object[] { itemTemplate, list, content, this };
-            list.ItemTemplate = itemTemplate;
+            list.ItemTemplate = new DataTemplate(new DeviceCellTemplate(this).LoadDataTemplate);
             content.Children.Add(list);
 
             var footer = new StackLayout
@@ -101,6 +103,7 @@ namespace DeviceApp.View
             return (string)((IMarkupExtension)new TranslateExtension { Key = key }).ProvideValue(null);
         }
 
+#if G003_3_OTHER_VERSION // another product's handlers and list template: G003.xaml.cs and G003.2 hold this version's
         async void List_ItemTapped(object sender, ItemTappedEventArgs e)
         {
 
@@ -224,5 +227,6 @@ namespace DeviceApp.View
             internal object[] parentValues;
             internal G003 root;
         }
+#endif
     }
 }

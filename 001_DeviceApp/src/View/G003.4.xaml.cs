@@ -11,6 +11,7 @@ namespace DeviceApp.View
     public partial class G003 : ControlAppContentPage
     {
 
+#if G003_4_OTHER_PRODUCT // another product's device list (Controller, DeviceModelRS); only DeviceCellTemplate below is this version's
         public Style test{
             get{
                 return (Style)Resources["Border1Style"];
@@ -634,6 +635,7 @@ namespace DeviceApp.View
         }
 
 
+#endif
         // Item template of the device list
         private sealed class DeviceCellTemplate
         {

@@ -105,6 +105,39 @@ namespace DeviceApp.View
 
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // Subscribes the three sensor events and starts the observer that DoDisappearing undoes.
+            if (LeftPms != null)
+            {
+                leftModelNumber.Text = LeftPms.PMSModel.ToModelName(LeftPms.SensorType);
+                leftDeviceId.Text = LeftPms.DeviceID;
+                leftTangle.Text = AppResources.Tangential;
+                leftNormal.Text = AppResources.Radial;
+                LeftPms.ForcePreviewEvent += OnForcePreviewEvent;
+                LeftPms.ZeroCalibrationEvent += ZeroCalibrationEvent;
+                LeftPms.ChangeConnectionStateEvent += OnChangedConnectionStatus;
+            }
+            if (RightPms != null)
+            {
+                rightModelNumber.Text = RightPms.PMSModel.ToModelName(RightPms.SensorType);
+                rightDeviceId.Text = RightPms.DeviceID;
+                rightTangle.Text = AppResources.Tangential;
+                rightNormal.Text = AppResources.Radial;
+                RightPms.ForcePreviewEvent += OnForcePreviewEvent;
+                RightPms.ZeroCalibrationEvent += ZeroCalibrationEvent;
+                RightPms.ChangeConnectionStateEvent += OnChangedConnectionStatus;
+            }
+
+            UpdateConnectionStatus();
+            boxLine.IsVisible = true;
+
+            PMSDisconnectObserver.StartObserving(true);
+            StartForcePreview();
+        }
+
         protected async override void OnDisappearing()
         {
             base.OnDisappearing();
@@ -206,11 +239,11 @@ namespace DeviceApp.View
             }
             else if (LeftPms?.GetConnectionStatus() == CacheDataProvider.DEVICE_STATUS.CONNECTED)
             {
-                if (RightTangential.Equals(double.MaxValue))
+                if (LeftTangential.Equals(double.MaxValue))
                 {
                     leftTangleN.Text = "-- N";
                 }
-                if (RightRadial.Equals(double.MaxValue))
+                if (LeftRadial.Equals(double.MaxValue))
                 {
                     leftNormalN.Text = "-- N";
                 }

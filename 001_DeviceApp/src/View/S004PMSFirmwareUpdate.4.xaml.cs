@@ -25,6 +25,7 @@ namespace DeviceApp.View
 			/// </summary>
 			COMPLETING,  // 펌웨어 업데이트 완료
 			COMPLETEED, // 펌웨어 업데이트 완료된 화면을 보여준다.
+			WAITTING = IDLE, // the name OnDisappearing uses for the idle state
 		};
 	}
 }
