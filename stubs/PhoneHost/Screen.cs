@@ -1,0 +1,263 @@
+// The phone's screen and touch as text: what is on top (the top popup, else the current page of
+// the selected tab, through the navigation and modal stacks), listed line by line, and what a
+// tap, typing, a switch or a picker does there, as the Android renderers (003) do it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using DeviceApp.View.Controls;
+using DeviceApp.View.MenuItems;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using ActionSheetArguments = Xamarin.Forms.Internals.ActionSheetArguments;
+using AlertArguments = Xamarin.Forms.Internals.AlertArguments;
+using CheckBox = DeviceApp.View.Controls.CheckBox;
+using PromptArguments = Xamarin.Forms.Internals.PromptArguments;
+
+namespace PhoneHost
+{
+    public static class Screen
+    {
+        public static readonly Rectangle Bounds = new Rectangle(0, 0, 360, 640);
+        static readonly HashSet<Page> Shown = new HashSet<Page>();
+        static readonly Dictionary<Element, string> Names = new Dictionary<Element, string>();
+
+        static Page Main => Application.Current?.MainPage;
+
+        /// <summary>The pages shown, outermost first (popups aside): the modal or main page down to the current page.</summary>
+        static List<Page> Chain()
+        {
+            var chain = new List<Page>();
+            var modal = Main?.Navigation.ModalStack;
+            for (var page = modal?.Count > 0 ? modal[modal.Count - 1] : Main; page != null;)
+            {
+                chain.Add(page);
+                page = page is IPageContainer<Page> container ? container.CurrentPage : (page as FlyoutPage)?.Detail;
+            }
+            return chain;
+        }
+
+        public static Page Top()
+        {
+            var popups = PopupNavigation.Instance.PopupStack;
+            return popups.Count > 0 ? popups[popups.Count - 1] : Chain().LastOrDefault();
+        }
+
+        /// <summary>What the platform does as pages come and go: layout, then OnDisappearing and OnAppearing.</summary>
+        public static void Sync()
+        {
+            var chain = Chain();
+            if (chain.Count > 0 && chain[0].Bounds != Bounds)
+                chain[0].Layout(Bounds);
+            foreach (var gone in Shown.Where(page => !chain.Contains(page)).Reverse().ToList())
+            {
+                gone.SendDisappearing();
+                Shown.Remove(gone);
+            }
+            foreach (var page in chain.Where(Shown.Add))
+                page.SendAppearing();
+        }
+
+        public static string Show()
+        {
+            var text = new StringBuilder();
+            Names.Clear();
+            if (Main is TabbedPage tabs && Main.Navigation.ModalStack.Count == 0)
+                text.AppendLine("tabs: " + string.Join(" | ", tabs.Children.Select((tab, i) => (tab == tabs.CurrentPage ? "*" : "") + (i + 1) + " " + tab.Title)));
+            var top = Top();
+            if (top == null)
+                return text.Append("(no page)").ToString();
+            text.AppendLine($"# {top.Title} ({top.GetType().Name})" + string.Concat(top.ToolbarItems.Select(item => " [" + item.Text + "]")));
+            List(top, text);
+            lock (Platform.Dialogs)
+                foreach (var dialog in Platform.Dialogs)
+                    text.AppendLine(dialog switch
+                    {
+                        AlertArguments a => "alert: " + Heading(a.Title, a.Message) + Buttons(a.Accept, a.Cancel),
+                        ActionSheetArguments s => "action sheet: " + Heading(s.Title) + Buttons(s.Buttons.Prepend(s.Destruction).Append(s.Cancel).ToArray()),
+                        PromptArguments p => "prompt: " + Heading(p.Title, p.Message, $"\"{p.InitialValue}\"") + Buttons(p.Accept, p.Cancel),
+                        _ => "",
+                    });
+            return text.ToString().TrimEnd();
+        }
+
+        static string Heading(params string[] parts) => string.Concat(parts.Where(p => !string.IsNullOrEmpty(p)).Select(p => p + " "));
+
+        static string Buttons(params string[] buttons) => string.Concat(buttons.Where(b => b != null).Select(b => "[" + b + "]"));
+
+        static void List(Element element, StringBuilder text)
+        {
+            var line = element switch
+            {
+                VisualElement v when !v.IsVisible => "",
+                Label label => TextOf(label),
+                Button button => "[" + button.Text + "]",
+                InputView input => $"{NameOf(input)}: \"{input.Text}\"",
+                Switch s => $"{NameOf(s)}: {(s.IsToggled ? "on" : "off")}",
+                CheckBox box => $"{NameOf(box)}: {(box.Checked ? "[x]" : "[ ]")}",
+                Picker picker => $"{NameOf(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")} v",
+                Cell cell => "- " + TextOf(cell),
+                _ => null,
+            };
+            if (!string.IsNullOrWhiteSpace(line))
+                text.AppendLine(line);
+            if (line == null)
+                foreach (var child in Children(element))
+                    List(child, text);
+        }
+
+        /// <summary>The children in screen order; a list's rows are its cells, a cell's child its view.</summary>
+        static IEnumerable<Element> Children(Element element)
+        {
+            foreach (var field in element.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (field.DeclaringType.Assembly != typeof(Element).Assembly && field.GetValue(element) is Element named && !field.Name.Contains('<'))
+                    Names.TryAdd(named, field.Name);
+            return element switch
+            {
+                ListView list => new[] { ((IListViewController)list).HeaderElement }.Concat(list.TemplatedItems).Append(((IListViewController)list).FooterElement).Where(e => e != null),
+                TableView table => table.Root.SelectMany(section => section),
+                ViewCell cell => new[] { cell.View },
+                _ => ((IElementController)element).LogicalChildren,
+            };
+        }
+
+        static IEnumerable<Element> Visible(Element element) =>
+            element is VisualElement v && !v.IsVisible ? Enumerable.Empty<Element>() : Children(element).SelectMany(Visible).Prepend(element);
+
+        /// <summary>The visible elements in screen order, each after its children: the innermost match comes first.</summary>
+        static IEnumerable<Element> InnermostFirst(Element element) =>
+            element is VisualElement v && !v.IsVisible ? Enumerable.Empty<Element>() : Children(element).SelectMany(InnermostFirst).Append(element);
+
+        static string NameOf(Element element) =>
+            Names.TryGetValue(element, out var name) ? name : (element as InputView)?.Placeholder ?? (element as Picker)?.Title ?? element.GetType().Name;
+
+        static string TextOf(Element element) => string.Join(" | ", Visible(element).Select(e => e switch
+        {
+            Label label => label.FormattedText?.ToString() ?? label.Text,
+            Button button => button.Text,
+            TextCell cell => (cell.Text + " " + cell.Detail).Trim(),
+            _ => null,
+        }).Where(t => !string.IsNullOrWhiteSpace(t)));
+
+        static bool Matches(Element element, string key) =>
+            (Names.TryGetValue(element, out var name) && name.Equals(key, StringComparison.OrdinalIgnoreCase))
+            || (element is InputView input && input.Placeholder?.Contains(key, StringComparison.OrdinalIgnoreCase) == true)
+            || (element is Picker picker && picker.Title?.Contains(key, StringComparison.OrdinalIgnoreCase) == true)
+            || TextOf(element).Contains(key, StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>The innermost visible element that matches the key and holds a T (or is one).</summary>
+        static T Find<T>(string key, Func<T, bool> usable = null) where T : class
+        {
+            foreach (var element in InnermostFirst(Top()))
+                if (Matches(element, key) && Visible(element).OfType<T>().FirstOrDefault(usable ?? (_ => true)) is T found)
+                    return found;
+            return null;
+        }
+
+        /// <summary>What a tap on the element does on the phone (the control's or renderer's part); null when nothing.</summary>
+        static Action TapOf(Element element)
+        {
+            switch (element)
+            {
+                case VisualElement v when !v.IsEnabled: return null;
+                case Button button: return button.SendClicked;
+                case ToolbarItem item: return ((IMenuItemController)item).Activate;
+                case AbsMenuItem menu when menu.canLineTap && !menu.IsGrayOut && !menu.IsDisableTapped: return menu.OnSingleTap;
+                case MenuItemView menu: return menu.OnLongPress;
+                case TapEffectImageView image: return image.OnClick;
+                case Cell cell when cell.Parent is ListView list: return () => list.NotifyRowTapped(list.TemplatedItems.IndexOf(cell), cell);
+                case Cell cell when cell.Parent is TableView table: return () => ((ITableViewController)table).Model.RowSelected(cell);
+                case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap:
+                    return () => tap.SendTapped(view);
+            }
+            return null;
+        }
+
+        public static string Tap(string text)
+        {
+            var top = Top();
+            var tap = InnermostFirst(top).Concat(top.ToolbarItems).FirstOrDefault(e => TapOf(e) != null && Matches(e, text));
+            if (tap == null)
+                return $"nothing to tap holds \"{text}\"";
+            TapOf(tap)();
+            return null;
+        }
+
+        public static string Tab(int number)
+        {
+            if (!(Main is TabbedPage tabs) || number < 1 || number > tabs.Children.Count)
+                return "no tab " + number;
+            tabs.CurrentPage = tabs.Children[number - 1];
+            return null;
+        }
+
+        public static string Type(string name, string text)
+        {
+            var input = Find<InputView>(name);
+            if (input == null)
+                return $"no entry \"{name}\"";
+            input.Text = text;
+            (input as Entry)?.SendCompleted();
+            return null;
+        }
+
+        public static string Toggle(string name)
+        {
+            var element = Find<Element>(name, e => e is Switch || e is CheckBox);
+            switch (element)
+            {
+                case Switch s: s.IsToggled = !s.IsToggled; return null;
+                case CheckBox box: TapOf(box)?.Invoke(); return null;
+            }
+            return $"no switch \"{name}\"";
+        }
+
+        public static string Pick(string name, string item)
+        {
+            var picker = Find<Picker>(name);
+            var index = picker?.Items.ToList().FindIndex(i => i.Contains(item, StringComparison.OrdinalIgnoreCase)) ?? -1;
+            if (index < 0)
+                return picker == null ? $"no picker \"{name}\"" : $"\"{item}\" is not in {NameOf(picker)}";
+            picker.SelectedIndex = index;
+            return null;
+        }
+
+        /// <summary>Presses a button of the dialog on top.</summary>
+        public static string Answer(string text)
+        {
+            object dialog;
+            lock (Platform.Dialogs)
+                dialog = Platform.Dialogs.LastOrDefault();
+            bool Is(string button) => button != null && button.Equals(text, StringComparison.OrdinalIgnoreCase);
+            switch (dialog)
+            {
+                case AlertArguments a when Is(a.Accept) || Is(a.Cancel): a.SetResult(Is(a.Accept)); return null;
+                case ActionSheetArguments s when s.Buttons.Append(s.Cancel).Append(s.Destruction).FirstOrDefault(Is) is string pressed: s.SetResult(pressed); return null;
+                case PromptArguments p: p.SetResult(Is(p.Cancel) ? null : Is(p.Accept) ? p.InitialValue ?? "" : text); return null;
+            }
+            return dialog == null ? "no dialog is open" : $"the dialog has no button \"{text}\"";
+        }
+
+        /// <summary>
+        /// The title bar's back arrow when it shows (it pops the page); else the phone's back key,
+        /// which MainActivity passes on only while the app allows it.
+        /// </summary>
+        public static async Task<string> Back(bool backKeyAllowed)
+        {
+            var nav = Chain().OfType<NavigationPage>().LastOrDefault();
+            var page = nav?.CurrentPage;
+            if (PopupNavigation.Instance.PopupStack.Count == 0 && nav?.Navigation.NavigationStack.Count > 1
+                && NavigationPage.GetHasNavigationBar(page) && NavigationPage.GetHasBackButton(page))
+            {
+                await nav.PopAsync();
+                return null;
+            }
+            if (!backKeyAllowed)
+                return "(the back key does nothing here: App.AllowBackButton is false)";
+            var modal = Main.Navigation.ModalStack;
+            return (modal.Count > 0 ? modal[modal.Count - 1] : Main).SendBackButtonPressed() ? null : "(the app goes to the background)";
+        }
+    }
+}

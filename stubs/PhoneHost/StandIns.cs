@@ -1,0 +1,157 @@
+// Stand-ins for the services that the Android project (003) hands the shared code through
+// DependencyService and nothing in 001 implements: ILocalize, IAppVersionAndBuild,
+// IBluetoothValidator, ILocationValidator, INativeNavigateService, ISleepScreen, IANCSFork,
+// IDFUService, IAltimeter, IPluginDevice. Each answers from this machine's state where it has one;
+// where the phone would open a system screen, the line it prints says so.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading.Tasks;
+using DeviceApp;
+using DeviceApp.Model;
+using DeviceApp.Model.ANCS;
+using DeviceApp.Model.BLE;
+using DeviceApp.Model.BLE.PMS;
+using DeviceApp.Model.CycleComputer.Config.Device;
+using DeviceApp.ViewModel;
+using Plugin.BLE.Abstractions.Contracts;
+using Xamarin.Forms;
+
+namespace PhoneHost
+{
+    public static class StandIns
+    {
+        public static void Register()
+        {
+            DependencyService.RegisterSingleton<ILocalize>(new Localize());
+            DependencyService.RegisterSingleton<IAppVersionAndBuild>(new AppVersionAndBuild());
+            DependencyService.RegisterSingleton<IBluetoothValidator>(new BluetoothValidator());
+            DependencyService.RegisterSingleton<ILocationValidator>(new LocationValidator());
+            DependencyService.RegisterSingleton<INativeNavigateService>(new NativeNavigateService());
+            DependencyService.RegisterSingleton<ISleepScreen>(new SleepScreen());
+            DependencyService.RegisterSingleton<IANCSFork>(new ANCSFork());
+            DependencyService.RegisterSingleton<IDFUService>(new DFUService());
+            DependencyService.RegisterSingleton<IAltimeter>(new Altimeter());
+            DependencyService.RegisterSingleton<IPluginDevice>(new PluginDevice());
+        }
+    }
+
+    /// <summary>The phone's language: this machine's culture.</summary>
+    sealed class Localize : ILocalize
+    {
+        public CultureInfo GetCurrentCultureInfo() => CultureInfo.CurrentUICulture;
+
+        public void SetLocale(CultureInfo culture)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = culture;
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = culture;
+        }
+    }
+
+    /// <summary>The package's version (the DeviceApp assembly's), and an Android phone named after this machine.</summary>
+    sealed class AppVersionAndBuild : IAppVersionAndBuild
+    {
+        static readonly Version Version = typeof(IAppVersionAndBuild).Assembly.GetName().Version;
+
+        public string AppVersion => Version.ToString(3);
+        public string BuildNumber => Version.Revision.ToString();
+        public string AppVersionAndBuildNumber => AppVersion + "." + BuildNumber;
+        // The code reads the Android major version from the text after "Android ".
+        public string OSVersion => "Android 13";
+        public string Model => "PhoneHost";
+        public string AppName => "DeviceApp";
+        public string PlatformUniqueID => File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
+        public string DeviceName => Environment.MachineName;
+    }
+
+    /// <summary>003's BluetoothValidator asks the user to turn Bluetooth on and reports true.</summary>
+    sealed class BluetoothValidator : IBluetoothValidator
+    {
+        public bool Validate()
+        {
+            Console.WriteLine("(the phone asks to turn Bluetooth on)");
+            return true;
+        }
+
+        public Task<bool> Refresh() => Task.FromResult(Validate());
+    }
+
+    /// <summary>Location is on and allowed here, so nothing is asked.</summary>
+    sealed class LocationValidator : ILocationValidator
+    {
+        public bool IsEnableLocationSetting => true;
+        public bool IsPermittedLocationAccess => true;
+        public Task PermitLocationAccess() => Task.CompletedTask;
+        public Task EnableLocationSetting() => Task.CompletedTask;
+    }
+
+    /// <summary>This machine's time zone and screen; no drawables and no battery optimisation here.</summary>
+    sealed class NativeNavigateService : INativeNavigateService
+    {
+        public string LocalTimeZoneId => TimeZoneInfo.Local.Id;
+        public bool IsIgnoringBatteryOptimizationsForAndroid => true;
+        public float GetDeviceFontScale() => 1f;
+        public float GetDeviceDensity() => (float)Device.Info.ScalingFactor;
+        public bool ExistsResource(string image) => false;
+        public void CheckDozeWhiteList() { }
+        public void ShowWebPageWithExternalBrowzer(string url) => Console.WriteLine("(the phone's browser opens " + url + ")");
+
+        public bool OpenPDFWithOtherViewerForAndroid(string uri)
+        {
+            Console.WriteLine("(the phone's PDF viewer opens " + uri + ")");
+            return true;
+        }
+
+        // An unknown id gives GMT, as Java's TimeZone does.
+        public string ConvertTimeZoneIdToDisplayName(string timeZoneId) =>
+            TimeZoneInfo.TryFindSystemTimeZoneById(timeZoneId, out var zone) ? zone.StandardName : "GMT";
+    }
+
+    /// <summary>003's SleepScreen holds a wake lock: here only the state is kept.</summary>
+    sealed class SleepScreen : ISleepScreen
+    {
+        public bool KeptOn { get; private set; }
+        public void EnableSleep() => KeptOn = false;
+        public void DisableSleep() => KeptOn = true;
+    }
+
+    /// <summary>003's ANCSAgentFork: notification access is granted; notifications are delivered while listening.</summary>
+    sealed class ANCSFork : IANCSFork
+    {
+        public event EventHandler<NotificationEventArgs> Notification;
+        public bool EnableAccessToNotification => true;
+        public bool Listening { get; private set; }
+
+        public void Start(IncomingNotification incommingNotification) => Listening = incommingNotification != null && incommingNotification.Value.Validation;
+        public void ToSetting() => Console.WriteLine("(the phone opens the notification access settings)");
+    }
+
+    /// <summary>The phone's DFU library: none here, so every update ends aborted, reported as the caller's own failures are.</summary>
+    sealed class DFUService : IDFUService
+    {
+        DFUState state = DFUState.INIT;
+        public event EventHandler<FirmwareUpdateBLEEventArgs> ProgressEvent;
+
+        public Task<bool> UpdateFirmwareAsync(string filePath, IAdapter adapter, IDevice device)
+        {
+            state = DFUState.Aborted;
+            ProgressEvent?.Invoke(this, new FirmwareUpdateBLEEventArgs(device.Id.ToString(), device.Name, PMS_OPERATION.PMS_OPE_START, int.MaxValue, ERROR.UNKNOWN_ERROR, new PMSError()));
+            return Task.FromResult(false);
+        }
+
+        public void DeviceDisconnected() { }
+        public DFUState GetDFUState() => state;
+    }
+
+    /// <summary>No pressure sensor here: double.MaxValue, the caller's "no reading".</summary>
+    sealed class Altimeter : IAltimeter
+    {
+        public Task<double> GetPressureAsync() => Task.FromResult(double.MaxValue);
+    }
+
+    /// <summary>The phone's list of paired cycle computers: none on this machine.</summary>
+    sealed class PluginDevice : IPluginDevice
+    {
+        public bool IsDeviceExists(string uuid) => false;
+    }
+}
