@@ -400,7 +400,7 @@ namespace DeviceApp.View
         {
             // Samples reported with an error are dropped without touching the display, so the last
             // good frame stays on screen.
-            if (args.Error != LivePedallingError.NoError)
+            if (args.Error != Model.ERROR.SUCCESS)
             {
                 return;
             }
@@ -497,7 +497,7 @@ namespace DeviceApp.View
         private void OnRightLivePedaling(object o, LivePedallingEventArgs args)
         {
             // Errored samples are ignored, so the previous arrows and values remain.
-            if (args.Error != LivePedallingError.NoError)
+            if (args.Error != Model.ERROR.SUCCESS)
             {
                 return;
             }

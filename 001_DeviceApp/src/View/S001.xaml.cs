@@ -477,7 +477,7 @@ namespace DeviceApp.View
                     App.GetBLEConnector().Connect(BLEConnector.TARGET.PMS, false);
 
                     // If error, output alert and return.
-                    if (args.Error != PmsError.NONE)
+                    if (args.Error != ERROR.SUCCESS)
                     {
                         await DisplayAlert("", AppResources.ModeChangeFailed, AppResources.OK);
                     }

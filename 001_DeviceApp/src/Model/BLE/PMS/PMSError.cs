@@ -34,10 +34,26 @@ namespace DeviceApp.Model.BLE.PMS
             this.Error = error;
         }
 
+        /// <summary>
+        /// Sets the state byte of a response that carries no detail error.
+        /// </summary>
+        public void Set(int state)
+        {
+            Set(state, 0);
+        }
+
         public void Clear()
         {
             this.State = 0;
             this.Error = 0;
         }
+    }
+
+    /// <summary>
+    /// State values of PMSError; 0x01 is the sensor's success state.
+    /// </summary>
+    public static class PMSErrorState
+    {
+        public const int Valid = 0x01;
     }
 }

@@ -62,6 +62,10 @@ namespace DeviceApp.Model.BLE.PMS.Service
         private PMSError PMSError = new PMSError();
         private const byte OPERATION_ZERO_CALIBRATION_SUCCESS = 0x00;
         private const float NEWTON = 9.8f;
+        /// <summary>
+        /// Number of latest force preview samples that the one-second timer averages.
+        /// </summary>
+        private const int FORCE_PREVIEW_AVERAGE_COUNT = 5;
 
         public LivePedallingService(PedallingMonitorSensorBLEAccessor bleAccessor, BLEPedallingMonitorSensor pms, IService service,
             IReadOnlyList<ICharacteristic> characteristics) :

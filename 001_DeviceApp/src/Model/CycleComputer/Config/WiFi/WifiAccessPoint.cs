@@ -41,6 +41,14 @@ namespace DeviceApp.Model.CycleComputer.Config.WiFi
             return this.BleAccessor.ConnectWifiAsync(BleID, this.Value.SSID, Password);
         }
 
+        /// <summary>
+        /// The device keeps one entry per SSID, so sending the SSID and password again updates it.
+        /// </summary>
+        public override Task<ERROR_CODE> UpdateAsync()
+        {
+            return AddAsync();
+        }
+
         public override async Task<ERROR_CODE> DeleteAsync()
         {
             var result = await this.BleAccessor.RemoveWifiAsync(BleID, this.Value.SSID);
