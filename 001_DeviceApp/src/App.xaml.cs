@@ -174,6 +174,11 @@ namespace DeviceApp
         /// </summary>
         private bool IsConnect = false;
         private bool IsRemoteReachable = false;
+        /// <summary>
+        /// The outside host and port that the reachability probe tries.
+        /// </summary>
+        public static string ReachabilityProbeHost { get; set; } = "google.com";
+        public static int ReachabilityProbePort { get; set; } = 80;
         private IEnumerable<ConnectionType> ConnectionTypes = new List<ConnectionType>();
         /// <summary>
         /// The first connectivity-type change that differs is skipped without being recorded.
@@ -500,9 +505,9 @@ namespace DeviceApp
 
             CrossConnectivity.Current.ConnectivityTypeChanged += async (object sender, ConnectivityTypeChangedEventArgs e) =>
             {
-                // The reachability probe waits up to 5000 ms on port 80 before the state
+                // The reachability probe waits up to 5000 ms on the probe port before the state
                 // comparison.
-                bool remote = await CrossConnectivity.Current.IsRemoteReachable("google.com", 80, 5000);
+                bool remote = await CrossConnectivity.Current.IsRemoteReachable(ReachabilityProbeHost, ReachabilityProbePort, 5000);
                 // Ignored when the connected flag, reachability and the set of connection types
                 // all match the last record. Types are compared by count plus membership, so their
                 // order does not matter.

@@ -15,7 +15,7 @@ namespace DeviceApp.Model.AGPS
     /// </summary>
     public class AGPSAccessor
     {
-        private static readonly string AGPS_URL = "https://offline-live1.services.u-blox.com/GetOfflineData.ashx";
+        public static string AGPS_URL { get; set; } = "https://offline-live1.services.u-blox.com/GetOfflineData.ashx";
         private static readonly string TOKEN = "YOUR_AGPS_TOKEN";
         private static readonly string GNSS = "gps";
         private static readonly int PERIOD = 5;

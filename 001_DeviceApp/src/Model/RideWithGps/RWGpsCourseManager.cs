@@ -42,11 +42,11 @@ namespace DeviceApp.Model.RideWithGps
         }
 
         /// <summary> ユーザ情報取得URL</summary>
-        private const string URL_RWGPS_USER_INFO = "https://ridewithgps.com/users/current.json";
+        private static string URL_RWGPS_USER_INFO => View.OAuthAccountSignIn.Constants.RideWithGPSServerUrl + "users/current.json";
         /// <summary> ユーザコース一覧取得URL</summary>
-        private const string URL_RWGPS_USER_ROUTES = "https://ridewithgps.com/users/{0}/routes.json?offset={1}&limit={2}&apikey={3}&version={4}&auth_token={5}";
+        private static string URL_RWGPS_USER_ROUTES => View.OAuthAccountSignIn.Constants.RideWithGPSServerUrl + "users/{0}/routes.json?offset={1}&limit={2}&apikey={3}&version={4}&auth_token={5}";
         /// <summary> TCXダウンロードURL</summary>
-        private const string URL_RWGPS_TCX_DOWNLOAD = "https://ridewithgps.com/routes/{0}.tcx?apikey={1}&version={2}&auth_token={3}";
+        private static string URL_RWGPS_TCX_DOWNLOAD => View.OAuthAccountSignIn.Constants.RideWithGPSServerUrl + "routes/{0}.tcx?apikey={1}&version={2}&auth_token={3}";
         /// <summary> API KEY</summary>
         private const string API_KEY = "YOUR_API_KEY";
         /// <summary> Api Version</summary>
@@ -440,7 +440,7 @@ namespace DeviceApp.Model.RideWithGps
             HttpResponseMessage response = await MyHttpClient.PostAsync(URL_RWGPS_USER_INFO, content, Cts.Token);
             if (response.StatusCode != HttpStatusCode.OK)
             {
-                Logger.E("response code ng:" + response.StatusCode.ToString() + ":https://ridewithgps.com/users/current.json");
+                Logger.E("response code ng:" + response.StatusCode.ToString() + ":" + URL_RWGPS_USER_INFO);
                 return -1;
             }
             string body = await response.Content.ReadAsStringAsync();
@@ -479,7 +479,7 @@ namespace DeviceApp.Model.RideWithGps
             }
             catch
             {
-                Logger.W("json parse failure:https://ridewithgps.com/users/current.json:" + body);
+                Logger.W("json parse failure:" + URL_RWGPS_USER_INFO + ":" + body);
                 return -1;
             }
         }

@@ -35,9 +35,9 @@ namespace DeviceApp.Model.Strava {
         /// </summary>
         static HttpClient MyHttpClient = new HttpClient();
 
-        const string URL_STRAVA_ATHLETE = "https://www.strava.com/api/v3/athlete";
-        const string URL_STRAVA_ROUTES_LIST = "https://www.strava.com/api/v3/athletes/{0}/routes?page={1}&per_page=30";
-        const string URL_STRAVA_ROUTE_DOWNLOAD = "https://www.strava.com/api/v3/routes/{0}/export_tcx";
+        static string URL_STRAVA_ATHLETE => View.OAuthAccountSignIn.Constants.StravaApiUrl + "athlete";
+        static string URL_STRAVA_ROUTES_LIST => View.OAuthAccountSignIn.Constants.StravaApiUrl + "athletes/{0}/routes?page={1}&per_page=30";
+        static string URL_STRAVA_ROUTE_DOWNLOAD => View.OAuthAccountSignIn.Constants.StravaApiUrl + "routes/{0}/export_tcx";
 
         /// <summary>
         /// Set only while a download holds the BLE semaphore, so Cancel only has an effect during a

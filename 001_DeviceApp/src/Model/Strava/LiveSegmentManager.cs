@@ -21,10 +21,10 @@ namespace DeviceApp.Model.Strava {
     /// every caller.
     /// </summary>
     internal class LiveSegmentManager {
-        private const string URL_STRAVA_STARRED = "https://www.strava.com/api/v3/segments/starred";
-        private const string URL_STRAVA_SEGMENT = "https://www.strava.com/api/v3/segments/";
-        private const string URL_STRAVA_LIVE = "https://www.strava.com/api/v3/live/segments/";
-        private const string URL_STRAVA_LEADERBOARD = "https://www.strava.com/api/v3/segments/";
+        private static string URL_STRAVA_STARRED => View.OAuthAccountSignIn.Constants.StravaApiUrl + "segments/starred";
+        private static string URL_STRAVA_SEGMENT => View.OAuthAccountSignIn.Constants.StravaApiUrl + "segments/";
+        private static string URL_STRAVA_LIVE => View.OAuthAccountSignIn.Constants.StravaApiUrl + "live/segments/";
+        private static string URL_STRAVA_LEADERBOARD => View.OAuthAccountSignIn.Constants.StravaApiUrl + "segments/";
 
         private static HttpClient MyHttpClient = new HttpClient();
         public delegate void OnLiveSegmentChanged();

@@ -14,7 +14,7 @@ namespace DeviceApp.Model.Strava
 {
     internal class StravaUtility
     {
-        private const string URL_STRAVA_PAYMENT_CHECK = "https://www.strava.com/api/v3/live/segments/99999";
+        private static string URL_STRAVA_PAYMENT_CHECK => Constants.StravaApiUrl + "live/segments/99999";
 
         public enum StravaPaymentType
         {

@@ -46,15 +46,15 @@ namespace DeviceApp.Model.SyvoTor
 			VERI
 		}
 		
-		public static readonly string VERI_CYCLO_SPHERE_URI = "https://veri.ridingportal.example/";
-		public static readonly string VERI_CYCLO_SPHERE_RESOURCES_URI = "https://api-veri.ridingportal.example/v1_rc/resources/";
-		public static readonly string VERI_CYCLO_SPHERE_DEVICES_URI = "https://api-veri.ridingportal.example/v2_rc/devices/";
+		public static string VERI_CYCLO_SPHERE_URI { get; set; } = "https://veri.ridingportal.example/";
+		public static string VERI_CYCLO_SPHERE_RESOURCES_URI { get; set; } = "https://api-veri.ridingportal.example/v1_rc/resources/";
+		public static string VERI_CYCLO_SPHERE_DEVICES_URI { get; set; } = "https://api-veri.ridingportal.example/v2_rc/devices/";
 		public static readonly string VERI_CLIENT_ID = "YOUR_VERI_CLIENT_ID";
 		public static readonly string VERI_CLIENT_SECRET = "";
 
-		public static readonly string CYCLO_SPHERE_URI = "https://ridingportal.example/";
-		public static readonly string CYCLO_SPHERE_RESOURCES_URI = "https://api.ridingportal.example/v1/resources/";
-		public static readonly string CYCLO_SPHERE_DEVICES_URI = "https://api.ridingportal.example/v2/devices/";
+		public static string CYCLO_SPHERE_URI { get; set; } = "https://ridingportal.example/";
+		public static string CYCLO_SPHERE_RESOURCES_URI { get; set; } = "https://api.ridingportal.example/v1/resources/";
+		public static string CYCLO_SPHERE_DEVICES_URI { get; set; } = "https://api.ridingportal.example/v2/devices/";
 		public static readonly string CLIENT_ID = "YOUR_CLIENT_ID";
 		public static readonly string CLIENT_SECRET = "";
 		public static readonly string CYCLO_SPHERE_ACCOUNT = "account/token/";
@@ -307,9 +307,9 @@ namespace DeviceApp.Model.SyvoTor
 			// fails.
 			handler?.Invoke(this, new AccountArgs(true, null, false));
 			//　認証後GETしてくるクエリーは angular の 404 エラー画面で次に行く先が書いているだけのムダな情報だった
-			var parsed = Xamarin.Auth.WebEx.FormDecode(uri.Query);
+			var parsed = QueryString.FormDecode(uri.Query);
 
-			var accountInfo = Xamarin.Auth.WebEx.FormDecode(uri.Fragment);
+			var accountInfo = QueryString.FormDecode(uri.Fragment);
 			Account ret = null;
 
 			bool isWifiError = false;

@@ -24,10 +24,10 @@ namespace DeviceApp.Model.TrainingPeaks
         /// The list request covers today plus the following days, e.g. today and the next 2 with 3.
         /// </summary>
         private const int NumberOfDays = 3;
-        private const string URL_TPEAKS_WOD_LIST =
-            "https://api.trainingpeaks.com/v1/workouts/wod/{0}?numberOfDays={1}";
-        private const string URL_TPEAKS_WORKOUT_FILE =
-            "https://api.trainingpeaks.com/v1/workouts/wod/file/{0}/?format=fit";
+        private static string URL_TPEAKS_WOD_LIST =>
+            View.OAuthAccountSignIn.Constants.TrainingPeaksApiServerUrl + "v1/workouts/wod/{0}?numberOfDays={1}";
+        private static string URL_TPEAKS_WORKOUT_FILE =>
+            View.OAuthAccountSignIn.Constants.TrainingPeaksApiServerUrl + "v1/workouts/wod/file/{0}/?format=fit";
 
         /// <summary>
         /// Shared client whose headers are cleared and replaced per request. This relies on the BLE

@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using System;
 using DeviceApp.Model.ServiceProvider;
 using DeviceApp.View;
+using OAuthAccountSignIn = DeviceApp.View.OAuthAccountSignIn;
 
 namespace DeviceApp.Model.TrainingPeaks {
     class TPeaksUtility {

@@ -11,10 +11,10 @@ namespace DeviceApp.Model.Weather
     /// Fetches current wind and sea-level pressure for one position from the OpenWeatherMap
     /// current-weather endpoint.
     /// </summary>
-    internal class OpenWeatherMap
+    public class OpenWeatherMap
     {
         private static readonly string ApiKey = "YOUR_OPENWEATHERMAP_API_KEY";
-        private static readonly string URL_OWM_INFO =
+        public static string URL_OWM_INFO { get; set; } =
             "https://api.openweathermap.org/data/2.5/weather?lat={0}&lon={1}&appid={2}";
 
         /// <summary>
