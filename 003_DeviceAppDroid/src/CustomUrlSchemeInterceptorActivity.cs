@@ -3,6 +3,7 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
+using DeviceApp.Common;
 using DeviceApp.Model.SyvoTor;
 using Xamarin.Auth;
 using Xamarin.Forms;
@@ -37,8 +38,8 @@ namespace DeviceApp.Droid
             // Intent.Data holds the redirect URI matched by the intent filter above. Its query and
             // fragment are decoded separately.
             var uri = new Uri(Intent.Data.ToString());
-            var queryDic = WebEx.FormDecode(uri.Query);
-            var fragmentDic = WebEx.FormDecode(uri.Fragment);
+            var queryDic = QueryString.FormDecode(uri.Query);
+            var fragmentDic = QueryString.FormDecode(uri.Fragment);
 
             // A fragment "state" equal to SyvoTorAccessor.State marks the return from the
             // app's own browser sign-in. Every other redirect goes to the current Xamarin.Auth
