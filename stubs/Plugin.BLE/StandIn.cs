@@ -1,8 +1,9 @@
 // Stand-in for the Plugin.BLE package (2.x API), which NuGet does not serve here: only the members this app calls.
 // CrossBluetoothLE, and a plain implementation of the contracts: an adapter that scans, connects and
-// raises its events like the phone's, over devices that a subclass puts in range (none here: the
-// machine has no Bluetooth). Devices, services, characteristics and descriptors keep the last bytes
-// written to them and return them on read; a device stand-in subclasses these to answer.
+// raises its events like the phone's, over the devices a host puts in range (none unless it does: the
+// machine has no Bluetooth; BikeDevices.Install puts the bike's devices there). Devices, services,
+// characteristics and descriptors keep the last bytes written to them and return them on read; a device
+// stand-in subclasses these to answer.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,9 +64,13 @@ namespace Plugin.BLE.StandIn
         public IReadOnlyList<IDevice> DiscoveredDevices { get { lock (gate) return discovered.ToArray(); } }
         public IReadOnlyList<IDevice> ConnectedDevices { get { lock (gate) return connected.ToArray(); } }
 
+        /// <summary>The devices within reach of the phone.</summary>
+        public IList<IDevice> InRange { get; } = new List<IDevice>();
+
         /// <summary>The devices advertising within reach, restricted to those advertising one of
-        /// <paramref name="serviceUuids"/> when it is given. None here.</summary>
-        protected virtual IEnumerable<IDevice> DevicesInRange(Guid[] serviceUuids) => Enumerable.Empty<IDevice>();
+        /// <paramref name="serviceUuids"/> when it is given.</summary>
+        protected virtual IEnumerable<IDevice> DevicesInRange(Guid[] serviceUuids)
+            => InRange.ToArray().Where(d => serviceUuids == null || serviceUuids.Length == 0 || serviceUuids.Any(s => (d as StandInDevice)?.Advertises(s) == true));
 
         /// <summary>Runs a scan: reports each device in range, then ends after <see cref="ScanTimeout"/>
         /// ms (raising ScanTimeoutElapsed) or when cancelled or stopped. Returns when the scan ends.</summary>
@@ -199,6 +204,25 @@ namespace Plugin.BLE.StandIn
         /// <summary>Grants what is asked.</summary>
         public virtual Task<int> RequestMtuAsync(int requestValue) => Task.FromResult(requestValue);
 
+        /// <summary>A 128-bit UUID as an advertising record carries it for the app: in the order it is written.</summary>
+        public static byte[] UuidRecord(Guid id)
+        {
+            var b = id.ToByteArray();
+            Array.Reverse(b, 0, 4);
+            Array.Reverse(b, 4, 2);
+            Array.Reverse(b, 6, 2);
+            return b;
+        }
+
+        /// <summary>Whether a 128-bit UUID record advertises <paramref name="service"/>.</summary>
+        public bool Advertises(Guid service) => AdvertisementRecords.Any(r =>
+            (r.Type == AdvertisementRecordType.UuidsComplete128Bit || r.Type == AdvertisementRecordType.UuidsIncomplete128Bit)
+            && Enumerable.Range(0, r.Data.Length / 16).Any(i => r.Data.Skip(16 * i).Take(16).SequenceEqual(UuidRecord(service))));
+
+        /// <summary>The bytes last written to the characteristic <paramref name="characteristicId"/>, or null.</summary>
+        public byte[] Received(Guid characteristicId) => Services.OfType<StandInService>().SelectMany(s => s.Characteristics)
+            .OfType<StandInCharacteristic>().FirstOrDefault(c => c.Id == characteristicId)?.Received;
+
         public override string ToString() => Name ?? Id.ToString();
     }
 
@@ -234,7 +258,9 @@ namespace Plugin.BLE.StandIn
         public Guid Id { get; }
         public IService Service { get; }
         /// <summary>The last bytes written, read or notified.</summary>
-        public byte[] Value { get => value; protected set => this.value = value ?? new byte[0]; }
+        public byte[] Value { get => value; protected internal set => this.value = value ?? new byte[0]; }
+        /// <summary>The last bytes written, or null.</summary>
+        public byte[] Received { get; private set; }
         public string StringValue => Encoding.UTF8.GetString(Value);
         public bool IsUpdating { get; private set; }
         public IList<StandInDescriptor> Descriptors { get; } = new List<StandInDescriptor>();
@@ -245,9 +271,12 @@ namespace Plugin.BLE.StandIn
 
         public virtual Task<bool> WriteAsync(byte[] data, CancellationToken cancellationToken = default)
         {
-            Value = data;
+            Value = Received = data;
             return Task.FromResult(true);
         }
+
+        /// <summary>Called after one of its descriptors was written.</summary>
+        protected internal virtual void DescriptorWritten(StandInDescriptor descriptor) { }
 
         public virtual Task StartUpdatesAsync()
         {
@@ -288,13 +317,14 @@ namespace Plugin.BLE.StandIn
         public Guid Id { get; }
         public ICharacteristic Characteristic { get; }
         /// <summary>The last bytes written.</summary>
-        public byte[] Value { get => value; protected set => this.value = value ?? new byte[0]; }
+        public byte[] Value { get => value; protected internal set => this.value = value ?? new byte[0]; }
 
         public virtual Task<byte[]> ReadAsync(CancellationToken cancellationToken = default) => Task.FromResult(Value);
 
         public virtual Task WriteAsync(byte[] data, CancellationToken cancellationToken = default)
         {
             Value = data;
+            (Characteristic as StandInCharacteristic)?.DescriptorWritten(this);
             return Task.CompletedTask;
         }
     }

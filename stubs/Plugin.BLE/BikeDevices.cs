@@ -1,0 +1,33 @@
+// Stand-in for the phone's Bluetooth with the bike's devices in range (the hardware is not rebuilt): a host
+// calls BikeDevices.Install() before the app first asks for CrossBluetoothLE.Current, and a test reads what
+// a device received through CycleComputer, LeftSensor and RightSensor (Received(characteristic id)).
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Plugin.BLE.StandIn
+{
+    public static class BikeDevices
+    {
+        public static StandInAdapter Adapter { get; private set; }
+        public static CycleComputerStandIn CycleComputer { get; private set; }
+        public static PedallingSensorStandIn LeftSensor { get; private set; }
+        public static PedallingSensorStandIn RightSensor { get; private set; }
+
+        /// <summary>Bluetooth on, with one cycle computer and a left and a right pedalling sensor in range.</summary>
+        public static void Install(string cycleComputer = "P-000001", string leftSensor = "PowerSensor_L00001", string rightSensor = "PowerSensor_R00001")
+        {
+            Adapter = new StandInAdapter();
+            Adapter.InRange.Add(CycleComputer = new CycleComputerStandIn(IdOf(cycleComputer), cycleComputer));
+            Adapter.InRange.Add(LeftSensor = new PedallingSensorStandIn(IdOf(leftSensor), leftSensor));
+            Adapter.InRange.Add(RightSensor = new PedallingSensorStandIn(IdOf(rightSensor), rightSensor));
+            CrossBluetoothLE.Current = new StandInBluetoothLE(Adapter, isOn: true);
+        }
+
+        /// <summary>The same id for the same name on every run, as a phone keeps for a device it has seen.</summary>
+        public static Guid IdOf(string name)
+        {
+            using (var md5 = MD5.Create()) return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(name)));
+        }
+    }
+}

@@ -1,0 +1,307 @@
+// Stand-in for the bike's cycle computer, which is hardware and not rebuilt: a device on the Plugin.BLE
+// stand-in that answers the app's Model/BLE/CycleComputer code in the patterns that code waits for.
+// - It advertises its device service as one 128-bit record, under the name "P-" and six digits.
+// - It has the ten services CycleComputerDevice requires, with every characteristic of CycleComputerBLEUUID
+//   (and the whole Device Information set 2a24-2a29); the protocol-version reply counts what it exposes.
+// - It keeps what the app writes: one record per characteristic, or one per bike where the record carries
+//   the bike id (read back for the bike last written to BikeFocus). A record never written reads as a reset
+//   unit holds it: zeros in the length the app's parser reads, the bike id, and the few values noted below.
+// - After a write, the WriteResult and GenericWriteResult descriptors hold its result.
+// - A request characteristic answers StartUpdatesAsync with one notification: [result][details].
+// - An upload is kept as a file under its FileName descriptor; FileList, Ready and Download serve it back.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Plugin.BLE.Abstractions;
+using Plugin.BLE.Abstractions.Contracts;
+
+namespace Plugin.BLE.StandIn
+{
+    public class CycleComputerStandIn : StandInDevice
+    {
+        // The app's ERROR_CODE values the unit answers with.
+        const byte NoError = 1, InvalidFormat = 3, FileNotFound = 5;
+        const int ChunkSize = 240;
+
+        static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
+        static Guid Bike(int n) => Guid.Parse($"84ae{n:x4}-7a78-11e8-adc0-fa7ae01bbebc");
+        static Guid Unit(int n) => Guid.Parse($"9645{n:x4}-8406-11e8-adc0-fa7ae01bbebc");
+        static Guid Setting(int n) => Guid.Parse($"98b5{n:x4}-8101-11e8-adc0-fa7ae01bbebc");
+        static Guid Partner(int n) => Guid.Parse($"a9d9{n:x4}-83d7-11e8-adc0-fa7ae01bbebc");
+        static Guid Map(int n) => Guid.Parse($"73bd{n:x4}-916a-11e8-adc0-fa7ae01bbebc");
+        static Guid Wifi(int n) => Guid.Parse($"c06f{n:x4}-8355-11e8-adc0-fa7ae01bbebc");
+        static Guid FileControl(int n) => Guid.Parse($"e2bf{n:x4}-c14b-11e8-adc0-fa7ae01bbebc");
+
+        /// <summary>The device service, which the unit advertises.</summary>
+        public static readonly Guid DeviceService = Unit(0x63a6);
+
+        // Each service with its characteristics: the first number and how many follow it.
+        static readonly (Guid Service, Func<int, Guid> Family, int First, int Count)[] Layout =
+        {
+            (Sig(0x180a), Sig, 0x2a24, 6), (Sig(0x1800), Sig, 0, 0), (Sig(0x1818), Sig, 0, 0),
+            (Bike(0x0400), Bike, 0x0800, 23), (Setting(0x8765), Setting, 0xab00, 19), (Wifi(0xdf28), Wifi, 0xdd00, 4),
+            (Partner(0xba54), Partner, 0x9a00, 6), (DeviceService, Unit, 0x9100, 14), (Map(0xc596), Map, 0xa300, 7),
+            (FileControl(0x8414), FileControl, 0x1c00, 5),
+        };
+
+        static readonly Guid Status = Unit(0x9100), Battery = Unit(0x9102), Initialize = Unit(0x9103),
+            Approval = Unit(0x9109), Generic = Unit(0x910c), BikeConfig = Bike(0x0812), BikeFocus = Bike(0x0814),
+            SpeedPriority = Bike(0x080a), Sprocket = Bike(0x080f), FileList = FileControl(0x1c00), FileRemove = FileControl(0x1c01),
+            Ready = FileControl(0x1c02), Download = FileControl(0x1c03), Upload = FileControl(0x1c04),
+            AddPartner = Partner(0x9a02);
+
+        // The characteristics whose request is answered by a notification of its result alone.
+        static readonly Guid[] Requests = { Unit(0x9106), Map(0xa305), Map(0xa304), Wifi(0xdd01), Setting(0xab0a), Setting(0xab11) };
+
+        // The descriptors the app writes or reads (CharacteristicBase).
+        internal static readonly Guid WriteResult = Guid.Parse("30a822cc-8b31-11e8-9eb6-529269fb1459"),
+            GenericWriteResult = Guid.Parse("22910df7-c4cb-4724-a07f-84d5508d8556"),
+            Conditions = Guid.Parse("9600dc24-4c04-420b-8f36-13607a1fd385"),
+            PhoneUuid = Guid.Parse("32352038-1baa-46f8-9273-09673ebcde69"),
+            FileName = Guid.Parse("5adb4324-d153-4880-a822-5efece12a684"),
+            FileType = Guid.Parse("4fabbc7d-e5eb-4a04-9a5d-781be246293f"),
+            PartnerDevice = Guid.Parse("45253791-d0c2-4185-b8a9-44ec6d0f9c03");
+        internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba");
+
+        // The records the app reads before it writes them: their length in a reset unit and where they
+        // carry the bike id (-1: one record for the whole unit). Generic information records go by
+        // their information type (2: the virtual power settings, one per bike).
+        static readonly Dictionary<Guid, (int Length, int BikeAt)> Records = new Dictionary<Guid, (int, int)>
+        {
+            [Bike(0x0800)] = (2, 0), [Bike(0x0807)] = (7, 1), [SpeedPriority] = (1, 0), [Bike(0x080b)] = (2, 1),
+            [Bike(0x080c)] = (3, 1), [Bike(0x080d)] = (3, 1), [Bike(0x080e)] = (3, 0), [Sprocket] = (2, 0),
+            [Bike(0x0810)] = (3, 0), [Bike(0x0811)] = (9, 0), [BikeConfig] = (2, -1), [BikeFocus] = (1, -1),
+            [Bike(0x0816)] = (4, 0), [Unit(0x9101)] = (1, -1), [Unit(0x9104)] = (2, -1), [Unit(0x9105)] = (3, -1),
+            [Unit(0x9107)] = (2, -1), [Setting(0xab00)] = (1, -1), [Setting(0xab01)] = (1, -1), [Setting(0xab02)] = (1, -1),
+            [Setting(0xab03)] = (9, -1), [Setting(0xab04)] = (4, -1), [Setting(0xab05)] = (14, -1), [Setting(0xab06)] = (31, -1),
+            [Setting(0xab07)] = (1, -1), [Setting(0xab08)] = (1, -1), [Setting(0xab09)] = (22, -1), [Setting(0xab0b)] = (1, -1),
+            [Setting(0xab0c)] = (21, -1), [Setting(0xab0d)] = (1, -1), [Setting(0xab0e)] = (8, -1), [Setting(0xab0f)] = (1, -1),
+            [Setting(0xab10)] = (1, -1), [Partner(0x9a04)] = (1, -1), [Wifi(0xdd03)] = (1, -1),
+        };
+        static readonly Dictionary<int, (int Length, int BikeAt)> GenericRecords = new Dictionary<int, (int, int)> { [2] = (16, 3) };
+
+        readonly ConcurrentDictionary<(Guid Id, int Type, int Bike), byte[]> records = new ConcurrentDictionary<(Guid, int, int), byte[]>();
+        readonly ConcurrentDictionary<string, (int Type, long Date, byte[] Content)> files = new ConcurrentDictionary<string, (int, long, byte[])>();
+        readonly MemoryStream upload = new MemoryStream();
+        byte[] download = new byte[0];
+
+        public CycleComputerStandIn(Guid id, string name)
+            : base(id, name, new[] { new AdvertisementRecord(AdvertisementRecordType.UuidsComplete128Bit, UuidRecord(DeviceService)) })
+        {
+            foreach (var (serviceId, family, first, count) in Layout)
+            {
+                var service = new StandInService(serviceId, this);
+                for (int n = first; n < first + count; n++) service.Characteristics.Add(new UnitCharacteristic(family(n), service, this));
+                Services.Add(service);
+            }
+        }
+
+        public string ProtocolVersion { get; set; } = "P_004.004";
+        public byte DatabaseVersion { get; set; } = 6;
+        public string SystemVersion { get; set; } = "20190625.03.0.00";
+        /// <summary>Set when the app writes Initialize (the end of its setup); a reset unit is not.</summary>
+        public bool IsInitialized { get; set; }
+        /// <summary>When settings and page sets last changed on the unit (Unix ms; 0: never).</summary>
+        public long SettingsChanged { get; set; }
+        public long PageSetsChanged { get; set; }
+        public byte BatteryLevel { get; set; } = 100;
+        /// <summary>Free storage in MB.</summary>
+        public int FreeSpace { get; set; } = 1024;
+        public int CharacteristicCount => Services.OfType<StandInService>().Sum(s => s.Characteristics.Count);
+        int FocusedBike => Record(BikeFocus, 0)[0];
+        string Digits => Name.Substring(2);
+
+        /// <summary>A setting changed on the unit itself: the record is kept and the unit's settings date moves on.</summary>
+        public void ChangeOnUnit(Guid characteristicId, byte[] record)
+        {
+            Keep(characteristicId, record);
+            SettingsChanged = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
+
+        internal byte[] Read(UnitCharacteristic c)
+        {
+            if (c.Id == Generic)
+            {
+                int type = c.Descriptor(Conditions).Value.Length >= 2 ? BitConverter.ToUInt16(c.Descriptor(Conditions).Value, 0) : 0;
+                return type == 0 ? ProtocolVersionRecord() : Record(Generic, type);
+            }
+            if (c.Id == FileList) return ListedFile(c);
+            if (c.Id == Download) return c.Cursor * ChunkSize < download.Length ? Chunk(c.Cursor++) : new byte[0];
+            return Computed(c.Id) ?? Record(c.Id, 0);
+        }
+
+        internal void Write(UnitCharacteristic c, byte[] data)
+        {
+            byte result = data.Length == 0 ? InvalidFormat : NoError;
+            if (c.Id == Upload) result = Uploaded(c, data);
+            else if (c.Id == FileRemove && data.Length > 0) files.TryRemove(Encoding.UTF8.GetString(data, 1, data.Length - 1), out _);
+            else if (c.Id == Initialize) IsInitialized = data.Length > 0 && data[0] == 1;
+            else if (data.Length > 0) Keep(c.Id, data);
+            c.Descriptor(c.Id == Generic ? GenericWriteResult : WriteResult).Value = new[] { result };
+        }
+
+        /// <summary>The one notification that answers a request, or null where StartUpdatesAsync asks for none.</summary>
+        internal byte[] Answer(UnitCharacteristic c)
+        {
+            if (c.Id == Approval) return new[] { (byte)(c.Descriptor(PhoneUuid).Value.Length > 0 ? 1 : 0) };
+            if (c.Id == AddPartner) return new[] { NoError }.Concat(c.Descriptor(PartnerDevice).Value.Skip(4)).ToArray();
+            if (c.Id == Ready) return ReadyFile(c);
+            return Requests.Contains(c.Id) ? new[] { NoError } : null;
+        }
+
+        void Keep(Guid id, byte[] data)
+        {
+            int type = id == Generic && data.Length >= 2 ? BitConverter.ToUInt16(data, 0) : 0;
+            var (_, bikeAt) = RecordLayout(id, type);
+            records[(id, type, bikeAt >= 0 && bikeAt < data.Length ? data[bikeAt] : 0)] = data;
+        }
+
+        static (int Length, int BikeAt) RecordLayout(Guid id, int type)
+            => (type == 0 ? Records.TryGetValue(id, out var r) : GenericRecords.TryGetValue(type, out r)) ? r : (0, -1);
+
+        byte[] Record(Guid id, int type)
+        {
+            var (length, bikeAt) = RecordLayout(id, type);
+            int bike = bikeAt >= 0 ? FocusedBike : 0;
+            if (records.TryGetValue((id, type, bike), out var kept)) return kept;
+            var reset = new byte[length];
+            if (type > 0) BitConverter.GetBytes((ushort)type).CopyTo(reset, 0);
+            if (bikeAt >= 0) reset[bikeAt] = (byte)bike;
+            // A reset unit rides bike 1, with the app's default cassette and order of speed sources.
+            if (id == BikeConfig) reset[1] = 1;
+            if (id == BikeFocus) reset[0] = 1;
+            if (id == SpeedPriority) reset = reset.Concat(Encoding.UTF8.GetBytes("SPEED,POWER,SMART,GPS")).ToArray();
+            if (id == Sprocket) reset = new[] { (byte)bike, (byte)11, (byte)11, (byte)12, (byte)13, (byte)14, (byte)15, (byte)16, (byte)17, (byte)19, (byte)21, (byte)23, (byte)25 };
+            return reset;
+        }
+
+        // What the unit reports of itself rather than keeps from the app.
+        byte[] Computed(Guid id)
+        {
+            if (id == Status)
+                return new[] { (byte)(IsInitialized ? 4 : 0) }.Concat(BitConverter.GetBytes(FreeSpace)).Concat(BitConverter.GetBytes(SettingsChanged))
+                    .Concat(BitConverter.GetBytes(PageSetsChanged)).Concat(Encoding.UTF8.GetBytes(SystemVersion)).ToArray();
+            if (id == Battery) return new byte[] { 0, BatteryLevel }.Concat(BitConverter.GetBytes(0)).ToArray();
+            if (id == Map(0xa306)) return BitConverter.GetBytes(FreeSpace);
+            if (id == Bike(0x0808)) return BitConverter.GetBytes((ushort)(int.Parse(Digits) % 65536));
+            var text = id == Bike(0x0809) || id == Sig(0x2a25) ? Digits : id == Sig(0x2a24) ? "CA600" : id == Sig(0x2a27) ? "1"
+                : id == Sig(0x2a26) || id == Sig(0x2a28) ? SystemVersion : id == Sig(0x2a29) ? "PioneerCorporation" : null;
+            return text == null ? null : Encoding.UTF8.GetBytes(text);
+        }
+
+        byte[] ProtocolVersionRecord()
+            => new byte[2].Concat(Encoding.UTF8.GetBytes(ProtocolVersion.PadRight(9).Substring(0, 9)))
+                .Concat(BitConverter.GetBytes((ushort)CharacteristicCount)).Concat(new[] { DatabaseVersion }).ToArray();
+
+        // Upload: [count u16][index u16][size u16][data] chunks of a zip, kept under the FileName descriptor.
+        byte Uploaded(UnitCharacteristic c, byte[] chunk)
+        {
+            if (chunk.Length < 6) return InvalidFormat;
+            int count = BitConverter.ToUInt16(chunk, 0), index = BitConverter.ToUInt16(chunk, 2);
+            if (index == 0) upload.SetLength(0);
+            upload.Write(chunk, 6, Math.Min(BitConverter.ToUInt16(chunk, 4), chunk.Length - 6));
+            if (index + 1 < count) return NoError;
+            string name = Encoding.UTF8.GetString(c.Descriptor(FileName).Value);
+            int type = c.Descriptor(FileType).Value.FirstOrDefault();
+            try
+            {
+                using (var zip = new ZipArchive(new MemoryStream(upload.ToArray()), ZipArchiveMode.Read))
+                    foreach (var entry in zip.Entries)
+                        using (var content = new MemoryStream())
+                        {
+                            using (var s = entry.Open()) s.CopyTo(content);
+                            files[zip.Entries.Count == 1 ? name : name + "/" + entry.FullName] = (type, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), content.ToArray());
+                        }
+                return NoError;
+            }
+            catch (InvalidDataException) { return InvalidFormat; }
+        }
+
+        // FileList after FileType and Reset: [size i64][date i64][name] per file of that type, then empty.
+        byte[] ListedFile(UnitCharacteristic c)
+        {
+            int type = c.Descriptor(FileType).Value.FirstOrDefault();
+            var listed = files.Where(f => f.Value.Type == type).OrderBy(f => f.Key, StringComparer.Ordinal).ToList();
+            if (c.Cursor >= listed.Count) return new byte[0];
+            var file = listed[c.Cursor++];
+            return BitConverter.GetBytes((long)file.Value.Content.Length).Concat(BitConverter.GetBytes(file.Value.Date))
+                .Concat(Encoding.UTF8.GetBytes(file.Key)).ToArray();
+        }
+
+        // Ready: [result][chunk count u16][name]; the file, zipped under its name, is what Download then reads.
+        byte[] ReadyFile(UnitCharacteristic c)
+        {
+            string name = Encoding.UTF8.GetString(c.Descriptor(FileName).Value);
+            if (!files.TryGetValue(name, out var file)) return new[] { FileNotFound };
+            using (var zipped = new MemoryStream())
+            {
+                using (var zip = new ZipArchive(zipped, ZipArchiveMode.Create, true))
+                using (var s = zip.CreateEntry(name).Open()) s.Write(file.Content, 0, file.Content.Length);
+                download = zipped.ToArray();
+            }
+            int count = (download.Length + ChunkSize - 1) / ChunkSize;
+            return new[] { NoError }.Concat(BitConverter.GetBytes((ushort)count)).Concat(Encoding.UTF8.GetBytes(name)).ToArray();
+        }
+
+        // Download: [count u16][index u16] then the chunk; the app drops those first 4 bytes.
+        byte[] Chunk(int index)
+            => BitConverter.GetBytes((ushort)((download.Length + ChunkSize - 1) / ChunkSize)).Concat(BitConverter.GetBytes((ushort)index))
+                .Concat(download.Skip(index * ChunkSize).Take(ChunkSize)).ToArray();
+    }
+
+    /// <summary>A characteristic of the cycle computer: reads, writes and requests go to the unit, and
+    /// any descriptor the app asks for is there and keeps what is written to it.</summary>
+    class UnitCharacteristic : StandInCharacteristic
+    {
+        readonly CycleComputerStandIn unit;
+
+        public UnitCharacteristic(Guid id, IService service, CycleComputerStandIn unit) : base(id, service) => this.unit = unit;
+
+        /// <summary>The next entry of a list or download; the Reset descriptor starts it again.</summary>
+        internal int Cursor;
+
+        public override Task<byte[]> ReadAsync(CancellationToken cancellationToken = default)
+        {
+            Value = unit.Read(this);
+            return Task.FromResult(Value);
+        }
+
+        public override async Task<bool> WriteAsync(byte[] data, CancellationToken cancellationToken = default)
+        {
+            await base.WriteAsync(data, cancellationToken);
+            unit.Write(this, data ?? new byte[0]);
+            return true;
+        }
+
+        public override async Task StartUpdatesAsync()
+        {
+            await base.StartUpdatesAsync();
+            var answer = unit.Answer(this);
+            if (answer != null) _ = NotifyAsync(answer);
+        }
+
+        public override Task<IDescriptor> GetDescriptorAsync(Guid id, CancellationToken cancellationToken = default)
+            => Task.FromResult<IDescriptor>(Descriptor(id));
+
+        internal StandInDescriptor Descriptor(Guid id)
+        {
+            lock (Descriptors)
+            {
+                var descriptor = Descriptors.FirstOrDefault(d => d.Id == id);
+                if (descriptor == null) Descriptors.Add(descriptor = new StandInDescriptor(id, this));
+                return descriptor;
+            }
+        }
+
+        protected internal override void DescriptorWritten(StandInDescriptor descriptor)
+        {
+            if (descriptor.Id == CycleComputerStandIn.ResetList) Cursor = 0;
+        }
+    }
+}

@@ -1,0 +1,135 @@
+// Stand-in for one pedalling-monitor sensor (a crank side), which is hardware and not rebuilt: a device on
+// the Plugin.BLE stand-in that answers the app's Model/BLE/PMS code.
+// - It advertises "PowerSensor_L" or "PowerSensor_R" and five digits, with ASCII manufacturer data holding
+//   its model key.
+// - It has the services BLEPedallingMonitorSensor keeps (Maintenance, LivePedalling, Device Information)
+//   and the buttonless-DFU control point the firmware update writes to.
+// - Each command written to a control characteristic is answered by one notification on it that echoes
+//   the command: [0][command][1: done][sub-command on Maintenance, else 0][details], after the data the
+//   command asks for on the service's notify characteristic. The details come from the sensor's state,
+//   which the commands change (mode, magnet calibration).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Plugin.BLE.Abstractions;
+using Plugin.BLE.Abstractions.Contracts;
+
+namespace Plugin.BLE.StandIn
+{
+    public class PedallingSensorStandIn : StandInDevice
+    {
+        static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
+        static readonly Guid Maintenance = Guid.Parse("83481400-4741-49EF-B97E-1B850FB4243B");
+        static readonly Guid LivePedalling = Guid.Parse("E5FD1400-0D1A-41E8-A1C4-9CA68B089B42");
+
+        public PedallingSensorStandIn(Guid id, string name, string model = "PM930")
+            : base(id, name, new[] { new AdvertisementRecord(AdvertisementRecordType.ManufacturerSpecificData, Encoding.ASCII.GetBytes(model)) })
+        {
+            Model = model;
+            IsRight = name.StartsWith("PowerSensor_R");
+            Mode = PedallingMode;
+            // Each service's notify characteristic (…01) comes before its control characteristic (…02).
+            foreach (var serviceId in new[] { Maintenance, LivePedalling })
+            {
+                var service = new StandInService(serviceId, this);
+                var notify = new SensorCharacteristic(new Guid(serviceId.ToString().Remove(7, 1).Insert(7, "1")), service, this, null);
+                service.Characteristics.Add(notify);
+                service.Characteristics.Add(new SensorCharacteristic(new Guid(serviceId.ToString().Remove(7, 1).Insert(7, "2")), service, this, notify));
+                Services.Add(service);
+            }
+            var information = new StandInService(Sig(0x180a), this);
+            for (int n = 0x2a24; n <= 0x2a29; n++) information.Characteristics.Add(new SensorCharacteristic(Sig(n), information, this, null));
+            var dfu = new StandInService(Sig(0xfe59), this);
+            dfu.Characteristics.Add(new SensorCharacteristic(Guid.Parse("8ec90003-f315-4f60-9fb8-838830daea50"), dfu, this, null));
+            Services.Add(information);
+            Services.Add(dfu);
+        }
+
+        public string Model { get; }
+        public bool IsRight { get; }
+        /// <summary>The mode byte MaintenanceService reads: a reset sensor monitors pedalling on its side.</summary>
+        public byte Mode { get; set; }
+        /// <summary>The battery byte MaintenanceService reads (1: new … 5: critical).</summary>
+        public byte Battery { get; set; } = 1;
+        public bool MagnetCalibrated { get; set; }
+        public string FirmwareVersion { get; set; } = "1.000";
+        byte PedallingMode => (byte)(IsRight ? 0x04 : 0x05);
+        string Digits => Name.Substring(Name.Length - 5);
+
+        internal byte[] Information(Guid id)
+        {
+            var text = id == Sig(0x2a29) ? "PioneerCorporation" : id == Sig(0x2a24) ? "SGY-" + Model : id == Sig(0x2a27) ? "1"
+                : id == Sig(0x2a25) ? $"PMS{(IsRight ? 'R' : 'L')}0{Digits}AA" : id == Sig(0x2a26) || id == Sig(0x2a28) ? FirmwareVersion : null;
+            return text == null ? null : Encoding.UTF8.GetBytes(text);
+        }
+
+        /// <summary>The data a command asks for on the notify characteristic before its answer, or null.</summary>
+        internal byte[] Data(Guid service, byte[] command)
+        {
+            if (service != Maintenance || command[0] != 0x01) return null;
+            // Debug data: three i16 section sizes, then factory calibration, user calibration (magnet
+            // calibration at 32, unset as FFFFFFFF; running time at 76) and RAM (battery time at 10).
+            var user = new byte[80];
+            if (!MagnetCalibrated) for (int i = 32; i < 36; i++) user[i] = 0xFF;
+            return BitConverter.GetBytes((short)0).Concat(BitConverter.GetBytes((short)user.Length)).Concat(BitConverter.GetBytes((short)16))
+                .Concat(user).Concat(new byte[16]).ToArray();
+        }
+
+        internal byte[] Answer(Guid service, byte[] command)
+        {
+            var answer = new List<byte> { 0, command[0], 1, service == Maintenance && command.Length > 1 ? command[1] : (byte)0 };
+            if (service != Maintenance) return answer.ToArray();
+            switch (command[0])
+            {
+                case 0x02: answer.Add(Mode); break;
+                case 0x03: Mode = Switched(command.Length > 1 ? command[1] : (byte)0); break;
+                case 0x04: if (command.Length > 1 && command[1] == 0x01) MagnetCalibrated = true; break;
+                case 0x07: answer.AddRange(new byte[] { 0, 0, Battery }); break;
+            }
+            return answer.ToArray();
+        }
+
+        // Switching to pedalling monitoring, to power on both sides (right main, left sub), to power on
+        // one side, or to the right alone.
+        byte Switched(byte to)
+            => to == 0x01 ? PedallingMode : to == 0x02 ? (byte)(IsRight ? 0x02 : 0x03) : to == 0x03 ? (byte)(IsRight ? 0x00 : 0x01)
+                : to == 0x07 ? (byte)0x06 : Mode;
+    }
+
+    /// <summary>A characteristic of a pedalling sensor: Device Information reads from the sensor, and a
+    /// command written to a control characteristic is answered on it.</summary>
+    class SensorCharacteristic : StandInCharacteristic
+    {
+        readonly PedallingSensorStandIn sensor;
+        readonly StandInCharacteristic notify;
+
+        public SensorCharacteristic(Guid id, IService service, PedallingSensorStandIn sensor, StandInCharacteristic notify) : base(id, service)
+        {
+            this.sensor = sensor;
+            this.notify = notify;
+        }
+
+        public override Task<byte[]> ReadAsync(CancellationToken cancellationToken = default)
+        {
+            Value = sensor.Information(Id) ?? Value;
+            return Task.FromResult(Value);
+        }
+
+        public override async Task<bool> WriteAsync(byte[] data, CancellationToken cancellationToken = default)
+        {
+            await base.WriteAsync(data, cancellationToken);
+            bool isControl = notify != null || Service.Id == Guid.Parse("0000fe59-0000-1000-8000-00805f9b34fb");
+            if (isControl && data?.Length > 0)
+                _ = Task.Run(async () =>
+                {
+                    var asked = sensor.Data(Service.Id, data);
+                    if (asked != null) await notify.NotifyAsync(asked);
+                    await NotifyAsync(sensor.Answer(Service.Id, data));
+                });
+            return true;
+        }
+    }
+}
