@@ -22,6 +22,7 @@ namespace Plugin.BLE.StandIn
     public class PedallingSensorStandIn : StandInDevice
     {
         static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
+        static Guid Numbered(Guid service, int n) => Guid.Parse(service.ToString().Substring(0, 7) + n + service.ToString().Substring(8));
         static readonly Guid Maintenance = Guid.Parse("83481400-4741-49EF-B97E-1B850FB4243B");
         static readonly Guid LivePedalling = Guid.Parse("E5FD1400-0D1A-41E8-A1C4-9CA68B089B42");
 
@@ -31,19 +32,19 @@ namespace Plugin.BLE.StandIn
             Model = model;
             IsRight = name.StartsWith("PowerSensor_R");
             Mode = PedallingMode;
-            // Each service's notify characteristic (…01) comes before its control characteristic (…02).
+            // Each service's notify characteristic (…1401) comes before its control characteristic (…1402).
             foreach (var serviceId in new[] { Maintenance, LivePedalling })
             {
                 var service = new StandInService(serviceId, this);
-                var notify = new SensorCharacteristic(new Guid(serviceId.ToString().Remove(7, 1).Insert(7, "1")), service, this, null);
+                var notify = new SensorCharacteristic(Numbered(serviceId, 1), service, this, false);
                 service.Characteristics.Add(notify);
-                service.Characteristics.Add(new SensorCharacteristic(new Guid(serviceId.ToString().Remove(7, 1).Insert(7, "2")), service, this, notify));
+                service.Characteristics.Add(new SensorCharacteristic(Numbered(serviceId, 2), service, this, true, notify));
                 Services.Add(service);
             }
             var information = new StandInService(Sig(0x180a), this);
-            for (int n = 0x2a24; n <= 0x2a29; n++) information.Characteristics.Add(new SensorCharacteristic(Sig(n), information, this, null));
+            for (int n = 0x2a24; n <= 0x2a29; n++) information.Characteristics.Add(new SensorCharacteristic(Sig(n), information, this, false));
             var dfu = new StandInService(Sig(0xfe59), this);
-            dfu.Characteristics.Add(new SensorCharacteristic(Guid.Parse("8ec90003-f315-4f60-9fb8-838830daea50"), dfu, this, null));
+            dfu.Characteristics.Add(new SensorCharacteristic(Guid.Parse("8ec90003-f315-4f60-9fb8-838830daea50"), dfu, this, true));
             Services.Add(information);
             Services.Add(dfu);
         }
@@ -104,11 +105,14 @@ namespace Plugin.BLE.StandIn
     class SensorCharacteristic : StandInCharacteristic
     {
         readonly PedallingSensorStandIn sensor;
+        readonly bool isControl;
         readonly StandInCharacteristic notify;
 
-        public SensorCharacteristic(Guid id, IService service, PedallingSensorStandIn sensor, StandInCharacteristic notify) : base(id, service)
+        public SensorCharacteristic(Guid id, IService service, PedallingSensorStandIn sensor, bool isControl, StandInCharacteristic notify = null)
+            : base(id, service)
         {
             this.sensor = sensor;
+            this.isControl = isControl;
             this.notify = notify;
         }
 
@@ -121,7 +125,6 @@ namespace Plugin.BLE.StandIn
         public override async Task<bool> WriteAsync(byte[] data, CancellationToken cancellationToken = default)
         {
             await base.WriteAsync(data, cancellationToken);
-            bool isControl = notify != null || Service.Id == Guid.Parse("0000fe59-0000-1000-8000-00805f9b34fb");
             if (isControl && data?.Length > 0)
                 _ = Task.Run(async () =>
                 {

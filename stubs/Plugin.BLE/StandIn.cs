@@ -316,7 +316,7 @@ namespace Plugin.BLE.StandIn
 
         public Guid Id { get; }
         public ICharacteristic Characteristic { get; }
-        /// <summary>The last bytes written.</summary>
+        /// <summary>The last bytes written, by the app or by the device it belongs to.</summary>
         public byte[] Value { get => value; protected internal set => this.value = value ?? new byte[0]; }
 
         public virtual Task<byte[]> ReadAsync(CancellationToken cancellationToken = default) => Task.FromResult(Value);
