@@ -3,10 +3,12 @@
 // what the screen shows after each:
 //   show | tab N | tap TEXT | type NAME TEXT | toggle NAME | pick NAME ITEM | answer TEXT | back
 //   wait MS | sleep | resume | open ARG | notify APP TITLE TEXT | quit   (end of input quits)
+// The phone has Bluetooth on with the bike's devices in range (stubs/Plugin.BLE's BikeDevices).
 // The app's data folder: $PHONEHOST_DATA, else DeviceApp under the user's data folder.
 using System;
 using System.IO;
 using DeviceApp;
+using Plugin.BLE.StandIn;
 
 namespace PhoneHost
 {
@@ -14,6 +16,7 @@ namespace PhoneHost
     {
         public static void StartApp(string dataFolder)
         {
+            BikeDevices.Install();
             Phone.BackKeyAllowed = () => App.AllowBackButton;
             Phone.Start(() => new App(), dataFolder);
         }
@@ -23,8 +26,9 @@ namespace PhoneHost
             StartApp(Environment.GetEnvironmentVariable("PHONEHOST_DATA")
                 ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DeviceApp"));
             Console.WriteLine(Phone.Show());
-            for (string line; (line = Console.ReadLine() ?? "quit") != null;)
+            while (true)
             {
+                var line = Console.ReadLine() ?? "quit";
                 if (line.Trim().Length == 0)
                     continue;
                 Console.WriteLine("> " + line);
