@@ -200,6 +200,15 @@ namespace DeviceApp.Resource {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Bike {0}.
+        /// </summary>
+        public static string Dm07_Param1 {
+            get {
+                return ResourceManager.GetString("Dm07_Param1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Done.
         /// </summary>
         public static string Done {

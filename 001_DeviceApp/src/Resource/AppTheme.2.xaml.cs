@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DeviceApp.Resource
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Resource/AppTheme.xaml")]
     public partial class AppTheme : ResourceDictionary
     {
