@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using DeviceApp.Common;
 using DeviceApp.Model;
 using DeviceApp.Model.BLE;
@@ -28,6 +29,72 @@ namespace DeviceApp.ViewModel
             public DATA_FIELD_NUMBER DataCategory { get; set; } = DATA_FIELD_NUMBER.INVALID;
             public string DataType { get; set; } = string.Empty;
             public string DisplayMode { get; set; } = string.Empty;
+        }
+
+        /// <summary>
+        /// Builds the field tree from the parameter table that NumericalView draws the cells from,
+        /// so every choice here is one a cell can show. Each category gets a top row; a category
+        /// with one table row is chosen from the top row itself, one with a single data mode lists
+        /// its display types, and one with several modes lists a row per mode, with a row per
+        /// display type under a mode that has several, in display-type order since DoCheckItem
+        /// indexes those by display mode.
+        /// </summary>
+        private void BuildData()
+        {
+            XDocument table;
+            using (var stream = typeof(C038ViewModel).Assembly.GetManifestResourceStream("DeviceApp.Resource.DataFields.NumericalDataFieldsParametersForSI.xml"))
+            {
+                table = XDocument.Load(stream);
+            }
+            var rows = table.Element("NumericalDataFieldsParametersForSI").Elements("Parameter").Select(x => new DataFieldSettingsNumericalItemData
+            {
+                ItemType = ItemType.Child,
+                ItemName = (x.Element("Label").Value + " " + x.Element("SubLabel").Value).Trim(),
+                DataCategory = CreateDataFeildNumber(x.Attribute("NDataType").Value, int.Parse(x.Attribute("DataMode").Value)),
+                DataType = x.Attribute("DataMode").Value,
+                DisplayType = x.Attribute("DisplayType").Value,
+            }).ToList();
+
+            foreach (DATA_FIELD_NUMBER category in Enum.GetValues(typeof(DATA_FIELD_NUMBER)))
+            {
+                var categoryRows = rows.Where(r => r.DataCategory == category && category != DATA_FIELD_NUMBER.INVALID).ToList();
+                if (categoryRows.Count == 0)
+                {
+                    continue;
+                }
+                var top = new DataFieldSettingsNumericalItemData { ItemType = ItemType.Parent, ItemName = category.ToText(), Indent = 1, DataCategory = category };
+                if (categoryRows.Count == 1)
+                {
+                    top.ItemType = ItemType.Child;
+                    top.OnlyTop = true;
+                    top.DataType = categoryRows[0].DataType;
+                    top.DisplayType = categoryRows[0].DisplayType;
+                }
+                else
+                {
+                    var modes = categoryRows.GroupBy(r => r.DataType).ToList();
+                    foreach (var mode in modes)
+                    {
+                        var modeRows = mode.OrderBy(r => int.Parse(r.DisplayType)).ToList();
+                        if (modes.Count > 1 && modeRows.Count > 1)
+                        {
+                            modeRows.ForEach(r => r.Indent = 3);
+                            top.ChildList.Add(new DataFieldSettingsNumericalItemData { ItemType = ItemType.Parent, ItemName = modeRows[0].ItemName, Indent = 2, DataType = mode.Key, ChildList = modeRows });
+                        }
+                        else
+                        {
+                            modeRows.ForEach(r => r.Indent = 2);
+                            top.ChildList.AddRange(modeRows);
+                        }
+                    }
+                }
+                this.SetParent(top, top.ChildList);
+                this.definitionList.Add(top);
+            }
+
+            this.definitionList.Add(new DataFieldSettingsNumericalItemData { ItemType = ItemType.Separator });
+
+            this.ItemsList = new RangeObservableCollection<DataFieldSettingsNumericalItemData>(this.definitionList);
         }
 
         /// <summary>
@@ -81,7 +148,7 @@ namespace DeviceApp.ViewModel
         {
             // A field is locked only when the connected unit's protocol is older than the
             // threshold and the limit covers this layout cell size, or all sizes.
-            foreach (var limitedData in Define.NumericalLimitedDataFieldDataList) 
+            foreach (var limitedData in Model.DataField.Define.NumericalLimitedDataFieldDataList) 
             {
                 if (cycleComputer.HasOlderdProtocolVersionThan(limitedData.LimitedProtocolVersionThreshold))
                 {

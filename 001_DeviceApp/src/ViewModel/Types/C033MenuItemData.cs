@@ -50,7 +50,7 @@ namespace DeviceApp.ViewModel.Types
 
     public class C033ParentMenuItemData : C033MenuItemData
     {
-        public C033ParentMenuItemData(string itemName, System.Collections.Generic.IEnumerable<C033MenuItemData> childList) : base(ItemType.Parent, itemName, childList)
+        public C033ParentMenuItemData(string itemName, params C033MenuItemData[] childList) : base(ItemType.Parent, itemName, childList)
         {
         }
     }
