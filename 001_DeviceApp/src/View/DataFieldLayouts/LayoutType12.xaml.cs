@@ -12,12 +12,12 @@ namespace DeviceApp.View.DataFieldLayouts
         }
 
         /// <summary>
-        /// The seven cells in CellId order, matching Parts[0] to Parts[6]; id7 is the wide bottom
-        /// cell.
+        /// The nine cells in CellId order, matching Parts[0] to Parts[8]: three rows of halves, then
+        /// a row of thirds (C034 lists layouts 12 and 13 as the nine-cell patterns).
         /// </summary>
         public override List<DataFieldLayoutCell> Cells => new List<DataFieldLayoutCell>()
         {
-            id1, id2, id3, id4, id5, id6, id7
+            id1, id2, id3, id4, id5, id6, id7, id8, id9
         };
     }
 }
