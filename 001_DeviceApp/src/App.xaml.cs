@@ -313,7 +313,7 @@ namespace DeviceApp
                         {
                             // An account type not listed here keeps the old account and token, so
                             // the retry below runs with the same token.
-                            case ACCOUNT_TYPE.EMAIL:
+                            case ACCOUNT_TYPE.MAIL_ADDRESS:
                                 account = await GetSyvoTorAccessor().LoginAsync(account.userId, account.userPass);
                                 break;
                             case ACCOUNT_TYPE.GOOGLE:
@@ -618,8 +618,8 @@ namespace DeviceApp
         {
             // 接続情報があれば Bluetooth の ON/OFF を確認.
             var cycleComputer = GetCycleComputerAccessor().GetCurrentCycleComputer();
-            var hrmSensor = GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.HRM);
-            var lrmSensor = GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.LRM);
+            var hrmSensor = GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMS_R);
+            var lrmSensor = GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMS_L);
             if ((cycleComputer != null) || (hrmSensor != null) || (lrmSensor != null))
             {
                 if (!GetCycleComputerAccessor().IsBleOn())

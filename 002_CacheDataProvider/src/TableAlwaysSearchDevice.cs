@@ -30,5 +30,18 @@ namespace CacheDataProvider
         SPEED_AND_CADENCE = 0x79,
         CADENCE = 0x7A,
         SPEED = 0x7B,
+
+        /// <summary>
+        /// Sensor models that the sensor detail screens name (battery and vendor rows); no code
+        /// here sends them, so they only need codes apart from the groups above.
+        /// </summary>
+        S610 = 0x80,
+        S620 = 0x81,
+        S630 = 0x82,
+        SC710 = 0x83,
+        SC810 = 0x84,
+        SC711 = 0x85,
+        SC811 = 0x86,
+        O600 = 0x87,
     }
 }

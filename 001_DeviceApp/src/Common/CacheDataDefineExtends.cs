@@ -13,34 +13,34 @@ namespace DeviceApp.Common
 	public static class CacheDataDefineExtends
 	{
 		/// <summary>
-		/// The wording for CYCLO_COMPUTER and VIRTUAL_CYCLO comes from the power meter and smart
+		/// The wording for POWER_METER and SMART_TRAINER comes from the power meter and smart
 		/// trainer resources.
 		/// </summary>
 		public static string ToText(this SENSOR_TYPE sensorType)
 		{
 			switch (sensorType)
 			{
-				case SENSOR_TYPE.Di2:
+				case SENSOR_TYPE.DI2:
 					return Resource.AppResources.Di2;
-				case SENSOR_TYPE.CYCLO_COMPUTER:
+				case SENSOR_TYPE.POWER_METER:
 					return Resource.AppResources.CycloDataItemPowerMeter;
-				case SENSOR_TYPE.VIRTUAL_CYCLO:
+				case SENSOR_TYPE.SMART_TRAINER:
 					return Resource.AppResources.SmartTrainer;
-				case SENSOR_TYPE.SHIFTING:
+				case SENSOR_TYPE.SHIFTER:
 					return Resource.AppResources.Shifter;
-				case SENSOR_TYPE.PEDALING_MONITOR_RIGHT:
+				case SENSOR_TYPE.PMS_R:
 					return Resource.AppResources.PedalingMonitorR;
-				case SENSOR_TYPE.PEDALING_MONITOR_LEFT:
+				case SENSOR_TYPE.PMS_L:
 					return Resource.AppResources.PedalingMonitorL;
-				case SENSOR_TYPE.HEART_RATE:
+				case SENSOR_TYPE.HEARTRATE:
 					return Resource.AppResources.HeartRate;
-				case SENSOR_TYPE.SPEED_CADENCE:
+				case SENSOR_TYPE.SPEED_AND_CADENCE:
 					return Resource.AppResources.SpeedAndCadence;
 				case SENSOR_TYPE.CADENCE:
 					return Resource.AppResources.Cadence;
 				case SENSOR_TYPE.SPEED:
 					return Resource.AppResources.Speed;
-				case SENSOR_TYPE.BIKE_LIGHT:
+				case SENSOR_TYPE.LIGHT:
 					return Resource.AppResources.BikeLight;
 				default:
 					return Resource.AppResources.Empty;
@@ -57,16 +57,16 @@ namespace DeviceApp.Common
 		{
 			switch (sensorType)
 			{
-				case SENSOR_TYPE.Di2:
-				case SENSOR_TYPE.BIKE_LIGHT:
-				case SENSOR_TYPE.PEDALING_MONITOR_RIGHT:
-				case SENSOR_TYPE.PEDALING_MONITOR_LEFT:
+				case SENSOR_TYPE.DI2:
+				case SENSOR_TYPE.LIGHT:
+				case SENSOR_TYPE.PMS_R:
+				case SENSOR_TYPE.PMS_L:
 					return sensorType.ToText();
-				case SENSOR_TYPE.CYCLO_COMPUTER:
-				case SENSOR_TYPE.VIRTUAL_CYCLO:
-				case SENSOR_TYPE.SHIFTING:
-				case SENSOR_TYPE.HEART_RATE:
-				case SENSOR_TYPE.SPEED_CADENCE:
+				case SENSOR_TYPE.POWER_METER:
+				case SENSOR_TYPE.SMART_TRAINER:
+				case SENSOR_TYPE.SHIFTER:
+				case SENSOR_TYPE.HEARTRATE:
+				case SENSOR_TYPE.SPEED_AND_CADENCE:
 				case SENSOR_TYPE.CADENCE:
 				case SENSOR_TYPE.SPEED:
 					// This concatenates with no separator, so any spacing must come from the
@@ -81,9 +81,9 @@ namespace DeviceApp.Common
 		{
 			switch (deviceType)
 			{
-				case DEVICE_TYPE.ANT_DEVICE:
+				case DEVICE_TYPE.ANT:
 					return Resource.AppResources.ANT;
-				case DEVICE_TYPE.BL_DEVICE:
+				case DEVICE_TYPE.BLE:
 					return Resource.AppResources.BLE;
 				default:
 					return Resource.AppResources.Empty;
@@ -94,17 +94,17 @@ namespace DeviceApp.Common
 		{
 			switch (batteryStatus)
 			{
-				case BATTERY_STATUS.STATUS_CRITICAL:
+				case BATTERY_STATUS.CRITICAL:
 					return Resource.AppResources.BattStateCritical;
-				case BATTERY_STATUS.STATUS_GOOD:
+				case BATTERY_STATUS.GOOD:
 					return Resource.AppResources.BattStateGood;
-				case BATTERY_STATUS.STATUS_LOW:
+				case BATTERY_STATUS.LOW:
 					return Resource.AppResources.BattStateLow;
-				case BATTERY_STATUS.STATUS_NEW:
+				case BATTERY_STATUS.NEW:
 					return Resource.AppResources.BattStateNew;
-				case BATTERY_STATUS.STATUS_OK:
+				case BATTERY_STATUS.OK:
 					return Resource.AppResources.BattStateOK;
-				case BATTERY_STATUS.STATUS_CHARGING:
+				case BATTERY_STATUS.CHARGING:
 					return Resource.AppResources.BattStateCharging;
 				default:
 					return Resource.AppResources.Empty;
@@ -113,16 +113,16 @@ namespace DeviceApp.Common
 
 		public static string ToText(this DEVICE_STATUS deviceStatus)
 		{
-			// SCAN and DEVICE_ERR both show as Searching, so the user sees an error as a retry in
-			// progress. NO_CONNECT and any unknown status show as Disable.
+			// An enabled sensor that is not connected, or still connecting, shows as Searching.
+			// INVALID (a disabled sensor) and any unknown status show as Disable.
 			switch (deviceStatus)
 			{
-				case CacheDataProvider.DEVICE_STATUS.CONNECT:
+				case CacheDataProvider.DEVICE_STATUS.CONNECTED:
 					return Resource.AppResources.Connected;
-				case CacheDataProvider.DEVICE_STATUS.SCAN:
-				case CacheDataProvider.DEVICE_STATUS.DEVICE_ERR:
+				case CacheDataProvider.DEVICE_STATUS.DISCONNECTED:
+				case CacheDataProvider.DEVICE_STATUS.CONNECTING:
 					return Resource.AppResources.Searching;
-				case CacheDataProvider.DEVICE_STATUS.NO_CONNECT:
+				case CacheDataProvider.DEVICE_STATUS.INVALID:
 				default:
 					return Resource.AppResources.Disable;
 			}
@@ -132,7 +132,7 @@ namespace DeviceApp.Common
 		{
 			switch (partnerType)
 			{
-				case PARTNER_TYPE.Coach:
+				case PARTNER_TYPE.COARCH:
 					return Resource.AppResources.Coach;
 				default:
 					// Any non-coach partner gets its number appended directly to the label, for
@@ -149,7 +149,7 @@ namespace DeviceApp.Common
 		{
 			switch (partnerType)
 			{
-				case PARTNER_TYPE.Coach:
+				case PARTNER_TYPE.COARCH:
 					return Resource.AppResources.Coach;
 				default:
 					return Resource.AppResources.Partner;
@@ -160,11 +160,11 @@ namespace DeviceApp.Common
 		{
 			switch (countdownTime)
 			{
-				case COUNTDOWN_TIME.COUNTDOWN_3S:
+				case COUNTDOWN_TIME.SEC_SHORT:
 					return Resource.AppResources.TrainingCountdown3s;
-				case COUNTDOWN_TIME.COUNTDOWN_5S:
+				case COUNTDOWN_TIME.SEC_MIDDLE:
 					return Resource.AppResources.TrainingCountdown5s;
-				case COUNTDOWN_TIME.COUNTDOWN_10S:
+				case COUNTDOWN_TIME.SEC_LONG:
 					return Resource.AppResources.TrainingCountdown10s;
 				// An unknown countdown value shows the 5 second text instead of Empty, so the
 				// picker always displays a valid choice.
@@ -185,11 +185,11 @@ namespace DeviceApp.Common
 		{
 			switch (autoLapType)
 			{
-				case AUTO_LAP_TYPE.Position:
+				case AUTO_LAP_TYPE.POINT:
 					return Resource.AppResources.Position;
-				case AUTO_LAP_TYPE.Distance:
+				case AUTO_LAP_TYPE.DISTANCE:
 					return Resource.AppResources.Distance;
-				case AUTO_LAP_TYPE.Time:
+				case AUTO_LAP_TYPE.TIME:
 					return Resource.AppResources.TimeJikan;
 				default:
 					return Resource.AppResources.Empty;
@@ -205,13 +205,13 @@ namespace DeviceApp.Common
 		{
 		    switch (reminder)
 		    {
-		        case REMINDER_INTERVAL.MESSAGE_10SEC:
+		        case REMINDER_INTERVAL.SEC_10:
 		            return Resource.AppResources.Msg_10sec;
-		        case REMINDER_INTERVAL.MESSAGE_30SEC:
+		        case REMINDER_INTERVAL.SEC_30:
 		            // The 30 and 60 second reminders reuse the generic duration resources, which
 		            // the backlight timer also uses.
 		            return Resource.AppResources.sec30;
-		        case REMINDER_INTERVAL.MESSAGE_60SEC:
+		        case REMINDER_INTERVAL.SEC_60:
 		            return Resource.AppResources.min1;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -229,15 +229,15 @@ namespace DeviceApp.Common
 		    {
 		        // Auto is listed first among the logging intervals and returns the shared Auto
 		        // resource, which the pedal copy type also uses.
-		        case LOG_INTERVAL.LOGGING_INTERVAL_AUTO:
+		        case LOG_INTERVAL.SEC_AUTO:
 		            return Resource.AppResources.Auto;
-		        case LOG_INTERVAL.LOGGING_INTERVAL_1SEC:
+		        case LOG_INTERVAL.SEC_1:
 		            return Resource.AppResources.Msg_1sec;
-		        case LOG_INTERVAL.LOGGING_INTERVAL_3SEC:
+		        case LOG_INTERVAL.SEC_3:
 		            return Resource.AppResources.Msg_3sec;
-		        case LOG_INTERVAL.LOGGING_INTERVAL_5SEC:
+		        case LOG_INTERVAL.SEC_5:
 		            return Resource.AppResources.Msg_5sec;
-		        case LOG_INTERVAL.LOGGING_INTERVAL_10SEC:
+		        case LOG_INTERVAL.SEC_10:
 		            return Resource.AppResources.Msg_10sec;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -253,11 +253,11 @@ namespace DeviceApp.Common
 		{
 		    switch (time)
 		    {
-		        case CacheDataProvider.MESSAGE_TIME.DISPLAY_1SEC:
+		        case CacheDataProvider.MESSAGE_TIME.SEC_1:
 		            return Resource.AppResources.Msg_1sec;
-		        case CacheDataProvider.MESSAGE_TIME.DISPLAY_3SEC:
+		        case CacheDataProvider.MESSAGE_TIME.SEC_3:
 		            return Resource.AppResources.Msg_3sec;
-		        case CacheDataProvider.MESSAGE_TIME.DISPLAY_5SEC:
+		        case CacheDataProvider.MESSAGE_TIME.SEC_5:
 		            return Resource.AppResources.Msg_5sec;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -270,14 +270,14 @@ namespace DeviceApp.Common
 		}
 
 		/// <summary>
-		/// 2D and 3D are fixed strings that are never localized. NO_LOGGING and unknown values show
+		/// 2D and 3D are fixed strings that are never localized. NOT_FIX and unknown values show
 		/// nothing.
 		/// </summary>
 		public static string ToText(this GPS_STATUS gps)
 		{
 		    switch (gps)
 		    {
-		        case GPS_STATUS.NO_LOGGING:
+		        case GPS_STATUS.NOT_FIX:
 		            return Resource.AppResources.Empty;
 		        case GPS_STATUS.GPS_2D:
 		            return "2D";
@@ -292,21 +292,21 @@ namespace DeviceApp.Common
 		{
 		    switch (language)
 		    {
-		        case LANGUAGE.Chinese:
+		        case LANGUAGE.CHINESE:
 		            return Resource.AppResources.Chinese;
-		        case LANGUAGE.Dutch:
+		        case LANGUAGE.DUTCH:
 		            return Resource.AppResources.Dutch;
-		        case LANGUAGE.English:
+		        case LANGUAGE.ENGLISH:
 		            return Resource.AppResources.English;
-		        case LANGUAGE.French:
+		        case LANGUAGE.FRENCH:
 		            return Resource.AppResources.French;
-		        case LANGUAGE.Garmany:
+		        case LANGUAGE.GERMANY:
 		            return Resource.AppResources.Garmany;
-		        case LANGUAGE.Italian:
+		        case LANGUAGE.ITALIAN:
 		            return Resource.AppResources.Italian;
-		        case LANGUAGE.Japanese:
+		        case LANGUAGE.JAPANESE:
 		            return Resource.AppResources.Japanese;
-		        case LANGUAGE.Spanish:
+		        case LANGUAGE.SPANISH:
 		            return Resource.AppResources.Spanish;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -324,11 +324,11 @@ namespace DeviceApp.Common
 		    {
 		        // Each date type maps to the resource named here. The resource names are used as
 		        // they stand.
-		        case DATE_TYPE.MMddyyyy:
+		        case DATE_TYPE.MMDDYYYY:
 		            return Resource.AppResources.Msg_Date_Type_ddMMyyyy;
-		        case DATE_TYPE.ddMMyyyy:
+		        case DATE_TYPE.DDMMYYYY:
 		            return Resource.AppResources.Msg_Date_Type_MMddyyyy;
-		        case DATE_TYPE.yyyyMMdd:
+		        case DATE_TYPE.YYYYMMDD:
 		            return Resource.AppResources.Msg_Date_Type_yyyyMMdd;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -344,9 +344,9 @@ namespace DeviceApp.Common
 		{
 		    switch (unitType)
 		    {
-		        case UNIT_TYPE.km_kmh_kg_cm:
+		        case UNIT_TYPE.SI:
 		            return Resource.AppResources.Units1;
-		        case UNIT_TYPE.mile_mph_lb_ft:
+		        case UNIT_TYPE.NOT_SI:
 		            return Resource.AppResources.Units2;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -362,13 +362,13 @@ namespace DeviceApp.Common
 		{
 		    switch (timerType)
 		    {
-		        case BACK_LIGHT_TIMER.ON:
+		        case BACK_LIGHT_TIMER.ALWAYS:
 		            return Resource.AppResources.ON;
-		        case BACK_LIGHT_TIMER.Sec_15:
+		        case BACK_LIGHT_TIMER.SEC_15:
 		            return Resource.AppResources.sec15;
-		        case BACK_LIGHT_TIMER.Sec_30:
+		        case BACK_LIGHT_TIMER.SEC_30:
 		            return Resource.AppResources.sec30;
-		        case BACK_LIGHT_TIMER.Sec_60:
+		        case BACK_LIGHT_TIMER.SEC_60:
 		            return Resource.AppResources.min1;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -384,13 +384,13 @@ namespace DeviceApp.Common
 		{
 		    switch (speedPriority)
 		    {
-		        case SPEED_PRIORITY.Sensor:
+		        case SPEED_PRIORITY.SPEED:
 		            return Resource.AppResources.SpeedorSCsensor;
-		        // A power meter speed source reuses the CYCLO_COMPUTER sensor label, so the two
+		        // A power meter speed source reuses the POWER_METER sensor label, so the two
 		        // texts always stay the same.
-		        case SPEED_PRIORITY.PowerMeter:
+		        case SPEED_PRIORITY.POWER:
 		            return Resource.AppResources.CycloDataItemPowerMeter;
-		        case SPEED_PRIORITY.SmartTrainer:
+		        case SPEED_PRIORITY.SMART:
 		            return Resource.AppResources.SmartTrainer;
 		        case SPEED_PRIORITY.GPS:
 		            return Resource.AppResources.GPSSpeed;
@@ -408,13 +408,13 @@ namespace DeviceApp.Common
 		{
 		    switch (pedalCopyType)
 		    {
-		        case PEDAL_COPY_TYPE.PEDAL_AUTO:
+		        case PEDAL_COPY_TYPE.AUTO:
 		            return Resource.AppResources.Auto;
-		        case PEDAL_COPY_TYPE.PEDAL_COPY_L_TO_R:
+		        case PEDAL_COPY_TYPE.COPY_L_TO_R:
 		            return Resource.AppResources.CopyLtoR;
-		        case PEDAL_COPY_TYPE.PEDAL_COPY_R_TO_L:
+		        case PEDAL_COPY_TYPE.COPy_R_TO_L:
 		            return Resource.AppResources.CopyRtoL;
-		        case PEDAL_COPY_TYPE.PEDAL_DISABLE:
+		        case PEDAL_COPY_TYPE.DISABLE:
 		            return Resource.AppResources.Disable;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -430,25 +430,25 @@ namespace DeviceApp.Common
 		{
 		    switch (di2CommandType)
 		    {
-		        case DI2_COMMAND_TYPE.PEDAL_LOG_START_STOP:
+		        case DI2_COMMAND_TYPE.LOG_START_STOP:
 		            return Resource.AppResources.LogStartStop;
-		        case DI2_COMMAND_TYPE.PEDAL_LAP:
+		        case DI2_COMMAND_TYPE.LAP:
 					return Resource.AppResources.Lap;
-                case DI2_COMMAND_TYPE.PEDAL_SCROLL_RIGHT:
+                case DI2_COMMAND_TYPE.SCROLL_TO_RIGHT_PAGE:
                     return Resource.AppResources.ScrollRight;
-                case DI2_COMMAND_TYPE.PEDAL_SCROLL_LEFT:
+                case DI2_COMMAND_TYPE.SCROLL_TO_LEFT_PAGE:
                     return Resource.AppResources.ScrollLeft;
-                case DI2_COMMAND_TYPE.PEDAL_BACK_LIGHT_R_SINGLE:
+                case DI2_COMMAND_TYPE.CLICK_MENU_BUTTON:
 		            // For the backlight commands, the text is built from two resources joined by a
 		            // single space. Single and long press differ only in the leading verb.
 		            return Resource.AppResources.Press + " " + Resource.AppResources.MenuBackButton;
-		        case DI2_COMMAND_TYPE.PEDAL_BACK_LIGHT_R_LONG:
+		        case DI2_COMMAND_TYPE.LONG_PRESS_MENU_BUTTON:
 		            return Resource.AppResources.PressAndHold + " " + Resource.AppResources.MenuBackButton;
-		        case DI2_COMMAND_TYPE.PEDAL_ZERO_OFFSET:
+		        case DI2_COMMAND_TYPE.CALIBRATION:
 		            return Resource.AppResources.CalibrationStart;
-		        case DI2_COMMAND_TYPE.PEDAL_CAPTURE:
+		        case DI2_COMMAND_TYPE.CAPTURE:
 		            return Resource.AppResources.Capture;
-		        case DI2_COMMAND_TYPE.PEDAL_DISABLE:
+		        case DI2_COMMAND_TYPE.DISABLE:
 		            return Resource.AppResources.Disable;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -464,19 +464,19 @@ namespace DeviceApp.Common
 		{
 		    switch (uploadStatus)
 		    {
-		        case UPLOAD_STATUS.WAITTING:
+		        case UPLOAD_STATUS.NOT_LOADING:
 		            return Resource.AppResources.WaitingToSend;
-		        case UPLOAD_STATUS.UPLOADING:
+		        case UPLOAD_STATUS.LOADING:
 		            return Resource.AppResources.Sending;
-		        case UPLOAD_STATUS.SUCCESS:
+		        case UPLOAD_STATUS.LOADED:
 		            return Resource.AppResources.Sent;
-		        case UPLOAD_STATUS.FAIL:
+		        case UPLOAD_STATUS.FAILED:
 		            return Resource.AppResources.Failure;
-		        case UPLOAD_STATUS.NG:
+		        case UPLOAD_STATUS.INVALID:
 		            return Resource.AppResources.InvalidFile;
-		        case UPLOAD_STATUS.LOGIN_FAIL:
+		        case UPLOAD_STATUS.FAILED_LOGIN:
 		            return Resource.AppResources.LoginFailed;
-		        case UPLOAD_STATUS.OFFLINE:
+		        case UPLOAD_STATUS.NETWORK_UNAVAILABLE:
 		            return Resource.AppResources.Offline;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -487,9 +487,9 @@ namespace DeviceApp.Common
 		{
 		    switch (averageType)
 		    {
-		        case AVERAGE_TYPE.WITH_ZERO:
+		        case AVERAGE_TYPE.WITH_ZERO_VALUE:
 		            return Resource.AppResources.WithZero;
-		        case AVERAGE_TYPE.EXCEPT_ZERO:
+		        case AVERAGE_TYPE.WITHOUT_ZERO_VALUE:
 		            return Resource.AppResources.WithoutZero;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -505,7 +505,7 @@ namespace DeviceApp.Common
 		{
 		    switch (gender)
 		    {
-		        case GENDER.OTHER:
+		        case GENDER.SECRET:
 		            return Resource.AppResources.NA;
 		        case GENDER.FEMALE:
 		            return Resource.AppResources.Female;
@@ -527,10 +527,10 @@ namespace DeviceApp.Common
 		    {
 		        case AUTO_LIGHT_TYPE.LOGGING_INTERLOCKING:
 		            return Resource.AppResources.LoggingInterlocking;
-		        case AUTO_LIGHT_TYPE.CYCOM_INTERLOCKING:
+		        case AUTO_LIGHT_TYPE.CYCLE_COMPUTER_INTERLOCKING:
 		            return Resource.AppResources.CycomInterlocking;
-                // OFF has no label and shows as Empty, the same as an unknown value.
-                case AUTO_LIGHT_TYPE.OFF:
+                // NONE has no label and shows as Empty, the same as an unknown value.
+                case AUTO_LIGHT_TYPE.NONE:
                 default:
 		            return Resource.AppResources.Empty;
 		    }
@@ -545,18 +545,18 @@ namespace DeviceApp.Common
 		{
 		    switch (lightType)
 		    {
-		        case LIGHT_TYPE.HeadLight:
+		        case LIGHT_TYPE.HEAD_LIGHT:
 		            return Resource.AppResources.Headlight;
-		        case LIGHT_TYPE.TailLight:
+		        case LIGHT_TYPE.TAIL_LIGHT:
 		            return Resource.AppResources.Taillight;
-		        case LIGHT_TYPE.BrakeLight:
-		            // BrakeLight uses the SignalLight resource.
+		        case LIGHT_TYPE.SIGNAL_LIGHT:
+		            // SIGNAL_LIGHT uses the SignalLight resource.
 		            return Resource.AppResources.SignalLight;
-		        case LIGHT_TYPE.LeftTurnLight:
+		        case LIGHT_TYPE.LEFT_SIGNAL_LIGHT:
 		            return Resource.AppResources.LeftSignalLight;
-		        case LIGHT_TYPE.RightTurnLight:
+		        case LIGHT_TYPE.RIGHT_SIGNAL_LIGHT:
 		            return Resource.AppResources.RightSignalLight;
-		        case LIGHT_TYPE.OtherLight:
+		        case LIGHT_TYPE.OTHER:
 		            return Resource.AppResources.Other;
 		        default:
 		            return Resource.AppResources.Empty;
@@ -583,29 +583,29 @@ namespace DeviceApp.Common
 	                return Resource.AppResources.Auto;
 	            case LIGHT_UP_MODE.RANDOM_FLASH:
 	                return Resource.AppResources.RandomFlash;
-	            case LIGHT_UP_MODE.LEFT_TURN_SELF_CANCEL:
+	            case LIGHT_UP_MODE.LEFT_SELF_CANCELLING:
 	                return Resource.AppResources.TurnSignalLeftSelfCancelling;
-	            case LIGHT_UP_MODE.LEFT_TURN_ON:
+	            case LIGHT_UP_MODE.LEFT_ON_GOING:
 	                return Resource.AppResources.TurnSignalLeftOngoing;
-	            case LIGHT_UP_MODE.RIGHT_TURN_SELF_CANCEL:
+	            case LIGHT_UP_MODE.RIGHT_SELF_CANCELLING:
 	                return Resource.AppResources.TurnSignalRightSelfCancelling;
-	            case LIGHT_UP_MODE.RIGHT_TURN_ON:
+	            case LIGHT_UP_MODE.RIGHT_ON_GOING:
 	                return Resource.AppResources.TurnSignalRightOngoing;
-	            case LIGHT_UP_MODE.EMERGENCY_LAMP_1:
+	            case LIGHT_UP_MODE.HAZARD_LIGHT:
 	                return Resource.AppResources.HazardLight;
-	            case LIGHT_UP_MODE.LIGHTING_1:
-	            case LIGHT_UP_MODE.LIGHTING_2:
-	            case LIGHT_UP_MODE.LIGHTING_3:
-	            case LIGHT_UP_MODE.LIGHTING_4:
-	            case LIGHT_UP_MODE.LIGHTING_5:
+	            case LIGHT_UP_MODE.STEADY_81_100:
+	            case LIGHT_UP_MODE.STEADY_61_80:
+	            case LIGHT_UP_MODE.STEADY_41_60:
+	            case LIGHT_UP_MODE.STEADY_21_40:
+	            case LIGHT_UP_MODE.STEADY_0_20:
 	                // Number the lighting modes by their position among the available lighting
 	                // modes rather than by their enum value. For example, with an available list
-	                // of OFF, LIGHTING_2, LIGHTING_4 and FLASH_2, LIGHTING_4 is at index 1 and
+	                // of OFF, STEADY_61_80, STEADY_21_40 and FAST_FLASH, STEADY_21_40 is at index 1 and
 	                // shows as LightUp2. This keeps the labels gap-free for lights that support
-	                // only some levels. The range test assumes LIGHTING_1 through LIGHTING_5 sit
+	                // only some levels. The range test assumes STEADY_81_100 through STEADY_0_20 sit
 	                // next to each other in the enum, so any value placed between them would shift
 	                // the numbering.
-	                var lightUpIndex = availableModeList.Where(mode => LIGHT_UP_MODE.LIGHTING_1 <= mode && mode <= LIGHT_UP_MODE.LIGHTING_5).IndexOf(lightUpMode);
+	                var lightUpIndex = availableModeList.Where(mode => LIGHT_UP_MODE.STEADY_81_100 <= mode && mode <= LIGHT_UP_MODE.STEADY_0_20).IndexOf(lightUpMode);
 	                // Index 0 through 4 map to LightUp1 through LightUp5. Any other index falls
 	                // back to Empty, which also covers a duplicate entry that IndexOf resolves to
 	                // its first occurrence.
@@ -624,11 +624,11 @@ namespace DeviceApp.Common
 	                    default:
 	                        return Resource.AppResources.Empty;
 	                }
-	            case LIGHT_UP_MODE.FLASH_1:
-	            case LIGHT_UP_MODE.FLASH_2:
-	                // This uses the same positional numbering as the lighting modes. If FLASH_2 is
+	            case LIGHT_UP_MODE.SLOW_FLASH:
+	            case LIGHT_UP_MODE.FAST_FLASH:
+	                // This uses the same positional numbering as the lighting modes. If FAST_FLASH is
 	                // the only flash mode available, it is labelled Flash1.
-	                var flashIndex = availableModeList.Where(mode => LIGHT_UP_MODE.FLASH_1 <= mode && mode <= LIGHT_UP_MODE.FLASH_2).IndexOf(lightUpMode);
+	                var flashIndex = availableModeList.Where(mode => LIGHT_UP_MODE.SLOW_FLASH <= mode && mode <= LIGHT_UP_MODE.FAST_FLASH).IndexOf(lightUpMode);
 	                switch (flashIndex)
 	                {
 	                    case 0:
@@ -667,7 +667,7 @@ namespace DeviceApp.Common
 
 	    /// <summary>
 	    /// Returns a model name only for pairings that are shown here. For PM930, the left pedaling
-	    /// monitor gets the L name and any other sensor type gets the R name. PW530L gets a name
+	    /// monitor gets the L name and any other sensor type gets the R name. PW530 gets a name
 	    /// only on the left side. Everything else gives string.Empty, not the Empty resource.
 	    /// </summary>
 	    public static string ToModelName(this PMS_MODEL pmsModel, SENSOR_TYPE type)
@@ -675,10 +675,10 @@ namespace DeviceApp.Common
 		    switch (pmsModel)
 		    {
 		        case PMS_MODEL.PM930:
-		            return type == SENSOR_TYPE.PEDALING_MONITOR_LEFT ?
+		            return type == SENSOR_TYPE.PMS_L ?
                         Resource.AppResources.SGY_PM930L : Resource.AppResources.SGY_PM930R;
-		        case PMS_MODEL.PW530L:
-		            return type == SENSOR_TYPE.PEDALING_MONITOR_LEFT ? Resource.AppResources.SGY_PW530L : string.Empty;
+		        case PMS_MODEL.PW530:
+		            return type == SENSOR_TYPE.PMS_L ? Resource.AppResources.SGY_PW530L : string.Empty;
 		        default:
 		            return string.Empty;
 		    }
@@ -718,13 +718,13 @@ namespace DeviceApp.Common
             {
                 // No display time shows the DashDash resource instead of a blank. An unknown value
                 // gives string.Empty.
-                case ANCS_DISPLAY_TIME.ANCS_DISP_NONE:
+                case ANCS_DISPLAY_TIME.NONE:
                     return Resource.AppResources.DashDash;
-                case ANCS_DISPLAY_TIME.ANCS_DISP_3SEC:
+                case ANCS_DISPLAY_TIME.SEC_3:
                     return Resource.AppResources.Msg_3sec;
-                case ANCS_DISPLAY_TIME.ANCS_DISP_5SEC:
+                case ANCS_DISPLAY_TIME.SEC_5:
                     return Resource.AppResources.Msg_5sec;
-                case ANCS_DISPLAY_TIME.ANCS_DISP_10SEC:
+                case ANCS_DISPLAY_TIME.SEC_10:
                     return Resource.AppResources.Msg_10sec;
                 default:
                     return string.Empty;

@@ -63,7 +63,7 @@ namespace DeviceApp.Common
                     // Each file is deleted only after its upload returns, so a failed upload
                     // leaves it for the next attempt.
                     await CycleComputerAccessor.GetBLEAccessor().DebugLogUploadAsync(cycom.BleID, logInfo.FullName);
-                    WriteILog("File upload : [" + FILE_TYPE.CACHE_FILE_DEBUG_LOG + ":" + logInfo.Name + "]", true);
+                    WriteILog("File upload : [" + FILE_TYPE.DEBUG_LOG + ":" + logInfo.Name + "]", true);
                     logInfo.Delete();
                 }
                 catch (IOException e)

@@ -254,11 +254,11 @@ namespace DeviceApp.Model {
 				stravaEnable = false;
 			}
 			bool rwGpsEnable = true;
-			CooporationServiceAccount rwGpsAccount = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.ROUTE);
+			CooporationServiceAccount rwGpsAccount = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.RIDE_WITH_GPS);
 			if (rwGpsAccount == null || string.IsNullOrEmpty(rwGpsAccount.AccessToken)) {
 				rwGpsEnable = false;
 			}
-			// Route courses count as enabled only when both the ROUTE account has a token and the
+			// Route courses count as enabled only when both the RIDE_WITH_GPS account has a token and the
 			// Route config switch is on.
 			var spAccess = App.GetServiceProviderAccessor().GetConfig();
 			if (spAccess.Route == false) {
@@ -300,7 +300,7 @@ namespace DeviceApp.Model {
 					CycleComputer.Config.Map.Course.DeleteCourse(course);
 					continue;
 				}
-				if (course.Sourse == CacheDataProvider.COURSE_SOURCE.ROUTE && rwGpsEnable == false) {
+				if (course.Sourse == CacheDataProvider.COURSE_SOURCE.RIDE_WITH_GPS && rwGpsEnable == false) {
 					Logger.I("delete:" + course.FileName);
 					CycleComputer.Config.Map.Course.DeleteCourse(course);
 					continue;

@@ -124,7 +124,7 @@ namespace DeviceApp.View
             {
                 this.SetConnectionStatusInfo();
                 SetUpdateFirmwareInfo();
-                if (e.State == DEVICE_STATUS.OFFLINE)
+                if (e.State == DEVICE_STATUS.DISCONNECTED)
                 {
                     // Going offline resets the battery view with a default BatteryData instead of
                     // keeping the last reading.
@@ -518,14 +518,14 @@ namespace DeviceApp.View
                 return;
             }
 
-            if(status.DownloadingStatus == DOWNLOADING_STATUS.MAP)
+            if(status.DownloadingStatus == DOWNLOADING_STATUS.MAP_DOWNLOADING)
             {
                 await DisplayAlert(string.Empty, AppResources.MapDownloadingWizard, AppResources.OK);
                 this.IsEnabled = true;
                 return;
             }
 
-            if (status.DownloadingStatus == DOWNLOADING_STATUS.FIRMWARE)
+            if (status.DownloadingStatus == DOWNLOADING_STATUS.FIRMWARE_DOWNLOADING)
             {
                 await DisplayAlert(string.Empty, AppResources.FwDownloadingWizard, AppResources.OK);
                 this.IsEnabled = true;

@@ -72,7 +72,7 @@ namespace DeviceApp.View
             }
             if (result.CannotUseInDownloading && deviceStatus != null)
             {
-                if (deviceStatus.DownloadingStatus == DOWNLOADING_STATUS.FW_DOWNLOADING)
+                if (deviceStatus.DownloadingStatus == DOWNLOADING_STATUS.FIRMWARE_DOWNLOADING)
                 {
                     return (false, AppResources.C001FwDownloading);
                 }

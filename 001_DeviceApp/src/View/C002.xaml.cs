@@ -89,9 +89,9 @@ namespace DeviceApp.View
         /// </summary>
         private void ChangeConnectionStateCycleComputer(object sender, CycleComputerEventArgs e)
         {
-            // Controls that need a live link are enabled only in the READY state. Any other state
+            // Controls that need a live link are enabled only in the CONNECTED state. Any other state
             // greys them out.
-            SetGrayOut(e.State == DEVICE_STATUS.READY);
+            SetGrayOut(e.State == DEVICE_STATUS.CONNECTED);
         }
 
         private void SetGrayOut(bool isCycleComputerConnected)
@@ -156,7 +156,7 @@ namespace DeviceApp.View
             sCourseOutAlert.IsToggled    = CourseConfig.Value.CourseOutAlert;
             sAutoCornerScale.IsToggled   = CourseConfig.Value.AutoCornerScale;
             sNorthUp.IsToggled           = CourseConfig.Value.NorthUp;
-            sAutoCuePoint.IsToggled      = CourseConfig.Value.AutoCuePoint != THREE_STATE.STATE_OFF_1;
+            sAutoCuePoint.IsToggled      = CourseConfig.Value.AutoCuePoint != THREE_STATE.OFF;
 
             sensor.Tapped += OnClickedSensor;
             sltool.Tapped += OnClickedTool;
@@ -181,7 +181,7 @@ namespace DeviceApp.View
             SelectBike.Tapped += OnTappedSelectBike;
             CountDownTime.Tapped += OnTappedCountDownTime;
 
-            SetGrayOut(CycleComputer.GetConnectionStatus() == DEVICE_STATUS.READY);
+            SetGrayOut(CycleComputer.GetConnectionStatus() == DEVICE_STATUS.CONNECTED);
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace DeviceApp.View
             var courseOutAlert = CourseConfig.Value.CourseOutAlert;
             var autoCornerScale = CourseConfig.Value.AutoCornerScale;
             var northUp = CourseConfig.Value.NorthUp;
-            var autoCuePoint = CourseConfig.Value.AutoCuePoint != THREE_STATE.STATE_OFF_1;
+            var autoCuePoint = CourseConfig.Value.AutoCuePoint != THREE_STATE.OFF;
             sNavigation.IsToggled = navigation;
             sCueAlert.IsToggled = cueAlert;
             sCourseOutAlert.IsToggled = courseOutAlert;
@@ -295,9 +295,9 @@ namespace DeviceApp.View
             //走行情報
             BikeDrivingInfo info = CurrentBike.CreateBikeDrivingInfo();
             // The driving info is pulled from the device before it is shown. A failed sync greys
-            // out the edit rows even while the link reports READY.
+            // out the edit rows even while the link reports CONNECTED.
             bool isSynced = await info.SyncFromCycleComputerAsync();
-            SetGrayOut(isSynced && CycleComputer.GetConnectionStatus() == DEVICE_STATUS.READY);
+            SetGrayOut(isSynced && CycleComputer.GetConnectionStatus() == DEVICE_STATUS.CONNECTED);
             int bikeDistance = info.Value.Distance;
             // Stored distance is in kilometres and is converted for display only when the unit is
             // not SI.

@@ -139,7 +139,7 @@ namespace DeviceApp.View
 			}
 
 			// 接続状態確認
-			if (cycleComputer.GetConnectionStatus() != DEVICE_STATUS.Connected)
+			if (cycleComputer.GetConnectionStatus() != DEVICE_STATUS.CONNECTED)
 			{
 				await ShowDisconnectedAlert();
 			}
@@ -155,7 +155,7 @@ namespace DeviceApp.View
 			var configPartners = await livePartners.GetLivePartnerConfigs();
 			// Registered partners on channels 1 to 3 fill the three display slots; other channel
 			// IDs are ignored.
-			foreach (var config in configPartners.Where(c => c.Value.Type == PARTNER_TYPE.Partner))
+			foreach (var config in configPartners.Where(c => c.Value.Type == PARTNER_TYPE.PARTNER))
 			{
 				switch (config.Value.ChannelID)
 				{
@@ -270,7 +270,7 @@ namespace DeviceApp.View
 		/// <summary>サイコン接続状態変更イベント</summary>
 		private void ChangeConnectionStateCycleComputer(object sender, CycleComputerEventArgs e)
 		{
-			if (e.State != DEVICE_STATUS.Connected)
+			if (e.State != DEVICE_STATUS.CONNECTED)
 			{
 				// The connection event can arrive off the UI thread, and alerts must be shown on
 				// the main thread.

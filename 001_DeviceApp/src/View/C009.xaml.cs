@@ -95,7 +95,7 @@ namespace DeviceApp.View
             // Account-dependent state is read here for the first layout. RefreshToggles runs again
             // in OnAppearing, so returning from the login page shows fresh values.
             stravaAuth.Tapped += Tapped_StravaAuth;
-            CooporationServiceAccount? account = serviceProviderAccessor.GetAccount(SERVICE_KIND.KIND_STRAVA_SEGMENT);
+            CooporationServiceAccount? account = serviceProviderAccessor.GetAccount(SERVICE_KIND.STRAVA);
             if (account != null && !String.IsNullOrEmpty(account.AccessToken))
             {
                 this.StravaAccessToken = account.AccessToken;
@@ -181,7 +181,7 @@ namespace DeviceApp.View
         /// </summary>
         private void UpdateStravaAuthStateText()
         {
-            CooporationServiceAccount? stravaAccount = serviceProviderAccessor.GetAccount(SERVICE_KIND.KIND_STRAVA_SEGMENT);
+            CooporationServiceAccount? stravaAccount = serviceProviderAccessor.GetAccount(SERVICE_KIND.STRAVA);
             String StateText;
             if (stravaAccount != null && !String.IsNullOrEmpty(stravaAccount.AccessToken))
             {
@@ -209,7 +209,7 @@ namespace DeviceApp.View
 
         private void RefreshTrainingPeaksToggles()
         {
-            CooporationServiceAccount? tPeakAccount = serviceProviderAccessor.GetAccount(SERVICE_KIND.KIND_TRAING_PEAKS);
+            CooporationServiceAccount? tPeakAccount = serviceProviderAccessor.GetAccount(SERVICE_KIND.TRAINING_PEAKS);
             if (tPeakAccount != null && !String.IsNullOrEmpty(tPeakAccount.AccessToken))
             {
                 this.trainingPeaksAuth.Value = AppResources.C003Auth;
@@ -245,7 +245,7 @@ namespace DeviceApp.View
         {
             UpdateStravaAuthStateText();
 
-            CooporationServiceAccount? stravaAccount = serviceProviderAccessor.GetAccount(SERVICE_KIND.KIND_STRAVA_SEGMENT);
+            CooporationServiceAccount? stravaAccount = serviceProviderAccessor.GetAccount(SERVICE_KIND.STRAVA);
             if (stravaAccount != null && !String.IsNullOrEmpty(stravaAccount.AccessToken))
             {
                 this.StravaAccessToken = stravaAccount.AccessToken;
@@ -268,7 +268,7 @@ namespace DeviceApp.View
 
         private void RefreshRideWithGPSToggles()
         {
-            CooporationServiceAccount? rideGpsaccount = serviceProviderAccessor.GetAccount(SERVICE_KIND.KIND_RIDE_WITH_GPS);
+            CooporationServiceAccount? rideGpsaccount = serviceProviderAccessor.GetAccount(SERVICE_KIND.RIDE_WITH_GPS);
             if (rideGpsaccount != null && !String.IsNullOrEmpty(rideGpsaccount.AccessToken))
             {
                 this.rideAuth.Value = AppResources.C003Auth;
@@ -397,7 +397,7 @@ namespace DeviceApp.View
                 {
                     AccessToken = TrainingPeaksAccessToken,
                     RefreshToken = RefreshToken,
-                    ServiceKind = SERVICE_KIND.KIND_TRAING_PEAKS
+                    ServiceKind = SERVICE_KIND.TRAINING_PEAKS
                 };
                 serviceProviderAccessor.SaveAccount(account);
 
@@ -544,7 +544,7 @@ namespace DeviceApp.View
                 {
                     AccessToken = StravaAccessToken,
                     RefreshToken = RefreshToken,
-                    ServiceKind = SERVICE_KIND.KIND_STRAVA_SEGMENT
+                    ServiceKind = SERVICE_KIND.STRAVA
                 };
                 serviceProviderAccessor.SaveAccount(account);
 
@@ -558,7 +558,7 @@ namespace DeviceApp.View
                 // The payment type is fetched after linking. A free member is told that live
                 // segments are not available.
                 await UpdateStravaPaymentType();
-                CooporationServiceAccount? account2 = App.GetServiceProviderAccessor().GetAccount(SERVICE_KIND.KIND_STRAVA_SEGMENT);
+                CooporationServiceAccount? account2 = App.GetServiceProviderAccessor().GetAccount(SERVICE_KIND.STRAVA);
                 if (account2.PaidType != null)
                 {
                     if (account2.PaidType.Equals("FREE"))
@@ -571,7 +571,7 @@ namespace DeviceApp.View
 
         private async Task UpdateStravaPaymentType()
         {
-            CooporationServiceAccount? stravaAccount = App.GetServiceProviderAccessor().GetAccount(SERVICE_KIND.KIND_STRAVA_SEGMENT);
+            CooporationServiceAccount? stravaAccount = App.GetServiceProviderAccessor().GetAccount(SERVICE_KIND.STRAVA);
             if (stravaAccount == null || String.IsNullOrEmpty(stravaAccount.AccessToken))
                 return;
             try
@@ -579,7 +579,7 @@ namespace DeviceApp.View
                 // networkCheck is off here. Any failure is only logged, and the stored PaidType
                 // stays as it was.
                 StravaUtility.StravaPaymentType paymentType = await StravaUtility.CheckPayment(new System.Threading.CancellationTokenSource(), networkCheck: false);
-                if (paymentType != StravaUtility.StravaPaymentType.StravaPaymentTypeUnknown)
+                if (paymentType != StravaUtility.StravaPaymentType.Error)
                 {
                     // Any known type other than Summit is stored as "FREE". An unknown result
                     // leaves PaidType untouched.
@@ -775,7 +775,7 @@ namespace DeviceApp.View
 
             await PopupUtility.ExecuteAsyncTaskWithActiveIndicatiorAsync(async () =>
             {
-                await this.PostAsync(OAuthAccountSignIn.Constants.StravaDeauthorizeUrl, SERVICE_KIND.KIND_STRAVA_SEGMENT);
+                await this.PostAsync(OAuthAccountSignIn.Constants.StravaDeauthorizeUrl, SERVICE_KIND.STRAVA);
             });
             UpdateStravaAuthStateText();
         }
@@ -784,7 +784,7 @@ namespace DeviceApp.View
         {
             await PopupUtility.ExecuteAsyncTaskWithActiveIndicatiorAsync(async () =>
             {
-                await this.PostAsync(OAuthAccountSignIn.Constants.TrainingPeaksDeauthorizeUrl, SERVICE_KIND.KIND_TRAING_PEAKS);
+                await this.PostAsync(OAuthAccountSignIn.Constants.TrainingPeaksDeauthorizeUrl, SERVICE_KIND.TRAINING_PEAKS);
             });
 
             this.trainingPeaksAuth.Value = AppResources.C003Unauth;
@@ -795,7 +795,7 @@ namespace DeviceApp.View
         {
             // Only Strava and TrainingPeaks are revoked on a server. Any other kind is logged, and
             // a marker string is returned with no request.
-            if (kind != SERVICE_KIND.KIND_STRAVA_SEGMENT && kind != SERVICE_KIND.KIND_TRAING_PEAKS)
+            if (kind != SERVICE_KIND.STRAVA && kind != SERVICE_KIND.TRAINING_PEAKS)
             {
                 Logger.W("invalid kind:" + kind);
                 return "invalid param";
@@ -803,7 +803,7 @@ namespace DeviceApp.View
 
             Dictionary<String, String>? dictionary;
 
-            if (kind == SERVICE_KIND.KIND_STRAVA_SEGMENT)
+            if (kind == SERVICE_KIND.STRAVA)
             {
                 // The token is refreshed first, so the revoke request carries the current access
                 // token and not an expired one.
@@ -838,7 +838,7 @@ namespace DeviceApp.View
                 };
                 serviceProviderAccessor.SaveAccount(account);
 
-                if (kind == SERVICE_KIND.KIND_STRAVA_SEGMENT)
+                if (kind == SERVICE_KIND.STRAVA)
                 {
                     this.StravaAccessToken = "";
 
@@ -865,7 +865,7 @@ namespace DeviceApp.View
 
         private void RideDeauth()
         {
-            CooporationServiceAccount? account = serviceProviderAccessor.GetAccount(SERVICE_KIND.KIND_RIDE_WITH_GPS);
+            CooporationServiceAccount? account = serviceProviderAccessor.GetAccount(SERVICE_KIND.RIDE_WITH_GPS);
             if (account != null) //RideWithGPSの場合isAuthenticated=Trueが取れないのでaccount取れてる場合は初期化して0で保存
             {
                 account.AccessToken = null;
@@ -875,7 +875,7 @@ namespace DeviceApp.View
             this.rideAuth.Value = AppResources.C003Unauth;
 
             this.RideWithGPSAccessToken = "";
-            account.ServiceKind = SERVICE_KIND.KIND_RIDE_WITH_GPS;
+            account.ServiceKind = SERVICE_KIND.RIDE_WITH_GPS;
             serviceProviderAccessor.SaveAccount(account);
 
             this.rideWithGpsGetCourseSwitch.IsToggled = false;

@@ -117,11 +117,11 @@ namespace DeviceApp.View
             cycom.ReadDeviceStatusAsync()
                  .ContinueWith((task) => {
                      string message = null;
-                     if(task.Result.DownloadingStatus == DOWNLOADING_STATUS.DOWNLOADING_FIRMWARE)
+                     if(task.Result.DownloadingStatus == DOWNLOADING_STATUS.FIRMWARE_DOWNLOADING)
                      {
                         message = AppResources.C001FwDownloading;
                     }
-                     else if(task.Result.DownloadingStatus == DOWNLOADING_STATUS.DOWNLOADING_MAP)
+                     else if(task.Result.DownloadingStatus == DOWNLOADING_STATUS.MAP_DOWNLOADING)
                      {
                         message = AppResources.C001MapDownloading;
                     }

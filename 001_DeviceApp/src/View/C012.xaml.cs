@@ -100,9 +100,9 @@ namespace DeviceApp.View
         {
             var wk_cc = Xamarin.Forms.Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as Model.CycleComputer.CycleComputer;
 
-            // Any status other than CONNECT closes the page, so an in-progress connection counts
+            // Any status other than CONNECTED closes the page, so an in-progress connection counts
             // as disconnected.
-            if (wk_cc.GetConnectionStatus() != CacheDataProvider.DEVICE_STATUS.CONNECT)
+            if (wk_cc.GetConnectionStatus() != CacheDataProvider.DEVICE_STATUS.CONNECTED)
             {
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -44,7 +44,7 @@ namespace DeviceApp.View
             // Assumes the target cycle computer was stored in the application properties before
             // this page appears; a missing or wrong entry fails here.
             var cycleComputer = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as CycleComputer;
-            SetGrayOut(cycleComputer.GetConnectionStatus() == DEVICE_STATUS.WAITING_FOR_INITIAL_SETTING_OF_WIFI);
+            SetGrayOut(cycleComputer.GetConnectionStatus() == DEVICE_STATUS.CONNECTED);
             // The button state is set from the current status first, then kept in step by the
             // event; the handler is removed in OnDisappearing so a hidden page does not keep
             // reacting.
@@ -110,12 +110,12 @@ namespace DeviceApp.View
 
         private void ChangeConnectionStateCycleComputer(object sender, CycleComputerEventArgs e)
         {
-            SetGrayOut(e.State == DEVICE_STATUS.WAITING_FOR_INITIAL_SETTING_OF_WIFI);
+            SetGrayOut(e.State == DEVICE_STATUS.CONNECTED);
         }
 
         /// <summary>
-        /// The parameter is true only while the device waits for its first Wi-Fi setup, not
-        /// whenever it is connected; it sets whether the setup button is enabled.
+        /// The parameter is true while the device is connected; it sets whether the setup button
+        /// is enabled.
         /// </summary>
         private void SetGrayOut(bool isCycleComputerConnected)
         {

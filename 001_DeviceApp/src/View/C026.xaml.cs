@@ -80,11 +80,11 @@ namespace DeviceApp.View
                 {
                     msg = AppResources.CannotChangeInLogging;
                 }
-                else if (task.Result.DownloadingStatus == DOWNLOADING_STATUS.FW)
+                else if (task.Result.DownloadingStatus == DOWNLOADING_STATUS.FIRMWARE_DOWNLOADING)
                 {
                     msg = AppResources.C001FwDownloading;
                 }
-                else if (task.Result.DownloadingStatus == DOWNLOADING_STATUS.MAP)
+                else if (task.Result.DownloadingStatus == DOWNLOADING_STATUS.MAP_DOWNLOADING)
                 {
                     msg = AppResources.C001MapDownloading;
                 }

@@ -46,7 +46,7 @@ namespace DeviceApp.View
 
             // BLE連接確保
             var device = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as CycleComputer;
-            if (device.GetConnectionStatus() != CacheDataProvider.DEVICE_STATUS.CONNECT)
+            if (device.GetConnectionStatus() != CacheDataProvider.DEVICE_STATUS.CONNECTED)
             {
                 await DisplayAlert(string.Empty, AppResources.CycleComputerConnectionCut, AppResources.OK);
                 // If the link is already down when the page appears, this page and then C026 are
@@ -88,7 +88,7 @@ namespace DeviceApp.View
             if (WizardManage.IsWizardRunningDelayedClear)
                 return;
 
-            if (e.State != CacheDataProvider.DEVICE_STATUS.CONNECT)
+            if (e.State != CacheDataProvider.DEVICE_STATUS.CONNECTED)
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -54,7 +54,7 @@ namespace DeviceApp.View
 		}
 		private bool isGrayOut = true;
 
-		public bool IsConnect => cycleComputer.GetConnectionStatus() == CacheDataProvider.DEVICE_STATUS.SCANNED;
+		public bool IsConnect => cycleComputer.GetConnectionStatus() == CacheDataProvider.DEVICE_STATUS.CONNECTED;
 
 		// コンストラクター
 
@@ -188,16 +188,16 @@ namespace DeviceApp.View
 			}
 
 			// 外部モニターが入っている場合はランプ種別を取得する
-			if (configables.Any((c) => c.Value.SensorType == CacheDataProvider.SENSOR_TYPE.EXT_LIGHT_MONITOR))
+			if (configables.Any((c) => c.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT))
 			{
-				// The cast assumes the EXT_LIGHT_MONITOR entry is always a BikeLightsSensor; any
+				// The cast assumes the LIGHT entry is always a BikeLightsSensor; any
 				// other type throws here.
-				var lightsSensor = (BikeLightsSensor)configables.FirstOrDefault((c) => c.Value.SensorType == CacheDataProvider.SENSOR_TYPE.EXT_LIGHT_MONITOR);
+				var lightsSensor = (BikeLightsSensor)configables.FirstOrDefault((c) => c.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT);
 				if (!(await lightsSensor.GetRegisteredLightDetailsSensors()).Any())
 				{
 					// A light monitor with no registered light details is dropped from the list,
 					// so it can be neither shown nor tapped.
-					configables = configables.Where((c) => !(c.Value.SensorType == CacheDataProvider.SENSOR_TYPE.EXT_LIGHT_MONITOR)).ToList();
+					configables = configables.Where((c) => !(c.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT)).ToList();
 				}
 				else
 				{
@@ -276,25 +276,25 @@ namespace DeviceApp.View
 				// Sensor types not listed here open no detail page.
 				switch (item.SensorType)
 				{
-					case CacheDataProvider.SENSOR_TYPE.HR_MONITOR:
-					case CacheDataProvider.SENSOR_TYPE.PWR_MONITOR:
+					case CacheDataProvider.SENSOR_TYPE.PMS_R:
+					case CacheDataProvider.SENSOR_TYPE.PMS_L:
 						await NavigationU.SafePushAsync(this.Navigation, new C041PmsDetailMenu((BikePedallingMonitorSensor)(item.Configable)));
 						break;
 					case CacheDataProvider.SENSOR_TYPE.SPEED:
-					case CacheDataProvider.SENSOR_TYPE.HR:
-					case CacheDataProvider.SENSOR_TYPE.PWR_PEDAL:
-					case CacheDataProvider.SENSOR_TYPE.PWR_CRANK:
-					case CacheDataProvider.SENSOR_TYPE.CDC:
+					case CacheDataProvider.SENSOR_TYPE.HEARTRATE:
+					case CacheDataProvider.SENSOR_TYPE.POWER_METER:
+					case CacheDataProvider.SENSOR_TYPE.SPEED_AND_CADENCE:
+					case CacheDataProvider.SENSOR_TYPE.CADENCE:
 						await NavigationU.SafePushAsync(this.Navigation, new C041AntBleDetailMenu((BikeAntPlusSensor)item.Configable));
 						break;
-					case CacheDataProvider.SENSOR_TYPE.MECHA_SHIFTER:
-					case CacheDataProvider.SENSOR_TYPE.SYNCHRONIZED_SHIFTER:
+					case CacheDataProvider.SENSOR_TYPE.SHIFTER:
+					case CacheDataProvider.SENSOR_TYPE.DI2:
 						await NavigationU.SafePushAsync(this.Navigation, new C041Di2ShifterDetailMenu((BikeShifterSensor)item.Configable));
 						break;
-					case CacheDataProvider.SENSOR_TYPE.SMART_TRAINER_CONTROL:
+					case CacheDataProvider.SENSOR_TYPE.SMART_TRAINER:
 						await NavigationU.SafePushAsync(this.Navigation, new C041SmartTrainerDetailMenu((BikeSmartTrainerSensor)(item.Configable)));
 						break;
-					case CacheDataProvider.SENSOR_TYPE.EXT_LIGHT_MONITOR:
+					case CacheDataProvider.SENSOR_TYPE.LIGHT:
 						await NavigationU.SafePushAsync(this.Navigation, new C041AllLightMenu((BikeLightsSensor)item.Configable));
 						break;
 				}

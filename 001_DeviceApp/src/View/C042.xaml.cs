@@ -258,10 +258,10 @@ namespace DeviceApp.View
                         this.RegisteredSensorList = (await TargetBike.CreateBikeSensors().GetSensorConfigables()).ToList();             
                         // A light sensor entry with no registered light details does not occupy a
                         // channel, so it is removed before the ANT channel count uses this list.
-                        if (this.RegisteredSensorList.Any(s => s.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT_DETAILS))
+                        if (this.RegisteredSensorList.Any(s => s.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT))
                         {
                             // ライトセンサー登録情報の更新.
-                            BikeLightsSensor lightsSensor = (BikeLightsSensor)this.RegisteredSensorList.FirstOrDefault(s => s.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT_DETAILS);
+                            BikeLightsSensor lightsSensor = (BikeLightsSensor)this.RegisteredSensorList.FirstOrDefault(s => s.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT);
                             if ((await lightsSensor.GetRegisteredLightDetailsSensors()).Count == 0)
                             {
                                 // ライトディテールが登録されていない場合はリストから削除.

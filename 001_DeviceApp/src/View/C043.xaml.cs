@@ -21,9 +21,9 @@ namespace DeviceApp.View
         /// </summary>
         private readonly Dictionary<string, SPEED_PRIORITY> SetValueMap = new Dictionary<string, SPEED_PRIORITY>
         {
-            { SpeedorSCsensor, SPEED_PRIORITY.CADENCE_SENSOR },
-            { CycloDataItemPowerMeter, SPEED_PRIORITY.POWER_METER },
-            { SmartTrainer, CacheDataProvider.SPEED_PRIORITY.SMART_TRAINER },
+            { SpeedorSCsensor, SPEED_PRIORITY.SPEED },
+            { CycloDataItemPowerMeter, SPEED_PRIORITY.POWER },
+            { SmartTrainer, CacheDataProvider.SPEED_PRIORITY.SMART },
             { GPSSpeed, CacheDataProvider.SPEED_PRIORITY.GPS },
         };
         public C043(Bike bike)

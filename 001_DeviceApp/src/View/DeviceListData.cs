@@ -236,11 +236,11 @@ namespace DeviceApp.View
                         // The "as" cast yields null if BleObjet is not a PedallingMonitorSensor,
                         // so this branch is only reached for PMS_L entries built around that type.
                         var pmsL = BleObjet as DeviceApp.Model.PMS.PedallingMonitorSensor;
-                        if (pmsL.PMSModel == PMS_MODEL.MODEL_SGY_PM930)
+                        if (pmsL.PMSModel == PMS_MODEL.PM930)
                         {
                             DeviceIcon = "p3004_Device_.png";
                         }
-                        else if (pmsL.PMSModel == PMS_MODEL.MODEL_SGY_PW530)
+                        else if (pmsL.PMSModel == PMS_MODEL.PW530)
                         {
                             DeviceIcon = "p3005_Device_.png";
                         }

@@ -64,7 +64,7 @@ namespace DeviceApp.View
                     item.UpdateStatus();
                     // A unit that is not connected cannot still be downloading logs, so the flag
                     // is cleared here.
-                    if (item.DeviceStatus != DEVICE_STATUS.CONNECTION_SUCCESS)
+                    if (item.DeviceStatus != DEVICE_STATUS.CONNECTED)
                     {
                         item.IsDownloading = false;
                     }
@@ -101,9 +101,9 @@ namespace DeviceApp.View
                     item.FirmwareUpdateMaintenance = GetFirmwareAndMaintenanceInfo(e.PMS);
                     // A failed PMS update shows an error instead of the model name.
                     item.Model = item.FirmwareUpdateMaintenance == AppResources.FailedUpdatePMS ? AppResources.FirmwareError : e.PMS.PMSModel.ToModelName(e.PMS.SensorType);
-                    // Mirrors the PERFORMANCE battery-only rule used when the list is built, so
+                    // Mirrors the PW530 battery-only rule used when the list is built, so
                     // events and first display agree.
-                    if (e.PMS.PMSModel == PMS_MODEL.PERFORMANCE && item.FirmwareUpdateMaintenance == AppResources.MaintenanceInformation
+                    if (e.PMS.PMSModel == PMS_MODEL.PW530 && item.FirmwareUpdateMaintenance == AppResources.MaintenanceInformation
                         && !maintenanceInfo.Message.Contains(AppResources.S007MessageBattery))
                     {
                         item.HasMaintenanceInformation = false;
@@ -350,9 +350,9 @@ namespace DeviceApp.View
                     // with no message. A null MaintenanceInfo counts as no message.
                     device.HasMaintenanceInformation = !(string.IsNullOrEmpty(maintenanceInfo?.Message) && !this.IsDFU(pms));
                     device.FirmwareUpdateMaintenance = GetFirmwareAndMaintenanceInfo(pms);
-                    // For the PERFORMANCE model only battery-related maintenance messages are
+                    // For the PW530 model only battery-related maintenance messages are
                     // shown; any other message is cleared from the row.
-                    if(pms.PMSModel == PMS_MODEL.PERFORMANCE && device.FirmwareUpdateMaintenance == AppResources.MaintenanceInformation 
+                    if(pms.PMSModel == PMS_MODEL.PW530 && device.FirmwareUpdateMaintenance == AppResources.MaintenanceInformation 
                         && !maintenanceInfo.Message.Contains(AppResources.S007MessageBattery))
                     {
                         device.HasMaintenanceInformation = false;
@@ -367,11 +367,11 @@ namespace DeviceApp.View
 
                     switch (pms.SensorType)
                     {
-                        case SENSOR_TYPE.RPS:
+                        case SENSOR_TYPE.PMS_R:
                             device.Type = DeviceType.PMS_R;
                             break;
 
-                        case SENSOR_TYPE.LPS:
+                        case SENSOR_TYPE.PMS_L:
                             device.Type = DeviceType.PMS_L;
                             break;
 
@@ -409,7 +409,7 @@ namespace DeviceApp.View
                         device.HasMaintenanceInformation2 = !string.IsNullOrEmpty(maintenanceInfo?.Message);
                         device.FirmwareUpdateMaintenance2 = GetFirmwareAndMaintenanceInfo(pms2);
                         device.Model2 = device.FirmwareUpdateMaintenance2 == AppResources.FailedUpdatePMS ? AppResources.FirmwareError : pms2.PMSModel.ToModelName(pms2.SensorType);
-                        if (pms2.PMSModel == PMS_MODEL.PERFORMANCE && device.FirmwareUpdateMaintenance2 == AppResources.MaintenanceInformation
+                        if (pms2.PMSModel == PMS_MODEL.PW530 && device.FirmwareUpdateMaintenance2 == AppResources.MaintenanceInformation
                         && !maintenanceInfo.Message.Contains(AppResources.S007MessageBattery))
                         {
                             device.HasMaintenanceInformation2 = false;
@@ -470,15 +470,15 @@ namespace DeviceApp.View
                 Xamarin.Forms.Application.Current.Properties[PropertiesKey.SetupWizardFlag] = false;
 
                 //左足PMS取得
-                var Lps = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.LPS);
+                var Lps = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMS_L);
                 //右足PMS取得
-                var Rps = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.RPS);
+                var Rps = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMS_R);
 
                 //PMSペアリング無い場合(初期登録でスキップしたとき)はCYCLING表示
                 if (Lps == null ||
-                   (Lps != null && Lps.PMSMode == PMS_MODE.LEVEL_UP) &&
+                   (Lps != null && Lps.PMSMode == PMS_MODE.PEDALLING_MONITOR_MODE) &&
                    (Rps == null ||
-                   (Rps != null && Rps.PMSMode == PMS_MODE.LEVEL_UP)))
+                   (Rps != null && Rps.PMSMode == PMS_MODE.PEDALLING_MONITOR_MODE)))
                 {
                     await DisplayAlert("", AppResources.G003SetupWizardPopup, AppResources.DialogOk);
                     ((TabBarPage)Xamarin.Forms.Application.Current.MainPage).SetLivePedalingPage();

@@ -16,7 +16,7 @@ namespace DeviceApp.View
                 await ExecuteIfValidateLocation(async () => {
                     // Set before the push so G005 can read where it came from when it appears.
                     G005.TransitionSource = G005.G005TransitionSource.G004;
-                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.CycleComputer, CacheDataProvider.PMS_MODEL.SGX_CA600));
+                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.CycleComputer, CacheDataProvider.PMS_MODEL.UNKNOWN));
                 });
             };
 
@@ -25,7 +25,7 @@ namespace DeviceApp.View
                 await ExecuteIfValidateLocation(async () =>
                 {
                     G005.TransitionSource = G005.G005TransitionSource.G004;
-                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.PMS_LR, CacheDataProvider.PMS_MODEL.SGY_PM930));
+                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.PMS_LR, CacheDataProvider.PMS_MODEL.PM930));
                 });
             };
 
@@ -36,7 +36,7 @@ namespace DeviceApp.View
                     G005.TransitionSource = G005.G005TransitionSource.G004;
                     // Same model value as device2 and device4; only DeviceType distinguishes these
                     // three rows in G005.
-                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.PMS_L, CacheDataProvider.PMS_MODEL.SGY_PM930));
+                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.PMS_L, CacheDataProvider.PMS_MODEL.PM930));
                 });
 
             };
@@ -46,7 +46,7 @@ namespace DeviceApp.View
                 await ExecuteIfValidateLocation(async () =>
                 {
                     G005.TransitionSource = G005.G005TransitionSource.G004;
-                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.PMS_R, CacheDataProvider.PMS_MODEL.SGY_PM930));
+                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.PMS_R, CacheDataProvider.PMS_MODEL.PM930));
                 });
             };
 
@@ -59,7 +59,7 @@ namespace DeviceApp.View
                 await ExecuteIfValidateLocation(async () =>
                 {
                     G005.TransitionSource = G005.G005TransitionSource.G004;
-                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.PMS_L, CacheDataProvider.PMS_MODEL.SGY_PW530));
+                    await NavigationU.SafePushAsync(this.Navigation, new G005(DeviceType.PMS_L, CacheDataProvider.PMS_MODEL.PW530));
                 });
 
             };

@@ -183,7 +183,7 @@ namespace DeviceApp.View
                             }
                             IsConnecting = true;
                             var message = AppResources.G005ConnectingPMS;
-                            if (pms.PMSModel == PMS_MODEL.PMS_MODEL_PW530)
+                            if (pms.PMSModel == PMS_MODEL.PW530)
                             {
                                 message = AppResources.G005ConnectingPW530;
                             }
@@ -195,7 +195,7 @@ namespace DeviceApp.View
                                 // PMS_L searches on the left channel; PMS_LR and PMS_R stop the
                                 // right channel, which does not match the left scan PMS_LR
                                 // started.
-                                await App.GetPedallingMonitorSensorAccessor().StopSearchAsync(deviceType == DeviceType.PMS_L ? SENSOR_TYPE.SENSOR_TYPE_L : SENSOR_TYPE.SENSOR_TYPE_R);
+                                await App.GetPedallingMonitorSensorAccessor().StopSearchAsync(deviceType == DeviceType.PMS_L ? SENSOR_TYPE.PMS_L : SENSOR_TYPE.PMS_R);
                             }
                             catch (TimeoutException exception)
                             {
@@ -251,7 +251,7 @@ namespace DeviceApp.View
             }
             else
             {
-                list.Header = string.Format(AppResources.G005ListHeader, pmsModel.ToModelName(deviceType == DeviceType.PMS_R ? SENSOR_TYPE.SENSOR_TYPE_R : SENSOR_TYPE.SENSOR_TYPE_L));
+                list.Header = string.Format(AppResources.G005ListHeader, pmsModel.ToModelName(deviceType == DeviceType.PMS_R ? SENSOR_TYPE.PMS_R : SENSOR_TYPE.PMS_L));
             }
 
             bundleData.ListData.Clear();
@@ -277,7 +277,7 @@ namespace DeviceApp.View
             try
             {
                 await App.GetCycleComputerAccessor().StopSearch();
-                await App.GetPedallingMonitorSensorAccessor().StopSearchAsync(deviceType == DeviceType.PMS_L ? SENSOR_TYPE.SENSOR_TYPE_L : SENSOR_TYPE.SENSOR_TYPE_R);
+                await App.GetPedallingMonitorSensorAccessor().StopSearchAsync(deviceType == DeviceType.PMS_L ? SENSOR_TYPE.PMS_L : SENSOR_TYPE.PMS_R);
             }
             catch (TimeoutException exception)
             {
@@ -332,12 +332,12 @@ namespace DeviceApp.View
                 case DeviceType.PMS_L:
                 case DeviceType.PMS_LR:
                     {
-                        await ChosenPedallingMonitorSensorAsync(SENSOR_TYPE.SENSOR_TYPE_L);
+                        await ChosenPedallingMonitorSensorAsync(SENSOR_TYPE.PMS_L);
                         break;
                     }
                 case DeviceType.PMS_R:
                     {
-                        await ChosenPedallingMonitorSensorAsync(SENSOR_TYPE.SENSOR_TYPE_R);
+                        await ChosenPedallingMonitorSensorAsync(SENSOR_TYPE.PMS_R);
                         break;
                     }
                 default:
@@ -432,7 +432,7 @@ namespace DeviceApp.View
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    if (e.Error != ERROR.NONE)
+                    if (e.Error != ERROR.SUCCESS)
                     {
                         PopupUtility.ClosePopup(ref ProcessingPopup);
                         await DisplayAlert("", AppResources.G005DialogConnectionFailed, AppResources.OK);
@@ -488,7 +488,7 @@ namespace DeviceApp.View
         {
             // A left-side search, including the first pass of a left/right set, hides everything
             // that is not a left sensor.
-            if (e.PMS.SensorType != SENSOR_TYPE.SENSOR_TYPE_L)
+            if (e.PMS.SensorType != SENSOR_TYPE.PMS_L)
             {
                 if (deviceType == DeviceType.PMS_L || deviceType == DeviceType.PMS_LR)
                 {
@@ -497,7 +497,7 @@ namespace DeviceApp.View
             }
 
             // A right-side search hides everything that is not a right sensor.
-            if (e.PMS.SensorType != SENSOR_TYPE.SENSOR_TYPE_R)
+            if (e.PMS.SensorType != SENSOR_TYPE.PMS_R)
             {
                 if (deviceType == DeviceType.PMS_R)
                 {
@@ -506,13 +506,13 @@ namespace DeviceApp.View
             }
 
             //不明な機種はフィルタリングしない
-            if ((e.PMS.PMSModel != PMS_MODEL.PMS_MODEL_UNKNOWN) && (e.PMS.PMSModel != pmsModel))
+            if ((e.PMS.PMSModel != PMS_MODEL.UNKNOWN) && (e.PMS.PMSModel != pmsModel))
             {
                 return;
             }
 
             //不明な機種名はロックした方にする
-            if (e.PMS.PMSModel == PMS_MODEL.PMS_MODEL_UNKNOWN)
+            if (e.PMS.PMSModel == PMS_MODEL.UNKNOWN)
             {
                 e.PMS.PMSModel = pmsModel;
             }
@@ -532,7 +532,7 @@ namespace DeviceApp.View
 
             var listdata = new DeviceListData(e.PMS)
             {
-                Type = pms.SensorType == SENSOR_TYPE.SENSOR_TYPE_L ? DeviceType.PMS_L : DeviceType.PMS_R,
+                Type = pms.SensorType == SENSOR_TYPE.PMS_L ? DeviceType.PMS_L : DeviceType.PMS_R,
                 Model = pms.PMSModel.ToModelName(pms.SensorType),
                 DeviceID = pms.DeviceID,
                 BackgroundColor = e.PMS.pairPMS == null ? Color.White : Color.DarkGray
@@ -550,7 +550,7 @@ namespace DeviceApp.View
                 {
                     PopupUtility.ClosePopup(ref ProcessingPopup);
 
-                    if (e.Error != ERROR.NONE)
+                    if (e.Error != ERROR.SUCCESS)
                     {
                         // サービスの見つけられなかった場合は特定のBLE-IFの不具合の可能性がある
                         if (e.Error == ERROR.SERVICE_NOT_FOUND)
@@ -679,10 +679,10 @@ namespace DeviceApp.View
                 e.PMS.PairedEvent -= PairedPedallingMonitorSensor;
                 e.PMS.ChangeConnectionStateEvent -= ChageConnectionStatePMS;
 
-                if (e.Error != ERROR.NONE)
+                if (e.Error != ERROR.SUCCESS)
                 {
                     await App.GetCycleComputerAccessor().StopSearch();
-                    await App.GetPedallingMonitorSensorAccessor().StopSearchAsync(deviceType == DeviceType.PMS_L ? SENSOR_TYPE.SENSOR_TYPE_L : SENSOR_TYPE.SENSOR_TYPE_R);
+                    await App.GetPedallingMonitorSensorAccessor().StopSearchAsync(deviceType == DeviceType.PMS_L ? SENSOR_TYPE.PMS_L : SENSOR_TYPE.PMS_R);
 
                     await DisplayAlert("", AppResources.G005DialogConnectionFailed, AppResources.OK);
                     return;
@@ -690,7 +690,7 @@ namespace DeviceApp.View
 
                 // A sensor that reported no model was listed under the model this page is locked
                 // to; that model is now written to the cache so it persists.
-                if (e.PMS.PMSModel == PMS_MODEL.PMS_MODEL_UNKNOWN)
+                if (e.PMS.PMSModel == PMS_MODEL.UNKNOWN)
                 {
                     e.PMS.PMSModel = pmsModel;
 

@@ -58,12 +58,12 @@ namespace DeviceApp.View
 				return;
 			}
 
-			// Only entries whose upload finished are checked; the first one with a sign-in failure
+			// Only entries whose upload failed at sign-in are checked; the first one with a sign-in failure
 			// status shows its notice and ends the loop, so at most one notice appears per
 			// appearance.
 			foreach (LogContacts Logdata in viewModel.LogContactsList)
 			{
-				if (Logdata.Status == CacheDataProvider.UPLOAD_STATUS.UPLOAD_FINISHED)
+				if (Logdata.Status == CacheDataProvider.UPLOAD_STATUS.FAILED_LOGIN)
 				{
 					/// < Web APIのJsonのStatusが有効期限切れだった場合 
 					if (Logdata.JsonStatus == 102)

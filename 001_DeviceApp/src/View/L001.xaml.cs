@@ -144,14 +144,14 @@ namespace DeviceApp.View
         {
             DependencyService.Get<ISleepScreen>().DisableSleep();
 
-            RightPms = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.RIGHT_PEDAL);
-            LeftPms = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.LEFT_PEDAL);
+            RightPms = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMS_R);
+            LeftPms = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMS_L);
 
-            // A single left sensor of the PEDAL model cannot give live pedalling. The alert is
+            // A single left sensor of the PW530 model cannot give live pedalling. The alert is
             // shown and nothing is subscribed or started, so the labels keep their previous text.
             if (LeftPms != null && RightPms == null)
             {
-                if (LeftPms.PMSModel == PMS_MODEL.PEDAL)
+                if (LeftPms.PMSModel == PMS_MODEL.PW530)
                 {
                     await DisplayAlert("", AppResources.UnavailableLivePedalling, AppResources.OK);
                     return;
@@ -310,8 +310,8 @@ namespace DeviceApp.View
             // the main thread.
             Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
-                if (LeftPms.GetConnectionStatus() == DEVICE_STATUS.NOT_CONNECTED ||
-                    LeftPms.GetConnectionStatus() == DEVICE_STATUS.DIRTY_DETACH)
+                if (LeftPms.GetConnectionStatus() == DEVICE_STATUS.DISCONNECTED ||
+                    LeftPms.GetConnectionStatus() == DEVICE_STATUS.INVALID)
                 {
                     IsConnect_L = false;
 
@@ -356,8 +356,8 @@ namespace DeviceApp.View
         {
             Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
-                if (RightPms.GetConnectionStatus() == DEVICE_STATUS.NOT_CONNECTED ||
-                    RightPms.GetConnectionStatus() == DEVICE_STATUS.DIRTY_DETACH)
+                if (RightPms.GetConnectionStatus() == DEVICE_STATUS.DISCONNECTED ||
+                    RightPms.GetConnectionStatus() == DEVICE_STATUS.INVALID)
                 {
                     IsConnect_R = false;
 

@@ -42,7 +42,7 @@ namespace DeviceApp.View
         IList<PedallingMonitorSensor> ModeChangeTargets = new List<PedallingMonitorSensor>();
 
         /// <summary>
-        /// True while any shown side is not in the CONNECTED_ONLY state. Only SetConnectionStatus
+        /// True while any shown side is not in the CONNECTED state. Only SetConnectionStatus
         /// sets it to true, so callers must clear it before calling that method.
         /// </summary>
         bool IsSearch;
@@ -178,8 +178,8 @@ namespace DeviceApp.View
                 // Models other than these two open nothing.
                 switch (Pms.PMSModel)
                 {
-                    case CacheDataProvider.PMS_MODEL.PMS_WP550:
-                        // On Android the WP550 manual opens in an external PDF viewer; on iOS it
+                    case CacheDataProvider.PMS_MODEL.PM930:
+                        // On Android the PM930 manual opens in an external PDF viewer; on iOS it
                         // opens in the browser.
                         if (Device.RuntimePlatform == Device.iOS)
                         {
@@ -191,7 +191,7 @@ namespace DeviceApp.View
                         }
                         break;
 
-                    case CacheDataProvider.PMS_MODEL.PMS_WP530:
+                    case CacheDataProvider.PMS_MODEL.PW530:
                         nativeNavigateService.ShowWebPageWithExternalBrowzer(AppResources.S001ManualLinkForPW530);
                         break;
                 }
@@ -225,27 +225,27 @@ namespace DeviceApp.View
                 }
 
                 // If PW530 returns.
-                if (Pms.PMSModel == CacheDataProvider.PMS_MODEL.PMS_WP530)
+                if (Pms.PMSModel == CacheDataProvider.PMS_MODEL.PW530)
                 {
                     return;
                 }
 
-                // No partner yet, so the page offers to add the missing side. An NP_BOTH sensor is
+                // No partner yet, so the page offers to add the missing side. A PMS_L sensor is
                 // the left one and gets a right partner; any other type gets a left partner. The
                 // IsToG003 flag makes OnAppearing pop this page once the add flow returns.
                 if (PairPms == null)
                 {
                     App.Current.Properties[PropertiesKey.IsToG003] = true;
                     G005.TransitionSource = G005.G005TransitionSource.S001;
-                    if (Pms.SensorType == SENSOR_TYPE.NP_BOTH)
+                    if (Pms.SensorType == SENSOR_TYPE.PMS_L)
                     {
-                        var G005 = new G005(DeviceType.PMS_R, PMS_MODEL.PMS_WP550, Pms);
+                        var G005 = new G005(DeviceType.PMS_R, PMS_MODEL.PM930, Pms);
                         G005.AddCloseButton();
                         await NavigationU.SafePushModalAsync(Navigation, G005, false);
                     }
                     else
                     {
-                        var G005 = new G005(DeviceType.PMS_L, PMS_MODEL.PMS_WP550, Pms);
+                        var G005 = new G005(DeviceType.PMS_L, PMS_MODEL.PM930, Pms);
                         G005.AddCloseButton();
                         await NavigationU.SafePushModalAsync(Navigation, G005, false);
                     }
@@ -255,7 +255,7 @@ namespace DeviceApp.View
                     // Both sides are in PEDALING mode. Before splitting, the right sensor is first
                     // switched to SINGLE; the unpair happens in OnModeChanged once that change
                     // stops.
-                    if (Pms.PMSMode == PMS_MODE.PEDALING && PairPms.PMSMode == PMS_MODE.PEDALING)
+                    if (Pms.PMSMode == PMS_MODE.PEDALLING_MONITOR_MODE && PairPms.PMSMode == PMS_MODE.PEDALLING_MONITOR_MODE)
                     {
                         // LR independent
                         if (await DisplayAlert("", AppResources.S001LeftRightIndependentDialogSingle, AppResources.OK, AppResources.Cancel))
@@ -271,7 +271,7 @@ namespace DeviceApp.View
                             // missed.
                             ModeChangeTargets.Add(RightPms);
                             RightPms.ChangeModeEvent += OnModeChanged;
-                            await RightPms.ChangeModeAsync(CacheDataProvider.PMS_MODE.SINGLE);
+                            await RightPms.ChangeModeAsync(CacheDataProvider.PMS_MODE.SINGLE_POWER_METER);
                         }
                     }
                     else
@@ -333,9 +333,9 @@ namespace DeviceApp.View
                 return;
             }
 
-            // NP_BOTH marks Pms as the left sensor; any other type places it on the right. The
+            // PMS_L marks Pms as the left sensor; any other type places it on the right. The
             // partner fills the other side.
-            if(Pms.SensorType == SENSOR_TYPE.NP_BOTH)
+            if(Pms.SensorType == SENSOR_TYPE.PMS_L)
             {
                 LeftPms = Pms;
                 if (PairPms != null)
@@ -399,7 +399,7 @@ namespace DeviceApp.View
             // entry.
             if (PairPms == null)
             {
-                if (Pms.SensorType == SENSOR_TYPE.NP_BOTH)
+                if (Pms.SensorType == SENSOR_TYPE.PMS_L)
                 {
                     addSensor.Title = AppResources.S001AddRightSensor;
                 }
@@ -553,7 +553,7 @@ namespace DeviceApp.View
 
             // A lone left WP530 has no mode select, magnet calibration or pairing, so these are
             // hidden after the general visibility pass.
-            if (Pms.SensorType == SENSOR_TYPE.NP_BOTH && PairPms == null && Pms.PMSModel == PMS_MODEL.PMS_WP530)
+            if (Pms.SensorType == SENSOR_TYPE.PMS_L && PairPms == null && Pms.PMSModel == PMS_MODEL.PW530)
             {
                 HideUnavailableItemsForPW530();
             }
@@ -719,7 +719,7 @@ namespace DeviceApp.View
             bool isAlert = info != null && !string.IsNullOrEmpty(info.Message);
 
             // Only Battery alert for P-eye
-            if(pms.PMSModel == PMS_MODEL.PMS_WP530 && info?.Message.Contains(AppResources.S007MessageBattery) == false)
+            if(pms.PMSModel == PMS_MODEL.PW530 && info?.Message.Contains(AppResources.S007MessageBattery) == false)
             {
                 isAlert = false;
             }
@@ -735,7 +735,7 @@ namespace DeviceApp.View
         private bool IsDFUMode(PedallingMonitorSensor pms)
         {
             bool isDfu = (pms.HasCompletedInitializeServices &&
-            pms.GetConnectionStatus() == DEVICE_STATUS.CONNECTED_ONLY && pms.GetMaintenanceInfo(true) == null);
+            pms.GetConnectionStatus() == DEVICE_STATUS.CONNECTED && pms.GetMaintenanceInfo(true) == null);
             if(isDfu)
             {
                 DebugModeUtility.WriteDLog("DFU mode[" + pms.DeviceID + "]");
@@ -778,7 +778,7 @@ namespace DeviceApp.View
         }
 
         /// <summary>
-        /// Magnet calibration is enabled only when every known side is in POWER mode and nothing is
+        /// Magnet calibration is enabled only when every known side is in pedalling monitor mode and nothing is
         /// searching. With one side null, only Pms is checked.
         /// </summary>
         private bool ShouldGrayOutMagnetCalibration()
@@ -791,18 +791,18 @@ namespace DeviceApp.View
             bool shouldGrayOut = false;
             if(LeftPms != null && RightPms != null)
             {
-                shouldGrayOut = (LeftPms.PMSMode != PMS_MODE.POWER) || (RightPms.PMSMode != PMS_MODE.POWER);
+                shouldGrayOut = (LeftPms.PMSMode != PMS_MODE.PEDALLING_MONITOR_MODE) || (RightPms.PMSMode != PMS_MODE.PEDALLING_MONITOR_MODE);
             }
             else
             {
-                shouldGrayOut = (Pms.PMSMode != PMS_MODE.POWER);
+                shouldGrayOut = (Pms.PMSMode != PMS_MODE.PEDALLING_MONITOR_MODE);
             }
 
             return shouldGrayOut;
         }
 
         /// <summary>
-        /// The status of each side is set from its connection state. CONNECTED_ONLY shows as
+        /// The status of each side is set from its connection state. CONNECTED shows as
         /// connected. Otherwise, IsConnect true means searching, with a spinner, and false means
         /// disconnected. Any side that is not connected sets IsSearch.
         /// </summary>
@@ -810,7 +810,7 @@ namespace DeviceApp.View
         {
             if(LeftPms != null)
             {
-                if(LeftPms.GetConnectionStatus() == DEVICE_STATUS.CONNECTED_ONLY)
+                if(LeftPms.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                 {
                     leftStateIcon.Source = "p0511_icon.png";
                     leftStateIcon.IsVisible = true;
@@ -841,7 +841,7 @@ namespace DeviceApp.View
 
             if(RightPms != null)
             {
-                if (RightPms.GetConnectionStatus() == DEVICE_STATUS.CONNECTED_ONLY)
+                if (RightPms.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                 {
                     rightStateIcon.Source = "p0511_icon.png";
                     rightStateIcon.IsVisible = true;

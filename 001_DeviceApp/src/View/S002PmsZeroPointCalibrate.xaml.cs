@@ -68,7 +68,7 @@ namespace DeviceApp.View
 
             Pms = p;
             PairPms = Pms.pairPMS;
-            if (Pms.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_LEFT)
+            if (Pms.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_L)
             {
                 LeftPms = Pms;
                 if (PairPms != null)
@@ -277,7 +277,7 @@ namespace DeviceApp.View
             Logger.D(string.Format("forcePreviewTargets.Count3 : {0}", forcePreviewTargets.Count));
             if (forcePreviewTargets.Count > 0)
             {
-                if (pms.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_RIGHT)
+                if (pms.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_R)
                 {
                     rightTangleN.Text = " ";
                     rightNormalN.Text = " ";
@@ -451,9 +451,9 @@ namespace DeviceApp.View
             // order sets which side is calibrated first.
             zeroCalibrationTargets = new List<PedallingMonitorSensor>(forcePreviewedTargets);
             zeroCalibrationTargets = zeroCalibrationTargets.OrderByDescending(t => t.SortSensorType).ToList();
-            // In TWIN mode only the right sensor is calibrated, and the left one is removed from
+            // In dual power mode only the right sensor is calibrated, and the left one is removed from
             // the queue.
-            if ((RightPms != null) && (RightPms.PMSMode == CacheDataProvider.PMS_MODE.TWIN) && (zeroCalibrationTargets.Contains(LeftPms)))
+            if ((RightPms != null) && (RightPms.PMSMode == CacheDataProvider.PMS_MODE.DUAL_POWER_METER) && (zeroCalibrationTargets.Contains(LeftPms)))
             {
                 zeroCalibrationTargets.Remove(LeftPms);
             }
@@ -474,7 +474,7 @@ namespace DeviceApp.View
             {
                 // Picks the left or right result prefix. Success leaves message empty, and that is
                 // what later selects black text.
-                string strResult = ((e.PMS.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_LEFT) ? AppResources.S002LResult : AppResources.S002RResult);
+                string strResult = ((e.PMS.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_L) ? AppResources.S002LResult : AppResources.S002RResult);
                 string message = "";
 
                 // 補正結果の種類情報に応じて補正結果文字列を作成する

@@ -47,7 +47,7 @@ namespace DeviceApp.View
             {
                 PairPms.ChangeConnectionStateEvent += OnChangedConnectionStatus;
             }
-            if (Pms.SensorType == SENSOR_TYPE.LEFT_PMS)
+            if (Pms.SensorType == SENSOR_TYPE.PMS_L)
             {
                 LeftPMS = Pms;
                 if (PairPms != null)
@@ -79,7 +79,7 @@ namespace DeviceApp.View
                 nextButton.IsEnabled = false;
                 commandText.IsVisible = false;
 
-                ChangeMode(PMS_MODE.PEDAL_MONITOR);
+                ChangeMode(PMS_MODE.PEDALLING_MONITOR_MODE);
             };
 
             singleDualModeButton.Clicked += (s, e) =>
@@ -89,17 +89,17 @@ namespace DeviceApp.View
 
                 if (LeftPMS != null && RightPMS != null)
                 {
-                    ChangeMode(PMS_MODE.DUAL);
+                    ChangeMode(PMS_MODE.DUAL_POWER_METER);
                 }
                 else
                 {
-                    ChangeMode(PMS_MODE.SINGLE);
+                    ChangeMode(PMS_MODE.SINGLE_POWER_METER);
                 }
             };
 
             nextButton.Clicked += async (s, e) =>
             {
-                if (Pms.PMSMode == PMS_MODE.SINGLE || Pms.PMSMode == PMS_MODE.DUAL)
+                if (Pms.PMSMode == PMS_MODE.SINGLE_POWER_METER || Pms.PMSMode == PMS_MODE.DUAL_POWER_METER)
                 {
                     await Navigation.SafePushAsync(new S002PmsZeroPointCalibrate(Pms, true), true);
                 }
@@ -145,19 +145,19 @@ namespace DeviceApp.View
             targetMode = mode;
             // 左右どちらか一方の場合同じモードになる場合があるが、モード変更があるか不明な為、モード変更可能な時はすべて列挙する。
 
-            if (RightPMS != null && RightPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+            if (RightPMS != null && RightPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
             {
                 // DUAL is always queued even when the sensor already reports DUAL, because the
                 // DUAL branch below decides per side which sensor keeps it.
-                if ((targetMode == PMS_MODE.DUAL || targetMode != RightPMS.PMSMode))
+                if ((targetMode == PMS_MODE.DUAL_POWER_METER || targetMode != RightPMS.PMSMode))
                 {
                     modeChangeTargets.Add(RightPMS);
                     System.Diagnostics.Debug.WriteLine("S003ModeSelection - ChangeMode add: RightPMS");
                 }
             }
-            if (LeftPMS != null && LeftPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+            if (LeftPMS != null && LeftPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
             {
-                if ((targetMode == PMS_MODE.DUAL || targetMode != LeftPMS.PMSMode))
+                if ((targetMode == PMS_MODE.DUAL_POWER_METER || targetMode != LeftPMS.PMSMode))
                 {
                     modeChangeTargets.Add(LeftPMS);
                     System.Diagnostics.Debug.WriteLine("S003ModeSelection - ChangeMode add: LeftPMS");
@@ -167,10 +167,10 @@ namespace DeviceApp.View
             string deviceId = null;
             switch (targetMode)
             {
-                case PMS_MODE.PEDAL_MONITOR:
+                case PMS_MODE.PEDALLING_MONITOR_MODE:
                     // When both sides are already DUAL, only the right sensor gets the
                     // pedalling-monitor command.
-                    if (Pms != null && Pms.PMSMode == PMS_MODE.DUAL && PairPms != null && PairPms.PMSMode == PMS_MODE.DUAL)
+                    if (Pms != null && Pms.PMSMode == PMS_MODE.DUAL_POWER_METER && PairPms != null && PairPms.PMSMode == PMS_MODE.DUAL_POWER_METER)
                     {
                         if (modeChangeTargets.Contains(LeftPMS))
                         {
@@ -178,11 +178,11 @@ namespace DeviceApp.View
                         }
                     }
                     break;
-                case PMS_MODE.DUAL:
+                case PMS_MODE.DUAL_POWER_METER:
                     // A right sensor already in DUAL is offered a forced switch to SINGLE; on OK
                     // only the right sensor is changed, on Cancel the queue is emptied so nothing
                     // is sent.
-                    if (RightPMS != null && RightPMS.PMSMode == PMS_MODE.DUAL)
+                    if (RightPMS != null && RightPMS.PMSMode == PMS_MODE.DUAL_POWER_METER)
                     {
                         bool answer = await DisplayAlert("", AppResources.S003ForceSwitchSingle, AppResources.OK, AppResources.Cancel);
                         // The alert awaits user input; if the page left the foreground meanwhile,
@@ -193,7 +193,7 @@ namespace DeviceApp.View
                         }
                         if (answer)
                         {
-                            targetMode = PMS_MODE.SINGLE;
+                            targetMode = PMS_MODE.SINGLE_POWER_METER;
                             if (modeChangeTargets.Contains(LeftPMS))
                             {
                                 modeChangeTargets.Remove(LeftPMS);
@@ -216,13 +216,13 @@ namespace DeviceApp.View
                         }
                         // A left sensor already in DUAL is skipped, so only the right sensor is
                         // reprogrammed.
-                        if (LeftPMS.PMSMode == PMS_MODE.DUAL)
+                        if (LeftPMS.PMSMode == PMS_MODE.DUAL_POWER_METER)
                         {
                             modeChangeTargets.Remove(LeftPMS);
                         }
                         // The right sensor is given the left sensor's ID with the left name prefix
                         // removed, which is how it learns its partner in DUAL mode.
-                        if (modeChangeTargets.Count > 0 && modeChangeTargets[0].SensorType == SENSOR_TYPE.RIGHT_PMS)
+                        if (modeChangeTargets.Count > 0 && modeChangeTargets[0].SensorType == SENSOR_TYPE.PMS_R)
                         {
                             deviceId = LeftPMS.DeviceID.Replace(DeviceApp.Model.Define.PMS_L_DEVICE_NAME, "");
                         }
@@ -234,11 +234,11 @@ namespace DeviceApp.View
             // stays untouched.
             if (modeChangeTargets.Count > 0)
             {
-                if (LeftPMS != null && LeftPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+                if (LeftPMS != null && LeftPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                 {
                     leftPedallingMode.Text = AppResources.Empty;
                 }
-                if (RightPMS != null && RightPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+                if (RightPMS != null && RightPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                 {
                     rightPedallingMode.Text = AppResources.Empty;
                 }
@@ -317,7 +317,7 @@ namespace DeviceApp.View
                     {
                         System.Diagnostics.Debug.WriteLine("S003ModeSelection OnModeChanged : ChangeModeAsync" + modeChangeTargets[0].SensorType);
                         string deviceId = null;
-                        if (modeChangeTargets[0].SensorType == SENSOR_TYPE.RIGHT_PMS)
+                        if (modeChangeTargets[0].SensorType == SENSOR_TYPE.PMS_R)
                         {
                             deviceId = LeftPMS.DeviceID.Replace(DeviceApp.Model.Define.PMS_L_DEVICE_NAME, "");
                         }
@@ -404,7 +404,7 @@ namespace DeviceApp.View
                                 modeChangeTargets[0].ChangeModeEvent += OnModeChangedEvent;
                                 System.Diagnostics.Debug.WriteLine("S003ModeSelection OnModeChanged resend: ChangeModeAsync DUAL");
                                 // Not awaited, for the same reason as in ChangeMode.
-                                modeChangeTargets[0].ChangeModeAsync(PMS_MODE.SINGLE, "");
+                                modeChangeTargets[0].ChangeModeAsync(PMS_MODE.SINGLE_POWER_METER, "");
                             }
                         }
                     }
@@ -425,7 +425,7 @@ namespace DeviceApp.View
 
                 // A sensor that drops out during a change is removed from both lists with its
                 // handler detached; once none remain the change is reported as failed.
-                if (args.State != DEVICE_STATUS.Connected)
+                if (args.State != DEVICE_STATUS.CONNECTED)
                 {
                     // Mode変更処理中
                     if (modeChangings.Count > 0 || modeChangeTargets.Count > 0)
@@ -459,7 +459,7 @@ namespace DeviceApp.View
                 }
                 // After a reconnect the actual mode is read back from the device instead of
                 // trusting the cached value.
-                if (args.State == DEVICE_STATUS.Connected)
+                if (args.State == DEVICE_STATUS.CONNECTED)
                 {
                     await UpdateModeAsync();
                 }
@@ -470,7 +470,7 @@ namespace DeviceApp.View
         {
             if (LeftPMS != null)
             {
-                if (LeftPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+                if (LeftPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                 {
                     leftIcon.Source = "p0511_icon.png";
                     leftIcon.IsVisible = true;
@@ -487,7 +487,7 @@ namespace DeviceApp.View
             }
             if (RightPMS != null)
             {
-                if (RightPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+                if (RightPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                 {
                     rightIcon.Source = "p0511_icon.png";
                     rightIcon.IsVisible = true;
@@ -508,13 +508,13 @@ namespace DeviceApp.View
             string modeStr = "--";
             switch (mode)
             {
-                case PMS_MODE.PEDAL_MONITOR:
+                case PMS_MODE.PEDALLING_MONITOR_MODE:
                     modeStr = AppResources.PedalingMonitor;
                     break;
-                case PMS_MODE.DUAL:
+                case PMS_MODE.DUAL_POWER_METER:
                     modeStr = AppResources.S003Mode_DUAL;
                     break;
-                case PMS_MODE.SINGLE:
+                case PMS_MODE.SINGLE_POWER_METER:
                     modeStr = AppResources.S003Mode_SINGLE;
                     break;
             }
@@ -527,14 +527,14 @@ namespace DeviceApp.View
         private async Task UpdateModeAsync()
         {
             PopupPage popup = null;
-            if (LeftPMS != null && LeftPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+            if (LeftPMS != null && LeftPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
             {
                 leftPedallingMode.Text = AppResources.S003ModeAcquiring;
                 // Only one popup is created even when both sides are connected; the right one
                 // replaces the left before anything is pushed.
                 popup = new ActiveIndicator();
             }
-            if (RightPMS != null && RightPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+            if (RightPMS != null && RightPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
             {
                 rightPedallingMode.Text = AppResources.S003ModeAcquiring;
                 popup = new ActiveIndicator();
@@ -545,7 +545,7 @@ namespace DeviceApp.View
                 await PopupNavigation.Instance.PushAsync(popup);
             }
 
-            if (LeftPMS != null && LeftPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+            if (LeftPMS != null && LeftPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
             {
                 leftPedallingMode.Text = GetModeString((await LeftPMS.GetRealModeAsync()).GetMode());
             }
@@ -553,7 +553,7 @@ namespace DeviceApp.View
             {
                 leftPedallingMode.Text = GetModeString(LeftPMS.PMSMode);
             }
-            if (RightPMS != null && RightPMS.GetConnectionStatus() == DEVICE_STATUS.Connected)
+            if (RightPMS != null && RightPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
             {
                 rightPedallingMode.Text = GetModeString((await RightPMS.GetRealModeAsync()).GetMode());
             }
@@ -570,7 +570,7 @@ namespace DeviceApp.View
         /// </summary>
         private void UpdateButton()
         {
-            if (IsProcessing(PMS_MODE.PEDAL_MONITOR))
+            if (IsProcessing(PMS_MODE.PEDALLING_MONITOR_MODE))
             {
                 pmsModeButton.IsEnabled = true;
 
@@ -597,7 +597,7 @@ namespace DeviceApp.View
             // click handler sends.
             if (Pms != null && PairPms != null)
             {
-                if (IsProcessing(PMS_MODE.DUAL))
+                if (IsProcessing(PMS_MODE.DUAL_POWER_METER))
                 {
                     singleDualModeButton.Text = AppResources.S003DualPowerMode;
                     singleDualModeButton.IsEnabled = true;
@@ -621,7 +621,7 @@ namespace DeviceApp.View
             }
             else
             {
-                if (IsProcessing(PMS_MODE.SINGLE))
+                if (IsProcessing(PMS_MODE.SINGLE_POWER_METER))
                 {
                     singleDualModeButton.Text = AppResources.S003SinglePowerMode;
                     singleDualModeButton.IsEnabled = true;

@@ -26,7 +26,7 @@ namespace DeviceApp.View
             // for reading the battery state.
             MaintenanceInfo info = pms.GetMaintenanceInfo(true);
             MaintenanceInfo fallbackInfo = pms.GetMaintenanceInfo(false);
-            CacheDataProvider.BATTERY_STATUS battery = CacheDataProvider.BATTERY_STATUS.LEVEL_40;
+            CacheDataProvider.BATTERY_STATUS battery = CacheDataProvider.BATTERY_STATUS.OK;
             if (info != null)
             {
                 battery = info.BatteryState;
@@ -36,9 +36,9 @@ namespace DeviceApp.View
                 battery = fallbackInfo.BatteryState;
             }
 
-            // The enum compares so that values above LEVEL_40 are refused; with no maintenance
-            // info at all, the default LEVEL_40 passes this check and the update goes ahead.
-            if (battery > CacheDataProvider.BATTERY_STATUS.LEVEL_40)
+            // The enum compares so that values above OK are refused; with no maintenance
+            // info at all, the default OK passes this check and the update goes ahead.
+            if (battery > CacheDataProvider.BATTERY_STATUS.OK)
             {
                 await DisplayAlert("", AppResources.LowBatteryRemainWarning, AppResources.OK);
                 return;
@@ -179,7 +179,7 @@ namespace DeviceApp.View
         {
             if (pms != null)
             {
-                if (pms.SensorType == CacheDataProvider.SENSOR_TYPE.RIGHT_HALF)
+                if (pms.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_R)
                 {
                     CustomButton button = this.rightUpdateButton;
                     // In the ConnectToVeri case the target is the selected firmware, not the
@@ -386,12 +386,12 @@ namespace DeviceApp.View
                 this.UpdateStatusIcon();
 
                 bool failure = IsDFUMode(eventArgs.PMS);
-                if (eventArgs.PMS.SensorType == CacheDataProvider.SENSOR_TYPE.LEFT_HALF)
+                if (eventArgs.PMS.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_L)
                 {
                     leftModelNumber.Text = failure ? AppResources.FirmwareError : eventArgs.PMS.PMSModel.ToModelName(eventArgs.PMS.SensorType);
                     leftVersionNo.Text = failure ? AppResources.DashDash : eventArgs.PMS.FirmwareVersion;
                 }
-                else if (eventArgs.PMS.SensorType == CacheDataProvider.SENSOR_TYPE.RIGHT_HALF)
+                else if (eventArgs.PMS.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_R)
                 {
                    rightModelNumber.Text = failure ? AppResources.FirmwareError : eventArgs.PMS.PMSModel.ToModelName(eventArgs.PMS.SensorType);
                    rightVersionNo.Text = failure ? AppResources.DashDash : eventArgs.PMS.FirmwareVersion;
@@ -419,9 +419,9 @@ namespace DeviceApp.View
 
         async void Next_Clicked(object sender, System.EventArgs e)
         {
-            // The MODEL_PS model goes on to zero point calibration; every other model goes to mode
+            // The PW530 model goes on to zero point calibration; every other model goes to mode
             // selection.
-            if (this.Pms.PMSModel == CacheDataProvider.PMS_MODEL.MODEL_PS)
+            if (this.Pms.PMSModel == CacheDataProvider.PMS_MODEL.PW530)
             {
                 await NavigationU.SafePushAsync(this.Navigation, new S002PmsZeroPointCalibrate(this.Pms, true));
             }

@@ -72,7 +72,7 @@ namespace DeviceApp.View
             // pair, the other side stays null and its controls stay hidden.
             Pms = p;
             PairPms = Pms.pairPMS;
-            if (Pms.SensorType == SENSOR_TYPE.PEDALLING_MONITOR_SENSOR_LEFT)
+            if (Pms.SensorType == SENSOR_TYPE.PMS_L)
             {
                 LeftPms = Pms;
                 if (PairPms != null) RightPms = PairPms;
@@ -276,7 +276,7 @@ namespace DeviceApp.View
             // running update can still report progress and finish.
             switch (State)
             {
-                case STATUS.WAITTING:
+                case STATUS.IDLE:
                 case STATUS.PREPARE:
                 case STATUS.COMPLETING:
                 case STATUS.COMPLETEED:
@@ -385,7 +385,7 @@ namespace DeviceApp.View
             Device.BeginInvokeOnMainThread(async () =>
             {
                 // If an error occurs, process it immediately.
-                if (args.Error != ERROR.NONE)
+                if (args.Error != ERROR.SUCCESS)
                 {
                     // Drop the subscription for the failing sensor so a retry or another sensor
                     // does not get its later events twice.
@@ -447,7 +447,7 @@ namespace DeviceApp.View
                         args.PMS.FirmwareUpdteProgressEvent -= OnFirmwareUpdateProgressEvent;
 
                         // Do the next update if successly updated.
-                        if (args.Error == ERROR.NONE)
+                        if (args.Error == ERROR.SUCCESS)
                         {
                             UpdateVersionLabel();
                             // The next update is performed.

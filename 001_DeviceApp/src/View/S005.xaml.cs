@@ -54,7 +54,7 @@ namespace DeviceApp.View
             // The observer watches for one side disconnecting and closes this modal page.
             PMSDisconnectObserver = new PMSDisconnectObserver(PMSDisconnectObserver.DISCONNECT_TYPE.ONE_SIDE, PMSDisconnectObserver.TRANSITION_TYPE.POP_MODAL, p, this);
 
-            if (Pms.SensorType == SENSOR_TYPE.SENSOR_PMS_L)
+            if (Pms.SensorType == SENSOR_TYPE.PMS_L)
             {
                 LeftPms = Pms;
                 if (PairPms != null)
@@ -459,7 +459,7 @@ namespace DeviceApp.View
             if (SaveTargets.Count() == 0 && IsStart)
             {
                 IsCompleted = true;
-                if (error == ERROR.NON)
+                if (error == ERROR.SUCCESS)
                 {
                     calibration.Text = AppResources.S005Saved;
                 }

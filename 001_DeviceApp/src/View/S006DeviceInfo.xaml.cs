@@ -53,7 +53,7 @@ namespace DeviceApp.View
 			base.OnAppearing();
 
 			//Pageの生成時にバインドするとバインドするで歪になるのでここで作る
-			if (pms.SensorType == SENSOR_TYPE.PMS)
+			if (pms.SensorType == SENSOR_TYPE.PMS_L)
 			{
 				LeftPMS = pms;
 				if (pms.pairPMS != null)
@@ -70,9 +70,9 @@ namespace DeviceApp.View
 				}
 			}
 
-			// A lone left PMS_I sensor has no mode row, so the mode item and its border are
+			// A lone left PW530 sensor has no mode row, so the mode item and its border are
 			// hidden.
-			if ((LeftPMS != null) && (RightPMS == null) && (LeftPMS.PMSModel == PMS_MODEL.PMS_I))
+			if ((LeftPMS != null) && (RightPMS == null) && (LeftPMS.PMSModel == PMS_MODEL.PW530))
 			{
 				CurrentMode.IsVisible = false;
 				UnnecessaryBorder.IsVisible = false;
@@ -128,7 +128,7 @@ namespace DeviceApp.View
 				modelNumLeft.Text = IsDFUMode(LeftPMS) == true ?
 					 Resource.AppResources.FirmwareError : LeftPMS.PMSModel.ToModelName(LeftPMS.SensorType);
 
-				if (LeftPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECT)
+				if (LeftPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
 				{
 					leftIcon.Source = "p0511_icon.png";
 					leftIcon.IsVisible = true;
@@ -160,7 +160,7 @@ namespace DeviceApp.View
 				modelNumRight.Text = IsDFUMode(RightPMS) == true ?
 					 Resource.AppResources.FirmwareError : RightPMS.PMSModel.ToModelName(RightPMS.SensorType);
 
-				if (RightPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECT)
+				if (RightPMS.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
 				{
 					rightIcon.Source = "p0511_icon.png";
 					rightIcon.IsVisible = true;
@@ -196,7 +196,7 @@ namespace DeviceApp.View
 			// initialised but returns no maintenance info; a sensor that is still connecting is
 			// never flagged.
 			bool isDFU = pms.HasCompletedInitializeServices == true &&
-						 pms.GetConnectionStatus() == DEVICE_STATUS.CONNECT &&
+						 pms.GetConnectionStatus() == DEVICE_STATUS.CONNECTED &&
 						 pms.GetMaintenanceInfo(true) == null;
 
 			if (isDFU == true)

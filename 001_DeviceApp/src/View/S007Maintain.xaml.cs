@@ -76,7 +76,7 @@ namespace DeviceApp.View
             base.OnAppearing();
             // The page may be opened from either side's sensor. Any type other than left is
             // treated as right, and the paired sensor, if there is one, fills the other side.
-            if (pms.SensorType == SENSOR_TYPE.SENSOR_TYPE_LEFT)
+            if (pms.SensorType == SENSOR_TYPE.PMS_L)
             {
                 LeftPMS = pms as PedallingMonitorSensor;
                 if (pms?.pairPMS != null)

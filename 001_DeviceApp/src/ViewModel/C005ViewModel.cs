@@ -324,7 +324,7 @@ namespace DeviceApp.ViewModel
                 CurrentPageSetName = pageSets[index].PageSet.Name;
                 {
                     var config2 = cycleComputer.CreateSystemConfig2();
-                    CurrentTheme = config2.Value.LabelPattern == LABEL_PATTERN.SIMPLE ? Resource.AppResources.Simple : Resource.AppResources.Traditional;
+                    CurrentTheme = config2.Value.LabelPattern == LABEL_PATTERN.PATTERN1 ? Resource.AppResources.Simple : Resource.AppResources.Traditional;
                 }
                 // The device stores one-based page numbers. For example, page 3 becomes index 2,
                 // and 0 or a negative value becomes index 0.

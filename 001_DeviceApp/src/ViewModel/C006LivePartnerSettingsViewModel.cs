@@ -53,15 +53,15 @@ namespace DeviceApp.ViewModel
             }
         }
         /// <summary>
-        /// These getters fall back to ANT and SIGNAL_LOST until the first Refresh has loaded the
+        /// These getters fall back to PARTNER and DISCONNECTED until the first Refresh has loaded the
         /// partners.
         /// </summary>
-        public PARTNER_TYPE Type1 { get { return partner1?.Value.Type ?? PARTNER_TYPE.ANT; } }
-        public PARTNER_TYPE Type2 { get { return partner2?.Value.Type ?? PARTNER_TYPE.ANT; } }
-        public PARTNER_TYPE Type3 { get { return partner3?.Value.Type ?? PARTNER_TYPE.ANT; } }
-        public DEVICE_STATUS DeviceStatus1 { get { return partner1?.Value.DeviceStatus ?? DEVICE_STATUS.SIGNAL_LOST; } }
-        public DEVICE_STATUS DeviceStatus2 { get { return partner2?.Value.DeviceStatus ?? DEVICE_STATUS.SIGNAL_LOST; } }
-        public DEVICE_STATUS DeviceStatus3 { get { return partner3?.Value.DeviceStatus ?? DEVICE_STATUS.SIGNAL_LOST; } }
+        public PARTNER_TYPE Type1 { get { return partner1?.Value.Type ?? PARTNER_TYPE.PARTNER; } }
+        public PARTNER_TYPE Type2 { get { return partner2?.Value.Type ?? PARTNER_TYPE.PARTNER; } }
+        public PARTNER_TYPE Type3 { get { return partner3?.Value.Type ?? PARTNER_TYPE.PARTNER; } }
+        public DEVICE_STATUS DeviceStatus1 { get { return partner1?.Value.DeviceStatus ?? DEVICE_STATUS.DISCONNECTED; } }
+        public DEVICE_STATUS DeviceStatus2 { get { return partner2?.Value.DeviceStatus ?? DEVICE_STATUS.DISCONNECTED; } }
+        public DEVICE_STATUS DeviceStatus3 { get { return partner3?.Value.DeviceStatus ?? DEVICE_STATUS.DISCONNECTED; } }
         public string TypeName1
         {
             get { return typeName1; }

@@ -71,7 +71,7 @@ namespace DeviceApp.ViewModel
             // Picker entries for PARTNER_NUMBER partner numbers; entry n shows the text for
             // partner number n + 1, so index 0 is partner number 1.
             partnerTypeSelection = Enumerable.Range(0, CacheDataProvider.Define.PARTNER_NUMBER).Select((n) => {
-                return DeviceApp.Common.CacheDataDefineExtends.ToText(CacheDataProvider.PARTNER_TYPE.LOCAL, n + 1);
+                return DeviceApp.Common.CacheDataDefineExtends.ToText(CacheDataProvider.PARTNER_TYPE.PARTNER, n + 1);
             }).ToList();
 
             PartnerTypeCommand = new Command(async () => { await PartnerType_Tapped(); });
@@ -118,7 +118,7 @@ namespace DeviceApp.ViewModel
                 return;
             }
 
-            if (this.cycleComputer.GetConnectionStatus() != CacheDataProvider.DEVICE_STATUS.CONNECT)
+            if (this.cycleComputer.GetConnectionStatus() != CacheDataProvider.DEVICE_STATUS.CONNECTED)
             {
                 await this.ShowDisconnectedAlert();
                 return;
@@ -134,7 +134,7 @@ namespace DeviceApp.ViewModel
                 return;
             }
 
-            this.IsPartner = (this.partner.Value.Type == CacheDataProvider.PARTNER_TYPE.LOCAL);
+            this.IsPartner = (this.partner.Value.Type == CacheDataProvider.PARTNER_TYPE.PARTNER);
             this.UserName = this.partner.Value.Name;
             this.DeviceStatusName = this.partner.Value.DeviceStatus.ToText();
             this.DeviceNumber = this.partner.Value.DeviceNumberText;
@@ -230,9 +230,9 @@ namespace DeviceApp.ViewModel
 
         private void ChangeConnectionStateCycleComputer(object sender, DeviceApp.Model.CycleComputer.CycleComputerEventArgs e)
         {
-            // Any state other than CONNECT counts as a disconnection. The event may arrive off the
+            // Any state other than CONNECTED counts as a disconnection. The event may arrive off the
             // main thread, so the alert is posted to it.
-            if (e.State != CacheDataProvider.DEVICE_STATUS.CONNECT)
+            if (e.State != CacheDataProvider.DEVICE_STATUS.CONNECTED)
             {
                 Device.BeginInvokeOnMainThread(async () => {
                     await this.ShowDisconnectedAlert();

@@ -235,7 +235,7 @@ namespace DeviceApp.ViewModel
             this.isNotifiedEMail = incomingConfig.Value.Email;
             this.isNotifiedSchedule = incomingConfig.Value.Schedule;
             // 表示時間
-            this.displayTime = (incomingConfig.Value.ANCSDisplayTime == ANCS_DISPLAY_TIME.SEC_OFFSET) ? 5.ToString() : ((int)incomingConfig.Value.ANCSDisplayTime).ToString();
+            this.displayTime = (incomingConfig.Value.ANCSDisplayTime == ANCS_DISPLAY_TIME.NONE) ? 5.ToString() : ((int)incomingConfig.Value.ANCSDisplayTime).ToString();
 
             DisplayTimeCommand = new Command(OnTappedDisplayTime);
 
@@ -281,7 +281,7 @@ namespace DeviceApp.ViewModel
             this.isNotifiedEMail = incomingConfig.Value.Email;
             this.isNotifiedSchedule = incomingConfig.Value.Schedule;
             // 表示時間
-            this.displayTime = (incomingConfig.Value.ANCSDisplayTime == ANCS_DISPLAY_TIME.SEC_OFFSET) ? 5.ToString() : ((int)incomingConfig.Value.ANCSDisplayTime).ToString();
+            this.displayTime = (incomingConfig.Value.ANCSDisplayTime == ANCS_DISPLAY_TIME.NONE) ? 5.ToString() : ((int)incomingConfig.Value.ANCSDisplayTime).ToString();
             this.isVisibleANCS = incomingConfig.Value.Validation;
         }
 
@@ -396,9 +396,9 @@ namespace DeviceApp.ViewModel
                 return;
             }
 
-            // For the offset value the picker opens at index 1. Otherwise the enum index is
+            // For NONE the picker opens at index 1. Otherwise the enum index is
             // shifted down by one to match the list without its first member.
-            int idx = (incomingConfig.Value.ANCSDisplayTime == ANCS_DISPLAY_TIME.SEC_OFFSET) ? 1 : EnumUtility.IndexOf<ANCS_DISPLAY_TIME>(incomingConfig.Value.ANCSDisplayTime) - 1;
+            int idx = (incomingConfig.Value.ANCSDisplayTime == ANCS_DISPLAY_TIME.NONE) ? 1 : EnumUtility.IndexOf<ANCS_DISPLAY_TIME>(incomingConfig.Value.ANCSDisplayTime) - 1;
             await ShowPickerPopupAsync(AppResources.NotificationDisplayTime,
                 DisplayTimeList.Select(d => d.ToText()).ToList(),
                 idx,

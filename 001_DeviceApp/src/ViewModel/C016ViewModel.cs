@@ -107,11 +107,11 @@ namespace DeviceApp.ViewModel
                 {
                     message = AppResources.ServerMaintenanceMsg;
                 }
-                else if (task.Result.DownloadingStatus == DOWNLOADING_STATUS.FIRMWAREDATA_DOWNLOADING)
+                else if (task.Result.DownloadingStatus == DOWNLOADING_STATUS.FIRMWARE_DOWNLOADING)
                 {
                     message = AppResources.C001FwDownloading;
                 }
-                else if (task.Result.DownloadingStatus == DOWNLOADING_STATUS.MAPDATA_DOWNLOADING)
+                else if (task.Result.DownloadingStatus == DOWNLOADING_STATUS.MAP_DOWNLOADING)
                 {
                     message = AppResources.C001MapDownloading;
                 }

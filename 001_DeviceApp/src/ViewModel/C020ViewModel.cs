@@ -186,7 +186,7 @@ namespace DeviceApp.ViewModel
             // fields here means the assignments in OnAttachView only write when the synced config
             // differs from what was read at construction.
             autoTimeZone = config3.Value.AutoTimeZone == THREE_STATE.ON;
-            hourFormat = config3.Value.TwentyFourHourClock == TWENTYFOUR_HOUR_CLOCK.CLOCK_24;
+            hourFormat = config3.Value.TwentyFourHourClock == TWENTYFOUR_HOUR_CLOCK.TWENTY_FOUR;
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace DeviceApp.ViewModel
             }
             // Assigning through the property runs HourFormat_Tapped when the value changes. That
             // also pushes the value to the device and to the service.
-            HourFormat = config3.Value.TwentyFourHourClock == TWENTYFOUR_HOUR_CLOCK.CLOCK_24;
+            HourFormat = config3.Value.TwentyFourHourClock == TWENTYFOUR_HOUR_CLOCK.TWENTY_FOUR;
             DateFormat = config3.Value.DateType.ToText();
         }
 
@@ -395,7 +395,7 @@ namespace DeviceApp.ViewModel
         private async void HourFormat_Tapped(bool v)
         {
             // The device is updated first. The service sync runs under the activity indicator.
-            config3.Value.TwentyFourHourClock = v ? TWENTYFOUR_HOUR_CLOCK.CLOCK_24 : TWENTYFOUR_HOUR_CLOCK.CLOCK_12;
+            config3.Value.TwentyFourHourClock = v ? TWENTYFOUR_HOUR_CLOCK.TWENTY_FOUR : TWENTYFOUR_HOUR_CLOCK.TWELVE;
 
             await config3.SyncToCycleComputerAsync();
 
@@ -599,7 +599,7 @@ namespace DeviceApp.ViewModel
 
             // The display unit is fixed here from config1's unit type. A unit change made after
             // this screen is built is not reflected.
-            isSI = system1Config.Value.UnitType == UNIT_TYPE.Ｓ;
+            isSI = system1Config.Value.UnitType == UNIT_TYPE.SI;
 
             // Labels are numbered from 1, so the label for bike ID n sits at index n-1. Example:
             // "Bike 2 (Road)" is at index 1.

@@ -279,9 +279,9 @@ namespace DeviceApp.ViewModel
 				// パワー送信対応時に、パワーを外した時に空くチャンネルの計算では、パワーを使用している場合はActual powerが使用しているチャンネルとして
 				// 認識されないため、手動で追加する。
 				if (this.cycleComputer.CreateCurrentBike().CreateToolConfig().Value.ANTPlusPowerReSend 
-					&& (!registeredSensorTypes.Contains(SENSOR_TYPE.POWER_CA)))
+					&& (!registeredSensorTypes.Contains(SENSOR_TYPE.POWER_METER)))
 				{
-					registeredSensorTypes.Add(SENSOR_TYPE.POWER_CA);
+					registeredSensorTypes.Add(SENSOR_TYPE.POWER_METER);
 				}
 
 				// 未登録のセンサーに対する、登録されたチェックとして扱われているセンサーのリスト
@@ -294,7 +294,7 @@ namespace DeviceApp.ViewModel
 
 				// 追加したセンサーをはずしたら、使用中のチャンネルを超えたセンサーが追加されているか
 				if (!data.IsChecked &&
-					data.SensorType == SENSOR_TYPE.SPEED_CADENCE_CA)
+					data.SensorType == SENSOR_TYPE.SPEED_AND_CADENCE)
 				{
 					if ((registeredSensorTypes
 							.Concat(checkedSensorTypes)
@@ -308,15 +308,15 @@ namespace DeviceApp.ViewModel
 				}
 				// speed cadence通信の場合はスピードケイデンスでカウント
 				else if (data.IsChecked &&
-						 data.SensorType.IsSameType(SENSOR_TYPE.SPEED_CADENCE_CA) &&
-				         (registeredSensorTypes.Contains(SENSOR_TYPE.SPEED_CADENCE_CA) || checkedSensorTypes.Contains(SENSOR_TYPE.SPEED_CADENCE_CA)))
+						 data.SensorType.IsSameType(SENSOR_TYPE.SPEED_AND_CADENCE) &&
+				         (registeredSensorTypes.Contains(SENSOR_TYPE.SPEED_AND_CADENCE) || checkedSensorTypes.Contains(SENSOR_TYPE.SPEED_AND_CADENCE)))
 				{
 					// Speed-cadence is left out of the count here, since it shares the channel of
 					// the speed and cadence group.
 					if ((registeredSensorTypes
 							.Concat(checkedSensorTypes)
 							.Distinct()
-							.Where(type => type != SENSOR_TYPE.SPEED_CADENCE_CA)
+							.Where(type => type != SENSOR_TYPE.SPEED_AND_CADENCE)
 							.Count()) > Define.MAX_ANT_CHANNELS)
 					{
 						PopupUtility.PushAndPop(AppResources.NoFreeChannel);
@@ -341,7 +341,7 @@ namespace DeviceApp.ViewModel
 			await this.StopSearchSensor();
 			foreach (C023DiscoveredSensorData data in this.UnregisteredList.Where(d => d.IsChecked))
 			{
-				if (data.SensorType == SENSOR_TYPE.POWER_CA)
+				if (data.SensorType == SENSOR_TYPE.POWER_METER)
 				{
 					var toolConfig = this.cycleComputer.CreateCurrentBike().CreateToolConfig();
 					if (toolConfig.Value.ANTPlusPowerReSend)
@@ -484,8 +484,8 @@ namespace DeviceApp.ViewModel
 			List<SENSOR_TYPE> registeredSensorTypes =
 				this.RegisteredList.Select(s => s.SensorType).Distinct().ToList();
 
-			if (registeredSensorTypes.Contains(SENSOR_TYPE.SPEED_CA) &&
-				registeredSensorTypes.Contains(SENSOR_TYPE.CADENCE_CA))
+			if (registeredSensorTypes.Contains(SENSOR_TYPE.SPEED) &&
+				registeredSensorTypes.Contains(SENSOR_TYPE.CADENCE))
 			{
 				isPowerAndCSC = true;
 			}
@@ -503,7 +503,7 @@ namespace DeviceApp.ViewModel
 			checkedSensorTypes = checkedSensorTypes.Where(type =>
 			{
 				// スピードケイデンスを触ったかどうか
-				if (type == SENSOR_TYPE.SPEED_CADENCE_CA)
+				if (type == SENSOR_TYPE.SPEED_AND_CADENCE)
 				{
 					addSAndC = true;
 				}
@@ -528,7 +528,7 @@ namespace DeviceApp.ViewModel
 			antChannelCount = antChannelCount - registeredSensorTypes.Count - checkedSensorTypes.Count();
 			// When ANT+ power re-sending is on and no power sensor is registered, the re-send
 			// output still occupies a channel, so one is reserved for it.
-			if (isPowerSendUnit && !registeredSensorTypes.Contains(SENSOR_TYPE.POWER_CA))
+			if (isPowerSendUnit && !registeredSensorTypes.Contains(SENSOR_TYPE.POWER_METER))
 			{
 				antChannelCount -= 1;
 			}
@@ -565,7 +565,7 @@ namespace DeviceApp.ViewModel
 			}
 
 			// パワーセンサーで、かつパワー送信が有効なら追加できるため true を返す
-			if (data.SensorType == SENSOR_TYPE.POWER_CA && isPowerSendUnit)
+			if (data.SensorType == SENSOR_TYPE.POWER_METER && isPowerSendUnit)
 			{
 				return true;
 			}

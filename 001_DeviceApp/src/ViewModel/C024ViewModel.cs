@@ -98,12 +98,12 @@ namespace DeviceApp.ViewModel
             var registedSensorList = bikeSensors.GetRegisteredSensorConfigables().ToList();
             // The single bike lights entry is replaced by the light detail sensors it reports, so
             // each light shows as its own row.
-            if (registedSensorList.Any(sensor => sensor.Value.SensorType == CacheDataProvider.SENSOR_TYPE.SENSOR_TYPE_BIKE_LIGHTS))
+            if (registedSensorList.Any(sensor => sensor.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT))
             {
                 // Only the first lights entry is expanded; the Where below drops every lights
                 // entry, including any duplicates.
-                var lightsSensor = (BikeLightsSensor)registedSensorList.FirstOrDefault(sensor => sensor.Value.SensorType == CacheDataProvider.SENSOR_TYPE.SENSOR_TYPE_BIKE_LIGHTS);
-                registedSensorList = registedSensorList.Where(sensor => sensor.Value.SensorType != CacheDataProvider.SENSOR_TYPE.SENSOR_TYPE_BIKE_LIGHTS).ToList();
+                var lightsSensor = (BikeLightsSensor)registedSensorList.FirstOrDefault(sensor => sensor.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT);
+                registedSensorList = registedSensorList.Where(sensor => sensor.Value.SensorType != CacheDataProvider.SENSOR_TYPE.LIGHT).ToList();
                 registedSensorList = registedSensorList.Concat(await lightsSensor.GetRegisteredLightDetailsSensors()).ToList();
             }
             foreach (var sensor in registedSensorList)

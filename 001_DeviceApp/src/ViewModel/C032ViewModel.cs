@@ -376,8 +376,8 @@ namespace DeviceApp.ViewModel
 
             UnderPageIndex = 0;
 
-            // KMS maps to wind display mode "0" and any other unit type to "1".
-            var unitParam_sw = cycleComputer.CreateSystemConfig1().Value.UnitType == CacheDataProvider.UNIT_TYPE.KMS ? true : false;
+            // SI maps to wind display mode "0" and any other unit type to "1".
+            var unitParam_sw = cycleComputer.CreateSystemConfig1().Value.UnitType == CacheDataProvider.UNIT_TYPE.SI ? true : false;
 
 
             foreach (var item in pageSamples)

@@ -1002,7 +1002,7 @@ namespace DeviceApp.ViewModel
         {
             // The distance unit changes only the Profile labels. The stored Distance values stay
             // in km.
-            var isDistanceMetric = config1.Value.UnitType == UNIT_TYPE.METRIC;
+            var isDistanceMetric = config1.Value.UnitType == UNIT_TYPE.SI;
             // Gender changes only the label (QOM or KOM). The stored Target value is always "KOM".
             var gender = cycleComputer.CreateRiderConfig().Value.Gender;
 

@@ -158,11 +158,11 @@ namespace DeviceApp.ViewModel
         {
             if (Configable is BikeLightsSensor configable)
             {
-                // NONE is not a choice the picker offers, so it is shown as the speed-sensor mode
+                // NONE is not a choice the picker offers, so it is shown as LOGGING_INTERLOCKING
                 // to keep the label pointing at a valid picker entry.
                 if (configable.Sensor.AutoLightType == AUTO_LIGHT_TYPE.NONE)
                 {
-                    AutoLightType = AUTO_LIGHT_TYPE.SPEED_SENSOR.ToText();
+                    AutoLightType = AUTO_LIGHT_TYPE.LOGGING_INTERLOCKING.ToText();
                 }
                 else
                 {

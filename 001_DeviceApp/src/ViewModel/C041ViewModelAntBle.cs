@@ -27,7 +27,7 @@ namespace DeviceApp.ViewModel
                 return;
             }
 
-            if (Configable.Value.SensorType == SENSOR_TYPE.POWER_ANT)
+            if (Configable.Value.SensorType == SENSOR_TYPE.POWER_METER)
             {
                 var tool = CycleComputer.CreateCurrentBike().CreateToolConfig();
                 // Turning on an ANT+ power sensor while power resend is on needs the user's

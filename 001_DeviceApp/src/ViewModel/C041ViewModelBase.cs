@@ -143,8 +143,8 @@ namespace DeviceApp.ViewModel
                                         Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.SC810 ||
                                         Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.SC711 ||
                                         Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.SC811 ||
-                                        Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.ST7900 ||
-                                        Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.BT600;
+                                        Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.DI2 ||
+                                        Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT;
 
         public bool IsVisibleMakerNumber => Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.S610 ||
                                             Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.S620 ||
@@ -153,8 +153,8 @@ namespace DeviceApp.ViewModel
                                             Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.SC810 ||
                                             Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.SC711 ||
                                             Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.SC811 ||
-                                            Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.ST7900 ||
-                                            Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.BT600 ||
+                                            Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.DI2 ||
+                                            Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT ||
                                             Configable.Value.SensorType == CacheDataProvider.SENSOR_TYPE.O600;
 
         public ICommand ChangeSensorNameCommand { get; }
@@ -346,11 +346,11 @@ namespace DeviceApp.ViewModel
             {
                 if (isEnable)
                 {
-                    this.Status = CacheDataProvider.DEVICE_STATUS.WAIT_FOR_CONNECTED.ToText();
+                    this.Status = CacheDataProvider.DEVICE_STATUS.DISCONNECTED.ToText();
                 }
                 else
                 {
-                    this.Status = CacheDataProvider.DEVICE_STATUS.NO_SENSOR.ToText();
+                    this.Status = CacheDataProvider.DEVICE_STATUS.INVALID.ToText();
                     UpdateSensorInfo(false);
                 }
             }

@@ -94,9 +94,9 @@ namespace DeviceApp.ViewModel
         #region Methods
         protected override void UpdateSensorInfo(bool isFirst)
         {
-            // Only BT600 lights refresh their mode list and mode texts on each poll. Other lights
-            // keep the values captured at construction.
-            if (Configable is BikeLightDetailsSensor bikeLightDetailsSensor && bikeLightDetailsSensor.SensorType == CacheDataProvider.SENSOR_TYPE.BT600)
+            // Light detail sensors (always LIGHT) refresh their mode list and mode texts on each
+            // poll.
+            if (Configable is BikeLightDetailsSensor bikeLightDetailsSensor && bikeLightDetailsSensor.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT)
             {
                 AvailableLightModeList = bikeLightDetailsSensor.Sensor.AvailableMode;
                 DaytimeMode = bikeLightDetailsSensor.Sensor.DaytimeMode.ToOptimizedText(AvailableLightModeList);

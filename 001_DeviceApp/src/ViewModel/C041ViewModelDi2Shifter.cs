@@ -8,7 +8,7 @@ using Xamarin.Forms;
 namespace DeviceApp.ViewModel
 {
     /// <summary>
-    /// Detail screen for a Di2 shifter. Only ST7900 shows and refreshes the front and rear
+    /// Detail screen for a Di2 shifter. Only DI2 shows and refreshes the front and rear
     /// adjustment values.
     /// </summary>
     public class C041ViewModelDi2Shifter : C041ViewModelBase
@@ -20,7 +20,7 @@ namespace DeviceApp.ViewModel
             {
                 switch (Configable.Value.SensorType)
                 {
-                    case CacheDataProvider.SENSOR_TYPE.ST7900:
+                    case CacheDataProvider.SENSOR_TYPE.DI2:
                         return true;
                     default:
                         return false;
@@ -66,7 +66,7 @@ namespace DeviceApp.ViewModel
         protected override void UpdateSensorInfo(bool isFirst)
         {
             // Other shifter types keep the adjustment texts read at construction.
-            if (Configable is BikeShifterSensor bikeShifterSensor && bikeShifterSensor.SensorType == CacheDataProvider.SENSOR_TYPE.ST7900)
+            if (Configable is BikeShifterSensor bikeShifterSensor && bikeShifterSensor.SensorType == CacheDataProvider.SENSOR_TYPE.DI2)
             {
                 Di2AdjustmentFront = bikeShifterSensor.FrontAdjustText;
                 Di2AdjustmentRear = bikeShifterSensor.RearAdjustText;

@@ -155,17 +155,17 @@ namespace DeviceApp.ViewModel
 
 		}
 		/// <summary>
-		/// Only the ON check uses the argument; the other branches read the current config value
+		/// Only the ALWAYS check uses the argument; the other branches read the current config value
 		/// instead.
 		/// </summary>
 		private void SetBackLightTimerAndUnit(BACK_LIGHT_TIMER backLightTimerEnum)
 		{
-			if (backLightTimerEnum == BACK_LIGHT_TIMER.ON)
+			if (backLightTimerEnum == BACK_LIGHT_TIMER.ALWAYS)
 			{
 				BackLightTimer = AppResources.ON;
 				BackLightTimerUnit = string.Empty;
 			}
-			else if (bikeDisplay.Value.BackLightTimerEnum == BACK_LIGHT_TIMER.MIN_1)
+			else if (bikeDisplay.Value.BackLightTimerEnum == BACK_LIGHT_TIMER.SEC_60)
 			{
 				BackLightTimer = "1";
 				BackLightTimerUnit = AppResources.Min;

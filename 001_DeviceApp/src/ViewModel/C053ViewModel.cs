@@ -585,7 +585,7 @@ namespace DeviceApp.ViewModel
             logConfig = systemConfig.CreateLogConfig();
             // システム設定1での単位設定を取得
             var config = systemConfig.CreateSystemConfig1();
-            isSI = config.Value.UnitType == CacheDataProvider.UNIT_TYPE.UNIT_TYPE_SI;
+            isSI = config.Value.UnitType == CacheDataProvider.UNIT_TYPE.SI;
             // 各表示単位を取得
             if (isSI)
             {
@@ -747,7 +747,7 @@ namespace DeviceApp.ViewModel
 
             // The Auto interval has no number, so the unit label is cleared. Every other interval
             // is shown in seconds.
-            if (logConfig.Value.LogIntervalEnum == CacheDataProvider.LOG_INTERVAL.LOG_INTERVAL_AUTO)
+            if (logConfig.Value.LogIntervalEnum == CacheDataProvider.LOG_INTERVAL.SEC_AUTO)
             {
                 LoggingInterval = AppResources.Auto;
                 LoggingIntervalUnit = string.Empty; // 単位無し
@@ -759,7 +759,7 @@ namespace DeviceApp.ViewModel
             }
             Reminder = logConfig.Value.Reminder;
             // Reminder Interval
-            if (logConfig.Value.ReminderIntervalEnum == CacheDataProvider.REMINDER_INTERVAL.REMINDER_INTERVAL_1MIN)
+            if (logConfig.Value.ReminderIntervalEnum == CacheDataProvider.REMINDER_INTERVAL.SEC_60)
             {
                 ReminderInterval = "1";
                 ReminderIntervalUnit = AppResources.Minute; // 単位付与
@@ -782,13 +782,13 @@ namespace DeviceApp.ViewModel
             {
                 switch (logConfig.Value.AutoLapType)
                 {
-                    case CacheDataProvider.AUTO_LAP_TYPE.AUTO_LAP_TYPE_POINT:
+                    case CacheDataProvider.AUTO_LAP_TYPE.POINT:
                         LapTypePoint = b;
                         break;
-                    case CacheDataProvider.AUTO_LAP_TYPE.AUTO_LAP_TYPE_DISTANCE:
+                    case CacheDataProvider.AUTO_LAP_TYPE.DISTANCE:
                         LapTypeDistance = b;
                         break;
-                    case CacheDataProvider.AUTO_LAP_TYPE.AUTO_LAP_TYPE_TIME:
+                    case CacheDataProvider.AUTO_LAP_TYPE.TIME:
                         LapTypeTime = b;
                         break;
                 }
@@ -914,11 +914,11 @@ namespace DeviceApp.ViewModel
         {
             switch (type)
             {
-                case CacheDataProvider.AUTO_LAP_TYPE.AUTO_LAP_TYPE_DISTANCE:
+                case CacheDataProvider.AUTO_LAP_TYPE.DISTANCE:
                     LapTypeDistance = true;
                     LapTypePoint = LapTypeTime = false;
                     break;
-                case CacheDataProvider.AUTO_LAP_TYPE.AUTO_LAP_TYPE_TIME:
+                case CacheDataProvider.AUTO_LAP_TYPE.TIME:
                     LapTypeTime = true;
                     LapTypePoint = LapTypeDistance = false;
                     break;
@@ -1101,7 +1101,7 @@ namespace DeviceApp.ViewModel
 
                         // The labels are updated before the sync, so they change even while the
                         // sync is still pending.
-                        if (logConfig.Value.LogIntervalEnum == CacheDataProvider.LOG_INTERVAL.LOG_INTERVAL_AUTO)
+                        if (logConfig.Value.LogIntervalEnum == CacheDataProvider.LOG_INTERVAL.SEC_AUTO)
                         {
                             LoggingInterval = AppResources.Auto;
                             LoggingIntervalUnit = string.Empty; // 単位無し
@@ -1129,7 +1129,7 @@ namespace DeviceApp.ViewModel
                     if (arg.Update)
                     {
                         logConfig.Value.ReminderIntervalEnum = EnumUtility.FindFirstIndexOrDefault<CacheDataProvider.REMINDER_INTERVAL>(arg.SelectedIndex);
-                        if (logConfig.Value.ReminderIntervalEnum == CacheDataProvider.REMINDER_INTERVAL.REMINDER_INTERVAL_1MIN)
+                        if (logConfig.Value.ReminderIntervalEnum == CacheDataProvider.REMINDER_INTERVAL.SEC_60)
                         {
                             ReminderInterval = "1";
                             ReminderIntervalUnit = AppResources.Minute; // 単位付与

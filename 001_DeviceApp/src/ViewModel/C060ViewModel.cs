@@ -164,7 +164,7 @@ namespace DeviceApp.ViewModel
         {
             cycom = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as CycleComputer;
             virtualPowerSetting = cycom.CreateCurrentBike().CreateVirtualPowerSetting();
-            IsSi = cycom.CreateSystemConfig1().Value.UnitType == CacheDataProvider.UNIT_TYPE.UNIT_TYPE_SI;
+            IsSi = cycom.CreateSystemConfig1().Value.UnitType == CacheDataProvider.UNIT_TYPE.SI;
             SpeedUnit = (IsSi) ? AppResources.MeterPerSecondUnit : AppResources.MilePerHourUnit;
             WeightUnit = (IsSi) ? AppResources.KilogramUnit : AppResources.PoundUnit;
 

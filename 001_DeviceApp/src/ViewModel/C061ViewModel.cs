@@ -104,7 +104,7 @@ namespace DeviceApp.ViewModel
             locationNotification = cycom.LocationNotification;
 
             this.isEnableWindAuto = windInformation.Value.EnableAutoWind;
-            isSi = cycom.CreateSystemConfig1().Value.UnitType == CacheDataProvider.UNIT_TYPE.UNIT_TYPE_SI;
+            isSi = cycom.CreateSystemConfig1().Value.UnitType == CacheDataProvider.UNIT_TYPE.SI;
             dateType = cycom.CreateSystemConfig3().Value.DateType;
             CreditTapCommand = new Command<string>(OnTappedCredit);
             SetWindInformationMessages();
@@ -197,13 +197,13 @@ namespace DeviceApp.ViewModel
         private async Task SetNotes()
         {
             var message = string.Empty;
-            if (cycom.GetConnectionStatus() == CacheDataProvider.DEVICE_STATUS.DEVICE_STATUS_OPERABLE)
+            if (cycom.GetConnectionStatus() == CacheDataProvider.DEVICE_STATUS.CONNECTED)
             {
                 if (cycom.CreateCurrentBike().CreateGPSConfig().Value.Validation)
                 {
                     var gpsInfo = cycom.CreateGpsInformationConfig();
                     await gpsInfo.ReadAndRegisterAsync();
-                    if (gpsInfo.Value.GPSStatus == CacheDataProvider.GPS_STATUS.CAN_NOT_USE_POSITIONING_INFO)
+                    if (gpsInfo.Value.GPSStatus == CacheDataProvider.GPS_STATUS.NOT_FIX)
                     {
                         message = Resource.AppResources.GetGPSInfoMessage;
                     }

@@ -118,7 +118,7 @@ namespace DeviceApp.ViewModel
                         // cannot-import popup and then completes.
                         Importer.Import(dst);
                         var courseName = Path.GetFileNameWithoutExtension(fileName);
-                        var course = new Course("", courseName, CacheDataProvider.COURSE_SOURCE.COURSE_SOURCE_EXTERNAL, 0, 0, dst, "");
+                        var course = new Course("", courseName, CacheDataProvider.COURSE_SOURCE.IMPORT, 0, 0, dst, "");
                         if (Course.RegisterCourse(course))
                         {
                             Popup = new ConfirmPopup(AppResources.CourseImportImported + "(" + fileName + ")");

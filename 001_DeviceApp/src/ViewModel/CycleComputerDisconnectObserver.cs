@@ -186,7 +186,7 @@ namespace DeviceApp.ViewModel
         /// <returns></returns>
         private bool IsDisconnected()
         {
-            DEVICE_STATUS status = CycleComputer != null ? CycleComputer.GetConnectionStatus() : DEVICE_STATUS.NOT_CONNECTED;
+            DEVICE_STATUS status = CycleComputer != null ? CycleComputer.GetConnectionStatus() : DEVICE_STATUS.DISCONNECTED;
             // CONNECTING counts as not disconnected, so a reconnect attempt in progress does not
             // start the search popup.
             return (status != DEVICE_STATUS.CONNECTED && status != DEVICE_STATUS.CONNECTING);

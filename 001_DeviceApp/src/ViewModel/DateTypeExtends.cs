@@ -44,8 +44,8 @@ namespace DeviceApp.ViewModel
                     return box.Entry.Key;
                 }
             }
-            // An index out of range falls back to MM_dd_yyyy, not to the first entry.
-            return DATE_TYPE.MM_dd_yyyy;
+            // An index out of range falls back to MMDDYYYY.
+            return DATE_TYPE.MMDDYYYY;
         }
         /// <summary>
         /// 指定されたTypeに対応するIndexを返す

@@ -22,7 +22,7 @@ namespace DeviceApp.ViewModel
         /// lifetime, even if Refresh later reports a changed MeasurementUnit.
         /// </summary>
         private readonly bool isSI =
-            App.GetDeviceAppConfigAccessor().GetDeviceAppConfig().UnitType == UNIT_TYPE.SI_UNIT;
+            App.GetDeviceAppConfigAccessor().GetDeviceAppConfig().UnitType == UNIT_TYPE.SI;
 
         private readonly DeviceAppConfig devConfig = App.GetDeviceAppConfigAccessor().GetDeviceAppConfig();
 
@@ -100,7 +100,7 @@ namespace DeviceApp.ViewModel
                 {
                     case null:
                         break;
-                    case GENDER.NA:
+                    case GENDER.SECRET:
                         gsn = pickerList.IndexOf(AppResources.NA);
                         break;
                     case GENDER.FEMALE:
@@ -129,7 +129,7 @@ namespace DeviceApp.ViewModel
                             // the list order can change without remapping.
                             if (pickerList[arg.SelectedIndex].Equals(AppResources.NA))
                             {
-                                users.Gender = GENDER.NA;
+                                users.Gender = GENDER.SECRET;
                             }
                             else if (pickerList[arg.SelectedIndex].Equals(AppResources.Female))
                             {
@@ -261,7 +261,7 @@ namespace DeviceApp.ViewModel
                     case WEIGHT_UNIT.KG:
                         retStr = AppResources.KilogramUnit;
                         break;
-                    case WEIGHT_UNIT.LB:
+                    case WEIGHT_UNIT.POUND:
                         retStr = AppResources.PoundUnit;
                         break;
                 }
@@ -270,7 +270,7 @@ namespace DeviceApp.ViewModel
             }
         }
 
-        public WEIGHT_UNIT WeightUnit => !isSI ? WEIGHT_UNIT.LB : WEIGHT_UNIT.KG;
+        public WEIGHT_UNIT WeightUnit => !isSI ? WEIGHT_UNIT.POUND : WEIGHT_UNIT.KG;
 
         /// <summary>
         /// WeightUpdate is converted to the device's local time for display.

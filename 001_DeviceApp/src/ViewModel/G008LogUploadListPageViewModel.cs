@@ -179,10 +179,10 @@ namespace DeviceApp.ViewModel
                 // bar.
                 log.Progress = e.Log.UploadProgress / 100.0;
 
-                if (e.Log.UploadStatus == UPLOAD_STATUS.FAILURE ||
-                    e.Log.UploadStatus == UPLOAD_STATUS.PARTIAL_FAILURE ||
-                    e.Log.UploadStatus == UPLOAD_STATUS.QUOTA_EXCEEDED ||
-                    e.Log.UploadStatus == UPLOAD_STATUS.LOG_LEVEL_OFF)
+                if (e.Log.UploadStatus == UPLOAD_STATUS.FAILED ||
+                    e.Log.UploadStatus == UPLOAD_STATUS.INVALID ||
+                    e.Log.UploadStatus == UPLOAD_STATUS.FAILED_LOGIN ||
+                    e.Log.UploadStatus == UPLOAD_STATUS.NETWORK_UNAVAILABLE)
                 {
                     string errorMessage = null;
                     switch (e.Log.NetworkStatus)
@@ -246,20 +246,20 @@ namespace DeviceApp.ViewModel
                 .GroupBy(x => x.Status)
                 .OrderBy(x => x.Key)
                 .SelectMany(xs => xs.Key ==
-                UPLOAD_STATUS.WAITING ||
-                xs.Key == UPLOAD_STATUS.FAILURE ||
-                xs.Key == UPLOAD_STATUS.UPLOADING ||
-                xs.Key == UPLOAD_STATUS.QUOTA_EXCEEDED ||
-                xs.Key == UPLOAD_STATUS.LOG_LEVEL_OFF
+                UPLOAD_STATUS.NOT_LOADING ||
+                xs.Key == UPLOAD_STATUS.FAILED ||
+                xs.Key == UPLOAD_STATUS.LOADING ||
+                xs.Key == UPLOAD_STATUS.FAILED_LOGIN ||
+                xs.Key == UPLOAD_STATUS.NETWORK_UNAVAILABLE
                     ? xs.OrderBy(x => x.CycleComputerLog.Filename)
                     : xs.OrderByDescending(x => x.CycleComputerLog.Filename));
-            var logListWaiting = logList.Where(log => log.Status == UPLOAD_STATUS.WAITING);
-            var logListUploading = logList.Where(log => log.Status == UPLOAD_STATUS.UPLOADING);
-            var logListLogLevelOff = logList.Where(log => log.Status == UPLOAD_STATUS.LOG_LEVEL_OFF);
-            var logListFailure = logList.Where(log => log.Status == UPLOAD_STATUS.FAILURE);
-            var logListPartialFailure = logList.Where(log => log.Status == UPLOAD_STATUS.PARTIAL_FAILURE);
-            var logListSuccess = logList.Where(log => log.Status == UPLOAD_STATUS.SUCCESS);
-            var logListQuotaExceeded = logList.Where(log => log.Status == UPLOAD_STATUS.QUOTA_EXCEEDED);
+            var logListWaiting = logList.Where(log => log.Status == UPLOAD_STATUS.NOT_LOADING);
+            var logListUploading = logList.Where(log => log.Status == UPLOAD_STATUS.LOADING);
+            var logListLogLevelOff = logList.Where(log => log.Status == UPLOAD_STATUS.NETWORK_UNAVAILABLE);
+            var logListFailure = logList.Where(log => log.Status == UPLOAD_STATUS.FAILED);
+            var logListPartialFailure = logList.Where(log => log.Status == UPLOAD_STATUS.INVALID);
+            var logListSuccess = logList.Where(log => log.Status == UPLOAD_STATUS.LOADED);
+            var logListQuotaExceeded = logList.Where(log => log.Status == UPLOAD_STATUS.FAILED_LOGIN);
             // The status order on screen is fixed here: waiting, uploading, log level off, quota
             // exceeded, failure, partial failure, success. Logs whose status is not among these
             // seven are left out of the list.

@@ -16,7 +16,7 @@ namespace DeviceApp.ViewModel
 {
     /// <summary>
     /// Lists stored routes, marks those already sent to the device with a leading "* ", and deletes
-    /// only routes whose source is CURSOR_PRO_APP after the user confirms.
+    /// only routes whose source is IMPORT after the user confirms.
     /// </summary>
     public class G009CourseListPageViewModel
     {
@@ -70,7 +70,7 @@ namespace DeviceApp.ViewModel
             if (deleteTargetCourse == null) return;
 
             // Routes from other sources only get a notice; they are never removed.
-            if (deleteTargetCourse.Sourse != CacheDataProvider.COURSE_SOURCE.CURSOR_PRO_APP)
+            if (deleteTargetCourse.Sourse != CacheDataProvider.COURSE_SOURCE.IMPORT)
             {
                 await Application.Current.MainPage.DisplayAlert(   
                     "", 
@@ -106,7 +106,7 @@ namespace DeviceApp.ViewModel
 
                 var trg = new CourseContacts(false);
 
-                if(course.Sourse == CacheDataProvider.COURSE_SOURCE.CURSOR_PRO_APP)
+                if(course.Sourse == CacheDataProvider.COURSE_SOURCE.IMPORT)
                 {
                     trg.CourseName = course.FileName;
                 } else

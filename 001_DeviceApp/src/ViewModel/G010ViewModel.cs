@@ -36,7 +36,7 @@ namespace DeviceApp.ViewModel
             set
             {
                 devConfig.UnitType = value;
-                if (value == CacheDataProvider.UNIT_TYPE.Metric)
+                if (value == CacheDataProvider.UNIT_TYPE.SI)
                 {
                     UnitTypeText = AppResources.Units1;
                 }
@@ -63,15 +63,15 @@ namespace DeviceApp.ViewModel
                 devConfig.DateType = value;
                 switch (value)
                 {
-                    case CacheDataProvider.DATE_TYPE.MM_DD_YYYY:
+                    case CacheDataProvider.DATE_TYPE.MMDDYYYY:
                         DateTypeText = AppResources.G010DateTypeMMDDYYYY;
                         break;
 
-                    case CacheDataProvider.DATE_TYPE.DD_MM_YYYY:
+                    case CacheDataProvider.DATE_TYPE.DDMMYYYY:
                         DateTypeText = AppResources.G010DateTypeDDMMYYYY;
                         break;
 
-                    case CacheDataProvider.DATE_TYPE.YYYY_MM_DD:
+                    case CacheDataProvider.DATE_TYPE.YYYYMMDD:
                         DateTypeText = AppResources.G010DateTypeYYYYMMDD;
                         break;
 
@@ -146,7 +146,7 @@ namespace DeviceApp.ViewModel
                             Console.WriteLine(arg.SelectedIndex);
                             if (this.devConfig != null)
                             {
-                                // Picker indexes map straight onto enum values (0 = Metric). The
+                                // Picker indexes map straight onto enum values (0 = SI). The
                                 // order of pickerList must match UNIT_TYPE.
                                 this.devConfig.UnitType = (CacheDataProvider.UNIT_TYPE)arg.SelectedIndex;
 
@@ -180,7 +180,7 @@ namespace DeviceApp.ViewModel
                             Console.WriteLine(arg.SelectedIndex);
                             if (this.devConfig != null)
                             {
-                                // Index 0/1/2 maps to MM_DD_YYYY/DD_MM_YYYY/YYYY_MM_DD, so the
+                                // Index 0/1/2 maps to MMDDYYYY/DDMMYYYY/YYYYMMDD, so the
                                 // order of pickerList must match DATE_TYPE.
                                 this.devConfig.DateType = (CacheDataProvider.DATE_TYPE)arg.SelectedIndex;
                             

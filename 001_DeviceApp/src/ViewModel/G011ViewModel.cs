@@ -227,7 +227,7 @@ namespace DeviceApp.ViewModel
 
         void OnChangeConnectionStateCycleComputer(object sender, CycleComputerEventArgs e)
         {
-            if (e.State == CacheDataProvider.DEVICE_STATUS.DisConnected)
+            if (e.State == CacheDataProvider.DEVICE_STATUS.DISCONNECTED)
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -146,7 +146,7 @@ namespace DeviceApp.ViewModel
 		private async void OnChangeConnectionState(object sender, CycleComputerEventArgs e)
 		{
 			ResetDetails();
-			if(e.Cycom.GetConnectionStatus() == CacheDataProvider.DEVICE_STATUS.Connected)
+			if(e.Cycom.GetConnectionStatus() == CacheDataProvider.DEVICE_STATUS.CONNECTED)
 			{
 				StartTimer();
 			}
@@ -164,19 +164,19 @@ namespace DeviceApp.ViewModel
 		private async void OnCompleteDLCourse()
 		{
 			var courseList = GetSavedCourseFileNameList();
-			CourseDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.FIL_C, courseList);
+			CourseDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.COURSE_FILE, courseList);
 		}
 
 		private async void OnCompleteDLLiveSegment()
 		{
 			var liveSegmentList = GetSavedSegmentIdList();
-			LiveSegmentDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.FIL_L, liveSegmentList);
+			LiveSegmentDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.LIVE_SEGMENT_FILE, liveSegmentList);
 		}
 
 		private async void OnCompleteDLTrainingMenu()
 		{
 			var trainingList = GetSavedTrainingMenuFileNameList();
-			TrainingMenuDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.FIL_P, trainingList);
+			TrainingMenuDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.TRAINING_FILE, trainingList);
 		}
 
 		private void StartTimer()
@@ -185,7 +185,7 @@ namespace DeviceApp.ViewModel
 			// the lock ensures that at most one timer exists at a time.
 			lock(this)
 			{
-				if(UpdateTimer == null && CurrentCycom != null && CurrentCycom.GetConnectionStatus() == CacheDataProvider.DEVICE_STATUS.Connected)
+				if(UpdateTimer == null && CurrentCycom != null && CurrentCycom.GetConnectionStatus() == CacheDataProvider.DEVICE_STATUS.CONNECTED)
 				{
 					UpdateTimer = new Timer(30 * 1000);
 					UpdateTimer.Elapsed += OnElapsedTimer;
@@ -228,13 +228,13 @@ namespace DeviceApp.ViewModel
 			Logger.D("G012 Refresh Details");
 
 			var courseList = GetSavedCourseFileNameList();
-			CourseDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.FIL_C, courseList);
+			CourseDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.COURSE_FILE, courseList);
 
 			var liveSegmentList = GetSavedSegmentIdList();
-			LiveSegmentDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.FIL_L, liveSegmentList);
+			LiveSegmentDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.LIVE_SEGMENT_FILE, liveSegmentList);
 
 			var trainingList = GetSavedTrainingMenuFileNameList();
-			TrainingMenuDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.FIL_P, trainingList);
+			TrainingMenuDetails = await GenerateDetailsString(CacheDataProvider.FILE_TYPE.TRAINING_FILE, trainingList);
 
 			isRefreshing = false;
 		}
@@ -301,7 +301,7 @@ namespace DeviceApp.ViewModel
 
 			// While disconnected the screen shows "--/N", where N is the saved count, because the
 			// number on the device is unknown.
-			if(CurrentCycom == null || CurrentCycom.GetConnectionStatus() != CacheDataProvider.DEVICE_STATUS.Connected)
+			if(CurrentCycom == null || CurrentCycom.GetConnectionStatus() != CacheDataProvider.DEVICE_STATUS.CONNECTED)
 			{
 				return string.Format(AppResources.C033Number, string.Format("{0}/{1}", AppResources.DashDash, savedFileNameList.Count)) + "　" + AppResources.DashDash;
 			}
@@ -320,7 +320,7 @@ namespace DeviceApp.ViewModel
 			}
 
 			// ライブセグメントは表示修正が必要
-			if(fileType == CacheDataProvider.FILE_TYPE.FIL_L)
+			if(fileType == CacheDataProvider.FILE_TYPE.LIVE_SEGMENT_FILE)
 			{
 				// Names on the device carry a suffix after '='. Only the part before it is
 				// compared with the local segment IDs, so "123=abc" becomes "123".
@@ -333,13 +333,13 @@ namespace DeviceApp.ViewModel
 			// マッピング用に保存
 			switch(fileType)
 			{
-				case CacheDataProvider.FILE_TYPE.FIL_C:
+				case CacheDataProvider.FILE_TYPE.COURSE_FILE:
 					uploadedCourseFileNameList = uploadedInfoList;
 					break;
-				case CacheDataProvider.FILE_TYPE.FIL_L:
+				case CacheDataProvider.FILE_TYPE.LIVE_SEGMENT_FILE:
 					uploadedSegmentIdList = uploadedInfoList;
 					break;
-				case CacheDataProvider.FILE_TYPE.FIL_P:
+				case CacheDataProvider.FILE_TYPE.TRAINING_FILE:
 					uploadedTrainingFileNameList = uploadedInfoList;
 					break;
 			}

@@ -18,7 +18,7 @@ namespace DeviceApp.ViewModel
         {
             this.CycleComputerLog = log;
             // Status must be set before Progress, because the Progress setter depends on it. The
-            // finished value of 1 sticks only when Status is Success; any status other than Runs
+            // finished value of 1 sticks only when Status is LOADED; any status other than LOADING
             // forces 0.
             this.Status = log.UploadStatus;
             this.JsonStatus = log.JsonStatus;
@@ -47,8 +47,8 @@ namespace DeviceApp.ViewModel
         /// </summary>
         public void StartUpload()
         {
-            // Waiting is set first, so the following Progress assignment is stored as 0.
-            this.Status = UPLOAD_STATUS.Waiting;
+            // NOT_LOADING is set first, so the following Progress assignment is stored as 0.
+            this.Status = UPLOAD_STATUS.NOT_LOADING;
             this.Progress = 0;
 
             // CycleComputerLogにも開始を伝える
@@ -114,14 +114,14 @@ namespace DeviceApp.ViewModel
             get { return this.progress; }
             set
             {
-                // Success forces 1 and any status other than Runs forces 0. Under Runs the value
+                // LOADED forces 1 and any status other than LOADING forces 0. Under LOADING the value
                 // is clamped to 0..1, e.g. 1.3 → 1. A notification is raised on every assignment,
                 // even when nothing changed.
-                if (this.Status == UPLOAD_STATUS.Success)
+                if (this.Status == UPLOAD_STATUS.LOADED)
                 {
                     this.progress = 1.0;
                 }
-                else if (this.Status != UPLOAD_STATUS.Runs)
+                else if (this.Status != UPLOAD_STATUS.LOADING)
                 {
                     this.progress = 0.0;
                 }
@@ -162,11 +162,11 @@ namespace DeviceApp.ViewModel
 
                 // Returns 100 only for the finished statuses listed. Keep this list the same as in
                 // IsReuploadButtonEnabled.
-                if (this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.Success &&
-                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.Error &&
-                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.Stop &&
-                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.NoInstanceIdError &&
-                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.HeartrateError)
+                if (this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.LOADED &&
+                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.FAILED &&
+                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.NETWORK_UNAVAILABLE &&
+                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.FAILED_LOGIN &&
+                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.INVALID)
                     return 0;
 
                 return 100;
@@ -183,11 +183,11 @@ namespace DeviceApp.ViewModel
                 if (this.IsDummy)
                     return false;
 
-                if (this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.Success &&
-                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.Error &&
-                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.Stop &&
-                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.NoInstanceIdError &&
-                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.HeartrateError)
+                if (this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.LOADED &&
+                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.FAILED &&
+                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.NETWORK_UNAVAILABLE &&
+                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.FAILED_LOGIN &&
+                    this.CycleComputerLog.UploadStatus != UPLOAD_STATUS.INVALID)
                     return false;
 
                 return true;
@@ -204,7 +204,7 @@ namespace DeviceApp.ViewModel
                 if (this.IsDummy)
                     return false;
 
-                return (this.CycleComputerLog.UploadStatus == UPLOAD_STATUS.Runs);
+                return (this.CycleComputerLog.UploadStatus == UPLOAD_STATUS.LOADING);
             }
         }
 

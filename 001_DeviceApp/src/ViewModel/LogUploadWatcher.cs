@@ -99,7 +99,7 @@ namespace DeviceApp.ViewModel
             {
                 // In the background only successes are kept; failures are dropped and never
                 // reported.
-                if (e.Log.UploadStatus == CacheDataProvider.UPLOAD_STATUS.UPLOAD_SUCCEED)
+                if (e.Log.UploadStatus == CacheDataProvider.UPLOAD_STATUS.LOADED)
                 {
                     this.AddLog(e.Log);
                 }
@@ -168,7 +168,7 @@ namespace DeviceApp.ViewModel
             var count = 0u;
             foreach (var log in this.UploadedLogs)
             {
-                if (log.UploadStatus == CacheDataProvider.UPLOAD_STATUS.UPLOAD_SUCCEED)
+                if (log.UploadStatus == CacheDataProvider.UPLOAD_STATUS.LOADED)
                 {
                     count++;
                     // At most five names are listed; the sixth success adds "..." and later ones
@@ -221,16 +221,16 @@ namespace DeviceApp.ViewModel
             {
                 switch (log.UploadStatus)
                 {
-                    case CacheDataProvider.UPLOAD_STATUS.UPLOAD_SUCCEED:
+                    case CacheDataProvider.UPLOAD_STATUS.LOADED:
                         // skip
                         break;
 
-                    case CacheDataProvider.UPLOAD_STATUS.UPLOAD_OFFLINE_FAILED:
+                    case CacheDataProvider.UPLOAD_STATUS.NETWORK_UNAVAILABLE:
                         // offline error
                         isOffline = true;
                         break;
 
-                    case CacheDataProvider.UPLOAD_STATUS.UPLOAD_LOGIN_FAILED:
+                    case CacheDataProvider.UPLOAD_STATUS.FAILED_LOGIN:
                         // no log in
                         if (102 == log.JsonStatus)  // expired error
                         {

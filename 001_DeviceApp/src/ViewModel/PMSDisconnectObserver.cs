@@ -68,7 +68,7 @@ namespace DeviceApp.ViewModel
             TransitionType = tType;
             Page = page;
 
-            if (pms.SensorType == SENSOR_TYPE.PEDALLING_MONITOR_RIGHT)
+            if (pms.SensorType == SENSOR_TYPE.PMS_R)
             {
                 PMS_R = pms;
                 PMS_L = pms.pairPMS;

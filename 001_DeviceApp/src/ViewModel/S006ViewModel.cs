@@ -276,13 +276,13 @@ namespace DeviceApp.ViewModel
 
             switch(mode)
             {
-                case CacheDataProvider.PMS_MODE.DUAL_TAG:
+                case CacheDataProvider.PMS_MODE.DUAL_POWER_METER:
                     ret = AppResources.S003Mode_DUAL;
                     break;
-                case CacheDataProvider.PMS_MODE.SINGLE_TAG:
+                case CacheDataProvider.PMS_MODE.SINGLE_POWER_METER:
                     ret = AppResources.S003Mode_SINGLE;
                     break;
-                case CacheDataProvider.PMS_MODE.PEDALING_MONITOR:
+                case CacheDataProvider.PMS_MODE.PEDALLING_MONITOR_MODE:
                     ret = AppResources.PedalingMonitor;
                     break;
             }

@@ -390,9 +390,9 @@ namespace DeviceApp.ViewModel
             TextArea = GetMessage(info, isDFUMode);
             DateTime = string.Format("{0} {1}", AppResources.S007GetDateTime, MetricsConverter.ConvertDateTime(info.UpdateDateTime));
             BatteryStatus = info.BatteryState.ToString();
-            // Only REQ_REPLACE and LOW are highlighted. The summary colour below compares against
+            // Only CRITICAL and LOW are highlighted. The summary colour below compares against
             // Red, so these assignments must come first.
-            if (info.BatteryState == BATTERY_STATUS.REQ_REPLACE || info.BatteryState == BATTERY_STATUS.LOW)
+            if (info.BatteryState == BATTERY_STATUS.CRITICAL || info.BatteryState == BATTERY_STATUS.LOW)
             {
                 BatteryStateColor = Red;
                 BatteryStateStyle = CustomLabel.FONT_STYLE.Bold;
@@ -408,7 +408,7 @@ namespace DeviceApp.ViewModel
             BatteryRunTime = fValue.ToString("F1") + " hour";
 
             // power meterで片方の取得値ならキャリブレーションステータス非対応を表示
-            if (LeftPMS != null && RightPMS == null && LeftPMS.PMSModel == PMS_MODEL.PowerMeter)
+            if (LeftPMS != null && RightPMS == null && LeftPMS.PMSModel == PMS_MODEL.PW530)
             {
                 // This condition is the exact inverse of the one in GetMessage. Change both
                 // together or the status line and the message will disagree.
@@ -469,7 +469,7 @@ namespace DeviceApp.ViewModel
             {
                 switch (info.BatteryState)
                 {
-                    case BATTERY_STATUS.REQ_REPLACE:
+                    case BATTERY_STATUS.CRITICAL:
                     case BATTERY_STATUS.LOW:
                         if (strMessage.Length > 0)
                         {
@@ -483,7 +483,7 @@ namespace DeviceApp.ViewModel
             }
 
             // power meterで片方の取得値ならキャリブレーションメッセージは表示しない
-            if (LeftPMS == null || RightPMS != null || LeftPMS.PMSModel != PMS_MODEL.PowerMeter)
+            if (LeftPMS == null || RightPMS != null || LeftPMS.PMSModel != PMS_MODEL.PW530)
             {
                 if (info != null && info.MagnetCalibrated == false)
                 {
@@ -505,13 +505,13 @@ namespace DeviceApp.ViewModel
         }
 
         /// <summary>
-        /// The sensor is only queried while the flag is false and its status is Searched. If
+        /// The sensor is only queried while the flag is false and its status is CONNECTED. If
         /// GetMaintenanceInfo(true) returns null, the side is treated as in DFU mode from then on.
         /// </summary>
         bool IsLeftDFUMode(PedallingMonitorSensor sensor)
         {
             // 左センサのメンテナンス情報を読み込む
-            if (IsLeftDFUModeFlag == false && sensor.GetConnectionStatus() == DEVICE_STATUS.Searched)
+            if (IsLeftDFUModeFlag == false && sensor.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
             {
                 // メンテナンス情報がNullではないかを判定し、NullならスキャンしているデバイスがDFUModeだと判断
                 IsLeftDFUModeFlag = (sensor.GetMaintenanceInfo(true) == null);
@@ -523,7 +523,7 @@ namespace DeviceApp.ViewModel
         bool IsRightDFUMode(PedallingMonitorSensor sensor)
         {
             // 右センサのメンテナンス情報を読み込む
-            if (IsRightDFUModeFlag == false && sensor.GetConnectionStatus() == DEVICE_STATUS.Searched)
+            if (IsRightDFUModeFlag == false && sensor.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
             {
                 // メンテナンス情報がNullではないかを判定し、NullならスキャンしているデバイスがDFUModeだと判断
                 IsRightDFUModeFlag = (sensor.GetMaintenanceInfo(true) == null);

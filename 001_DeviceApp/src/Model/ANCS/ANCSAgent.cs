@@ -128,7 +128,7 @@ namespace DeviceApp.Model.ANCS
                         }
                     }
                     break;
-                case ANCS_CATEGORY.MESSAGE:
+                case ANCS_CATEGORY.OTHER:
                     // メッセージ
                     if (IncomingNotification.Value.Other)
                     {

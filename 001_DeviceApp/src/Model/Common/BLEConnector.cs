@@ -307,8 +307,8 @@ namespace DeviceApp.Model.Common
 			connectedTargets.Clear();
 			IsActive = true;
 			cycom = App.GetCycleComputerAccessor().GetCurrentCycleComputer();
-			pms = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMC);
-			pairPms = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMC_J);
+			pms = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMS_R);
+			pairPms = App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(SENSOR_TYPE.PMS_L);
 
 			if (cycom != null && this.IsCycleComputerTarget())
 			{
@@ -944,8 +944,8 @@ namespace DeviceApp.Model.Common
 		{
 			switch (eventArgs.Operation)
 			{
-				case PMS_OPERATION.DFU:
-				case PMS_OPERATION.EXIT:
+				case PMS_OPERATION.PMS_OPE_START:
+				case PMS_OPERATION.PMS_OPE_STOP:
 					if (this.pms != null &&
 					this.pms.DeviceID.Equals(eventArgs.DeviceID) &&
 					!this.pms.BleID.Equals(eventArgs.BleID))

@@ -581,24 +581,24 @@ namespace DeviceApp.Model.CycleComputer
         {
             switch (configs)
             {
-                case CYCLE_COMPUTER_CONFIGS.INCOMING_NOTIFICATION: return CreateIncomingNotification();
-                case CYCLE_COMPUTER_CONFIGS.SYSTEM_CONFIG1: return CreateSystemConfig1();
-                case CYCLE_COMPUTER_CONFIGS.SYSTEM_CONFIG2: return CreateSystemConfig2();
-                case CYCLE_COMPUTER_CONFIGS.SYSTEM_CONFIG3: return CreateSystemConfig3();
-                case CYCLE_COMPUTER_CONFIGS.COURSE: return CreateCourseConfig();
-                case CYCLE_COMPUTER_CONFIGS.TRAINING: return CreateTrainingConfig();
-                case CYCLE_COMPUTER_CONFIGS.PAGESET: return CretePageSetConfig();
+                case CYCLE_COMPUTER_CONFIGS.INCOMING: return CreateIncomingNotification();
+                case CYCLE_COMPUTER_CONFIGS.SYSTEM1: return CreateSystemConfig1();
+                case CYCLE_COMPUTER_CONFIGS.SYSTEM2: return CreateSystemConfig2();
+                case CYCLE_COMPUTER_CONFIGS.SYSTEM3: return CreateSystemConfig3();
+                case CYCLE_COMPUTER_CONFIGS.COURSE_CONFIG: return CreateCourseConfig();
+                case CYCLE_COMPUTER_CONFIGS.TRAINING_CONFIG: return CreateTrainingConfig();
+                case CYCLE_COMPUTER_CONFIGS.PAGESET_CONFIG: return CretePageSetConfig();
                 case CYCLE_COMPUTER_CONFIGS.PARTNER: return CreatePartnerConfig();
                 case CYCLE_COMPUTER_CONFIGS.TRAINING_ALERT: return CreateTrainingAlertConfig();
-                case CYCLE_COMPUTER_CONFIGS.SYVOTOR_SYNC: return CreateSyvoTorSyncConfig();
+                case CYCLE_COMPUTER_CONFIGS.CYCLO_SPHERE_SYNC: return CreateSyvoTorSyncConfig();
                 case CYCLE_COMPUTER_CONFIGS.DEVICE: return CreateDeviceConfig();
                 case CYCLE_COMPUTER_CONFIGS.LOG: return CreateLogConfig();
                 case CYCLE_COMPUTER_CONFIGS.RIDER: return CreateRiderConfig();
                 case CYCLE_COMPUTER_CONFIGS.LIVE_SEGMENT: return CreateLiveSegmentConfig();
                 case CYCLE_COMPUTER_CONFIGS.MMP: return CreateMMPConfig();
                 case CYCLE_COMPUTER_CONFIGS.AVERAGE: return CreateAverageConfig();
-                case CYCLE_COMPUTER_CONFIGS.WIFI: return CreateWifiConfig();
-                case CYCLE_COMPUTER_CONFIGS.BLE_CHANNNEL: return CreateBLEChannelConfig();
+                case CYCLE_COMPUTER_CONFIGS.WIFI_CONFIG: return CreateWifiConfig();
+                case CYCLE_COMPUTER_CONFIGS.BLE_CHANNEL: return CreateBLEChannelConfig();
                 default: return null;
             }
         }
@@ -694,7 +694,7 @@ namespace DeviceApp.Model.CycleComputer
                             await allBikesConfig.SyncCycleComputerAsync(statusData.SystemLastUpdateDate, LatestConnectionDateTime);
                             await allBikesConfig.WriteFocusedBikeIdAsync(allBikesConfig.Value.CurrentBikeID);
                         }
-                        await GenerateSyncalbe(CYCLE_COMPUTER_CONFIGS.PAGESET).SyncCycleComputerAsync(statusData.PageSetLastUpdateDate, Value.LatestConnectionDateTime);
+                        await GenerateSyncalbe(CYCLE_COMPUTER_CONFIGS.PAGESET_CONFIG).SyncCycleComputerAsync(statusData.PageSetLastUpdateDate, Value.LatestConnectionDateTime);
                     }
                     else
                     {
@@ -866,7 +866,7 @@ namespace DeviceApp.Model.CycleComputer
         /// <summary>
         /// Reads the bike list, then focuses each bike from 1 to BIKE_NUMBER on the device to read
         /// its configs, and finally refocuses the bike that was current. A bike whose focus write
-        /// fails is skipped. FILE_LIST is left out of the per-bike reads.
+        /// fails is skipped. An area reporting NONE is left out of the per-bike reads.
         /// </summary>
         private async Task ReadBikeServiceAsync()
         {
@@ -890,7 +890,7 @@ namespace DeviceApp.Model.CycleComputer
                 	IEnumerable<Task<bool>> tasks = Enum.GetValues(typeof(CYCLE_COMPUTER_CONFIGS))
     		        	.Cast<CYCLE_COMPUTER_CONFIGS>()
     		        	.Select(config => selectedBike.GenerateBikeSyncalbe(config))
-    		        	.Where(s => s != null && s.Configs != CYCLE_COMPUTER_CONFIGS.FILE_LIST)
+    		        	.Where(s => s != null && s.Configs != CYCLE_COMPUTER_CONFIGS.NONE)
     		        	.Select(s => s.SyncFromCycleComputerAsync());
 
                     foreach (Task<bool> task in tasks)
@@ -916,11 +916,11 @@ namespace DeviceApp.Model.CycleComputer
         private async Task ReadSettingServiceAsync()
         {
             Logger.I($"Read all Setting config.");
-        	// PAGESET is left out because ReadFileListAndDownloadAllAsync already reads it. The
+        	// PAGESET_CONFIG is left out because ReadFileListAndDownloadAllAsync already reads it. The
         	// query is lazy, so the reads run one at a time.
         	IEnumerable<Task<bool>> tasks = Enum.GetValues(typeof(CYCLE_COMPUTER_CONFIGS))
 		        .Cast<CYCLE_COMPUTER_CONFIGS>()
-		        .Where(x => x != CYCLE_COMPUTER_CONFIGS.PAGESET)
+		        .Where(x => x != CYCLE_COMPUTER_CONFIGS.PAGESET_CONFIG)
 		        .Select(config => GenerateSyncalbe(config))
 		        .Where(x => x != null)
 		        .Select(s => s.SyncFromCycleComputerAsync());
@@ -931,7 +931,7 @@ namespace DeviceApp.Model.CycleComputer
         }
 
         /// <summary>
-        /// Date-based two-way sync under the lock, waiting up to 60 s. PAGESET is compared against
+        /// Date-based two-way sync under the lock, waiting up to 60 s. PAGESET_CONFIG is compared against
         /// the page set date, and every other config against the system date. If the app lacks a
         /// full set of bike names, all bikes are read from the device instead and the per-bike
         /// compare is skipped.
@@ -951,7 +951,7 @@ namespace DeviceApp.Model.CycleComputer
                         // PageSetの場合
                         // CycomとDBで食い違いが発生するときがあるので、日付はFW更新最終日にしない
                         // FW更新最終日以前のPageSetを確認する
-                        DateTime updateDateTime = (s.Configs == CYCLE_COMPUTER_CONFIGS.PAGESET) ? pageSetUpdateDateTime : systemUpdateDateTime;
+                        DateTime updateDateTime = (s.Configs == CYCLE_COMPUTER_CONFIGS.PAGESET_CONFIG) ? pageSetUpdateDateTime : systemUpdateDateTime;
                         return s.SyncCycleComputerAsync(updateDateTime, Value.LatestConnectionDateTime);
                     });
                 foreach (Task<ERROR_CODE> task in tasks)
@@ -983,7 +983,7 @@ namespace DeviceApp.Model.CycleComputer
                         IEnumerable<Task<ERROR_CODE>> bikeTasks = Enum.GetValues(typeof(CYCLE_COMPUTER_CONFIGS))
                             .Cast<CYCLE_COMPUTER_CONFIGS>()
                             .Select(config => selectedBike.GenerateBikeSyncalbe(config))
-                            .Where(s => s != null && s.Configs != CYCLE_COMPUTER_CONFIGS.FILE_LIST)
+                            .Where(s => s != null && s.Configs != CYCLE_COMPUTER_CONFIGS.NONE)
                             .Select(s => s.SyncCycleComputerAsync(systemUpdateDateTime, Value.LatestConnectionDateTime, bikeId + 1));
 
                         foreach (Task<ERROR_CODE> task in bikeTasks)
@@ -1063,7 +1063,7 @@ namespace DeviceApp.Model.CycleComputer
                         IEnumerable<Task<bool>> bikeTasks = Enum.GetValues(typeof(CYCLE_COMPUTER_CONFIGS))
                                 .Cast<CYCLE_COMPUTER_CONFIGS>()
                                 .Select(config => selectedBike.GenerateBikeSyncalbe(config))
-                                .Where(s => s != null && s.Configs != CYCLE_COMPUTER_CONFIGS.FILE_LIST)
+                                .Where(s => s != null && s.Configs != CYCLE_COMPUTER_CONFIGS.NONE)
                                 .Select(async s =>
                                 {
                                     s.CopyValue(copyTargetSelectedBike.GenerateBikeSyncalbe(s.Configs));
@@ -1093,7 +1093,7 @@ namespace DeviceApp.Model.CycleComputer
                         {
                             // Non-light sensors go through their own delete. Failed deletes are
                             // only logged and don't change the result.
-                            ERROR_CODE[] deleteResults = await Task.WhenAll(sensorConfigables.Where(d => d.Value.SensorType != SENSOR_TYPE.LIGHTS).Select(d => d.DeleteAsync()));
+                            ERROR_CODE[] deleteResults = await Task.WhenAll(sensorConfigables.Where(d => d.Value.SensorType != SENSOR_TYPE.LIGHT).Select(d => d.DeleteAsync()));
                             if (deleteResults.Any(x => x != ERROR_CODE.NO_ERROR))
                             {
                                 Logger.E($"Cannot Delete Bike Sensors.(BikeId:{(i + 1)})");
@@ -1102,12 +1102,12 @@ namespace DeviceApp.Model.CycleComputer
                             // Lights are removed one by one, by light ID, with a direct write for
                             // this bike. The lambda uses the loop variable i, which stays correct
                             // because WhenAll is awaited within this iteration.
-                            if (sensorConfigables.Any(s => s.Value.SensorType == SENSOR_TYPE.LIGHTS))
+                            if (sensorConfigables.Any(s => s.Value.SensorType == SENSOR_TYPE.LIGHT))
                             {
-                                IList<BikeLightDetailsSensor> lightSensors = await (sensorConfigables.FirstOrDefault(s => s.Value.SensorType == SENSOR_TYPE.LIGHTS) as BikeLightsSensor).GetRegisteredLightDetailsSensors();
+                                IList<BikeLightDetailsSensor> lightSensors = await (sensorConfigables.FirstOrDefault(s => s.Value.SensorType == SENSOR_TYPE.LIGHT) as BikeLightsSensor).GetRegisteredLightDetailsSensors();
                                 ERROR_CODE[] lightDeleteResults = await Task.WhenAll(lightSensors.Select(async d =>
                                 {
-                                    return await bleAccessor.WriteSensorDeleteAsync(BleID, i + 1, SENSOR_TYPE.LIGHTS, (d.Value as BikeLightDetailsTable).LightID);
+                                    return await bleAccessor.WriteSensorDeleteAsync(BleID, i + 1, SENSOR_TYPE.LIGHT, (d.Value as BikeLightDetailsTable).LightID);
                                 }));
                                 if (lightDeleteResults.Any(x => x != ERROR_CODE.NO_ERROR))
                                 {
@@ -1122,7 +1122,7 @@ namespace DeviceApp.Model.CycleComputer
                         {
                             // Lights are left out of the add; only the other copied sensors are
                             // added. A failed add makes the result false.
-                            ERROR_CODE[] addResults = await Task.WhenAll(selectedBikeSensors.CopySensor(copyTargetSelectedBikeSensors).Where(d => d.Value.SensorType != SENSOR_TYPE.LIGHTS).Select(d => d.AddAsync()));
+                            ERROR_CODE[] addResults = await Task.WhenAll(selectedBikeSensors.CopySensor(copyTargetSelectedBikeSensors).Where(d => d.Value.SensorType != SENSOR_TYPE.LIGHT).Select(d => d.AddAsync()));
                             if (addResults.Any(x => x != ERROR_CODE.NO_ERROR))
                             {
                                 Logger.E($"Cannot Add Bike Sensors.(BikeId:{(i + 1)})");
@@ -1146,7 +1146,7 @@ namespace DeviceApp.Model.CycleComputer
                         {
                             s.CopyValue(copyTarget.GenerateSyncalbe(s.Configs));
 
-                            if (s.Configs == CYCLE_COMPUTER_CONFIGS.PAGESET)
+                            if (s.Configs == CYCLE_COMPUTER_CONFIGS.PAGESET_CONFIG)
                             {
                                 // Files are copied only between different units; with the same
                                 // DeviceID, the source and destination folders are the same.
@@ -1303,7 +1303,7 @@ namespace DeviceApp.Model.CycleComputer
                         IEnumerable<Task<bool>> bikeTasks = Enum.GetValues(typeof(CYCLE_COMPUTER_CONFIGS))
                                 .Cast<CYCLE_COMPUTER_CONFIGS>()
                                 .Select(config => selectedBike.GenerateBikeSyncalbe(config))
-                                .Where(s => s != null && s.Configs != CYCLE_COMPUTER_CONFIGS.FILE_LIST)
+                                .Where(s => s != null && s.Configs != CYCLE_COMPUTER_CONFIGS.NONE)
                                 .Select(async s =>
                                 {
                                     s.CopyValue(copyTargetSelectedBike.GenerateBikeSyncalbe(s.Configs));
@@ -1335,18 +1335,18 @@ namespace DeviceApp.Model.CycleComputer
 
                         if (sensorConfigables.Count > 0)
                         {
-                            ERROR_CODE[] deleteResults = await Task.WhenAll(sensorConfigables.Where(d => d.Value.SensorType != SENSOR_TYPE.LIGHTS).Select(d => d.DeleteAsync()));
+                            ERROR_CODE[] deleteResults = await Task.WhenAll(sensorConfigables.Where(d => d.Value.SensorType != SENSOR_TYPE.LIGHT).Select(d => d.DeleteAsync()));
                             if (deleteResults.Any(x => x != ERROR_CODE.NO_ERROR))
                             {
                                 Logger.E($"Cannot Delete Bike Sensors.(BikeId:{(i + 1)})");
                             }
 
-                            if (sensorConfigables.Any(s => s.Value.SensorType == SENSOR_TYPE.LIGHTS))
+                            if (sensorConfigables.Any(s => s.Value.SensorType == SENSOR_TYPE.LIGHT))
                             {
-                                IList<BikeLightDetailsSensor> lightSensors = await (sensorConfigables.FirstOrDefault(s => s.Value.SensorType == SENSOR_TYPE.LIGHTS) as BikeLightsSensor).GetRegisteredLightDetailsSensors();
+                                IList<BikeLightDetailsSensor> lightSensors = await (sensorConfigables.FirstOrDefault(s => s.Value.SensorType == SENSOR_TYPE.LIGHT) as BikeLightsSensor).GetRegisteredLightDetailsSensors();
                                 ERROR_CODE[] lightDeleteResults = await Task.WhenAll(lightSensors.Select(async d =>
                                 {
-                                    return await bleAccessor.WriteSensorDeleteAsync(BleID, i + 1, SENSOR_TYPE.LIGHTS, (d.Value as BikeLightDetailsTable).LightID);
+                                    return await bleAccessor.WriteSensorDeleteAsync(BleID, i + 1, SENSOR_TYPE.LIGHT, (d.Value as BikeLightDetailsTable).LightID);
                                 }));
                                 if (lightDeleteResults.Any(x => x != ERROR_CODE.NO_ERROR))
                                 {
@@ -1359,7 +1359,7 @@ namespace DeviceApp.Model.CycleComputer
                         Logger.D($"BikeId:[{(i + 1)}], Add Sensor Count:[{reflectTargetList.Count}]");
                         if (reflectTargetList.Count > 0)
                         {
-                            ERROR_CODE[] addResults = await Task.WhenAll(selectedBikeSensors.CopySensor(reflectTargetList).Where(d => d.Value.SensorType != SENSOR_TYPE.LIGHTS).Select(d => d.AddAsync()));
+                            ERROR_CODE[] addResults = await Task.WhenAll(selectedBikeSensors.CopySensor(reflectTargetList).Where(d => d.Value.SensorType != SENSOR_TYPE.LIGHT).Select(d => d.AddAsync()));
                             if (addResults.Any(x => x != ERROR_CODE.NO_ERROR))
                             {
                                 Logger.E($"Cannot Add Bike Sensors.(BikeId:{(i + 1)})");
@@ -1382,7 +1382,7 @@ namespace DeviceApp.Model.CycleComputer
                         {
                             s.CopyValue(reflectTarget.GenerateSyncalbe(s.Configs));
 
-                            if (s.Configs == CYCLE_COMPUTER_CONFIGS.PAGESET)
+                            if (s.Configs == CYCLE_COMPUTER_CONFIGS.PAGESET_CONFIG)
                             {
                                 if (!DeviceID.Equals(reflectTarget.DeviceID))
                                 {

@@ -453,7 +453,7 @@ namespace DeviceApp.Model.CycleComputer
             //接続されている全てのSyvoTorに対してログイン処理を行う
             foreach (CycleComputer cycom in handledItems)
             {
-                if (cycom.GetConnectionStatus() != DEVICE_STATUS.cnct)
+                if (cycom.GetConnectionStatus() != DEVICE_STATUS.CONNECTED)
                 {
                     continue;
                 }
@@ -507,7 +507,7 @@ namespace DeviceApp.Model.CycleComputer
             {
                 // Unuploaded logs come first (false sorts as 0), then newest first inside each
                 // group, so old uploaded logs are the first deleted.
-                IOrderedEnumerable<CycleComputerLog> allLogs = CycleComputerLog.AllLogs.OrderBy(log => Convert.ToInt32(log.UploadStatus == UPLOAD_STATUS.OK)).ThenByDescending(log => log.LogDate);
+                IOrderedEnumerable<CycleComputerLog> allLogs = CycleComputerLog.AllLogs.OrderBy(log => Convert.ToInt32(log.UploadStatus == UPLOAD_STATUS.LOADED)).ThenByDescending(log => log.LogDate);
 
                 long totalCachedLogSize = 0;
                 long totalUnuploadedLogSize = 0;
@@ -520,7 +520,7 @@ namespace DeviceApp.Model.CycleComputer
                 // uploaded plus unuploaded size passes 100 MiB. Unuploaded logs are never deleted.
                 foreach (CycleComputerLog log in allLogs)
                 {
-                    if (log.UploadStatus == UPLOAD_STATUS.OK)
+                    if (log.UploadStatus == UPLOAD_STATUS.LOADED)
                     {
                         if (log.LogDate <= oldLogThreshold)
                         {

@@ -70,7 +70,7 @@ namespace DeviceApp.Model.PMS
             get
             {
                 string message = string.Empty;
-                if (BatteryState == BATTERY_STATUS.LOW_BATTERY_ALERT || BatteryState == BATTERY_STATUS.LOW_BATTERY_GO_TO_SLEEP)
+                if (BatteryState == BATTERY_STATUS.LOW || BatteryState == BATTERY_STATUS.CRITICAL)
                 {
                     //電池交換
                     message = AppResources.S007MessageBattery;

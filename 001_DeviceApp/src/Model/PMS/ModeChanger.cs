@@ -103,7 +103,7 @@ namespace DeviceApp.Model.PMS
 
             switch (e.State)
             {
-                case DEVICE_STATUS.DEVICE_DISCONNECTED:
+                case DEVICE_STATUS.DISCONNECTED:
                     // The first disconnect triggers a single reconnect attempt; a second
                     // disconnect ends the change with a disconnected result.
                     if (!IsDisconnectReceived)
@@ -125,7 +125,7 @@ namespace DeviceApp.Model.PMS
                         Wait.Set();
                     }
                     return true;
-                case DEVICE_STATUS.DEVICE_CONNECTED:
+                case DEVICE_STATUS.CONNECTED:
                     int max = 0;
                     PMS_MODE newMode = OldMode;
                     // Only a PMS error state of 6 triggers polling; any other state takes the
@@ -143,8 +143,8 @@ namespace DeviceApp.Model.PMS
                             // Stops early once the sensor reports the direct-connected detail mode
                             // matching its sensor type; otherwise the mode from the final read is
                             // used.
-                            if (this.PMS.SensorType == SENSOR_TYPE.PMS_TYPE_NORMAL && detailMode == PMS_DETAIL_MODE.PMS_MODE_NORMAL_DIRECTCONNECTED ||
-                                this.PMS.SensorType == SENSOR_TYPE.PMS_TYPE_LEFT && detailMode == PMS_DETAIL_MODE.PMS_MODE_LEFT_DIRECTCONNECTED)
+                            if (this.PMS.SensorType == SENSOR_TYPE.PMS_R && detailMode == PMS_DETAIL_MODE.PEDALING_RIGHT ||
+                                this.PMS.SensorType == SENSOR_TYPE.PMS_L && detailMode == PMS_DETAIL_MODE.PEDALING_LEFT)
                             {
                                 break;
                             }

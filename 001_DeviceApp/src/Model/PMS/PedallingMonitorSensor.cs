@@ -385,9 +385,9 @@ namespace DeviceApp.Model.PMS
             try
             {
                 PMS_DETAIL_MODE mode = await PedallingMonitorSensorAccessor.GetBLEAccessor().ReadModeAsync(BleID);
-                // INVALID readings are not cached. The row is written only when the mode changed,
+                // UNKNOWN readings are not cached. The row is written only when the mode changed,
                 // and memory is updated only after the cache write succeeds.
-                if (mode != PMS_DETAIL_MODE.INVALID && mode != PMSDetailMode)
+                if (mode != PMS_DETAIL_MODE.UNKNOWN && mode != PMSDetailMode)
                 {
                     // 違っている場合のみ更新する
                     DeviceAppPedallingMonitorSensorTable parent = new DeviceAppPedallingMonitorSensorTable(this) { PMSDetailMode = mode };
@@ -402,8 +402,8 @@ namespace DeviceApp.Model.PMS
             {
                 Logger.LogException(ex);
             }
-            // Reached only after an exception. INVALID tells the caller the mode is unknown.
-            return PMS_DETAIL_MODE.INVALID;
+            // Reached only after an exception. UNKNOWN tells the caller the mode is unknown.
+            return PMS_DETAIL_MODE.UNKNOWN;
         }
 
         public async Task<bool> UpdateFirmwareAsync(string version)
@@ -522,9 +522,9 @@ namespace DeviceApp.Model.PMS
             ERROR error = ERROR.SUCCESS;
             try
             {
-                // Any state other than Paired counts as a failed pairing. It is reported with the
+                // Any state other than CONNECTED counts as a failed pairing. It is reported with the
                 // BLE error and nothing is written to the cache.
-                if (e.State != DEVICE_STATUS.Paired)
+                if (e.State != DEVICE_STATUS.CONNECTED)
                 {
                     //切断された場合 (ペアリング失敗)
                     PedallingMonitorSensorAccessor.GetBLEAccessor().Paired -= new EventHandler<PedallingMonitorSensorBLEEventArgs>(Paired);
@@ -532,10 +532,10 @@ namespace DeviceApp.Model.PMS
                         , e.Error, new PMSError(e.PMSError)));
                     return;
                 }
-                // Sensors that are not PMS_922 must pass the device-information check. A failure
+                // Sensors that are not PW530 must pass the device-information check. A failure
                 // shows an error, drops the link and reports SERVICE_NOT_FOUND without touching
                 // the cache.
-                if (e.PMSModel != PMS_MODEL.PMS_922)
+                if (e.PMSModel != PMS_MODEL.PW530)
                 {
                     if (!await IsValidBLE())
                     {
@@ -683,7 +683,7 @@ namespace DeviceApp.Model.PMS
             if (e.Operation == PMS_OPERATION.PMS_OPE_STOP && !e.IsCancel && e.Error == ERROR.SUCCESS)
             {
                 // 終了が来て、キャンセルじゃなくて、正常終了の場合はメンテナンス情報を取得する
-                if (GetConnectionStatus() == DEVICE_STATUS.Paired)
+                if (GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                 {
                     BLE.PMS.MaintenanceInfo info = await PedallingMonitorSensorAccessor.GetBLEAccessor().GetMaintenanceInfoAsync(BleID);
                     if (info != null)
@@ -717,7 +717,7 @@ namespace DeviceApp.Model.PMS
             // On every reconnect the sensor details are re-read and the connection time is stored.
             // The accessor's registered copy is also updated, which throws if this DeviceID was
             // never registered.
-            if (e.State == DEVICE_STATUS.Paired)
+            if (e.State == DEVICE_STATUS.CONNECTED)
             {
                 // ペアリングされている場合はペアリングからのデータを更新する
                 if (await SyncAsync())
@@ -743,7 +743,7 @@ namespace DeviceApp.Model.PMS
 
                 }
                 // ペアリングされて、BLEから正しい情報を読めない場合は不正な接続なので切断する
-                if (e.PMSModel != PMS_MODEL.PMS_922)
+                if (e.PMSModel != PMS_MODEL.PW530)
                 {
                     //メイン値の更新
                     await PedallingMonitorSensorAccessor.GetBLEAccessor().GetInformationAsync(BleID);
@@ -760,7 +760,7 @@ namespace DeviceApp.Model.PMS
             }
             else
             {
-                // Any state other than Paired clears the flag, so callers must wait for the next
+                // Any state other than CONNECTED clears the flag, so callers must wait for the next
                 // Paired event before using services.
                 HasCompletedInitializeServices = false;
             }

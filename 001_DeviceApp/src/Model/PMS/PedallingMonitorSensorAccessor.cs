@@ -102,7 +102,7 @@ namespace DeviceApp.Model.PMS
 		{
 			// Only the left and right pedalling monitor types are valid; any other type throws
 			// rather than returning null.
-			if (type != SENSOR_TYPE.PEDALING_MONITOR_RIGHT && type != SENSOR_TYPE.PEDALING_MONITOR_LEFT)
+			if (type != SENSOR_TYPE.PMS_R && type != SENSOR_TYPE.PMS_L)
 			{
 				throw new NotSupportedException();
 			}
@@ -196,8 +196,8 @@ namespace DeviceApp.Model.PMS
 					else
 					{
 						// Without a pair, the opposite side is released when the models differ, or
-						// when either is MODEL_90X even if the models match.
-						PedallingMonitorSensor oldPMSPair = this.GetCurrentPedallingMonitorSensor((pms.SensorType == SENSOR_TYPE.PEDALING_MONITOR_RIGHT ? SENSOR_TYPE.PEDALING_MONITOR_LEFT : SENSOR_TYPE.PEDALING_MONITOR_RIGHT));
+						// when either is PW530 even if the models match.
+						PedallingMonitorSensor oldPMSPair = this.GetCurrentPedallingMonitorSensor((pms.SensorType == SENSOR_TYPE.PMS_R ? SENSOR_TYPE.PMS_L : SENSOR_TYPE.PMS_R));
 						if (oldPMSPair != null)
 						{
 							if (pms.PMSModel != oldPMSPair.PMSModel)
@@ -208,7 +208,7 @@ namespace DeviceApp.Model.PMS
 								}
 								oldPMSPair.DisconnectAsync();
 							}
-							else if(pms.PMSModel == PMS_MODEL.MODEL_90X || oldPMSPair.PMSModel == PMS_MODEL.MODEL_90X)
+							else if(pms.PMSModel == PMS_MODEL.PW530 || oldPMSPair.PMSModel == PMS_MODEL.PW530)
 							{
 								if (!oldPMSPair.SetConnectFlag(false))
 								{
@@ -418,7 +418,7 @@ namespace DeviceApp.Model.PMS
 				// Connected sensors of the searched type are disconnected first so they can
 				// advertise and be found in the scan.
 				if (pms.SensorType == type && pms.GetConnectionStatus() == 
-					CacheDataProvider.DEVICE_STATUS.DEVICE_STATUS_CONNECTED)
+					CacheDataProvider.DEVICE_STATUS.CONNECTED)
 				{
 					// BLE接続を解除する
 					pms.DisconnectAsync();
@@ -496,7 +496,7 @@ namespace DeviceApp.Model.PMS
 				sensor.BleID = e.BleID;
 				sensor.DeviceID = e.DeviceID;
 				sensor.SensorType = e.SensorType;
-				sensor.DeviceType = DEVICE_TYPE.LOGGER;
+				sensor.DeviceType = DEVICE_TYPE.BLE;
 				sensor.PMSModel = e.PMSModel;
 			}
 

@@ -181,14 +181,14 @@ namespace DeviceApp.Model.RideWithGps
         {
             Logger.D("DeleteAll");
             var deleteResult = false;
-            // DeleteAll removes only courses whose source is RIDEWITHGPS. Courses from other
+            // DeleteAll removes only courses whose source is RIDE_WITH_GPS. Courses from other
             // sources stay. It returns true if at least one file was deleted, and the caller uses
             // that to decide whether to report CHANGED.
             List<Course> courseList = Course.GetCourseList();
             foreach (Course course in courseList)
             {
 
-                if (course.Sourse == CacheDataProvider.COURSE_SOURCE.RIDEWITHGPS)
+                if (course.Sourse == CacheDataProvider.COURSE_SOURCE.RIDE_WITH_GPS)
                 {
                     Logger.I("delete course:" + course.FileName);
                     Course.DeleteCourse(course);
@@ -262,7 +262,7 @@ namespace DeviceApp.Model.RideWithGps
 
             foreach (Course localCourse in Course.GetCourseList())
             {
-                if (localCourse.Sourse == CacheDataProvider.COURSE_SOURCE.RIDEWITHGPS)
+                if (localCourse.Sourse == CacheDataProvider.COURSE_SOURCE.RIDE_WITH_GPS)
                 {
                     // Local courses are matched to the server list by id only, so a renamed route
                     // keeps its file until it is downloaded again below.
@@ -323,7 +323,7 @@ namespace DeviceApp.Model.RideWithGps
                     // A local course matches either by service id or, from any source, by the same
                     // file name. The file-name match makes the downloaded file replace the one at
                     // the same path.
-                    if (course_.Sourse == CacheDataProvider.COURSE_SOURCE.RIDEWITHGPS && course_.GetRideWithGPSCourseId().Equals(serverCourseId))
+                    if (course_.Sourse == CacheDataProvider.COURSE_SOURCE.RIDE_WITH_GPS && course_.GetRideWithGPSCourseId().Equals(serverCourseId))
                     {
                         registeredCourse = course_;
                         break;
@@ -588,7 +588,7 @@ namespace DeviceApp.Model.RideWithGps
                     // The distance is truncated to uint and the elevation to int. For example,
                     // 12345.9 becomes 12345. The file path is built from the id and name, so it
                     // must match what the download step writes.
-                    Course course_ = new Course(id.ToString(), name, CacheDataProvider.COURSE_SOURCE.RIDEWITHGPS, (uint)(distance), (int)(elevation), filePath, updated);
+                    Course course_ = new Course(id.ToString(), name, CacheDataProvider.COURSE_SOURCE.RIDE_WITH_GPS, (uint)(distance), (int)(elevation), filePath, updated);
                     courseList.Add(course_);
                 }
                 offset = offset + countPerPage;

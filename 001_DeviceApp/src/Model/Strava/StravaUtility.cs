@@ -35,7 +35,7 @@ namespace DeviceApp.Model.Strava
 
             var httpClient = new HttpClient();
 
-            var stravaAccount = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.SERVICE_STRAVA);
+            var stravaAccount = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.STRAVA);
             if (stravaAccount == null || string.IsNullOrEmpty(stravaAccount.AccessToken))
             {
                 Logger.E("not saved access token");
@@ -99,7 +99,7 @@ namespace DeviceApp.Model.Strava
             }
 
             // アカウント情報を取得
-            var stravaAccount = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.SERVICE_STRAVA);
+            var stravaAccount = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.STRAVA);
             if (stravaAccount == null || string.IsNullOrEmpty(stravaAccount.AccessToken))
             {
                 return StravaPaymentType.Error;

@@ -331,7 +331,7 @@ namespace DeviceApp.Model.SyvoTor
 				AccessToken = accountJson.access_token;
 				try
 				{
-					if (await OnChangedAccountAsync(accountJson, CacheDataProvider.ACCOUNT_TYPE.BROWSER))
+					if (await OnChangedAccountAsync(accountJson, CacheDataProvider.ACCOUNT_TYPE.CYCLO_SPHERE))
 					{
 						ret = new Account(accountJson);
 					}
@@ -369,7 +369,7 @@ namespace DeviceApp.Model.SyvoTor
 			{
 				// The same ID-password user signing in again is not logged out first; a different
 				// user or another account type is.
-				if (oldSyvoTorAccount.AccountType != CacheDataProvider.ACCOUNT_TYPE.ID_PASSWORD || 
+				if (oldSyvoTorAccount.AccountType != CacheDataProvider.ACCOUNT_TYPE.MAIL_ADDRESS || 
 					!oldSyvoTorAccount.userId.Equals(user))
 				{
 					// 別アカウントでアクセス中なのでログアウトさせる
@@ -406,7 +406,7 @@ namespace DeviceApp.Model.SyvoTor
 				res.userId = user;
 				res.userPass = pass;
 
-				if (await OnChangedAccountAsync(res, CacheDataProvider.ACCOUNT_TYPE.ID_PASSWORD))
+				if (await OnChangedAccountAsync(res, CacheDataProvider.ACCOUNT_TYPE.MAIL_ADDRESS))
 				{
 					// アカウントの取得に成功した場合に一通り更新
 					return new Account(res);
@@ -476,7 +476,7 @@ namespace DeviceApp.Model.SyvoTor
 				res.userId = "client_credentials";
 				res.userPass = "";
 
-				if (await OnChangedAccountAsync(res, CacheDataProvider.ACCOUNT_TYPE.CREDENTIALS))
+				if (await OnChangedAccountAsync(res, CacheDataProvider.ACCOUNT_TYPE.CLIENT_CREDENTIALS))
 				{
 					// アカウントの取得に成功した場合に一通り更新
 					return new Account(res);
@@ -1575,7 +1575,7 @@ namespace DeviceApp.Model.SyvoTor
 			{
 				//SyvoTorユーザー情報をデータベースに登録した
 				//サイコンとの情報の連携イベント
-				if( ChangedAccountListener != null && type != ACCOUNT_TYPE.CREDENTIALS)
+				if( ChangedAccountListener != null && type != ACCOUNT_TYPE.CLIENT_CREDENTIALS)
 				{
 					//SyvoTorアカウントの通知
 					ERROR_CODE code = await ChangedAccountListener.ChangedAccountAsync(account);
@@ -1599,7 +1599,7 @@ namespace DeviceApp.Model.SyvoTor
 			// The profile fetch runs after the account is stored so that GetUsersAsync can use the
 			// AccessToken set by the caller; any failure here is swallowed and the method still
 			// returns true.
-			if(type != ACCOUNT_TYPE.CREDENTIALS)
+			if(type != ACCOUNT_TYPE.CLIENT_CREDENTIALS)
             {
 				try
 				{

@@ -157,17 +157,17 @@ namespace DeviceApp.Model.SyvoTor
         /// <param name="syvoTorDateType">Type of the cyclo sphere date.</param>
         public static DATE_TYPE ConvertToDeviceAppDateType(int syvoTorDateType)
         {
-            // Service codes 1, 2 and 3. Any other value falls back to MMDDdYYYY, the same as 1.
+            // Service codes 1, 2 and 3. Any other value falls back to MMDDYYYY, the same as 1.
             switch (syvoTorDateType)
             {
                 case 1:
-                    return DATE_TYPE.MMDDdYYYY;
+                    return DATE_TYPE.MMDDYYYY;
                 case 2:
-                    return DATE_TYPE.DDMMdYYYY;
+                    return DATE_TYPE.DDMMYYYY;
                 case 3:
-                    return DATE_TYPE.YYYYdMMdDD;
+                    return DATE_TYPE.YYYYMMDD;
                 default:
-                    return DATE_TYPE.MMDDdYYYY;
+                    return DATE_TYPE.MMDDYYYY;
             }
         }
 
@@ -180,11 +180,11 @@ namespace DeviceApp.Model.SyvoTor
             // Inverse of ConvertToDeviceAppDateType. Unknown types give 1.
             switch (deviceAppDateType)
             {
-                case DATE_TYPE.MMDDdYYYY:
+                case DATE_TYPE.MMDDYYYY:
                     return 1;
-                case DATE_TYPE.DDMMdYYYY:
+                case DATE_TYPE.DDMMYYYY:
                     return 2;
-                case DATE_TYPE.YYYYdMMdDD:
+                case DATE_TYPE.YYYYMMDD:
                     return 3;
                 default:
                     return 1;
@@ -201,11 +201,11 @@ namespace DeviceApp.Model.SyvoTor
             switch (syvoTorUnitType)
             {
                 case 1:
-                    return UNIT_TYPE.METRIC;
+                    return UNIT_TYPE.SI;
                 case 2:
-                    return UNIT_TYPE.BRITISH;
+                    return UNIT_TYPE.NOT_SI;
                 default:
-                    return UNIT_TYPE.METRIC;
+                    return UNIT_TYPE.SI;
             }
         }
 
@@ -217,9 +217,9 @@ namespace DeviceApp.Model.SyvoTor
         {
             switch (deviceAppUnitType)
             {
-                case UNIT_TYPE.METRIC:
+                case UNIT_TYPE.SI:
                     return 1;
-                case UNIT_TYPE.BRITISH:
+                case UNIT_TYPE.NOT_SI:
                     return 2;
                 default:
                     return 1;
@@ -236,19 +236,19 @@ namespace DeviceApp.Model.SyvoTor
             switch(timeFormat)
             {
                 case 1:
-                    return TWENTYFOUR_HOUR_CLOCK.TWENTYFOUR_HOUR;
+                    return TWENTYFOUR_HOUR_CLOCK.TWENTY_FOUR;
                 case 2:
-                    return TWENTYFOUR_HOUR_CLOCK.TWELVE_HOUR;
+                    return TWENTYFOUR_HOUR_CLOCK.TWELVE;
                 default:
-                    return TWENTYFOUR_HOUR_CLOCK.TWENTYFOUR_HOUR;
+                    return TWENTYFOUR_HOUR_CLOCK.TWENTY_FOUR;
             }
         }
 
         public static int ConvertToSyvoTorTimeFormat(TWENTYFOUR_HOUR_CLOCK timeFormat)
         {
-            // Every value except TWELVE_HOUR maps to 1 (24-hour). This is the inverse of
+            // Every value except TWELVE maps to 1 (24-hour). This is the inverse of
             // ConvertToSystem3ConfigTimeFormat.
-            return timeFormat != TWENTYFOUR_HOUR_CLOCK.TWELVE_HOUR ? 1 : 2;
+            return timeFormat != TWENTYFOUR_HOUR_CLOCK.TWELVE ? 1 : 2;
         }
     }
 }

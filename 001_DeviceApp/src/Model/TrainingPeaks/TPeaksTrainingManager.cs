@@ -217,7 +217,7 @@ namespace DeviceApp.Model.TrainingPeaks
             }
 
             // トークン取得
-            CooporationServiceAccount account = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.TRAININGPEAKS);
+            CooporationServiceAccount account = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.TRAINING_PEAKS);
             // A missing token clears all local workouts but still reports FAILURE, not CHANGED.
             if ((account == null) || String.IsNullOrEmpty(account.AccessToken))
             {
@@ -305,7 +305,7 @@ namespace DeviceApp.Model.TrainingPeaks
         private static async Task<IList<TrainingInfo>> GetTrainingList(bool doNotRefreshToken = false)
         {
             // 認証情報取得
-            CooporationServiceAccount account = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.TRAININGPEAKS);
+            CooporationServiceAccount account = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.TRAINING_PEAKS);
             if ((account == null) || String.IsNullOrEmpty(account.AccessToken))
             {
                 // 連携設定されていない => ファイルを削除して正常終了とする
@@ -420,7 +420,7 @@ namespace DeviceApp.Model.TrainingPeaks
         private static async Task<DOWNLOAD_RESULT> DownloadTrainingFile(IList<TrainingInfo> trainingList)
         {
             // 認証情報取得
-            CooporationServiceAccount account = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.TRAININGPEAKS);
+            CooporationServiceAccount account = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.TRAINING_PEAKS);
             // The token is read once, so a token refreshed in GetTrainingList is the one used
             // here.
             if ((account == null) || String.IsNullOrEmpty(account.AccessToken))

@@ -81,7 +81,7 @@ namespace DeviceApp.View.Popup
         {
             // The server switch and the PW530 switch take effect as soon as they are toggled. Only
             // the debug flag waits for OK to be saved.
-            SyvoTorAccessor.ServerForCredentialFunctions = e.Value ? SyvoTorAccessor.SOURSE_SERVER.VERI : SyvoTorAccessor.SOURSE_SERVER.GSI;
+            SyvoTorAccessor.ServerForCredentialFunctions = e.Value ? SyvoTorAccessor.SOURSE_SERVER.VERI : SyvoTorAccessor.SOURSE_SERVER.NORMAL;
         }
 
         void OnToggledEnablePW530Switch(object sender, ToggledEventArgs e)

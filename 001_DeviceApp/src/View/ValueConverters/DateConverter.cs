@@ -12,7 +12,7 @@ namespace DeviceApp.View.ValueConverters
 		/// Bindable so the date order can be set from XAML; it defaults to year/month/day.
 		/// </summary>
 		public static readonly BindableProperty DateTypeProperty =
-			BindableProperty.Create(nameof(DateType), typeof(DATE_TYPE), typeof(DateConverter), DATE_TYPE.YYYY_MM_DD, BindingMode.OneWay, null, (bindable, oldValue, newValue) => ((DateConverter)bindable).DateType = (DATE_TYPE)newValue);
+			BindableProperty.Create(nameof(DateType), typeof(DATE_TYPE), typeof(DateConverter), DATE_TYPE.YYYYMMDD, BindingMode.OneWay, null, (bindable, oldValue, newValue) => ((DateConverter)bindable).DateType = (DATE_TYPE)newValue);
 
 		public DATE_TYPE DateType
 		{
@@ -32,13 +32,13 @@ namespace DeviceApp.View.ValueConverters
 
 			switch (DateType)
 			{
-				case DATE_TYPE.MM_DD_YYYY:
+				case DATE_TYPE.MMDDYYYY:
 					// Custom format strings still take the '/' separator from the current culture,
 					// so some cultures show another character.
 					return dateTime.ToString("MM/dd/yyyy");
-				case DATE_TYPE.DD_MM_YYYY:
+				case DATE_TYPE.DDMMYYYY:
 					return dateTime.ToString("dd/MM/yyyy");
-				case DATE_TYPE.YYYY_MM_DD:
+				case DATE_TYPE.YYYYMMDD:
 					return dateTime.ToString("yyyy/MM/dd");
 			}
 			return parameter;

@@ -18,7 +18,7 @@ namespace DeviceApp.View.ValueConverters
 			// A value outside the three known genders displays the converter parameter.
 			switch ((GENDER)value)
 			{
-				case GENDER.NO_DATA:
+				case GENDER.SECRET:
 					return AppResources.NA;
 				case GENDER.MALE:
 					return AppResources.Male;

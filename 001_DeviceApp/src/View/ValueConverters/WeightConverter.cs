@@ -18,7 +18,7 @@ namespace DeviceApp.View.ValueConverters
 
         public static readonly BindableProperty WeightUnitProperty =
             BindableProperty.Create("WeightUnit", typeof(WEIGHT_UNIT), typeof(WeightConverter),
-                WEIGHT_UNIT.KILOGRAM, propertyChanged: (bindable, oldValue, newValue) =>
+                WEIGHT_UNIT.KG, propertyChanged: (bindable, oldValue, newValue) =>
                 {
                     ((WeightConverter) bindable).WeightUnit = (WEIGHT_UNIT) newValue;
                 });
@@ -40,7 +40,7 @@ namespace DeviceApp.View.ValueConverters
 
             switch (WeightUnit)
             {
-                case WEIGHT_UNIT.KILOGRAM:
+                case WEIGHT_UNIT.KG:
                     // Kilograms are shown as stored, with one decimal place and no unit
                     // conversion.
                     return $"{value:0.0}{AppResources.KilogramUnit}";

@@ -20,7 +20,7 @@ namespace DeviceApp.ViewModel.Types
         public string SensorTypeName { get; }
         public SENSOR_TYPE SensorType => Configable?.Value.SensorType ?? (SENSOR_TYPE)0;
         public string SensorName => Configable is BikeLightsSensor ? string.Empty : Configable?.Value.Name;
-        public DEVICE_STATUS DeviceState => Configable?.Value.DeviceState ?? DEVICE_STATUS.UNKNOWN;
+        public DEVICE_STATUS DeviceState => Configable?.Value.DeviceState ?? DEVICE_STATUS.INVALID;
         public string DeviceStatus => SetDeviceStatusForUI();
         public bool Enable => Configable?.Value.Enable ?? false;
 
@@ -77,7 +77,7 @@ namespace DeviceApp.ViewModel.Types
         {
             if (((Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as CycleComputer)).GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
             {
-                if (this.SensorType == SENSOR_TYPE.LIGHTS)
+                if (this.SensorType == SENSOR_TYPE.LIGHT)
                 {
                     var bikeLightSensor = Configable as BikeLightsSensor;
                     if (bikeLightSensor != null && bikeLightSensor.Value.DeviceState == DEVICE_STATUS.CONNECTED)

@@ -93,15 +93,15 @@ namespace DeviceApp.ViewModel.Types
             this.SensorInfo = sensorInfo;
 
             // Name作成
-            if (sensorInfo.Value.SensorType == SENSOR_TYPE.BikeLight)
+            if (sensorInfo.Value.SensorType == SENSOR_TYPE.LIGHT)
             {
                 // 自転車用ライト
                 Name = Resource.AppResources.BikeLight;
             }
             else
             {
-                // All types except BikeLight get their text from both sensor type and device type.
-                // BikeLight uses one fixed resource for any device type.
+                // All types except LIGHT get their text from both sensor type and device type.
+                // LIGHT uses one fixed resource for any device type.
                 Name = sensorInfo.Value.SensorType.ToText(sensorInfo.Value.DeviceType);
             }
 

@@ -564,7 +564,7 @@ namespace DeviceApp.Model.BLE.CycleComputer
             CycleComputerDevice cycleComputerDevice = GetCycleComputerDevice(id);
             if (cycleComputerDevice == null) { return null; }
 
-            if (sensorType == SENSOR_TYPE.SENSOR_TYPE_LIGHT)
+            if (sensorType == SENSOR_TYPE.LIGHT)
             {
                 return await cycleComputerDevice.ReadLightDetailsExtendsAsync(bikeId);
             }
@@ -691,7 +691,7 @@ namespace DeviceApp.Model.BLE.CycleComputer
             string fileName = Path.GetFileName(destFilePath);
 
             // Nothing is downloaded unless the device reports it is ready and gives NO_ERROR. Only
-            // update files are moved to the SD card.
+            // log files are downloaded as logs (lower priority, longer timeout).
             ReadyData readyData = await device.ReadyIOAsync(fileName, fileType);
             if (readyData == null)
             {
@@ -704,7 +704,7 @@ namespace DeviceApp.Model.BLE.CycleComputer
             }
 
             bool isSucceed = false;
-            bool isMoveSDCard = (fileType == FILE_TYPE.FILE_TYPE_UPDATE)
+            bool isMoveSDCard = (fileType == FILE_TYPE.LOG_FILE)
                 ? true
                 : false;
 
@@ -867,20 +867,20 @@ namespace DeviceApp.Model.BLE.CycleComputer
             if (device == null) { return ERROR_CODE.FAILED_COMMUNICATION; }
 
             int type = 0;
-            // For the app's own account type the token is "UserID/UserPassword". Apple uses type 2
+            // For the app's own account type the token is "UserID/UserPassword". Facebook uses type 2
             // with the IdToken. Google and any other account type use type 1 with the IdToken.
             string token = $"{account.UserID}/{account.UserPassword}";
             switch (account.AccountType)
             {
-                case ACCOUNT_TYPE.ACCOUNT_CYCLOSPORTS:
+                case ACCOUNT_TYPE.MAIL_ADDRESS:
                     break;
 
-                case ACCOUNT_TYPE.ACCOUNT_APPLE:
+                case ACCOUNT_TYPE.FACEBOOK:
                     type = 2;
                     token = account.IdToken;
                     break;
 
-                case ACCOUNT_TYPE.ACCOUNT_GOOGLE:
+                case ACCOUNT_TYPE.GOOGLE:
                 default:
                     type = 1;
                     token = account.IdToken;

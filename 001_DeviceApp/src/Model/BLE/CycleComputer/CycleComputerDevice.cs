@@ -224,7 +224,7 @@ namespace DeviceApp.Model.BLE.CycleComputer
                     // Limited is treated like a lost link. The status only returns to CONNECTED
                     // through a fresh Connected state with initialization already done.
                     case Plugin.BLE.Abstractions.DeviceState.Limited:
-                        return CacheDataProvider.DEVICE_STATUS.NOT_FOUND;
+                        return CacheDataProvider.DEVICE_STATUS.DISCONNECTED;
                     default:
                         return CacheDataProvider.DEVICE_STATUS.INVALID;
                 }

@@ -183,7 +183,7 @@ namespace DeviceApp.Model.BLE.PMS
             {
                 return await service.ReadBatteryLevelAsync();
             }
-            return BATTERY_STATUS.BATTERY_STATUS_UNKNOWN;
+            return BATTERY_STATUS.UNKNOWN;
         }
 
         public async Task StartMagnetCalibrationAsync()
@@ -205,8 +205,7 @@ namespace DeviceApp.Model.BLE.PMS
         }
         
         /// <summary>
-        /// Falls back to trainer mode when the maintenance service is absent, so the caller cannot
-        /// tell a missing service from a real reading.
+        /// Reports UNKNOWN when the maintenance service is absent.
         /// </summary>
         public async Task<PMS_DETAIL_MODE> ReadModeAsync()
 		{
@@ -215,7 +214,7 @@ namespace DeviceApp.Model.BLE.PMS
             {
                 return await service.ReadModeAsync();
             }
-            return PMS_DETAIL_MODE.SENSOR_TRAINER_MODE;
+            return PMS_DETAIL_MODE.UNKNOWN;
         }
         
         public async Task ChangeModeAsync(PMS_MODE mode, string antDeviceId)

@@ -25,8 +25,8 @@ namespace DeviceApp.Model.BLE.PMS
 
         private static readonly IDictionary<string, PMS_MODEL> MANUFACTURER_DATA = new Dictionary<string, PMS_MODEL>
         {
-            { "PM930", PMS_MODEL.PMS_930 },
-            { "PW530", PMS_MODEL.PMS_530 }
+            { "PM930", PMS_MODEL.PM930 },
+            { "PW530", PMS_MODEL.PW530 }
         };
 
         #endregion
@@ -242,13 +242,13 @@ namespace DeviceApp.Model.BLE.PMS
         }
         /// <summary>
         /// The model comes from the ASCII manufacturer data of an already discovered device.
-        /// Unknown ids, missing data or no matching key give PMS_UNKNOWN.
+        /// Unknown ids, missing data or no matching key give UNKNOWN.
         /// </summary>
         private PMS_MODEL GetPMSModel(string id)
         {
             if (id == null || id.Length == 0)
             {
-                return PMS_MODEL.PMS_UNKNOWN;
+                return PMS_MODEL.UNKNOWN;
             }
 
             Logger.I($"GetPMSClass : BleId({id})");
@@ -256,12 +256,12 @@ namespace DeviceApp.Model.BLE.PMS
             .FirstOrDefault(d => d.Id.ToString() == id);
             if (device == null)
             {
-                return PMS_MODEL.PMS_UNKNOWN;
+                return PMS_MODEL.UNKNOWN;
             }
             AdvertisementRecord advertisementRecord = device.AdvertisementRecords.FirstOrDefault(a => a.Type == AdvertisementRecordType.ManufacturerSpecificData);
             if (advertisementRecord == null)
             {
-                return PMS_MODEL.PMS_UNKNOWN;
+                return PMS_MODEL.UNKNOWN;
             }
             string manufacturerData = Encoding.ASCII.GetString(advertisementRecord.Data);
             foreach (string modelName in MANUFACTURER_DATA.Keys)
@@ -270,18 +270,18 @@ namespace DeviceApp.Model.BLE.PMS
                 {
                     PMS_MODEL model = MANUFACTURER_DATA[modelName];
                     // Either model code is accepted for a left-side name, but a right-side name is
-                    // accepted only with PMS_930.
+                    // accepted only with PM930.
                     if (Regex.IsMatch(device.Name, Define.PMS_L_DEVICE_NAME_REGULAR_EXP))
                     {
                         return model;
                     }
-                    else if (Regex.IsMatch(device.Name, Define.PMS_R_DEVICE_NAME_REGULAR_EXP) && model == PMS_MODEL.PMS_930)
+                    else if (Regex.IsMatch(device.Name, Define.PMS_R_DEVICE_NAME_REGULAR_EXP) && model == PMS_MODEL.PM930)
                     {
                         return model;
                     }
                 }
             }
-            return PMS_MODEL.PMS_UNKNOWN;
+            return PMS_MODEL.UNKNOWN;
         }
 
         #endregion
@@ -530,14 +530,14 @@ namespace DeviceApp.Model.BLE.PMS
         {
             if (id == null || id.Length == 0)
             {
-                return DEVICE_STATUS.NONE;
+                return DEVICE_STATUS.INVALID;
             }
             // Connected devices are checked before discovered ones, and the first device whose id
             // matches decides the status.
             List<IDevice> devices = new List<IDevice>();
             devices.AddRange(bleAdapter.ConnectedDevices);
             devices.AddRange(bleAdapter.DiscoveredDevices);
-            DEVICE_STATUS status = DEVICE_STATUS.NONE;
+            DEVICE_STATUS status = DEVICE_STATUS.INVALID;
             foreach (IDevice device in devices)
             {
                 if (id.Equals(device.Id.ToString()))
@@ -555,7 +555,7 @@ namespace DeviceApp.Model.BLE.PMS
                             status = DEVICE_STATUS.DISCONNECTED;
                             break;
                         default:
-                            status = DEVICE_STATUS.NONE;
+                            status = DEVICE_STATUS.INVALID;
                             break;
                     }
                     break;
@@ -764,7 +764,7 @@ namespace DeviceApp.Model.BLE.PMS
         {
             if (id == null || id.Length == 0)
             {
-                return PMS_DETAIL_MODE.NONE;
+                return PMS_DETAIL_MODE.UNKNOWN;
             }
             Logger.I($"ReadModeAsync : BleId({id})");
 
@@ -782,7 +782,7 @@ namespace DeviceApp.Model.BLE.PMS
             {
                 Logger.LogException(exception);
             }
-            return PMS_DETAIL_MODE.NONE;
+            return PMS_DETAIL_MODE.UNKNOWN;
         }
         #endregion
 

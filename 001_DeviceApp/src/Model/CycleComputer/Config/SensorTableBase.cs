@@ -205,8 +205,8 @@ namespace DeviceApp.Model.CycleComputer.Config
                 }
 
                 SENSOR newSensor;
-                // Only L1SPEED and L1CADENCE also read a model number.
-                if (Sensor.SensorType == SENSOR_TYPE.L1SPEED || Sensor.SensorType == SENSOR_TYPE.L1CADENCE)
+                // Only PMS_R and PMS_L also read a model number.
+                if (Sensor.SensorType == SENSOR_TYPE.PMS_R || Sensor.SensorType == SENSOR_TYPE.PMS_L)
                 {
                     var modelName = await BleAccessor.ReadSensorModelNumberAsync(
                             BleID,
@@ -258,7 +258,7 @@ namespace DeviceApp.Model.CycleComputer.Config
             // ANT+ sensors send DeviceID parsed as an int. A non-numeric DeviceID throws here, and
             // AddAsync's catch turns that into FAILED_COMMUNICATION. Other sensors send the ID
             // string and the name.
-            return sensor.DeviceType == DEVICE_TYPE.ANT_PLUS
+            return sensor.DeviceType == DEVICE_TYPE.ANT
                     ? new BikeSensorAddData(
                             sensor.BikeID,
                             sensor.SensorType,

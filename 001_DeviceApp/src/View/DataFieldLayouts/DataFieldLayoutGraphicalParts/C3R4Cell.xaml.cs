@@ -18,7 +18,7 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutGraphicalParts
         public override void SetHeader(CacheDataProvider.LABEL_PATTERN pattern)
         {
             //ヘッダーテキスト切替
-            if (pattern == CacheDataProvider.LABEL_PATTERN.ONELINE)
+            if (pattern == CacheDataProvider.LABEL_PATTERN.PATTERN1)
             {
                 // Copies HeaderText once at call time; later HeaderText changes reach this label
                 // only through its binding.

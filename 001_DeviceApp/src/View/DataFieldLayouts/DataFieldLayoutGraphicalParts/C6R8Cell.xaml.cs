@@ -12,14 +12,14 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutGraphicalParts
         }
 
         /// <summary>
-        /// Shows exactly one of the two headers. IMAGE_ONLY uses the larger simple header, and any
+        /// Shows exactly one of the two headers. PATTERN1 uses the larger simple header, and any
         /// other pattern uses the compound header. Both take HeaderText with empty sub-label and
         /// unit text.
         /// </summary>
         public override void SetHeader(CacheDataProvider.LABEL_PATTERN pattern)
         {
 
-            if (pattern == CacheDataProvider.LABEL_PATTERN.IMAGE_ONLY)
+            if (pattern == CacheDataProvider.LABEL_PATTERN.PATTERN1)
             {
                 this.SimpleHeader.LabelText = this.HeaderText;
                 this.SimpleHeader.SubLabelText = string.Empty;

@@ -307,7 +307,7 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutGraphicalParts
 
         /// <summary>
         /// Builds graphical_{type}_{optional}{si_}{size}{_simple}.png. For example, a metric C6R8
-        /// Course with CourseEnabled "0" in IMAGE_ONLY mode gives
+        /// Course with CourseEnabled "0" in PATTERN1 mode gives
         /// graphical_course_nc_si_c6r8_simple.png. C2R2 and C3R2 get no image.
         /// </summary>
         private static string CreateImageSource(
@@ -326,11 +326,11 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutGraphicalParts
             if (hasSI)
             {
                 var config1 = cycleComputer.CreateSystemConfig1();
-                siString = (config1.Value.UnitType == CacheDataProvider.UNIT_TYPE.METRIC) ? "si_" : "";
+                siString = (config1.Value.UnitType == CacheDataProvider.UNIT_TYPE.SI) ? "si_" : "";
             }
 
             var config2 = cycleComputer.CreateSystemConfig2();
-            string simpleString = (config2.Value.LabelPattern == CacheDataProvider.LABEL_PATTERN.IMAGE_ONLY) ? "_simple" : "";
+            string simpleString = (config2.Value.LabelPattern == CacheDataProvider.LABEL_PATTERN.PATTERN1) ? "_simple" : "";
 
             string size = string.Empty;
             switch (cellSize)

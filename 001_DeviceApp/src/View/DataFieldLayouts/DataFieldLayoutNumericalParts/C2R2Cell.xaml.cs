@@ -13,12 +13,12 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
         }
 
         /// <summary>
-        /// Exactly one of the two headers is visible afterwards; OPTION_DECCIMAL selects the simple
+        /// Exactly one of the two headers is visible afterwards; PATTERN1 selects the simple
         /// header, every other pattern the compound one.
         /// </summary>
         public override void SetHeader(LABEL_PATTERN pattern)
         {
-            if(pattern == LABEL_PATTERN.OPTION_DECCIMAL)
+            if(pattern == LABEL_PATTERN.PATTERN1)
             {
                 // Values are copied, not bound, so later changes to HeaderText, OptionLabel,
                 // SubLabel or Unit need another call.

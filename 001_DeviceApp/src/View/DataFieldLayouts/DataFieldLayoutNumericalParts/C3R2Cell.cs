@@ -12,11 +12,11 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts {
 
         /// <summary>
         /// Shows exactly one of the two headers; both start hidden in the XAML, so nothing
-        /// header-wise appears until this runs. Any pattern other than Pattern_A falls to the
+        /// header-wise appears until this runs. Any pattern other than PATTERN1 falls to the
         /// compound header.
         /// </summary>
         public override void SetHeader(CacheDataProvider.LABEL_PATTERN pattern) {
-            if (pattern == CacheDataProvider.LABEL_PATTERN.Pattern_A) {
+            if (pattern == CacheDataProvider.LABEL_PATTERN.PATTERN1) {
                 // Assigning here replaces the XAML bindings with the values current at this call,
                 // so later changes are not shown until the next call.
                 this.SimpleHeader.LabelText = this.HeaderText;

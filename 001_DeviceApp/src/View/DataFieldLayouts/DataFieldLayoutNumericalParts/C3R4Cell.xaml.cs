@@ -12,10 +12,10 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
 
         public override void SetHeader(CacheDataProvider.LABEL_PATTERN pattern)
         {
-            // Only LABEL_OPT_SUB gets the simple header; every other pattern falls through to the
+            // Only PATTERN1 gets the simple header; every other pattern falls through to the
             // full header. Exactly one header is visible after each call, since both start hidden
             // in the XAML.
-            if (pattern == CacheDataProvider.LABEL_PATTERN.LABEL_OPT_SUB)
+            if (pattern == CacheDataProvider.LABEL_PATTERN.PATTERN1)
             {
                 // The header text is copied here; later HeaderText changes still reach it through
                 // the XAML binding.

@@ -13,12 +13,12 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
 
         /// <summary>
         /// Shows exactly one of the two headers, both positioned at the top-left origin.
-        /// DOUBLE_TAKE selects the simple header; every other pattern uses the detailed one. Both
+        /// PATTERN1 selects the simple header; every other pattern uses the detailed one. Both
         /// start hidden in XAML, so nothing shows until this runs.
         /// </summary>
         public override void SetHeader(CacheDataProvider.LABEL_PATTERN pattern)
         {
-            if (pattern == CacheDataProvider.LABEL_PATTERN.DOUBLE_TAKE)
+            if (pattern == CacheDataProvider.LABEL_PATTERN.PATTERN1)
             {
                 SimpleHeader.LabelText = HeaderText;
                 // Clears the extra header texts so only HeaderText appears.

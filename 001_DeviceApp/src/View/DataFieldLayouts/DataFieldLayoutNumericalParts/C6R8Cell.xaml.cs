@@ -13,10 +13,10 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
 
         public override void SetHeader(CacheDataProvider.LABEL_PATTERN pattern)
         {
-            // Only SIMPLE selects the simple header; every other pattern falls through to the
+            // Only PATTERN1 selects the simple header; every other pattern falls through to the
             // compound header, and both headers start hidden in the XAML, so nothing shows until
             // this runs.
-            if (pattern == CacheDataProvider.LABEL_PATTERN.SIMPLE)
+            if (pattern == CacheDataProvider.LABEL_PATTERN.PATTERN1)
             {
                 // Setting LabelText here replaces its XAML binding to HeaderText with a fixed copy
                 // of the current value.

@@ -405,31 +405,31 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
                         "",
                         $"{nameof(DataFieldLayoutCellSize.C3R2)}ValueStyle");
                 case DataFieldLayoutCellSize.C3R4:
-                    // Only the sub-label style changes with the label pattern; SIMPLE selects the
+                    // Only the sub-label style changes with the label pattern; PATTERN1 selects the
                     // "Simple" variant, which shares the same bounds and font size.
                     return ($"{nameof(DataFieldLayoutCellSize.C3R4)}OptionLabelStyle",
-                        labelPattern == CacheDataProvider.LABEL_PATTERN.SIMPLE
+                        labelPattern == CacheDataProvider.LABEL_PATTERN.PATTERN1
                             ? $"{nameof(DataFieldLayoutCellSize.C3R4)}SubLabelSimpleStyle"
                             : $"{nameof(DataFieldLayoutCellSize.C3R4)}SubLabelStyle",
                         $"{nameof(DataFieldLayoutCellSize.C3R4)}UnitStyle",
                         $"{nameof(DataFieldLayoutCellSize.C3R4)}ValueStyle");
                 case DataFieldLayoutCellSize.C4R4:
                     return ($"{nameof(DataFieldLayoutCellSize.C4R4)}OptionLabelStyle",
-                        labelPattern == CacheDataProvider.LABEL_PATTERN.SIMPLE
+                        labelPattern == CacheDataProvider.LABEL_PATTERN.PATTERN1
                             ? $"{nameof(DataFieldLayoutCellSize.C4R4)}SubLabelSimpleStyle"
                             : $"{nameof(DataFieldLayoutCellSize.C4R4)}SubLabelStyle",
                         $"{nameof(DataFieldLayoutCellSize.C4R4)}UnitStyle",
                         $"{nameof(DataFieldLayoutCellSize.C4R4)}ValueStyle");
                 case DataFieldLayoutCellSize.C6R4:
                     return ($"{nameof(DataFieldLayoutCellSize.C6R4)}OptionLabelStyle",
-                        labelPattern == CacheDataProvider.LABEL_PATTERN.SIMPLE
+                        labelPattern == CacheDataProvider.LABEL_PATTERN.PATTERN1
                             ? $"{nameof(DataFieldLayoutCellSize.C6R4)}SubLabelSimpleStyle"
                             : $"{nameof(DataFieldLayoutCellSize.C6R4)}SubLabelStyle",
                         $"{nameof(DataFieldLayoutCellSize.C6R4)}UnitStyle",
                         $"{nameof(DataFieldLayoutCellSize.C6R4)}ValueStyle");
                 case DataFieldLayoutCellSize.C6R8:
                     return ($"{nameof(DataFieldLayoutCellSize.C6R8)}OptionLabelStyle",
-                        labelPattern == CacheDataProvider.LABEL_PATTERN.SIMPLE
+                        labelPattern == CacheDataProvider.LABEL_PATTERN.PATTERN1
                             ? $"{nameof(DataFieldLayoutCellSize.C6R8)}SubLabelSimpleStyle"
                             : $"{nameof(DataFieldLayoutCellSize.C6R8)}SubLabelStyle",
                         $"{nameof(DataFieldLayoutCellSize.C6R8)}UnitStyle",
@@ -465,9 +465,9 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
             if (UnitType == null || Enum.GetName(typeof(CacheDataProvider.UNIT_TYPE), unitType) != UnitType)
             {
                 Assembly assembly = typeof(NumericalView).GetTypeInfo().Assembly;
-                // JPN uses its own table and every other unit type uses the SI table. The root
+                // NOT_SI uses the plain table and SI uses the SI table. The root
                 // element read below must match the chosen file.
-                string resourceFileName = unitType == CacheDataProvider.UNIT_TYPE.JPN
+                string resourceFileName = unitType == CacheDataProvider.UNIT_TYPE.NOT_SI
                     ? "DeviceApp.Resource.DataFields.NumericalDataFieldsParameters.xml"
                     : "DeviceApp.Resource.DataFields.NumericalDataFieldsParametersForSI.xml";
                 using (Stream stream = assembly.GetManifestResourceStream(resourceFileName))
@@ -482,7 +482,7 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
 
             // All three attributes must match exactly, as strings. The first matching Parameter
             // wins, so duplicate rows in the table are ignored after the first.
-            XElement parameter = (unitType == CacheDataProvider.UNIT_TYPE.JPN
+            XElement parameter = (unitType == CacheDataProvider.UNIT_TYPE.NOT_SI
                     ? DataFieldsParameters.Element("NumericalDataFieldsParameters")
                     : DataFieldsParameters.Element("NumericalDataFieldsParametersForSI"))
                 .Elements("Parameter").Where(x => x.Attribute("NDataType").Value == GetAttribute(part, "Ndatatype") &&
@@ -527,7 +527,7 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
                 // When the 24-hour clock is disabled, the unit shows "AM" as a sample; otherwise
                 // it is blank. The unit is reassigned on every call, so it follows the current
                 // setting.
-                parameter.Element("Unit").Value = twentyFourHourClock == CacheDataProvider.TWENTYFOUR_HOUR_CLOCK.DISABLE ? "AM" : "";
+                parameter.Element("Unit").Value = twentyFourHourClock == CacheDataProvider.TWENTYFOUR_HOUR_CLOCK.TWELVE ? "AM" : "";
             }
 
             // 設定された日付形式に合わせて、日付文を表示
@@ -542,19 +542,19 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
                     List<string> dataValue;
                     switch (dateType)
                     {
-                        case CacheDataProvider.DATE_TYPE.MD:
+                        case CacheDataProvider.DATE_TYPE.MMDDYYYY:
                             dataValue = new List<string> {
                         "1",
                         "15",
                         "2018" };
                             break;
-                        case CacheDataProvider.DATE_TYPE.DM:
+                        case CacheDataProvider.DATE_TYPE.DDMMYYYY:
                             dataValue = new List<string> {
                         "15",
                         "1",
                         "2018" };
                             break;
-                        case CacheDataProvider.DATE_TYPE.YMD:
+                        case CacheDataProvider.DATE_TYPE.YYYYMMDD:
                         default:
                             dataValue = new List<string> {
                         "2018",
@@ -590,7 +590,7 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
                     List<string> dataValue = displayType == "2"
                         ? new List<string> { "1", "15" }
                         : new List<string> { "Jan", "15" };
-                    if (dateType == CacheDataProvider.DATE_TYPE.DM)
+                    if (dateType == CacheDataProvider.DATE_TYPE.DDMMYYYY)
                     {
                         dataValue.Reverse();
                     }
@@ -625,7 +625,7 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
             {
                 // Course data mode 8 shows a time of day, so like CLOCK it shows the sample "AM"
                 // unit only when the 24-hour clock is disabled.
-                parameter.Element("Unit").Value = twentyFourHourClock == CacheDataProvider.TWENTYFOUR_HOUR_CLOCK.DISABLE ? "AM" : "";
+                parameter.Element("Unit").Value = twentyFourHourClock == CacheDataProvider.TWENTYFOUR_HOUR_CLOCK.TWELVE ? "AM" : "";
             }
 
             string optionLabel = "";

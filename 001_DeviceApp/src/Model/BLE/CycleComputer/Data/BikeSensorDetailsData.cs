@@ -16,7 +16,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Data
         /// </summary>
         public bool IsEnable { get; private set; } = true;
         public bool IsConnected { get; private set; }
-        public AUTO_LIGHT_TYPE AutoLightType { get; private set; } = AUTO_LIGHT_TYPE.AUTO_ASSIST_ON;
+        public AUTO_LIGHT_TYPE AutoLightType { get; private set; } = AUTO_LIGHT_TYPE.LOGGING_INTERLOCKING;
         public DEVICE_TYPE DeviceType { get; private set; } = DEVICE_TYPE.ANT;
         /// <summary>
         /// The Present flags stay false until the matching builder method is called, so ToSensor
@@ -37,7 +37,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Data
         public bool TrainingLink { get; private set; } = true;
         public bool CourseLink { get; private set; } = true;
         /// <summary>
-        /// Connected wins over enabled: a connected sensor reports CONNECTING even when disabled.
+        /// Connected wins over enabled: a connected sensor reports CONNECTED even when disabled.
         /// </summary>
         public DEVICE_STATUS DeviceStatus
         {
@@ -45,15 +45,15 @@ namespace DeviceApp.Model.BLE.CycleComputer.Data
             {
                 if (IsConnected)
                 {
-                    return DEVICE_STATUS.CONNECTING;
+                    return DEVICE_STATUS.CONNECTED;
                 }
                 else if (IsEnable)
                 {
-                    return DEVICE_STATUS.DISCONECTED;
+                    return DEVICE_STATUS.DISCONNECTED;
                 }
                 else
                 {
-                    return DEVICE_STATUS.DISABLED;
+                    return DEVICE_STATUS.INVALID;
                 }
             }
         }
@@ -75,8 +75,8 @@ namespace DeviceApp.Model.BLE.CycleComputer.Data
 
             switch (SensorType)
             {
-                case SENSOR_TYPE.BIKE_PEDALLING_MONITOR:
-                case SENSOR_TYPE.ZWIFT_PLAY:
+                case SENSOR_TYPE.PMS_R:
+                case SENSOR_TYPE.PMS_L:
                     sensor = new BikePedallingMonitorSensorTable
                     {
                         AutoCalibration = AutoZero,
@@ -85,29 +85,29 @@ namespace DeviceApp.Model.BLE.CycleComputer.Data
                         ModelNumber = modelNumber
                     };
                     break;
-                case SENSOR_TYPE.BIKE_SMART_TRAINER:
+                case SENSOR_TYPE.SMART_TRAINER:
                     sensor = new BikeSmartTrainerTable
                     {
                         CourseLink = CourseLink,
                         TrainingLink = TrainingLink,
                     };
                     break;
-                case SENSOR_TYPE.BIKE_SHIFTER:
-                case SENSOR_TYPE.XPLOVA_SHIFTER:
+                case SENSOR_TYPE.SHIFTER:
+                case SENSOR_TYPE.DI2:
                     sensor = new BikeShifterTable
                     {
                         FrontAdjust = PresentFrontAdjust ? FrontAdjustValue : BikeShifterTable.InvalidAdjustValue,
                         RearAdjust = PresentRearAdjust ? RearAdjustValue : BikeShifterTable.InvalidAdjustValue
                     };
                     break;
-                case SENSOR_TYPE.BIKE_POWER:
-                case SENSOR_TYPE.HEART_RATE:
-                case SENSOR_TYPE.BIKE_SPEED_CADENCE:
-                case SENSOR_TYPE.BIKE_CADENCE:
-                case SENSOR_TYPE.BIKE_SPEED:
+                case SENSOR_TYPE.POWER_METER:
+                case SENSOR_TYPE.HEARTRATE:
+                case SENSOR_TYPE.SPEED_AND_CADENCE:
+                case SENSOR_TYPE.CADENCE:
+                case SENSOR_TYPE.SPEED:
                     sensor = new BikeANTPlusTable();
                     break;
-                case SENSOR_TYPE.BIKE_LIGHT:
+                case SENSOR_TYPE.LIGHT:
                     // Light records start from the cached row for this cycle computer and bike, so
                     // fields not set below keep their stored values.
                     sensor = DataProviderAccessor.GetCacheDataProvider().GetBikeLightTable(cycomId, BikeID);

@@ -10,9 +10,9 @@ namespace DeviceApp.Model.BLE.CycleComputer.Data
     {
         public int BikeId { get; private set; }
         /// <summary>
-        /// Always BIKE_LIGHT unless changed inside this class.
+        /// Always LIGHT unless changed inside this class.
         /// </summary>
-        public SENSOR_TYPE SensorType { get; private set; } = SENSOR_TYPE.BIKE_LIGHT;
+        public SENSOR_TYPE SensorType { get; private set; } = SENSOR_TYPE.LIGHT;
         public IDictionary<int, DEVICE_STATUS> LightStatusList { get; private set; }
         public LightDetailsExtendsData(int bikeId, IDictionary<int, DEVICE_STATUS> lightStatusList)
         {

@@ -537,7 +537,7 @@ namespace DeviceApp.Model.BLE.PMS.Service
                 else
                 {
                     // A response state of 1 counts as success for both start and stop.
-                    error = (PMSError.State == 1) ? ERROR.SUCCESS : ERROR.PMS_ERROR;
+                    error = (PMSError.State == 1) ? ERROR.SUCCESS : ERROR.UNKNOWN_ERROR;
                 }
                 // float.MaxValue in the force fields marks this as a status report, not a
                 // measurement.
@@ -590,7 +590,7 @@ namespace DeviceApp.Model.BLE.PMS.Service
                 }
                 else
                 {
-                    error = (PMSError.State == 1) ? ERROR.SUCCESS : ERROR.PMS_ERROR;
+                    error = (PMSError.State == 1) ? ERROR.SUCCESS : ERROR.UNKNOWN_ERROR;
                 }
             }
             catch (Exception e)
@@ -647,7 +647,7 @@ namespace DeviceApp.Model.BLE.PMS.Service
                 // Only a state of 4 is treated as a sensor error, and any other state, including
                 // the cleared state after a timeout, is reported as SUCCESS.
                 BLEAccessor.OnZeroCalibration(Device.Id.ToString(), Device.Name, PMS_OPERATION.PMS_OPE_STOP,
-                    (PMSError.State == 4) ? ERROR.PMS_ERROR : ERROR.SUCCESS,
+                    (PMSError.State == 4) ? ERROR.UNKNOWN_ERROR : ERROR.SUCCESS,
                     PMSError);
             }
         }

@@ -476,53 +476,53 @@ namespace DeviceApp.Model.BLE.PMS.Service
                         if (success)
                         {
                             // A mode byte outside the listed values leaves PMSDetailMode as it
-                            // was, not Unknown.
+                            // was, not UNKNOWN.
                             switch (data[4])
                             {
                                 case MODE_POWER_ONE_SIDE_RIGHT:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.OneSideRight;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.POWER_ONE_SIDE_RIGHT;
                                     break;
                                 case MODE_POWER_ONE_SIDE_LEFT:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.OneSideLeft;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.POWER_ONE_SIDE_LEFT;
                                     break;
                                 case MODE_POWER_MAIN:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.Main;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.POWER_MAIN;
                                     break;
                                 case MODE_POWER_SUB:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.Sub;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.POWER_SUB;
                                     break;
                                 case MODE_PEDALING_RIGHT:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PedalingR;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PEDALING_RIGHT;
                                     break;
                                 case MODE_PEDALING_LEFT:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PedalingL;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PEDALING_LEFT;
                                     break;
                                 case MODE_POWER_MAIN_WITHOUT_SUB:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.MainWithoutSub;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.POWER_MAIN_WITHOUT_SUB;
                                     break;
                                 case MODE_PEDALING_RIGHT_HS:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PedalingRHS;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PEDALING_RIGHT_HS;
                                     break;
                                 case MODE_PEDALING_LEFT_HS:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PedalingLHS;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PEDALING_LEFT_HS;
                                     break;
                                 case MODE_PRIVATE_PEDALING_RIGHT:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PrivatePedalingR;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PRIVATE_PEDALING_RIGHT;
                                     break;
                                 case MODE_PRIVATE_PEDALING_LEFT:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PrivatePedalingL;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PRIVATE_PEDALING_LEFT;
                                     break;
                                 case MODE_PRIVATE_PEDALING_RIGHT_HS:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PrivatePedalingRHS;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PRIVATE_PEDALING_RIGHT_HS;
                                     break;
                                 case MODE_PRIVATE_PEDALING_LEFT_HS:
-                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PrivatePedalingLHS;
+                                    PMS.PMSDetailMode = PMS_DETAIL_MODE.PRIVATE_PEDALING_LEFT_HS;
                                     break;
                             }
                         }
                         else
                         {
-                            PMS.PMSDetailMode = PMS_DETAIL_MODE.Unknown;
+                            PMS.PMSDetailMode = PMS_DETAIL_MODE.UNKNOWN;
                         }
                         // Set after PMSDetailMode is written so ReadModeAsync returns the new
                         // value.
@@ -579,19 +579,19 @@ namespace DeviceApp.Model.BLE.PMS.Service
                            switch (data[6])
                            {
                                case REQUEST_SPECIFIC_SUB_BATTERY_VALUE_NEW:
-                                   PMS.BatteryState = BATTERY_STATUS.New;
+                                   PMS.BatteryState = BATTERY_STATUS.NEW;
                                    break;
                                case REQUEST_SPECIFIC_SUB_BATTERY_VALUE_GOOD:
-                                   PMS.BatteryState = BATTERY_STATUS.Good;
+                                   PMS.BatteryState = BATTERY_STATUS.GOOD;
                                    break;
                                case REQUEST_SPECIFIC_SUB_BATTERY_VALUE_OK:
-                                   PMS.BatteryState = BATTERY_STATUS.Ok;
+                                   PMS.BatteryState = BATTERY_STATUS.OK;
                                    break;
                                case REQUEST_SPECIFIC_SUB_BATTERY_VALUE_LOW:
-                                   PMS.BatteryState = BATTERY_STATUS.Low;
+                                   PMS.BatteryState = BATTERY_STATUS.LOW;
                                    break;
                                case REQUEST_SPECIFIC_SUB_BATTERY_VALUE_CRITICAL:
-                                   PMS.BatteryState = BATTERY_STATUS.Critical;
+                                   PMS.BatteryState = BATTERY_STATUS.CRITICAL;
                                    break;
                            }
                         }
@@ -925,10 +925,10 @@ namespace DeviceApp.Model.BLE.PMS.Service
 
                     switch (mode)
                     {
-                        case PMS_MODE.Pms:
+                        case PMS_MODE.PEDALLING_MONITOR_MODE:
                             change_mode = SWITCH_MODE_SUB_TO_PMS;
                             break;
-                        case PMS_MODE.Both:
+                        case PMS_MODE.DUAL_POWER_METER:
                             change_mode = SWITCH_MODE_SUB_TO_APM_BOTH;
                             if (antDeviceId != null)
                             {
@@ -947,9 +947,9 @@ namespace DeviceApp.Model.BLE.PMS.Service
                             }
                            
                             break;
-                        case PMS_MODE.OneSide:
+                        case PMS_MODE.SINGLE_POWER_METER:
                             //右馬力ダブルのみの場合@HS
-                            if (this.PMS.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_NEW && this.PMS.PMSDetailMode == PMS_DETAIL_MODE.MainWithoutSub)
+                            if (this.PMS.SensorType == CacheDataProvider.SENSOR_TYPE.PMS_R && this.PMS.PMSDetailMode == PMS_DETAIL_MODE.POWER_MAIN_WITHOUT_SUB)
                             {
                                 change_mode = SWITCH_MODE_SUB_TO_APM_1SIDE_ONLY_R;
                             }

@@ -14,7 +14,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
     public class AllBikesConfig : SyncableTableBase<BikeConfigTable>
     {
         // Cycle Computerのデータ領域
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_CONFIG;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.ALL_BIKE_CONFIG;
 
         public AllBikesConfig(int cycomId, string bleId)
             : base(cycomId, bleId)

@@ -14,7 +14,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
     public class Bike : SyncableMultipleTableBase<BikeInformation1Table>
     {
         // Cycle Computerのデータ領域
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_INFO1;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_INFORMATION1;
 
         public int BikeID { get => this.Value.BikeID; }
 
@@ -110,26 +110,26 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
         {
             switch (configs)
             {
-                case CYCLE_COMPUTER_CONFIGS.BIKE_INFO1:
-                    // BIKE_INFO1 is this class's own area, so the object itself is returned.
+                case CYCLE_COMPUTER_CONFIGS.BIKE_INFORMATION1:
+                    // BIKE_INFORMATION1 is this class's own area, so the object itself is returned.
                     return this;
-                case CYCLE_COMPUTER_CONFIGS.BIKE_INFO2:
+                case CYCLE_COMPUTER_CONFIGS.BIKE_INFORMATION2:
                     return this.CreateBikeDrivingInfo();
-                case CYCLE_COMPUTER_CONFIGS.BIKE_GPS_CONFIG:
+                case CYCLE_COMPUTER_CONFIGS.BIKE_GPS:
                     return this.CreateGPSConfig();
-                case CYCLE_COMPUTER_CONFIGS.BIKE_TOOL_CONFIG:
+                case CYCLE_COMPUTER_CONFIGS.BIKE_TOOL:
                     return this.CreateToolConfig();
-                case CYCLE_COMPUTER_CONFIGS.BIKE_GEAR_CONFIG:
+                case CYCLE_COMPUTER_CONFIGS.BIKE_GEAR:
                     return this.CreateGearConfig();
-                case CYCLE_COMPUTER_CONFIGS.BIKE_DISPLAY_CONFIG:
+                case CYCLE_COMPUTER_CONFIGS.BIKE_DISPLAY:
                     return this.CreateDisplayConfig();
-                case CYCLE_COMPUTER_CONFIGS.BIKE_SOUND_CONFIG:
+                case CYCLE_COMPUTER_CONFIGS.BIKE_SOUND:
                     return this.CreateSoundConfig();
-                case CYCLE_COMPUTER_CONFIGS.BIKE_CHAINRING_CONFIG:
+                case CYCLE_COMPUTER_CONFIGS.BIKE_CHAINRING:
                     return this.CreateChainRingConfig();
-                case CYCLE_COMPUTER_CONFIGS.SPEED_PRIORITY:
+                case CYCLE_COMPUTER_CONFIGS.BIKE_SPEED_PRIORITY:
                     return this.CreateSpeedPriorityConfig();
-                case CYCLE_COMPUTER_CONFIGS.VIRTUAL_POWER_INFO:
+                case CYCLE_COMPUTER_CONFIGS.VIRTUAL_POWER_SETTING:
                     return this.CreateVirtualPowerSetting();
                 default:
                     return null;

@@ -13,7 +13,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
     public class BikeChainRing : SyncableMultipleTableBase<BikeChainRingTable>
     {
         // Cycle Computerのデータ領域
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_CHAINRING_CONFIG;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_CHAINRING;
 
         public BikeChainRing(int cycomId, int bikeId, string bleId)
             : base(cycomId, bikeId.ToString(), bleId)

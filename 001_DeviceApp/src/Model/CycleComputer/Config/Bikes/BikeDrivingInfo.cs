@@ -12,7 +12,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
     /// </summary>
     public class BikeDrivingInfo : SyncableMultipleTableBase<BikeInformation2Table>
     {
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_INFO2;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_INFORMATION2;
 
         public BikeDrivingInfo(int cycomId, int bikeId, string bleId) : base(cycomId, bikeId.ToString(), bleId)
         {

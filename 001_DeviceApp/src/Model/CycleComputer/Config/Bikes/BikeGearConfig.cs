@@ -12,7 +12,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
     /// </summary>
     public class BikeGearConfig : SyncableMultipleTableBase<BikeSprocketGearTable>
     {
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.SPROCKET_GEAR;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_GEAR;
 
         public BikeGearConfig(int cycomId, int bikeId, string bleId) : base(cycomId, bikeId.ToString(), bleId)
         {

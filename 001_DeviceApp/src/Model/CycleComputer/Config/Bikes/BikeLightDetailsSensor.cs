@@ -55,7 +55,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
             {
                 // The device copy is removed first; the local row is removed only after the device
                 // agrees, so a failed write leaves the cache matching the device.
-                var result = await BleAccessor.WriteSensorDeleteAsync(BleID, Sensor.BikeID, SENSOR_TYPE.LIGHT_DETAILS, Sensor.LightID);
+                var result = await BleAccessor.WriteSensorDeleteAsync(BleID, Sensor.BikeID, SENSOR_TYPE.LIGHT, Sensor.LightID);
                 if (result == ERROR_CODE.NO_ERROR)
                 {
                     if (!Delete())

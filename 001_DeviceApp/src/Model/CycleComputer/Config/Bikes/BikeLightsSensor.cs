@@ -69,13 +69,13 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
             // When connected, the device list carries a real status for each light.
             if (isConnectedCycomm)
             {
-                var lightdetails = await bleAccessor.ReadSensorDetailsExtendsAsync(BleID, Sensor.BikeID, SENSOR_TYPE.LIGHT_DETAILS);
+                var lightdetails = await bleAccessor.ReadSensorDetailsExtendsAsync(BleID, Sensor.BikeID, SENSOR_TYPE.LIGHT);
                 if(lightdetails != null)
                     return (lightdetails as LightDetailsExtendsData).LightStatusList;
             }
 
             // cycom未接続の場合、もしくはLightDetailsExtendsの取得に失敗した場合
-            return GetRegisteredLightDetailsTable().ToDictionary(light => light.LightID, _ => DEVICE_STATUS.NONE);
+            return GetRegisteredLightDetailsTable().ToDictionary(light => light.LightID, _ => DEVICE_STATUS.DISCONNECTED);
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
             {
                 // Light ID 0 is passed in this delete request, unlike the per-light delete, which
                 // passes the ID of the light.
-                var result = await BleAccessor.WriteSensorDeleteAsync(BleID, Sensor.BikeID, SENSOR_TYPE.LIGHT_DETAILS, 0);
+                var result = await BleAccessor.WriteSensorDeleteAsync(BleID, Sensor.BikeID, SENSOR_TYPE.LIGHT, 0);
                 return result;
             }
             catch (Exception e)

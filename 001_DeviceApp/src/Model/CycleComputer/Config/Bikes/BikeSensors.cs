@@ -158,7 +158,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
 		{
 			// Returns null when the device is not fully connected, when the bike reports no sensor
 			// of this type, or when any read fails.
-			if (bleAccessor.GetConnectionState(BleID) != DEVICE_STATUS.COMPLETE)
+			if (bleAccessor.GetConnectionState(BleID) != DEVICE_STATUS.CONNECTED)
 			{
 				return null;
 			}
@@ -190,7 +190,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
 		/// </summary>
 		public async Task<IReadOnlyList<ISensorConfigable>> GetSensorConfigables()
 		{
-			if (bleAccessor.GetConnectionState(BleID) == DEVICE_STATUS.COMPLETE)
+			if (bleAccessor.GetConnectionState(BleID) == DEVICE_STATUS.CONNECTED)
 			{
 				try
 				{
@@ -242,7 +242,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
 				}
 
 				// Only power and speed/cadence sensors carry a model number.
-				if (sensorType is SENSOR_TYPE.BICYCLE_POWER || sensorType is SENSOR_TYPE.BICYCLE_SPEED_CADENCE)
+				if (sensorType is SENSOR_TYPE.PMS_R || sensorType is SENSOR_TYPE.PMS_L)
 				{
 					Table.BikeSensorModelNumberData modelNumber =
 						await bleAccessor.ReadSensorModelNumberAsync(BleID, BikeID, sensorType);
@@ -286,25 +286,25 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
 			// Same type-to-table mapping as ConvertSensorConfigable; both must change together.
 			switch (sensorType)
 			{
-				case SENSOR_TYPE.BICYCLE_POWER:
-				case SENSOR_TYPE.BICYCLE_SPEED_CADENCE:
+				case SENSOR_TYPE.PMS_R:
+				case SENSOR_TYPE.PMS_L:
 					return GetRegisteredSensors<Table.BikePedallingMonitorSensorTable>()
 					.FirstOrDefault(s => s.SensorType == sensorType);
-				case SENSOR_TYPE.FE:
+				case SENSOR_TYPE.SMART_TRAINER:
 					return GetRegisteredSensors<Table.BikeSmartTrainerTable>()
 					.FirstOrDefault(s => s.SensorType == sensorType);
-				case SENSOR_TYPE.HEART_RATE:
+				case SENSOR_TYPE.DI2:
 				case SENSOR_TYPE.SHIFTER:
 					return GetRegisteredSensors<Table.BikeShifterTable>()
 					.FirstOrDefault(s => s.SensorType == sensorType);
-				case SENSOR_TYPE.ANT_PLUS_SPORT_COMMON:
-				case SENSOR_TYPE.ANT_PLUS_SPORT_BIKE_POWER:
-				case SENSOR_TYPE.ANT_PLUS_SPORT_BIKE_SPED_CADENCE:
-				case SENSOR_TYPE.ANT_PLUS_SPORT_BIKE_CADENCE:
-				case SENSOR_TYPE.ANT_PLUS_SPORT_BIKE_SPEED:
+				case SENSOR_TYPE.HEARTRATE:
+				case SENSOR_TYPE.POWER_METER:
+				case SENSOR_TYPE.SPEED_AND_CADENCE:
+				case SENSOR_TYPE.CADENCE:
+				case SENSOR_TYPE.SPEED:
 					return GetRegisteredSensors<Table.BikeANTPlusTable>()
 					.FirstOrDefault(s => s.SensorType == sensorType);
-				case SENSOR_TYPE.LIGTNING:
+				case SENSOR_TYPE.LIGHT:
 					return GetRegisteredSensors<Table.BikeLightTable>()
 					.FirstOrDefault(s => s.SensorType == sensorType);
 				default:
@@ -354,21 +354,21 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
 		{
 			switch (sensor.SensorType)
 			{
-				case SENSOR_TYPE.BICYCLE_POWER:
-				case SENSOR_TYPE.BICYCLE_SPEED_CADENCE:
+				case SENSOR_TYPE.PMS_R:
+				case SENSOR_TYPE.PMS_L:
 					return new BikePedallingMonitorSensor(CycleComputerID, BikeID, BleID, sensor);
-				case SENSOR_TYPE.FE:
+				case SENSOR_TYPE.SMART_TRAINER:
 					return new BikeSmartTrainerSensor(CycleComputerID, BikeID, BleID, sensor);
-				case SENSOR_TYPE.HEART_RATE:
+				case SENSOR_TYPE.DI2:
 				case SENSOR_TYPE.SHIFTER:
 					return new BikeShifterSensor(CycleComputerID, BikeID, BleID, sensor);
-				case SENSOR_TYPE.ANT_PLUS_SPORT_COMMON:
-				case SENSOR_TYPE.ANT_PLUS_SPORT_BIKE_POWER:
-				case SENSOR_TYPE.ANT_PLUS_SPORT_BIKE_SPED_CADENCE:
-				case SENSOR_TYPE.ANT_PLUS_SPORT_BIKE_CADENCE:
-				case SENSOR_TYPE.ANT_PLUS_SPORT_BIKE_SPEED:
+				case SENSOR_TYPE.HEARTRATE:
+				case SENSOR_TYPE.POWER_METER:
+				case SENSOR_TYPE.SPEED_AND_CADENCE:
+				case SENSOR_TYPE.CADENCE:
+				case SENSOR_TYPE.SPEED:
 					return new BikeAntPlusSensor(CycleComputerID, BikeID, BleID, sensor);
-				case SENSOR_TYPE.LIGTNING:
+				case SENSOR_TYPE.LIGHT:
 					return new BikeLightsSensor(CycleComputerID, BikeID, BleID, sensor);
 				default:
 					return null;

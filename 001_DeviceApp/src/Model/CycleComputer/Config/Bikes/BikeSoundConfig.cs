@@ -13,7 +13,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
 	/// </summary>
 	public class BikeSoundConfig : SyncableMultipleTableBase<Table.BikeSoundTable>
 	{
-		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.SOUND;
+		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_SOUND;
 
 		public BikeSoundConfig(int cycomId, int bikeId, string bleId)
 			: base(cycomId, bikeId.ToString(), bleId)

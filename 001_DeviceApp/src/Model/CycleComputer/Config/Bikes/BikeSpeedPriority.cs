@@ -13,7 +13,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
 	/// </summary>
 	public class BikeSpeedPriority : SyncableMultipleTableBase<Table.BikeSpeedPriorityTable>
 	{
-		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.SPEED_PRIORITY;
+		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_SPEED_PRIORITY;
 
 		public BikeSpeedPriority(int cycomId, int bikeId, string bleId)
 			: base(cycomId, bikeId.ToString(), bleId)

@@ -13,7 +13,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
 	/// </summary>
 	public class BikeToolConfig : SyncableMultipleTableBase<Table.BikeToolTable>
 	{
-		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.TOOL_SETTINGS;
+		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_TOOL;
 
 		public BikeToolConfig(int cycomId, int bikeId, string bleId)
 			: base(cycomId, bikeId.ToString(), bleId)

@@ -16,7 +16,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
     {
         public override CYCLE_COMPUTER_CONFIGS Configs
         {
-            get { return CYCLE_COMPUTER_CONFIGS.IncomingNotifyConfigs; }
+            get { return CYCLE_COMPUTER_CONFIGS.INCOMING; }
         }
 
         public IncomingNotification(int cycomId, string bleId) : base(cycomId, bleId)
@@ -66,7 +66,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
                 && await SendNotificationAsync(() =>
                 {
                     return BleAccessor.WriteANCSforAndroidAsync(
-                        BleID, ANCS_CATEGORY.IncomingMessage, from, message, displayName);
+                        BleID, ANCS_CATEGORY.OTHER, from, message, displayName);
                 });
         }
 
@@ -76,7 +76,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
                 && await SendNotificationAsync(() =>
                 {
                     return BleAccessor.WriteANCSforAndroidAsync(
-                        BleID, ANCS_CATEGORY.IncomingCall, from, detail, displayName);
+                        BleID, ANCS_CATEGORY.INCOMING_CALL, from, detail, displayName);
                 });
         }
 
@@ -86,7 +86,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
                 && await SendNotificationAsync(() =>
                 {
                     return BleAccessor.WriteANCSforAndroidAsync(
-                        BleID, ANCS_CATEGORY.MissedCallNotification, from, string.Empty, displayName);
+                        BleID, ANCS_CATEGORY.MISSED_CALL, from, string.Empty, displayName);
                 });
         }
 
@@ -96,7 +96,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
                 && await SendNotificationAsync(() =>
                 {
                     return BleAccessor.WriteANCSforAndroidAsync(
-                        BleID, ANCS_CATEGORY.Social, from, string.Empty, displayName);
+                        BleID, ANCS_CATEGORY.SOCIAL, from, string.Empty, displayName);
                 });
         }
 
@@ -106,7 +106,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
                 && await SendNotificationAsync(() =>
                 {
                     return BleAccessor.WriteANCSforAndroidAsync(
-                        BleID, ANCS_CATEGORY.Schedule, title, content, displayName);
+                        BleID, ANCS_CATEGORY.SCHEDULE, title, content, displayName);
                 });
         }
 
@@ -118,7 +118,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
                 && await SendNotificationAsync(() =>
                 {
                     return BleAccessor.WriteANCSforAndroidAsync(
-                        BleID, ANCS_CATEGORY.Email, from, subject, displayName);
+                        BleID, ANCS_CATEGORY.EMAIL, from, subject, displayName);
                 });
         }
 

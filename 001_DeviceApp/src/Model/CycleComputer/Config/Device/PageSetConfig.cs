@@ -22,7 +22,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
     public class PageSetConfig : SyncableTableBase<PageSetConfigTable>
     {
         // Cycle Computerのデータ領域
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.PAGESET;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.PAGESET_CONFIG;
         // デバイスのID
         public string DeviceID { get; private set; }
 
@@ -92,7 +92,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
             try
             {
                 // ファイルリストを取得
-                var files = await this.BleAccessor.GetFileListAsync(this.BleID, CacheDataProvider.FILE_TYPE.PAGESET);
+                var files = await this.BleAccessor.GetFileListAsync(this.BleID, CacheDataProvider.FILE_TYPE.PAGE_SET_FILE);
                 if (files == null)
                 {
                     Logger.W("Failed to read page set file list.");
@@ -121,7 +121,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
                 foreach (var file in files)
                 {
                     var path = Path.Combine(directory, file.FileName);
-                    if (!await this.BleAccessor.FileDownloadAsync(this.BleID, CacheDataProvider.FILE_TYPE.PAGESET, path))
+                    if (!await this.BleAccessor.FileDownloadAsync(this.BleID, CacheDataProvider.FILE_TYPE.PAGE_SET_FILE, path))
                     {
                         return false;
                     }
@@ -204,7 +204,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
                     if (syncDateTime < cycleComputerUpdateDateTime) 
                     {
                         DebugModeUtility.WriteILog($"Synchronize ControlApp <= CA600 [{this.Configs}] ContApp[{this.Value.PageUpdateDateTime.ToLocalTime()}] CA600[{cycleComputerUpdateDateTime.ToLocalTime()}] Sync[{syncDateTime.ToLocalTime()}]");
-                        return await this.SyncFromCycleComputerAsync() ? ERROR_CODE.NO_ERROR : ERROR_CODE.I_O_ERROR;
+                        return await this.SyncFromCycleComputerAsync() ? ERROR_CODE.NO_ERROR : ERROR_CODE.FAILED_COMMUNICATION;
                     }
                 }
                 else

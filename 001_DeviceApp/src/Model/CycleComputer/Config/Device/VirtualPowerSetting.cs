@@ -16,7 +16,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
         private readonly CycleComputer cycleComputer;
 
         // Cycle Computerのデータ領域
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.VIRTUAL_POWER_INFO;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.VIRTUAL_POWER_SETTING;
 
         public VirtualPowerSetting(int cycomId, int bikeId, string bleId)
             : base(cycomId, bikeId.ToString(), bleId)

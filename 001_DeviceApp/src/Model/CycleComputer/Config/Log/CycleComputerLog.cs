@@ -34,7 +34,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
         /// <summary>
         /// 未アップロードの運動ログ
         /// </summary>
-        public static IEnumerable<CycleComputerLog> NotSendCycleComputerLogs => AllLogs.Where(log => log.UploadStatus != UPLOAD_STATUS.SUCCESS);
+        public static IEnumerable<CycleComputerLog> NotSendCycleComputerLogs => AllLogs.Where(log => log.UploadStatus != UPLOAD_STATUS.LOADED);
 
         /// <summary>
         /// ログダウンロード/アップロード状態変更時に発行
@@ -82,14 +82,14 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
             get => Value.UploadStatus;
             private set
             {
-                // IN_PROGRESS is never written to the data provider, so a crash mid-upload leaves
-                // the last persisted state (normally NOT_SEND) and the log is picked up again by
+                // LOADING is never written to the data provider, so a crash mid-upload leaves
+                // the last persisted state (normally NOT_LOADING) and the log is picked up again by
                 // Refresh.
                 if (value != Value.UploadStatus)
                 {
                     Value.UploadStatus = value;
 
-                    if (value != UPLOAD_STATUS.IN_PROGRESS)
+                    if (value != UPLOAD_STATUS.LOADING)
                     {
                         this.DataProvider.RegisterCycleComputerMultipleConfig(Value);
                     }
@@ -100,11 +100,11 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
         /// <summary>
         /// アップロードが終了しているかどうか
         /// </summary>
-        public bool IsUploadFinished => UploadStatus == UPLOAD_STATUS.SUCCESS ||
-           UploadStatus == UPLOAD_STATUS.UNUPLOADABLE_FILE ||
-           UploadStatus == UPLOAD_STATUS.NOT_UPLOADED ||
-           UploadStatus == UPLOAD_STATUS.UNAUTHORIZED ||
-           UploadStatus == UPLOAD_STATUS.DATA_NOT_EXIST;
+        public bool IsUploadFinished => UploadStatus == UPLOAD_STATUS.LOADED ||
+           UploadStatus == UPLOAD_STATUS.INVALID ||
+           UploadStatus == UPLOAD_STATUS.FAILED ||
+           UploadStatus == UPLOAD_STATUS.FAILED_LOGIN ||
+           UploadStatus == UPLOAD_STATUS.NETWORK_UNAVAILABLE;
 
         /// <summary>
         /// アップロードの進捗
@@ -208,17 +208,17 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
             {
                 switch (log.UploadStatus)
                 {
-                    case UPLOAD_STATUS.NOT_SEND:
-                    case UPLOAD_STATUS.NOT_UPLOADED:
-                    case UPLOAD_STATUS.UNAUTHORIZED:
-                    case UPLOAD_STATUS.DATA_NOT_EXIST:
+                    case UPLOAD_STATUS.NOT_LOADING:
+                    case UPLOAD_STATUS.FAILED:
+                    case UPLOAD_STATUS.FAILED_LOGIN:
+                    case UPLOAD_STATUS.NETWORK_UNAVAILABLE:
                         // Only logs whose cycle computer allows upload by the app are queued; the
                         // others keep their failed status.
                         if (DataProviderAccessor.GetCacheDataProvider().IsEnableUploadByDeviceApp(log.Value.CycleComputerID))
                         {
-                            // Failed states are reset to NOT_SEND so UploadLogAsyncTask will
+                            // Failed states are reset to NOT_LOADING so UploadLogAsyncTask will
                             // accept them again.
-                            log.UploadStatus = UPLOAD_STATUS.NOT_SEND; //未送信扱いにする
+                            log.UploadStatus = UPLOAD_STATUS.NOT_LOADING; //未送信扱いにする
                             UpdateUploadStatus(log, log.UploadStatus, 0, 0, 0);
                             uploadQueue.Enqueue(log);
                         }
@@ -276,7 +276,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
         /// <param name="e">イベントで送られるアップロード結果の情報</param>
         private static void LogUploadToSyvoTorProgressEvent(object sender, LogUploadProgressEventArgs e)
         {
-            UpdateUploadStatus(e.Log, UPLOAD_STATUS.IN_PROGRESS, 0, 0, e.Progress);
+            UpdateUploadStatus(e.Log, UPLOAD_STATUS.LOADING, 0, 0, e.Progress);
         }
 
         /// <summary>
@@ -298,9 +298,9 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
                 // A not-uploaded, unauthorized or no-connectivity result aborts the whole batch:
                 // the rest of the queue gets the same status and IsUploadNow drops, which also
                 // stops the drain loop.
-                case UPLOAD_STATUS.NOT_UPLOADED:
-                case UPLOAD_STATUS.UNAUTHORIZED:
-                case UPLOAD_STATUS.DATA_NOT_EXIST:
+                case UPLOAD_STATUS.FAILED:
+                case UPLOAD_STATUS.FAILED_LOGIN:
+                case UPLOAD_STATUS.NETWORK_UNAVAILABLE:
                     IsUploadNow = false;
                     foreach (CycleComputerLog l in uploadQueue)
                     {
@@ -380,10 +380,10 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
             {
                 switch (log.UploadStatus)
                 {
-                    case UPLOAD_STATUS.NOT_SEND:
-                    case UPLOAD_STATUS.NOT_UPLOADED:
-                    case UPLOAD_STATUS.UNAUTHORIZED:
-                    case UPLOAD_STATUS.DATA_NOT_EXIST:
+                    case UPLOAD_STATUS.NOT_LOADING:
+                    case UPLOAD_STATUS.FAILED:
+                    case UPLOAD_STATUS.FAILED_LOGIN:
+                    case UPLOAD_STATUS.NETWORK_UNAVAILABLE:
                         await log.UploadLogAsync();
                         break;
 
@@ -401,18 +401,18 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
             IsUploading = true;
             UploadStateChanged?.Invoke(this, new DownUpStateChangedEventArgs(this, true, false));
 
-            // During maintenance the log is marked NOT_UPLOADED with network status 130, which
+            // During maintenance the log is marked FAILED with network status 130, which
             // also aborts the rest of the batch.
             if (SyvoTorAccessor.IsMaintenanceNow)
             {
-                UpdateUploadStatus(this, UPLOAD_STATUS.NOT_UPLOADED, 130, 0, 0);
+                UpdateUploadStatus(this, UPLOAD_STATUS.FAILED, 130, 0, 0);
             }
             else
             {
                 // ログ送信はSyvoTorAccessorから送信を行う
                 ResultLogJson json = await App.GetSyvoTorAccessor().UploadLogAsync(this);
                 // A null response gives -1 for every status, which ends up in the generic
-                // NOT_UPLOADED branch.
+                // FAILED branch.
                 int networkStatus = json?.NetworkStatus ?? -1;
 
                 int status = json?.Status ?? -1;
@@ -425,7 +425,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
                 {
                     //アップロード成功
                     Logger.I($"Success to upload. [{Filename}]");
-                    UpdateUploadStatus(this, UPLOAD_STATUS.SUCCESS, networkStatus, status, 100);
+                    UpdateUploadStatus(this, UPLOAD_STATUS.LOADED, networkStatus, status, 100);
 
                     //Sendしたタイミングでログの日付を更新しないとデフォルト値の最大値で期間指定でひっかからなくなる
                     this.Value.LogDate = DateTime.UtcNow;
@@ -435,13 +435,13 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
                 {
                     //  コネクティビティ的に送付することが出来ない場合
                     Logger.I($"Can't upload. [{Filename}]");
-                    UpdateUploadStatus(this, UPLOAD_STATUS.DATA_NOT_EXIST, networkStatus, 0, 0);
+                    UpdateUploadStatus(this, UPLOAD_STATUS.NETWORK_UNAVAILABLE, networkStatus, 0, 0);
                 }
                 else if (networkStatus == -11 || status == 102)
                 {
                     // Progress is set to 100 on every finished result, failed ones included, so
                     // progress alone does not mean success.
-                    UpdateUploadStatus(this, UPLOAD_STATUS.UNAUTHORIZED, 401, status, 100);
+                    UpdateUploadStatus(this, UPLOAD_STATUS.FAILED_LOGIN, 401, status, 100);
                 }
                 else
                 {
@@ -452,11 +452,11 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
                         // uploaded; Refresh will not retry it.
                         case 108:
                         case 109:
-                            UpdateUploadStatus(this, UPLOAD_STATUS.UNUPLOADABLE_FILE, networkStatus, status, 100);
+                            UpdateUploadStatus(this, UPLOAD_STATUS.INVALID, networkStatus, status, 100);
                             break;
 
                         default:
-                            UpdateUploadStatus(this, UPLOAD_STATUS.NOT_UPLOADED, networkStatus, status, 100);
+                            UpdateUploadStatus(this, UPLOAD_STATUS.FAILED, networkStatus, status, 100);
                             break;
                     }
                 }
@@ -475,7 +475,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
 
             // Forces the loop on even after a batch abort, so a manual upload is always tried.
             IsUploadNow = true; //手動でアップロードしたら必ずアップロード開始する
-            UploadStatus = UPLOAD_STATUS.NOT_SEND;
+            UploadStatus = UPLOAD_STATUS.NOT_LOADING;
             UploadProgress = 0;
             uploadQueue.Enqueue(this);
             manualResetEvent.Set();

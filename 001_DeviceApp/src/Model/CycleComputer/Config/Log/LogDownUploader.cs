@@ -195,7 +195,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
         {
             try
             {
-                return await BleAccessor.GetFileListAsync(BleID, FILE_TYPE.WORKOUT_LOG);
+                return await BleAccessor.GetFileListAsync(BleID, FILE_TYPE.LOG_FILE);
             }
             catch (Exception e)
             {
@@ -222,7 +222,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
                     Logger.W($"Log file name is out of the log directory. File={filename}");
                     return false;
                 }
-                return await BleAccessor.FileDownloadAsync(BleID, FILE_TYPE.WORKOUT_LOG, filePath);
+                return await BleAccessor.FileDownloadAsync(BleID, FILE_TYPE.LOG_FILE, filePath);
             }
             catch (Exception e)
             {

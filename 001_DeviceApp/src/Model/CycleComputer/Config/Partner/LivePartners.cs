@@ -94,7 +94,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Partner
                 {
                     ChannelID = channelId,
                     DeviceNumber = e.DeviceNumber,
-                    Type = PARTNER_TYPE.LIVE,
+                    Type = PARTNER_TYPE.PARTNER,
                     CycleComputerID = CycleComputerID
                 };
 

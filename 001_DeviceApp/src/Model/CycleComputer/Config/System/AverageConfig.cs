@@ -12,7 +12,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
     /// </summary>
     public class AverageConfig : SyncableTableBase<CacheDataProvider.Table.AverageTable>
     {
-        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.Average_CONFIG_FLG;
+        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.AVERAGE;
 
         public AverageConfig(int cycomId, string bleId)
             : base(cycomId, bleId)

@@ -12,7 +12,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
     /// </summary>
     public class BLEChannelConfig : SyncableTableBase<CacheDataProvider.Table.BLEChannelSettingTable>
     {
-        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.BLEChannel_CONFIG_FLG;
+        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.BLE_CHANNEL;
 
         public BLEChannelConfig(int cycomId, string bleId) : base(cycomId, bleId)
         {

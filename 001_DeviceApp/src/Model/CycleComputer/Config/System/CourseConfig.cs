@@ -12,7 +12,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
     /// </summary>
     public class CourseConfig : SyncableTableBase<CacheDataProvider.Table.CourseConfigTable>
     {
-        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.Course_CONFIG_FLAG;
+        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.COURSE_CONFIG;
         
         public CourseConfig(int cycomId, string bleId) : base(cycomId, bleId)
         {

@@ -15,7 +15,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
         /// <summary>
         /// Group flag used in the base class's log message.
         /// </summary>
-        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.Device_CONFIG_FLG;
+        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.DEVICE;
 
         public DeviceConfig(int cycomId, string bleId) : base(cycomId, bleId)
         {

@@ -14,7 +14,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
     /// </summary>
     public class LiveSegmentConfig : SyncableTableBase<CacheDataProvider.Table.LiveSegmentTable>
     {
-        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.LiveSegment_CONFIG_FLG;
+        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.LIVE_SEGMENT;
 
         public LiveSegmentConfig(int cycomId, string bleId) : base(cycomId, bleId)
         {

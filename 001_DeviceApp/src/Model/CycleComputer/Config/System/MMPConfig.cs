@@ -12,7 +12,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
     /// </summary>
     public class MMPConfig : SyncableTableBase<CacheDataProvider.Table.MMPTable>
     {
-        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.MMP_CONFIG_FLG;
+        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.MMP;
 
         /// <summary>
         /// The table keeps the date as Unix milliseconds; this property converts to and from

@@ -18,7 +18,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
 	{
 		private Users User { set; get; }
 
-		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.CONFIG_TYPE_RIDER;
+		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.RIDER;
 
 	    public DateTime FTPUpdateDateTime
 	    {

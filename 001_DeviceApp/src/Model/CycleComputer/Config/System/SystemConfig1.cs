@@ -19,7 +19,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
 		private Users User { set; get; }
 		private DeviceAppConfig DeviceAppConfig { set; get; }
 
-		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.CONFIG_TYPE_SYSTEM_1;
+		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.SYSTEM1;
 
 		public SystemConfig1(int cycomId, string bleId) : base(cycomId, bleId)
 		{
@@ -61,12 +61,12 @@ namespace DeviceApp.Model.CycleComputer.Config.System
 			// to imperial and English.
 			if (serialNumber.EndsWith("JP"))
 			{
-				Value.UnitType = UNIT_TYPE.KM_DEG;
+				Value.UnitType = UNIT_TYPE.SI;
 				Value.Launguage = LANGUAGE.JAPANESE;
 			}
 			else
 			{
-				Value.UnitType = UNIT_TYPE.IMPERIAL;
+				Value.UnitType = UNIT_TYPE.NOT_SI;
 				Value.Launguage = LANGUAGE.ENGLISH;
 			}
 			// DateTime.MinValue as the stamp makes this initial value older than any later update.

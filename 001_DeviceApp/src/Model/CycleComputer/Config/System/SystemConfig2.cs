@@ -14,7 +14,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
     /// </summary>
     public class SystemConfig2 : SyncableTableBase<System2Table>
 	{
-		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.CONFIG_TYPE_SYSTEM_2;
+		public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.SYSTEM2;
 
 		public SystemConfig2(int cycomId, string bleId) : base(cycomId, bleId)
 		{
@@ -51,15 +51,15 @@ namespace DeviceApp.Model.CycleComputer.Config.System
 
 		public void Initialize(string serialNumber)
 		{
-			// Serial numbers ending in "JP" default to the speed label pattern, all others to
-			// power.
+			// Serial numbers ending in "JP" default to label pattern 1, all others to
+			// pattern 2.
 			if (serialNumber.EndsWith("JP"))
 			{
-				Value.LabelPattern = LABEL_PATTERN.SPEED;
+				Value.LabelPattern = LABEL_PATTERN.PATTERN1;
 			}
 			else
 			{
-				Value.LabelPattern = LABEL_PATTERN.POWER;
+				Value.LabelPattern = LABEL_PATTERN.PATTERN2;
 			}
 			DataProvider.RegisterCycleComputerConfig(Value, DateTime.MinValue);
 		}

@@ -21,7 +21,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
         private Users User { set; get; }
         private DeviceAppConfig DeviceAppConfig { set; get; }
 
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.CONFIG_TYPE_SYSTEM_3;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.SYSTEM3;
 
         public SystemConfig3(int cycomId, string bleId) : base(cycomId, bleId)
         {

@@ -12,7 +12,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
     /// </summary>
     public class SyvoTorSyncConfig : SyncableTableBase<CacheDataProvider.Table.SyvoTorSyncConfigTable>
     {
-        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.SyvoTorSync_CONFIG_FLG;
+        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.CYCLO_SPHERE_SYNC;
 
         public SyvoTorSyncConfig(int cycomId, string bleId)
             : base(cycomId, bleId)

@@ -13,7 +13,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
     /// </summary>
     public class TrainingAlertConfig : SyncableTableBase<TrainingAlertTable>
 	{
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.CONFIG_TYPE_TRAINING_ALERT;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.TRAINING_ALERT;
 
 	    public TrainingAlertConfig(int cycomId, string bleId) : base(cycomId, bleId)
 		{

@@ -13,7 +13,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
     /// </summary>
     public class TrainingConfig : SyncableTableBase<TrainingConfigTable>
 	{
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.CONFIG_TYPE_TRAINING;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.TRAINING_CONFIG;
 
         public TrainingConfig(int cycomId, string bleId) : base(cycomId, bleId)
         {

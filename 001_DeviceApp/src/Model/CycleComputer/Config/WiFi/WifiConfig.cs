@@ -11,7 +11,7 @@ namespace DeviceApp.Model.CycleComputer.Config.WiFi
     /// </summary>
     public class WifiConfig : SyncableTableBase<CacheDataProvider.Table.WifiConfigTable>
     {
-        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.WiFi_CONFIG_FLG;
+        public override CacheDataProvider.CYCLE_COMPUTER_CONFIGS Configs => CacheDataProvider.CYCLE_COMPUTER_CONFIGS.WIFI_CONFIG;
 
         public WifiConfig(int cycomId, string bleId) 
             : base(cycomId, bleId)

@@ -54,24 +54,24 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         {
             byte[] hex = e.Characteristic.Value;
 
-            // Bit 0 of the first byte selects ANT (set) or BLE (clear).
+            // Bit 0 of the first byte selects BLE (set) or ANT (clear).
             BitArray deviceIdType = new BitArray(hex.Take(WidthOf1Byte).ToArray());
-            int deviceType = deviceIdType[DeviceTypeIdx] ? (byte)DEVICE_TYPE.Ant : (byte)DEVICE_TYPE.Ble;
+            int deviceType = deviceIdType[DeviceTypeIdx] ? (byte)DEVICE_TYPE.BLE : (byte)DEVICE_TYPE.ANT;
             SENSOR_TYPE sensorType = EnumUtility.FindFirstOrDefault<SENSOR_TYPE>(hex[SensorTypeIdx]);
-            if (deviceType == (byte)DEVICE_TYPE.Ant)
+            if (deviceType == (byte)DEVICE_TYPE.BLE)
             {
-                // An ANT sensor ID is the 6 bytes from offset 2, shown as colon-separated hex such
+                // A BLE sensor ID is the 6 bytes from offset 2, shown as colon-separated hex such
                 // as "01:02:03:04:05:06"; the name is the UTF-8 text from byte 8 to the end.
                 string deviceID = BitConverter.ToString(hex, DeviceIDIdx, WidthOf6Byte).Replace("-", ":");
                 string deviceName = Encoding.UTF8.GetString(hex, SensorNameIdx, hex.Length - SensorNameIdx);
-                global::DeviceApp.Common.Logger.D($"Discovered {DEVICE_TYPE.Ant} Sensor(Type:{sensorType})");
+                global::DeviceApp.Common.Logger.D($"Discovered {DEVICE_TYPE.BLE} Sensor(Type:{sensorType})");
                 this.SensorDiscovered?.Invoke(this, new SensorDiscoveredEventArgs(Device.Id.ToString(), sensorType, deviceID, deviceName));
             }
             else
             {
-                // A BLE sensor ID is the two bytes at offset 2, read with the platform byte order.
+                // An ANT sensor ID is the two bytes at offset 2, read with the platform byte order.
                 var deviceID = BitConverter.ToUInt16(hex, DeviceIDIdx);
-                global::DeviceApp.Common.Logger.D($"Discovered {DEVICE_TYPE.Ble} Sensor(Type:{sensorType})");
+                global::DeviceApp.Common.Logger.D($"Discovered {DEVICE_TYPE.ANT} Sensor(Type:{sensorType})");
                 this.SensorDiscovered?.Invoke(this, new SensorDiscoveredEventArgs(Device.Id.ToString(), sensorType, (int)deviceID));
             }
         }

@@ -75,15 +75,15 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                     // Device state
                     if (bits[IsConnectedIdx])
                     {
-                        lightDetailsTable.DeviceState = DEVICE_STATUS.Connecting;
+                        lightDetailsTable.DeviceState = DEVICE_STATUS.CONNECTED;
                     }
                     else if (lightDetailsTable.Enable)
                     {
-                        lightDetailsTable.DeviceState = DEVICE_STATUS.Invalid;
+                        lightDetailsTable.DeviceState = DEVICE_STATUS.DISCONNECTED;
                     }
                     else
                     {
-                        lightDetailsTable.DeviceState = DEVICE_STATUS.Disable;
+                        lightDetailsTable.DeviceState = DEVICE_STATUS.INVALID;
                     }
 
                     // The maker number is length-prefixed: its length is at byte 18 and the text

@@ -14,7 +14,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 
         /// <summary>
         /// The payload is bike ID and sensor type, each cut to one byte. lightId is used only for
-        /// AUTO_LIGHT and is ignored for every other type.
+        /// LIGHT and is ignored for every other type.
         /// </summary>
         public async Task<ERROR_CODE> WriteSensorDeleteAsync(int bikeId, SENSOR_TYPE sensorType, int lightId)
         {
@@ -27,7 +27,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 };
                 // The light number is appended only for auto lights, so the payload is three bytes
                 // for lights and two bytes for everything else.
-                if (sensorType == SENSOR_TYPE.AUTO_LIGHT)
+                if (sensorType == SENSOR_TYPE.LIGHT)
                 {
                     bytes.Add((byte)lightId);
                 }

@@ -87,8 +87,8 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 
                 switch (sensorType)
                 {
-                    case SENSOR_TYPE.POWER:
-                    case SENSOR_TYPE.PEDALING_MONITOR:
+                    case SENSOR_TYPE.PMS_R:
+                    case SENSOR_TYPE.PMS_L:
                         {
                             if (isPresentFirmwareVersion)
                             {
@@ -110,7 +110,8 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                             idx += WidthOf1Byte;
                             break;
                         }
-                    case SENSOR_TYPE.SHIFT:
+                    case SENSOR_TYPE.DI2:
+                    case SENSOR_TYPE.SHIFTER:
                         {
                             if (isPresentFrontAdjust)
                             {
@@ -124,7 +125,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                             }
                             break;
                         }
-                    case SENSOR_TYPE.HR:
+                    case SENSOR_TYPE.SMART_TRAINER:
                         {
                             builder.TrainingLink(Convert.ToBoolean(value[idx]));
                             idx += WidthOf1Byte;
@@ -132,7 +133,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                             idx += WidthOf1Byte;
                             break;
                         }
-                    case SENSOR_TYPE.AUTO_LIGHT:
+                    case SENSOR_TYPE.LIGHT:
                         {
                             // For auto lights the type is read from the low two bits of byte 1,
                             // which is the upper flag byte, not from the byte at idx. Because of

@@ -28,7 +28,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
             {
                 try
                 {
-                    await WriteSensorTypeAsync(SENSOR_TYPE.AUTO_LIGHT);
+                    await WriteSensorTypeAsync(SENSOR_TYPE.LIGHT);
 
                     Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
 
@@ -53,7 +53,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                     {
                         if (lightNumberBits[i])
                         {
-                            keyValuePair.Add(i + 1, lightStatusBits[i] ? DEVICE_STATUS.ON : DEVICE_STATUS.OFF);
+                            keyValuePair.Add(i + 1, lightStatusBits[i] ? DEVICE_STATUS.CONNECTED : DEVICE_STATUS.DISCONNECTED);
                         }
                     }
                     return new LightDetailsExtendsData(bikeId, keyValuePair);

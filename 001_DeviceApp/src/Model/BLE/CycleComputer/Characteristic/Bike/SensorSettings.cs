@@ -29,7 +29,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 
                 switch (bikeSensorSettingsData.SensorType)
                 {
-                    case SENSOR_TYPE.TRAINING:
+                    case SENSOR_TYPE.SMART_TRAINER:
                         {
                             dataBytes.Add(Convert.ToByte(bikeSensorSettingsData.TrainingLink));
                             dataBytes.Add(Convert.ToByte(bikeSensorSettingsData.CourseLink));
@@ -42,8 +42,8 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                             enableSensor |= (byte)(EnumUtility.IndexOf(bikeSensorSettingsData.AutoLightType) << AutoLightTypeBitShift);
                             break;
                         }
-                    case SENSOR_TYPE.TORQUE:
-                    case SENSOR_TYPE.TORQUE_CADENCE:
+                    case SENSOR_TYPE.PMS_R:
+                    case SENSOR_TYPE.PMS_L:
                         {
                             dataBytes.Add(Convert.ToByte(bikeSensorSettingsData.AutoZero));
                             // Only the low 8 bits survive, so a negative scaled value goes out as

@@ -48,10 +48,10 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Device {
             // With no current cycle computer, calls are treated as unsupported, and their content2
             // is left out.
             var canUseANCScall = currentCycleComputer != null && !currentCycleComputer.HasOlderdProtocolVersionThan(Properties.ProtocolVersionProperties.ANCSDisplayTimeAvailableProtocolVersion);
-            if (category == ANCS_CATEGORY.IE_OTHER ||
-                category == ANCS_CATEGORY.OTHER_SCHEDULE ||
+            if (category == ANCS_CATEGORY.OTHER ||
+                category == ANCS_CATEGORY.SCHEDULE ||
                 (canUseANCScall &&
-                 (category == ANCS_CATEGORY.IC || category == ANCS_CATEGORY.IC_MISSED)
+                 (category == ANCS_CATEGORY.INCOMING_CALL || category == ANCS_CATEGORY.MISSED_CALL)
                 )
             ) {
                 // Content2 is sent only for these categories; for all others the app name follows

@@ -63,7 +63,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.FileControl
         {
             // ダウンロードしたデータを一旦メモリに保存
             var zippedData = new List<Byte>();
-            var priority = isLog ? TaskPriority.PairingBackground : TaskPriority.PairingImmediately;
+            var priority = isLog ? TaskPriority.Lower : TaskPriority.MidLow;
             // log download is too slow so timeout needs to extend.
             var timeout = isLog ? new TimeSpan(0, 10, 0) : TaskSerializer.DefaultTimeout;
             for (var i = 0; i < readyData.SplitedDataCount; i++)

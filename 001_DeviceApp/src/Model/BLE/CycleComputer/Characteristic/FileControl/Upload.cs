@@ -26,7 +26,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.FileControl
         /// <param name="mtuSize">MTUサイズ</param>
         /// <returns>処理の結果</returns>
         public Task<ERROR_CODE> UploadPageSetFileAsync(string filePath, int mtuSize) => executor.RunLastOneAsync(() =>
-            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.FW_DECOMPRESSED_PAGE_SET));
+            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.PAGE_SET_FILE));
 
         /// <summary>
         /// トレーニングファイルのアップロード
@@ -35,7 +35,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.FileControl
         /// <param name="mtuSize">MTUサイズ</param>
         /// <returns>処理の結果</returns>
         public Task<ERROR_CODE> UploadTrainingFileAsync(string filePath, int mtuSize) =>
-            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.ICG_TRAINING);
+            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.TRAINING_FILE);
 
         /// <summary>
         /// コースファイルのアップロード
@@ -44,7 +44,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.FileControl
         /// <param name="mtuSize">MTUサイズ</param>
         /// <returns>処理の結果</returns>
         public Task<ERROR_CODE> UploadCourseFileAsync(string filePath, int mtuSize) =>
-            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.ICG_COURSE);
+            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.COURSE_FILE);
 
         /// <summary>
         /// セグメントファイルのアップロード
@@ -53,7 +53,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.FileControl
         /// <param name="mtuSize">MTUサイズ</param>
         /// <returns>処理の結果</returns>
         public Task<ERROR_CODE> UploadLiveSegmentDirectoryAsync(string directoryPath, int mtuSize) =>
-            UploadAsync(directoryPath, mtuSize - Header, FILE_TYPE.LIVE_SEGMENT_DIR);
+            UploadAsync(directoryPath, mtuSize - Header, FILE_TYPE.LIVE_SEGMENT_FILE);
 
         /// <summary>
         /// A-GPSファイルのアップロード
@@ -62,7 +62,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.FileControl
         /// <param name="mtuSize">MTUサイズ</param>
         /// <returns>処理の結果</returns>
         public Task<ERROR_CODE> UploadAGPSFileAsync(string filePath, int mtuSize) =>
-            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.A_GPS_FILE);
+            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.AGPS_FILE);
 
         /// <summary>
         /// SyvoTorログイン情報のアップロード
@@ -71,7 +71,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.FileControl
         /// <param name="mtuSize">MTUサイズ</param>
         /// <returns>処理の結果</returns>
         public Task<ERROR_CODE> UploadSyvoTorLoginFileAsync(string filePath, int mtuSize) =>
-            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.SYVOTOR_LOGIN);
+            UploadAsync(filePath, mtuSize - Header, FILE_TYPE.CYCLO_SPHERE_LOGIN_FILE);
 
         /// <summary>
         /// DEBUGLogファイルのアップロード

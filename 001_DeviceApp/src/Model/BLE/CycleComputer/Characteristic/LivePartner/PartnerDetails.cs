@@ -46,7 +46,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.LivePartner
             {
                 Enable   = bitArray[EnableIdx],
                 Connected = bitArray[ConnectedIdx],
-                Type      = bitArray[CoachIdx] ? PARTNER_TYPE.COACH : PARTNER_TYPE.PARTNER,
+                Type      = bitArray[CoachIdx] ? PARTNER_TYPE.COARCH : PARTNER_TYPE.PARTNER,
                 ChannelID = value[ChannelIdx],
             };
 

@@ -46,15 +46,15 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
             BitArray bits = new BitArray(
                 bytes.Take(CharacteristicBase.WidthOf1Byte).ToArray());
 
-            // A set bit means EntireRide, a clear bit DuringRide; bits above 2 are ignored.
+            // A set bit means WITH_ZERO_VALUE, a clear bit WITHOUT_ZERO_VALUE; bits above 2 are ignored.
             return new AverageTable()
             {
                 AveragePower =
-                    bits[AveragePowerIdx] ? AVERAGE_TYPE.EntireRide : AVERAGE_TYPE.DuringRide,
+                    bits[AveragePowerIdx] ? AVERAGE_TYPE.WITH_ZERO_VALUE : AVERAGE_TYPE.WITHOUT_ZERO_VALUE,
                 AverageCadence =
-                    bits[AverageCadenceIdx] ? AVERAGE_TYPE.EntireRide : AVERAGE_TYPE.DuringRide,
+                    bits[AverageCadenceIdx] ? AVERAGE_TYPE.WITH_ZERO_VALUE : AVERAGE_TYPE.WITHOUT_ZERO_VALUE,
                 AverageSpeed =
-                    bits[AverageSpeedIdx] ? AVERAGE_TYPE.EntireRide : AVERAGE_TYPE.DuringRide
+                    bits[AverageSpeedIdx] ? AVERAGE_TYPE.WITH_ZERO_VALUE : AVERAGE_TYPE.WITHOUT_ZERO_VALUE
             };
         }
 
@@ -62,22 +62,22 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
         {
             return await UsingSemaphore(async () =>
             {
-                // Starts with all bits false, so any value other than EntireRide is sent as
-                // DuringRide and unused bits are sent as zero.
+                // Starts with all bits false, so any value other than WITH_ZERO_VALUE is sent as
+                // WITHOUT_ZERO_VALUE and unused bits are sent as zero.
                 BitArray bits = new BitArray(
                     CharacteristicBase.BitsOfByte * CharacteristicBase.WidthOf1Byte,
                     false);
 
-                if (averageTable.AveragePower == AVERAGE_TYPE.EntireRide)
+                if (averageTable.AveragePower == AVERAGE_TYPE.WITH_ZERO_VALUE)
                     bits[AveragePowerIdx] = true;
-                if (averageTable.AverageCadence == AVERAGE_TYPE.EntireRide)
+                if (averageTable.AverageCadence == AVERAGE_TYPE.WITH_ZERO_VALUE)
                     bits[AverageCadenceIdx] = true;
-                if (averageTable.AverageSpeed == AVERAGE_TYPE.EntireRide)
+                if (averageTable.AverageSpeed == AVERAGE_TYPE.WITH_ZERO_VALUE)
                     bits[AverageSpeedIdx] = true;
 
                 Logger.D($"[{Device.Name}:{Device.Id}] Write {GetType().Name}.");
 
-                // Example: power and speed set to EntireRide give bits 0 and 2, sent as 0x05 if
+                // Example: power and speed set to WITH_ZERO_VALUE give bits 0 and 2, sent as 0x05 if
                 // ConvertToByteArray packs bits in BitArray order.
                 if (await WriteCharacteristicAsync(
                         CharacteristicBase.ConvertToByteArray(bits),

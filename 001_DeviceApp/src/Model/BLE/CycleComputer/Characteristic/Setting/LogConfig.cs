@@ -80,12 +80,12 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
             };
             // Exactly one lap parameter follows the option word: 1 byte for a trigger area, 2
             // bytes for a distance, or 4 bytes of time for any other type.
-            if (table.AutoLapType == AUTO_LAP_TYPE.TRIGGER_AREA)
+            if (table.AutoLapType == AUTO_LAP_TYPE.POINT)
             {
                 table.TriggerAreaLocation = (int)Convert.ToByte(bytes[idx]);
                 idx += WidthOf1Byte;
             }
-            else if (table.AutoLapType == AUTO_LAP_TYPE.INTERVAL_DISTANCE)
+            else if (table.AutoLapType == AUTO_LAP_TYPE.DISTANCE)
             {
                 // The distance is a UInt16 count of 1/Resolution units, so it cannot exceed
                 // 65535/Resolution.
@@ -144,15 +144,15 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
 
             switch (logTable.AutoLapType)
             {
-                case AUTO_LAP_TYPE.TRIGGER_AREA:
+                case AUTO_LAP_TYPE.POINT:
                 bytes.Add((byte)logTable.TriggerAreaLocation);
                 break;
-                case AUTO_LAP_TYPE.INTERVAL_DISTANCE:
+                case AUTO_LAP_TYPE.DISTANCE:
                 // The value is rounded before the cast. Results outside 0 to 65535 wrap rather
                 // than clamp.
                 bytes.AddRange(BitConverter.GetBytes((UInt16)Math.Round(logTable.IntervalDistance * Resolution)));
                 break;
-                case AUTO_LAP_TYPE.INTERVAL_TIME:
+                case AUTO_LAP_TYPE.TIME:
                 // Any type other than trigger area or distance writes the 4-byte time, matching
                 // the else branch in ReadLogAsync.
                 default:

@@ -49,7 +49,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
             var bi = new BitArray(resultVs.Take(WidthOf1Byte).ToArray());
             return new System1Table()
             {
-                UnitType = bi[UnitIdx] ? UNIT_TYPE.METRIC : UNIT_TYPE.IMPERIAL,
+                UnitType = bi[UnitIdx] ? UNIT_TYPE.SI : UNIT_TYPE.NOT_SI,
                 Launguage = EnumUtility.FindFirstOrDefault<LANGUAGE>(resultVs[0] & LanguageMask),
             };
         }
@@ -64,7 +64,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
             var bi = new BitArray(BitsOfByte * WidthOf1Byte, false);
             // Only the unit bit is set here, which leaves bits 0 to 2 clear for the language OR
             // below.
-            if (system1Table.UnitType == UNIT_TYPE.METRIC) bi[UnitIdx] = true;
+            if (system1Table.UnitType == UNIT_TYPE.SI) bi[UnitIdx] = true;
             byte[] array = ConvertToByteArray(bi);
 
             // The language's raw enum value is ORed in, while the read path matches through

@@ -64,7 +64,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
             {
                 DateType = EnumUtility.FindFirstOrDefault<DATE_TYPE>(resultVs[DateTypeIdx] & DateTypeMask),
                 TwentyFourHourClock = bi[TwentyFourHourDisplayIdx] ?
-                    TWENTYFOUR_HOUR_CLOCK.ENABLE : TWENTYFOUR_HOUR_CLOCK.DISABLE,
+                    TWENTYFOUR_HOUR_CLOCK.TWENTY_FOUR : TWENTYFOUR_HOUR_CLOCK.TWELVE,
                 AutoTimeZone = EnumUtility.FindFirstIndexOrDefault<THREE_STATE>((resultVs[0] & AutoTimeZoneMask) >> AutoTimeZoneBitShift),
                 TimeZone = Encoding.UTF8.GetString(resultVs, TimeZoneIdx, resultVs.Length - TimeZoneIdx),
             };
@@ -81,7 +81,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
             {
                 var write = new List<byte>();
                 var bi = new BitArray(BitsOfByte * WidthOf1Byte, false);
-                if (system3Table.TwentyFourHourClock == TWENTYFOUR_HOUR_CLOCK.ENABLE)
+                if (system3Table.TwentyFourHourClock == TWENTYFOUR_HOUR_CLOCK.TWENTY_FOUR)
                     bi[TwentyFourHourDisplayIdx] = true;
                 byte[] setting = ConvertToByteArray(bi);
 
