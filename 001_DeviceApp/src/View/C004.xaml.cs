@@ -96,7 +96,7 @@ namespace DeviceApp.View
 					{
 						return App.GetSyvoTorAccessor().GetUsersAsync(true);
 					};
-					var result = await SyvoTorViewModel.Execute(changefunc, withIndicator: true);
+					var result = await SyvoTorViewModel.Execute(changefunc, showIndicator: true);
 				}
 			}
 			catch (Exception)
@@ -168,7 +168,7 @@ namespace DeviceApp.View
 				{
 					return App.GetSyvoTorAccessor().LoginFacebookAsync(access_token);
 				};
-				var result = await SyvoTorViewModel.Execute(changefunc, withIndicator: true);
+				var result = await SyvoTorViewModel.Execute(changefunc, showIndicator: true);
 				if (result != null)
 				{
 					// In the wizard, login continues to user settings (C003). Otherwise the page
@@ -271,7 +271,7 @@ namespace DeviceApp.View
 					{
 						return App.GetSyvoTorAccessor().LoginGoogleAsync(id_token, refresh_token);
 					};
-					var result = await SyvoTorViewModel.Execute(changefunc, withIndicator: true);
+					var result = await SyvoTorViewModel.Execute(changefunc, showIndicator: true);
 					if (result != null)
 					{
 						if (WizardManage.IsWizardRunning)
@@ -328,7 +328,7 @@ namespace DeviceApp.View
 				{
 					return App.GetSyvoTorAccessor().LoginAsync(user.Text, pass.Text);
 				};
-				var result = await SyvoTorViewModel.Execute(changefunc, withIndicator: true);
+				var result = await SyvoTorViewModel.Execute(changefunc, showIndicator: true);
 				if (result != null)
 				{
 					if (WizardManage.IsWizardRunning)

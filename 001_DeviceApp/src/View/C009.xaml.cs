@@ -576,9 +576,8 @@ namespace DeviceApp.View
                 return;
             try
             {
-                // networkCheck is off here. Any failure is only logged, and the stored PaidType
-                // stays as it was.
-                StravaUtility.StravaPaymentType paymentType = await StravaUtility.CheckPayment(new System.Threading.CancellationTokenSource(), networkCheck: false);
+                // Any failure is only logged, and the stored PaidType stays as it was.
+                StravaUtility.StravaPaymentType paymentType = await StravaUtility.CheckPayment(new System.Threading.CancellationTokenSource(), false);
                 if (paymentType != StravaUtility.StravaPaymentType.Error)
                 {
                     // Any known type other than Summit is stored as "FREE". An unknown result

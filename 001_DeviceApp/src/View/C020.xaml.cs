@@ -17,7 +17,7 @@ namespace DeviceApp.View {
         /// title duplicated across rows would throw when the dictionary is built.
         /// </summary>
         protected override void RegisteredJumpToDefinition() {
-            DeviceApp.Definitions.JumpToDictionary = new global::System.Collections.Generic.Dictionary<string, global::Xamarin.Forms.Element>() {
+            Definitions.JumpToDictionary = new global::System.Collections.Generic.Dictionary<string, global::Xamarin.Forms.Element>() {
                     {
                         global::DeviceApp.Resource.AppResources.C020Language,
                         this.Language},
@@ -38,7 +38,7 @@ namespace DeviceApp.View {
                         this.MeasureUnits}};
             // The jump target is scrolled inside this view, so every mapped row must sit within
             // scrollView; the Next button lies outside it.
-            DeviceApp.Definitions.ScrollViewForJumpTo = this.scrollView;
+            Definitions.ScrollViewForJumpTo = this.scrollView;
         }
         
         /// <summary>

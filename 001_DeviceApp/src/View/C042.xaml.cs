@@ -472,7 +472,7 @@ namespace DeviceApp.View
                 // Every registered sensor except the power meter counts as an occupied ANT
                 // channel. When the count has reached Define.MAX_ANT_CHANNELS, re-sending cannot
                 // be added, so the switch is forced back off.
-                if (channel.Count >= Define.MAX_ANT_CHANNELS)
+                if (channel.Count >= CacheDataProvider.Define.MAX_ANT_CHANNELS)
                 {
                     // Forcing the switch off below raises this handler a second time with e.Value
                     // false. IsSecond marks that echo so it returns without showing the alert

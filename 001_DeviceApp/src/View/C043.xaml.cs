@@ -34,7 +34,7 @@ namespace DeviceApp.View
             IList<string> items = SpeedPriorityConfig.Value.SpeedPriority.ToTextList();
             // iOS gets a sortable table view and other platforms get a list view, so each looks
             // native; both report reorders to OnSort.
-            if (Device.RuntimePlatform == Device.iOS)
+            if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
             {
                 CustomTableView v = new CustomTableView()
                 {

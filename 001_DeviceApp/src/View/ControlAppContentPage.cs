@@ -50,7 +50,7 @@ namespace DeviceApp.View
         public ControlAppContentPage()
         {
             On<iOS>().SetUseSafeArea(true);
-            NavigationPage.SetBackButtonTitle(this, string.Empty);
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, string.Empty);
             // Every page of this base sets the flag to false on construction, including pages
             // built but not yet shown.
             App.AllowBackButton = false;

@@ -164,7 +164,7 @@ namespace DeviceApp.View
             for (var i = 0; i < this.bleObjects.Count; i++)
             {
                 var bleObject = this.bleObjects[i];
-                if (bleObject.Type == BLE_DEVICE_TYPE.CYCLE_COMPUTER)
+                if (bleObject.Type == BLE_OBJECT_TYPE.CYCLE_COMPUTER)
                 {
                     var cc = bleObject as CycleComputer;
                     // When a source device ID is set, only that device is offered; an empty ID
@@ -308,7 +308,7 @@ namespace DeviceApp.View
 
                 var device = new DeviceListData(bleObject);
 
-                if (bleObject.Type == BLE_DEVICE_TYPE.CYCLE_COMPUTER)
+                if (bleObject.Type == BLE_OBJECT_TYPE.CYCLE_COMPUTER)
                 {
                     var cc = bleObject as CycleComputer;
 

@@ -176,7 +176,7 @@ namespace DeviceApp.View
         /// </summary>
         private async Task SyvoTorSetting()
         {
-            await Navigation.SafePushAsync(new G011(), useLoadingScreen:true);
+            await Navigation.SafePushAsyncWithIndicator(new G011());
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace DeviceApp.View
         /// </summary>
         private async Task Rider()
         {
-            await Navigation.SafePushAsync(new G007(), useLoadingScreen:true, completion: () =>
+            await Navigation.SafePushAsyncWithIndicator(new G007(), action: () =>
             {
                 // Runs as the push completion after the rider registration page, so the account is
                 // fetched again and any rider changes made there are reflected; the result is not
@@ -245,7 +245,7 @@ namespace DeviceApp.View
             // in that order; changing the order breaks the link.
             string uri = SyvoTorAccessor.CYCLO_SPHERE_URI + SyvoTorAccessor.CYCLO_SPHERE_TERMS + AppResources.LanguageUrl;
 
-            await Navigation.SafePushAsync(new WebViewPage(uri, AppResources.G006TermsOfService), useLoadingScreen:true);
+            await Navigation.SafePushAsyncWithIndicator(new WebViewPage(uri, AppResources.G006TermsOfService));
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace DeviceApp.View
             // Same layout as the terms URI, with the privacy path in the middle.
             string uri = SyvoTorAccessor.CYCLO_SPHERE_URI + SyvoTorAccessor.CYCLO_SPHERE_PRIVACY + AppResources.LanguageUrl;
 
-            await Navigation.SafePushAsync(new WebViewPage(uri, AppResources.G006PrivacyPolicy), useLoadingScreen:true);
+            await Navigation.SafePushAsyncWithIndicator(new WebViewPage(uri, AppResources.G006PrivacyPolicy));
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace DeviceApp.View
             // Same layout as the terms URI, with the licence path in the middle.
             string uri = SyvoTorAccessor.CYCLO_SPHERE_URI + SyvoTorAccessor.CYCLO_SPHERE_EULA + AppResources.LanguageUrl;
 
-            await Navigation.SafePushAsync(new WebViewPage(uri, AppResources.G006LicenseAgreement), useLoadingScreen:true);
+            await Navigation.SafePushAsyncWithIndicator(new WebViewPage(uri, AppResources.G006LicenseAgreement));
         }
 
         /// <summary>

@@ -268,9 +268,9 @@ namespace DeviceApp.ViewModel
 					data.IsChecked = false;
 				}
 				
-				if(data.IsChecked && data.SensorType == SENSOR_TYPE.LIGHT && this.CountRegisteredLightsAndCheckedLights(data) >= Define.MAX_LIGHTS)
+				if(data.IsChecked && data.SensorType == SENSOR_TYPE.LIGHT && this.CountRegisteredLightsAndCheckedLights(data) >= CacheDataProvider.Define.MAX_LIGHTS)
 				{
-					PopupUtility.PushAndPop(string.Format(AppResources.UpToLightsMsg, Define.MAX_LIGHTS));
+					PopupUtility.PushAndPop(string.Format(AppResources.UpToLightsMsg, CacheDataProvider.Define.MAX_LIGHTS));
 					data.IsChecked = false;
 				}
 
@@ -298,7 +298,7 @@ namespace DeviceApp.ViewModel
 				{
 					if ((registeredSensorTypes
 							.Concat(checkedSensorTypes)
-							.Distinct().Count()) > Define.MAX_ANT_CHANNELS)
+							.Distinct().Count()) > CacheDataProvider.Define.MAX_ANT_CHANNELS)
 					{
 						PopupUtility.PushAndPop(AppResources.NoFreeChannel);
 						// The sensor just unchecked is rechecked, because removing it would leave
@@ -317,7 +317,7 @@ namespace DeviceApp.ViewModel
 							.Concat(checkedSensorTypes)
 							.Distinct()
 							.Where(type => type != SENSOR_TYPE.SPEED_AND_CADENCE)
-							.Count()) > Define.MAX_ANT_CHANNELS)
+							.Count()) > CacheDataProvider.Define.MAX_ANT_CHANNELS)
 					{
 						PopupUtility.PushAndPop(AppResources.NoFreeChannel);
 						data.IsChecked = !data.IsChecked;
@@ -448,7 +448,7 @@ namespace DeviceApp.ViewModel
 			// チェックをいれてはいけないので true
 			if (data.SensorType == SENSOR_TYPE.LIGHT)
 			{
-				if (this.CountRegisteredLightsAndCheckedLights(data) >= Define.MAX_LIGHTS)
+				if (this.CountRegisteredLightsAndCheckedLights(data) >= CacheDataProvider.Define.MAX_LIGHTS)
 				{
 					return true;
 				}
@@ -470,7 +470,7 @@ namespace DeviceApp.ViewModel
 		private bool IsExistFreeAntChannel(C023DiscoveredSensorData data)
 		{
 			// 現在のANTチャンネルの最大数
-			int antChannelCount = Define.MAX_ANT_CHANNELS;
+			int antChannelCount = CacheDataProvider.Define.MAX_ANT_CHANNELS;
 
 			// パワー送信が有効かどうか
 			bool isPowerSendUnit = this.cycleComputer.CreateCurrentBike().CreateToolConfig().Value.ANTPlusPowerReSend;

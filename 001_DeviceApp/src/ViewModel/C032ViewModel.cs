@@ -115,14 +115,14 @@ namespace DeviceApp.ViewModel
             BindableProperty.Create(nameof(SelectSamplePageCommandEnabled), typeof(bool), typeof(C032ViewModel), false, BindingMode.OneWay);
         // カスタムデータフィールドボタンが有効
         public static readonly BindableProperty CustomDataFieldCommandEnabledProperty =
-            BindableProperty.Create(nameof(CustomDataFieldCommandEnabled), typeof(bool), typeof(C032ViewModel), false, mode: BindingMode.OneWay);
+            BindableProperty.Create(nameof(CustomDataFieldCommandEnabled), typeof(bool), typeof(C032ViewModel), false, defaultBindingMode: BindingMode.OneWay);
 
         // サンプルページ選択ボタンが有効
         public static readonly BindableProperty SelectUnderSamplePageCommandEnabledProperty =
             BindableProperty.Create(nameof(SelectUnderSamplePageCommandEnabled), typeof(bool), typeof(C032ViewModel), false, BindingMode.OneWay);
         // カスタムデータフィールドボタンが有効
         public static readonly BindableProperty CustomUnderDataFieldCommandEnabledProperty =
-            BindableProperty.Create(nameof(CustomUnderDataFieldCommandEnabled), typeof(bool), typeof(C032ViewModel), false, mode: BindingMode.OneWay);
+            BindableProperty.Create(nameof(CustomUnderDataFieldCommandEnabled), typeof(bool), typeof(C032ViewModel), false, defaultBindingMode: BindingMode.OneWay);
 
         // ページ名
         public static readonly BindableProperty CurrentPageNameProperty =
@@ -384,7 +384,7 @@ namespace DeviceApp.ViewModel
             {
                 // Number must parse as an integer, otherwise int.Parse throws and the refresh
                 // stops here.
-                if (Define.HasWindVelocitySamplePageNumberList.Contains(int.Parse(item.Number)))
+                if (DeviceApp.Model.DataField.Define.HasWindVelocitySamplePageNumberList.Contains(int.Parse(item.Number)))
                 {
                     foreach (var pt in item.NumericalParts)
                     {

@@ -2142,7 +2142,7 @@ namespace DeviceApp.ViewModel
         /// </summary>
         void DisableLimitedDataFields()
         {
-            foreach (var limitedDataField in Define.GraphicalLimitedDataFieldDataList)
+            foreach (var limitedDataField in DeviceApp.Model.DataField.Define.GraphicalLimitedDataFieldDataList)
             {
                 if (cycleComputer.HasOlderdProtocolVersionThan(limitedDataField.LimitedProtocolVersionThreshold))
                 {

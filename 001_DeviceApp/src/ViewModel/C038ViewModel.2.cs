@@ -81,7 +81,7 @@ namespace DeviceApp.ViewModel
         {
             // A field is locked only when the connected unit's protocol is older than the
             // threshold and the limit covers this layout cell size, or all sizes.
-            foreach (var limitedData in Define.NumericalLimitedDataFieldDataList) 
+            foreach (var limitedData in DeviceApp.Model.DataField.Define.NumericalLimitedDataFieldDataList) 
             {
                 if (cycleComputer.HasOlderdProtocolVersionThan(limitedData.LimitedProtocolVersionThreshold))
                 {

@@ -129,7 +129,7 @@ namespace DeviceApp.ViewModel
 					}
 
                     //----------数値ピッカー---------------
-					var (xValues, zValues) = NumberPickerListMaker.MakeRange(-10.0m, 10.0m, "%", x2Format: "");
+					var (xValues, zValues) = NumberPickerListMaker.MakeRange(-10.0m, 10.0m, "%", format: "");
 					await ShowPickerPopupAsync(
 						AppResources.TorqueAdjustment,
 						zValues,

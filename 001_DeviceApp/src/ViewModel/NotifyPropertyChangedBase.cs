@@ -18,21 +18,21 @@ namespace DeviceApp.ViewModel
         /// </summary>
         protected async Task ShowPickerPopupAsync(
             string title,
-            IList<string> pickerList,
-            int selectedIndex,
-            System.Action<PickerPopupViewModel, PickerPopupResult> callback)
+            IList<string> pickerSource,
+            int initialSelectedIndex,
+            System.Action<PickerPopupViewModel, PickerPopupResult> completedCallback)
         {
             // Subscribing before pushing the popup makes sure its result message is not missed.
             MessagingCenter.Subscribe<PickerPopupViewModel, PickerPopupResult>(this, title + this.GetType().Name,
                 (sender, args) =>
                 {
-                    callback(sender, args);
+                    completedCallback(sender, args);
                     // Unsubscribing after the first result keeps the callback from running for
                     // later popups with the same key.
                     MessagingCenter.Unsubscribe<PickerPopupViewModel, PickerPopupResult>(this, title + this.GetType().Name);
                 });
 
-            await PopupNavigation.Instance.PushAsync(new PickerPopup(title, title + this.GetType().Name, pickerList, selectedIndex));
+            await PopupNavigation.Instance.PushAsync(new PickerPopup(title, title + this.GetType().Name, pickerSource, initialSelectedIndex));
         }
 
         /// <summary>
@@ -110,12 +110,12 @@ namespace DeviceApp.ViewModel
             int secSelectedIndex,
             double min,
             double max,
-            System.Action<TimePickerPopupViewModel, TimePickerPopupResult> callback)
+            System.Action<TimePickerPopupViewModel, TimePickerPopupResult> completedCallback)
         {
             MessagingCenter.Subscribe<TimePickerPopupViewModel, TimePickerPopupResult>(this, title + this.GetType().Name,
                 (sender, args) =>
                 {
-                    callback(sender, args);
+                    completedCallback(sender, args);
                     MessagingCenter.Unsubscribe<TimePickerPopupViewModel, TimePickerPopupResult>(this, title + this.GetType().Name);
                 });
             var model = new TimePickerPopup(title, title + this.GetType().Name, hourPickerList, minPickerList, secPickerList, hourSelectedIndex, minSelectedIndex, secSelectedIndex, min, max);

@@ -58,7 +58,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
         public Bike CreateSelectedBike(int bikeId)
         {
             // Bike IDs start at 1, so 0 and anything above BIKE_NUMBER are rejected.
-            if (0 < bikeId && bikeId <= Define.BIKE_NUMBER)
+            if (0 < bikeId && bikeId <= CacheDataProvider.Define.BIKE_NUMBER)
             {
                 return new Bike(this.Value.CycleComputerID, bikeId, this.BleID);
             }

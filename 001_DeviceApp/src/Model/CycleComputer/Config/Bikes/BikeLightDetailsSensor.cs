@@ -85,7 +85,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
             {
                 // The write format depends on the firmware of the computer being configured, read
                 // from the application properties.
-                var cycomm = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as DeviceApp.Model.CycleComputer.CycleComputer;
+                var cycomm = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as global::DeviceApp.Model.CycleComputer.CycleComputer;
                 var result = await BleAccessor.WriteLightSensorDetailsAsync(BleID, Sensor, cycomm.Value.FirmwareVersion);
 
                 // The cache is updated only after the device accepts the write.
@@ -110,7 +110,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
         {
             try
             {
-                var cycomm = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as DeviceApp.Model.CycleComputer.CycleComputer;
+                var cycomm = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as global::DeviceApp.Model.CycleComputer.CycleComputer;
                 var result = await BleAccessor.ReadLightSensorDetailsAsync(BleID, Sensor.BikeID, Sensor.LightID, cycomm.Value.FirmwareVersion);
 
                 // On a failed read the cached row is left untouched.

@@ -241,7 +241,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
 					return null;
 				}
 
-				// Only power and speed/cadence sensors carry a model number.
+				// Only the pedalling monitors (PMS_R, PMS_L) carry a model number.
 				if (sensorType is SENSOR_TYPE.PMS_R || sensorType is SENSOR_TYPE.PMS_L)
 				{
 					Table.BikeSensorModelNumberData modelNumber =

@@ -11,10 +11,10 @@ using DeviceApp.Model.BLE.CycleComputer;
 using DeviceApp.Model.BLE.CycleComputer.Data;
 using DeviceApp.Model.DataField;
 
-using Define = DeviceApp.Model.DataField.Define;
-
 namespace DeviceApp.Model.CycleComputer.Config.Device
 {
+    using Define = global::DeviceApp.Model.DataField.Define;
+
     /// <summary>
     /// Holds the device's current page set and page number, and moves the page set layout files
     /// between the phone's data field folder and the device.

@@ -112,8 +112,8 @@ namespace DeviceApp.Model.CycleComputer.Config.Partner
         /// </summary>
         public async Task<IReadOnlyList<LivePartner>> GetLivePartnerConfigs()
         {
-            var partners = new List<LivePartner>(Define.PARTNER_NUMBER);
-            for (int i = 0; i < Define.PARTNER_NUMBER; i++)
+            var partners = new List<LivePartner>(CacheDataProvider.Define.PARTNER_NUMBER);
+            for (int i = 0; i < CacheDataProvider.Define.PARTNER_NUMBER; i++)
             {
                 var channelId = i + 1;
                 var partner = await ReadLivePartnerAsync(channelId);

@@ -49,7 +49,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                     var keyValuePair = new Dictionary<int, DEVICE_STATUS>();
                     // Define.MAX_LIGHTS must be 8 or less, because each BitArray holds only 8 bits
                     // and indexing past that throws.
-                    for (int i = 0; i < Define.MAX_LIGHTS; i++)
+                    for (int i = 0; i < CacheDataProvider.Define.MAX_LIGHTS; i++)
                     {
                         if (lightNumberBits[i])
                         {
