@@ -258,10 +258,10 @@ namespace DeviceApp.View
                         this.RegisteredSensorList = (await TargetBike.CreateBikeSensors().GetSensorConfigables()).ToList();             
                         // A light sensor entry with no registered light details does not occupy a
                         // channel, so it is removed before the ANT channel count uses this list.
-                        if (this.RegisteredSensorList.Any(s => s.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT_DETAILS))
+                        if (this.RegisteredSensorList.Any(s => s.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT))
                         {
                             // ライトセンサー登録情報の更新.
-                            BikeLightsSensor lightsSensor = (BikeLightsSensor)this.RegisteredSensorList.FirstOrDefault(s => s.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT_DETAILS);
+                            BikeLightsSensor lightsSensor = (BikeLightsSensor)this.RegisteredSensorList.FirstOrDefault(s => s.Value.SensorType == CacheDataProvider.SENSOR_TYPE.LIGHT);
                             if ((await lightsSensor.GetRegisteredLightDetailsSensors()).Count == 0)
                             {
                                 // ライトディテールが登録されていない場合はリストから削除.
@@ -472,7 +472,7 @@ namespace DeviceApp.View
                 // Every registered sensor except the power meter counts as an occupied ANT
                 // channel. When the count has reached Define.MAX_ANT_CHANNELS, re-sending cannot
                 // be added, so the switch is forced back off.
-                if (channel.Count >= Define.MAX_ANT_CHANNELS)
+                if (channel.Count >= CacheDataProvider.Define.MAX_ANT_CHANNELS)
                 {
                     // Forcing the switch off below raises this handler a second time with e.Value
                     // false. IsSecond marks that echo so it returns without showing the alert

@@ -28,7 +28,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
             {
                 try
                 {
-                    await WriteSensorTypeAsync(SENSOR_TYPE.AUTO_LIGHT);
+                    await WriteSensorTypeAsync(SENSOR_TYPE.LIGHT);
 
                     Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
 
@@ -49,11 +49,11 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                     var keyValuePair = new Dictionary<int, DEVICE_STATUS>();
                     // Define.MAX_LIGHTS must be 8 or less, because each BitArray holds only 8 bits
                     // and indexing past that throws.
-                    for (int i = 0; i < Define.MAX_LIGHTS; i++)
+                    for (int i = 0; i < CacheDataProvider.Define.MAX_LIGHTS; i++)
                     {
                         if (lightNumberBits[i])
                         {
-                            keyValuePair.Add(i + 1, lightStatusBits[i] ? DEVICE_STATUS.ON : DEVICE_STATUS.OFF);
+                            keyValuePair.Add(i + 1, lightStatusBits[i] ? DEVICE_STATUS.CONNECTED : DEVICE_STATUS.DISCONNECTED);
                         }
                     }
                     return new LightDetailsExtendsData(bikeId, keyValuePair);
