@@ -1002,7 +1002,7 @@ namespace DeviceApp.ViewModel
         {
             // The distance unit changes only the Profile labels. The stored Distance values stay
             // in km.
-            var isDistanceMetric = config1.Value.UnitType == UNIT_TYPE.METRIC;
+            var isDistanceMetric = config1.Value.UnitType == UNIT_TYPE.SI;
             // Gender changes only the label (QOM or KOM). The stored Target value is always "KOM".
             var gender = cycleComputer.CreateRiderConfig().Value.Gender;
 
@@ -2142,7 +2142,7 @@ namespace DeviceApp.ViewModel
         /// </summary>
         void DisableLimitedDataFields()
         {
-            foreach (var limitedDataField in Define.GraphicalLimitedDataFieldDataList)
+            foreach (var limitedDataField in DeviceApp.Model.DataField.Define.GraphicalLimitedDataFieldDataList)
             {
                 if (cycleComputer.HasOlderdProtocolVersionThan(limitedDataField.LimitedProtocolVersionThreshold))
                 {

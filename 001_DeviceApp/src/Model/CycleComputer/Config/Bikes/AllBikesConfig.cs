@@ -14,7 +14,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
     public class AllBikesConfig : SyncableTableBase<BikeConfigTable>
     {
         // Cycle Computerのデータ領域
-        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.BIKE_CONFIG;
+        public override CYCLE_COMPUTER_CONFIGS Configs => CYCLE_COMPUTER_CONFIGS.ALL_BIKE_CONFIG;
 
         public AllBikesConfig(int cycomId, string bleId)
             : base(cycomId, bleId)
@@ -58,7 +58,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
         public Bike CreateSelectedBike(int bikeId)
         {
             // Bike IDs start at 1, so 0 and anything above BIKE_NUMBER are rejected.
-            if (0 < bikeId && bikeId <= Define.BIKE_NUMBER)
+            if (0 < bikeId && bikeId <= CacheDataProvider.Define.BIKE_NUMBER)
             {
                 return new Bike(this.Value.CycleComputerID, bikeId, this.BleID);
             }

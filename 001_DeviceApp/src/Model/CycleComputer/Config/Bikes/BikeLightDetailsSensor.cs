@@ -55,7 +55,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
             {
                 // The device copy is removed first; the local row is removed only after the device
                 // agrees, so a failed write leaves the cache matching the device.
-                var result = await BleAccessor.WriteSensorDeleteAsync(BleID, Sensor.BikeID, SENSOR_TYPE.LIGHT_DETAILS, Sensor.LightID);
+                var result = await BleAccessor.WriteSensorDeleteAsync(BleID, Sensor.BikeID, SENSOR_TYPE.LIGHT, Sensor.LightID);
                 if (result == ERROR_CODE.NO_ERROR)
                 {
                     if (!Delete())
@@ -85,7 +85,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
             {
                 // The write format depends on the firmware of the computer being configured, read
                 // from the application properties.
-                var cycomm = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as DeviceApp.Model.CycleComputer.CycleComputer;
+                var cycomm = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as global::DeviceApp.Model.CycleComputer.CycleComputer;
                 var result = await BleAccessor.WriteLightSensorDetailsAsync(BleID, Sensor, cycomm.Value.FirmwareVersion);
 
                 // The cache is updated only after the device accepts the write.
@@ -110,7 +110,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Bikes
         {
             try
             {
-                var cycomm = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as DeviceApp.Model.CycleComputer.CycleComputer;
+                var cycomm = Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as global::DeviceApp.Model.CycleComputer.CycleComputer;
                 var result = await BleAccessor.ReadLightSensorDetailsAsync(BleID, Sensor.BikeID, Sensor.LightID, cycomm.Value.FirmwareVersion);
 
                 // On a failed read the cached row is left untouched.
