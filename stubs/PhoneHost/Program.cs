@@ -1,41 +1,93 @@
 // PhoneHost: runs the app as a phone would (003's MainActivity: initialise Xamarin.Forms, create
 // App, load it), then reads the user's touch from standard input, one command a line, and prints
-// what the screen shows after each:
+// what the screen shows after each on standard output (the app's and the servers' logs go to
+// standard error):
 //   show | tab N | tap TEXT | type NAME TEXT | toggle NAME | pick NAME ITEM | answer TEXT | back
 //   wait MS | sleep | resume | open ARG | notify APP TITLE TEXT | quit   (end of input quits)
-// The phone has Bluetooth on with the bike's devices in range (stubs/Plugin.BLE's BikeDevices).
-// The app's data folder: $PHONEHOST_DATA, else DeviceApp under the user's data folder.
+// The phone has Bluetooth on with the bike's devices in range (stubs/Plugin.BLE's BikeDevices), and
+// the web services' addresses point at the local replacements: $PHONEHOST_SERVERS when given, else
+// stubs/Servers run in this process. The app's data folder: $PHONEHOST_DATA, else DeviceApp under
+// the user's data folder (the servers keep theirs next to it).
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using DeviceApp;
+using DeviceApp.Model.AGPS;
+using DeviceApp.Model.SyvoTor;
+using DeviceApp.View.OAuthAccountSignIn;
 using Plugin.BLE.StandIn;
 
 namespace PhoneHost
 {
     public static class Program
     {
-        public static void StartApp(string dataFolder)
+        public static void StartApp(string dataFolder, string servers = null)
         {
+            servers ??= StartServers(dataFolder.TrimEnd('/') + ".servers");
             BikeDevices.Install();
             Phone.BackKeyAllowed = () => App.AllowBackButton;
-            Phone.Start(() => new App(), dataFolder);
+            Phone.Start(() =>
+            {
+                PointAt(servers.TrimEnd('/'));
+                return new App();
+            }, dataFolder);
+        }
+
+        /// <summary>Runs stubs/Servers on a free port of 127.0.0.1 in this process; returns its address.</summary>
+        static string StartServers(string storeFolder)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var main = Assembly.Load("Servers").EntryPoint;
+            new Thread(() => main.Invoke(null, new object[] { new[] { storeFolder, port.ToString() } })) { IsBackground = true }.Start();
+            for (var tries = 0; tries < 100; tries++, Thread.Sleep(100))
+                try
+                {
+                    using (new TcpClient("127.0.0.1", port))
+                        break;
+                }
+                catch (SocketException) { }
+            return "http://127.0.0.1:" + port;
+        }
+
+        /// <summary>Each web service at its path on the local replacement (stubs/Servers/Program.cs lists them).</summary>
+        static void PointAt(string server)
+        {
+            SyvoTorAccessor.CYCLO_SPHERE_URI = SyvoTorAccessor.VERI_CYCLO_SPHERE_URI = server + "/portal/";
+            SyvoTorAccessor.CYCLO_SPHERE_RESOURCES_URI = SyvoTorAccessor.VERI_CYCLO_SPHERE_RESOURCES_URI = server + "/api/v1/resources/";
+            SyvoTorAccessor.CYCLO_SPHERE_DEVICES_URI = SyvoTorAccessor.VERI_CYCLO_SPHERE_DEVICES_URI = server + "/api/v2/devices/";
+            AGPSAccessor.AGPS_URL = server + "/ublox/GetOfflineData.ashx";
+            Constants.StravaServerUrl = server + "/strava/";
+            Constants.TrainingPeaksOAuthServerUrl = Constants.TrainingPeaksApiServerUrl = server + "/trainingpeaks/";
+            Constants.RideWithGPSServerUrl = server + "/ridewithgps/";
+            Constants.Google_AuthorizeUrl = server + "/google/oauth/authorize";
+            Constants.Google_AccessTokenUrl = server + "/google/oauth/token";
+            Constants.Facebook_AuthorizeUrl = server + "/facebook/oauth/authorize";
         }
 
         public static void Main()
         {
+            var screen = Console.Out;
+            Console.SetOut(Console.Error);
             StartApp(Environment.GetEnvironmentVariable("PHONEHOST_DATA")
-                ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DeviceApp"));
-            Console.WriteLine(Phone.Show());
+                ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DeviceApp"),
+                Environment.GetEnvironmentVariable("PHONEHOST_SERVERS"));
+            screen.WriteLine(Phone.Show());
             while (true)
             {
                 var line = Console.ReadLine() ?? "quit";
                 if (line.Trim().Length == 0)
                     continue;
-                Console.WriteLine("> " + line);
-                var screen = Phone.Do(line);
-                if (screen == null)
+                screen.WriteLine("> " + line);
+                var shown = Phone.Do(line);
+                if (shown == null)
                     break;
-                Console.WriteLine(screen);
+                screen.WriteLine(shown);
             }
         }
     }

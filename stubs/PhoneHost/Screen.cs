@@ -99,6 +99,7 @@ namespace PhoneHost
                 CheckBox box => $"{NameOf(box)}: {(box.Checked ? "[x]" : "[ ]")}",
                 Picker picker => $"{NameOf(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")} v",
                 Cell cell => "- " + TextOf(cell),
+                WebView web => "web: " + (web.Source as UrlWebViewSource)?.Url,
                 _ => null,
             };
             if (!string.IsNullOrWhiteSpace(line))
@@ -141,20 +142,15 @@ namespace PhoneHost
             _ => null,
         }).Where(t => !string.IsNullOrWhiteSpace(t)));
 
-        static bool Matches(Element element, string key) =>
-            (Names.TryGetValue(element, out var name) && name.Equals(key, StringComparison.OrdinalIgnoreCase))
-            || (element is InputView input && input.Placeholder?.Contains(key, StringComparison.OrdinalIgnoreCase) == true)
-            || (element is Picker picker && picker.Title?.Contains(key, StringComparison.OrdinalIgnoreCase) == true)
-            || TextOf(element).Contains(key, StringComparison.OrdinalIgnoreCase);
+        /// <summary>Whether the element's name, placeholder, title or text is the key (exact), or holds it.</summary>
+        static bool Matches(Element element, string key, bool exact) =>
+            new[] { Names.GetValueOrDefault(element), (element as InputView)?.Placeholder, (element as Picker)?.Title, TextOf(element) }
+                .Any(t => t != null && (exact ? t.Equals(key, StringComparison.OrdinalIgnoreCase) : t.Contains(key, StringComparison.OrdinalIgnoreCase)));
 
-        /// <summary>The innermost visible element that matches the key and holds a T (or is one).</summary>
-        static T Find<T>(string key, Func<T, bool> usable = null) where T : class
-        {
-            foreach (var element in InnermostFirst(Top()))
-                if (Matches(element, key) && Visible(element).OfType<T>().FirstOrDefault(usable ?? (_ => true)) is T found)
-                    return found;
-            return null;
-        }
+        /// <summary>The innermost visible element that is the key (else holds it) and holds a usable T, or is one.</summary>
+        static T Find<T>(string key, Func<T, bool> usable = null) where T : class =>
+            new[] { true, false }.SelectMany(exact => InnermostFirst(Top()).Where(e => Matches(e, key, exact)))
+                .Select(e => Visible(e).OfType<T>().FirstOrDefault(usable ?? (_ => true))).FirstOrDefault(found => found != null);
 
         /// <summary>What a tap on the element does on the phone (the control's or renderer's part); null when nothing.</summary>
         static Action TapOf(Element element)
@@ -178,7 +174,7 @@ namespace PhoneHost
         public static string Tap(string text)
         {
             var top = Top();
-            var tap = InnermostFirst(top).Concat(top.ToolbarItems).FirstOrDefault(e => TapOf(e) != null && Matches(e, text));
+            var tap = new[] { true, false }.SelectMany(exact => InnermostFirst(top).Concat(top.ToolbarItems).Where(e => TapOf(e) != null && Matches(e, text, exact))).FirstOrDefault();
             if (tap == null)
                 return $"nothing to tap holds \"{text}\"";
             TapOf(tap)();
@@ -189,6 +185,8 @@ namespace PhoneHost
         {
             if (!(Main is TabbedPage tabs) || number < 1 || number > tabs.Children.Count)
                 return "no tab " + number;
+            if (PopupNavigation.Instance.PopupStack.Count > 0 || Main.Navigation.ModalStack.Count > 0)
+                return "the tab bar is covered";
             tabs.CurrentPage = tabs.Children[number - 1];
             return null;
         }

@@ -25,6 +25,9 @@ namespace DeviceApp.View
         private void InitializeComponent()
         {
             Title = Localize("Device");
+            // App.xaml holds the theme two merges down, where the Resources indexer does not look.
+            Application.Current.Resources.TryGetValue("Label3Style", out object label3Style);
+            Application.Current.Resources.TryGetValue("Border2Style", out object border2Style);
 
             var content = new StackLayout
             {
@@ -42,7 +45,7 @@ namespace DeviceApp.View
             {
                 Margin = new Thickness(16, 0, 16, 0),
                 LineHeight = 10,
-                Style = (Style)Application.Current.Resources["Label3Style"],
+                Style = (Style)label3Style,
                 HorizontalTextAlignment = TextAlignment.Center,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Text = Localize("G003NoDevice")
@@ -71,7 +74,7 @@ namespace DeviceApp.View
             };
             footer.Children.Add(new BoxView
             {
-                Style = (Style)Application.Current.Resources["Border2Style"]
+                Style = (Style)border2Style
             });
 
             var buttonGrid = new Grid

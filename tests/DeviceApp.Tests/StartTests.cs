@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using DeviceApp.Resource;
+using PhoneHost;
+using Xunit;
+
+// Xamarin.Forms' platform, the Bluetooth stand-in and the app's accessors are one per process:
+// tests that set them up must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DeviceApp.Tests
+{
+    public class StartTests
+    {
+        /// <summary>
+        /// The start as on the phone (stubs/PhoneHost, with the local servers): on a fresh data
+        /// folder App first asks for the terms; once agreed, its tab page opens on the device tab
+        /// with an empty device list, the third tab shows the Other menu, a tap on its app-settings
+        /// row opens that page and the back arrow returns.
+        /// </summary>
+        [Fact]
+        public void AppStartsOnItsTabsAndOpensTheOtherMenu()
+        {
+            PhoneHost.Program.StartApp(Path.Combine(Path.GetTempPath(), "StartTests-" + Guid.NewGuid().ToString("N")));
+            Assert.Contains($"# {AppResources.TermsAndConditionsTitle} (G002)", Phone.Show());
+
+            var devices = Phone.Do("tap " + AppResources.AgreeButton);
+            Assert.Contains($"tabs: 1 {AppResources.TabTitleLive} | *2 {AppResources.TabTitleDevice} | 3 {AppResources.TabTitleOther}", devices);
+            Assert.Contains("(G003)", devices);
+            Assert.Contains(AppResources.G003NoDevice, devices);
+
+            var other = Phone.Do("tab 3");
+            Assert.Contains("(G006)", other);
+            Assert.Contains(AppResources.G006DeviceAppSetting, other);
+
+            var settings = Phone.Do("tap " + AppResources.G006DeviceAppSetting);
+            Assert.Contains($"# {AppResources.G006DeviceAppSetting} (G010DeviceSetting)", settings);
+            Assert.Contains("(G006)", Phone.Do("back"));
+        }
+    }
+}
