@@ -1,6 +1,7 @@
 // The phone's part of starting the app, as 003's MainActivity and Xamarin.Forms' LoadApplication
 // do it, and the commands that stand for the user's touch (see Program.cs for the list).
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -40,6 +41,11 @@ namespace PhoneHost
             var arg = words.Length > 1 ? words[1] : "";
             var args = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             string note = null;
+            int dialogs;
+            lock (Platform.Dialogs)
+                dialogs = Platform.Dialogs.Count;
+            if (dialogs > 0 && new[] { "tab", "tap", "type", "toggle", "pick", "back" }.Contains(command))
+                return "a dialog is open: answer it\n" + Show();
             switch (command)
             {
                 case "show": break;
