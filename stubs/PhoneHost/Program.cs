@@ -62,6 +62,10 @@ namespace PhoneHost
             SyvoTorAccessor.CYCLO_SPHERE_RESOURCES_URI = SyvoTorAccessor.VERI_CYCLO_SPHERE_RESOURCES_URI = server + "/api/v1/resources/";
             SyvoTorAccessor.CYCLO_SPHERE_DEVICES_URI = SyvoTorAccessor.VERI_CYCLO_SPHERE_DEVICES_URI = server + "/api/v2/devices/";
             AGPSAccessor.AGPS_URL = server + "/ublox/GetOfflineData.ashx";
+            DeviceApp.Model.Weather.OpenWeatherMap.URL_OWM_INFO = server + "/openweathermap/data/2.5/weather?lat={0}&lon={1}&appid={2}";
+            var address = new Uri(server);
+            App.ReachabilityProbeHost = address.Host;
+            App.ReachabilityProbePort = address.Port;
             Constants.StravaServerUrl = server + "/strava/";
             Constants.TrainingPeaksOAuthServerUrl = Constants.TrainingPeaksApiServerUrl = server + "/trainingpeaks/";
             Constants.RideWithGPSServerUrl = server + "/ridewithgps/";

@@ -23,8 +23,7 @@ namespace DeviceApp.Tests
         [Fact]
         public async Task CycleComputerPassesTheConnectChecksAndKeepsEachBikesSetting()
         {
-            UiThread.Install();
-            BikeDevices.Install();
+            _ = TestApp.FirstScreen; // the phone's main thread and the bike devices
             var adapter = CrossBluetoothLE.Current.Adapter;
             adapter.ScanTimeout = 100;
             IDevice found = null;
@@ -63,38 +62,6 @@ namespace DeviceApp.Tests
             var task = (Task)target.GetType().GetMethod(method).Invoke(target, args);
             await task;
             return task.GetType().GetProperty("Result").GetValue(task);
-        }
-
-        /// <summary>The one piece of a phone platform the app's BLE path needs: TaskSerializer posts each
-        /// GATT call with Device.BeginInvokeOnMainThread, run here on one thread of its own.</summary>
-        class UiThread : IPlatformServices
-        {
-            readonly System.Collections.Concurrent.BlockingCollection<Action> queue = new System.Collections.Concurrent.BlockingCollection<Action>();
-
-            public static void Install()
-            {
-                try { _ = Device.PlatformServices; }
-                catch (InvalidOperationException) { Device.PlatformServices = new UiThread(); }
-            }
-
-            UiThread() => new Thread(() => { foreach (var action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true }.Start();
-
-            public void BeginInvokeOnMainThread(Action action) => queue.Add(action);
-            public bool IsInvokeRequired => true;
-            public string RuntimePlatform => Device.Android;
-            public OSAppTheme RequestedTheme => OSAppTheme.Light;
-            public Ticker CreateTicker() => null;
-            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-            public string GetHash(string input) => input;
-            public string GetMD5Hash(string input) => input;
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
-            public Color GetNamedColor(string name) => Color.Default;
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-            public void OpenUriAction(Uri uri) { }
-            public void StartTimer(TimeSpan interval, Func<bool> callback) { }
-            public void QuitApplication() { }
         }
     }
 }

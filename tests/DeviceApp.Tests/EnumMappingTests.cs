@@ -23,32 +23,10 @@ namespace DeviceApp.Tests
             public override Task<byte[]> ReadAsync(CancellationToken cancellationToken = default) => Task.FromResult(reply);
         }
 
-        // The BLE task queue posts each step to the phone's main thread; here the thread pool
-        // plays it.
-        class PoolPlatform : IPlatformServices
-        {
-            public bool IsInvokeRequired => false;
-            public string RuntimePlatform => Device.Android;
-            public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
-            public void BeginInvokeOnMainThread(Action action) => Task.Run(action);
-            public Ticker CreateTicker() => throw new NotSupportedException();
-            public System.Reflection.Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-            public string GetHash(string input) => throw new NotSupportedException();
-            public string GetMD5Hash(string input) => throw new NotSupportedException();
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
-            public Color GetNamedColor(string name) => Color.Default;
-            public Task<System.IO.Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-            public void OpenUriAction(Uri uri) => throw new NotSupportedException();
-            public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
-            public void QuitApplication() { }
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => default;
-        }
-
         [Fact]
         public async Task LeftPedallingMonitorRecordIsReadAsPedallingMonitorSensor()
         {
-            Device.PlatformServices = new PoolPlatform();
+            _ = TestApp.FirstScreen; // the BLE task queue posts each step to the phone's main thread
             var device = new StandInDevice(Guid.NewGuid(), "CA600") { State = DeviceState.Connected };
             var service = new StandInService(Guid.NewGuid(), device);
             // Flags: enabled, connected, ANT, firmware and torque present; bike 1; sensor type 0x41

@@ -12,17 +12,12 @@ using Xunit;
 
 namespace DeviceApp.Tests
 {
-    // Out of the test build until 001's PageSetManager.cs, CycleComputer.cs and the LayoutTypeNN
-    // views compile (see DeviceApp.Tests.csproj).
     public partial class ResourceTests
     {
         [Fact]
         public void DefaultPageSetsCarryThePartsOfTheirLayouts()
         {
-            // Just enough Forms for Application.Current, its Properties and the theme the layouts use.
-            Device.PlatformServices = DispatchProxy.Create<IPlatformServices, NoPlatform>();
-            DependencyService.Register<ISystemResourcesProvider, NoSystemResources>();
-            new Application { Resources = new AppTheme() };
+            _ = TestApp.FirstScreen;
             var device = new CycleComputer(new CycleComputerTable { DeviceID = "T", BleID = "T", ProtocolVersion = "P_004.004" });
             Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] = device;
 
@@ -40,18 +35,6 @@ namespace DeviceApp.Tests
             device.Value.ProtocolVersion = "P_002.000";
             Assert.True(PageSetManager.IsExistLimitedDataFieldPartsInPageSet(0, device));
             Assert.False(PageSetManager.IsExistLimitedDataFieldPartsInPageSet(6, device));
-        }
-
-        public class NoSystemResources : ISystemResourcesProvider
-        {
-            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-        }
-
-        public class NoPlatform : DispatchProxy
-        {
-            protected override object Invoke(MethodInfo method, object[] args) =>
-                method.Name == nameof(IPlatformServices.GetAssemblies) ? AppDomain.CurrentDomain.GetAssemblies()
-                : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
         }
     }
 }

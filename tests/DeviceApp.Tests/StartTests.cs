@@ -21,10 +21,10 @@ namespace DeviceApp.Tests
         [Fact]
         public void AppStartsOnItsTabsAndOpensTheOtherMenu()
         {
-            PhoneHost.Program.StartApp(Path.Combine(Path.GetTempPath(), "StartTests-" + Guid.NewGuid().ToString("N")));
-            Assert.Contains($"# {AppResources.TermsAndConditionsTitle} (G002)", Phone.Show());
+            Assert.Contains($"# {AppResources.TermsAndConditionsTitle} (G002)", TestApp.FirstScreen);
 
-            var devices = Phone.Do("tap " + AppResources.AgreeButton);
+            TestApp.PastTerms();
+            var devices = Phone.Do("tab 2");
             Assert.Contains($"tabs: 1 {AppResources.TabTitleLive} | *2 {AppResources.TabTitleDevice} | 3 {AppResources.TabTitleOther}", devices);
             Assert.Contains("(G003)", devices);
             Assert.Contains(AppResources.G003NoDevice, devices);
