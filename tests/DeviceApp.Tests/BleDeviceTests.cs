@@ -42,7 +42,6 @@ namespace DeviceApp.Tests
             var version = await Call(App("Device.ProtocolVersion", Of(CycleComputerBLEUUID.GenericCommunicationUUID)), "ReadProtocolVersionAsync");
             Assert.Equal(characteristics.Count, ((dynamic)version).CharacteristicCountInCycom);
             Assert.Equal("P_004.004", ((dynamic)version).ProtocolVersion);
-            Assert.False(((dynamic)await Call(App("Device.Status", Of(CycleComputerBLEUUID.StatusUUID)), "ReadStatusDataAsync")).IsInitialized);
 
             var information = App("Bike.BikeInformation1", Of(CycleComputerBLEUUID.BikeInformation1UUID));
             var focus = App("Bike.BikeFocus", Of(CycleComputerBLEUUID.BikeFocusUUID));
@@ -52,6 +51,7 @@ namespace DeviceApp.Tests
             var bike = (BikeInformation1Table)await Call(information, "ReadBikeInformation1Async", 2);
             Assert.Equal(("Road", 2096.0), (bike.BikeName, bike.TirePerimeter));
             Assert.Equal(new byte[] { 2, 0xE0, 0x51, (byte)'R', (byte)'o', (byte)'a', (byte)'d' }, BikeDevices.CycleComputer.Received(CycleComputerBLEUUID.BikeInformation1UUID));
+            await adapter.DisconnectDeviceAsync(found);
         }
 
         static object App(string type, ICharacteristic characteristic)

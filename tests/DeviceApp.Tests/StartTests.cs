@@ -23,8 +23,7 @@ namespace DeviceApp.Tests
         {
             Assert.Contains($"# {AppResources.TermsAndConditionsTitle} (G002)", TestApp.FirstScreen);
 
-            TestApp.PastTerms();
-            var devices = Phone.Do("tab 2");
+            var devices = TestApp.PastTerms();
             Assert.Contains($"tabs: 1 {AppResources.TabTitleLive} | *2 {AppResources.TabTitleDevice} | 3 {AppResources.TabTitleOther}", devices);
             Assert.Contains("(G003)", devices);
             Assert.Contains(AppResources.G003NoDevice, devices);
@@ -36,6 +35,13 @@ namespace DeviceApp.Tests
             var settings = Phone.Do("tap " + AppResources.G006DeviceAppSetting);
             Assert.Contains($"# {AppResources.G006DeviceAppSetting} (G010DeviceSetting)", settings);
             Assert.Contains("(G006)", Phone.Do("back"));
+        }
+
+        /// <summary>Temporary check of the shared pairing helper (jobs J2).</summary>
+        [Fact]
+        public void PairingHelperRegistersTheCycleComputer()
+        {
+            Assert.Contains("P-000001", TestApp.PairedCycleComputer());
         }
     }
 }

@@ -12,21 +12,46 @@ namespace DeviceApp.Tests
     /// </summary>
     static class TestApp
     {
-        static readonly Lazy<string> firstScreen = new Lazy<string>(() =>
+        static readonly Lazy<(string, string)> firstLaunch = new Lazy<(string, string)>(() =>
         {
             PhoneHost.Program.StartApp(Path.Combine(Path.GetTempPath(), "DeviceApp.Tests-" + Guid.NewGuid().ToString("N")));
-            return Phone.Show();
+            return (Phone.Show(), Phone.Do("tap " + AppResources.AgreeButton));
         });
 
         /// <summary>What the app showed right after its first start on a fresh data folder.</summary>
-        public static string FirstScreen => firstScreen.Value;
+        public static string FirstScreen => firstLaunch.Value.Item1;
 
-        /// <summary>Starts the app if needed and accepts the terms if they are still asked for.</summary>
-        public static string PastTerms()
+        /// <summary>Starts the app if needed; returns what it showed once the terms were accepted.</summary>
+        public static string PastTerms() => firstLaunch.Value.Item2;
+
+        /// <summary>Shows the screen until it holds every text given, for at most the time given.</summary>
+        public static string WaitFor(int milliseconds, params string[] texts)
         {
-            _ = FirstScreen;
+            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
             var screen = Phone.Show();
-            return screen.Contains("(G002)") ? Phone.Do("tap " + AppResources.AgreeButton) : screen;
+            while (!Array.TrueForAll(texts, screen.Contains) && DateTime.UtcNow < until)
+                screen = Phone.Do("wait 100");
+            return screen;
+        }
+
+        /// <summary>
+        /// Pairs the stand-in cycle computer as a user does (G003 → G004 → G005), if it isn't
+        /// registered yet, and declines the setup wizard; returns the device list.
+        /// </summary>
+        public static string PairedCycleComputer()
+        {
+            PastTerms();
+            var list = Phone.Do("tab 2");
+            if (list.Contains("P-000001"))
+                return list;
+            Phone.Do("tap " + AppResources.G003AddNewDevice);
+            Phone.Do("tap SGX-CA600");
+            WaitFor(10000, "P-000001");
+            Phone.Do("tap P-000001");
+            WaitFor(30000, "alert: " + AppResources.G003DialogToWizard);
+            Phone.Do("answer " + AppResources.Cancel);
+            WaitFor(30000, "alert: " + AppResources.C019SetupFinishedPopup);
+            return Phone.Do("answer " + AppResources.OK);
         }
     }
 }
