@@ -2,6 +2,7 @@
 // calls BikeDevices.Install() before the app first asks for CrossBluetoothLE.Current, and a test reads what
 // a device received through CycleComputer, LeftSensor and RightSensor (Received(characteristic id)).
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -21,6 +22,10 @@ namespace Plugin.BLE.StandIn
             Adapter.InRange.Add(CycleComputer = new CycleComputerStandIn(IdOf(cycleComputer), cycleComputer));
             Adapter.InRange.Add(LeftSensor = new PedallingSensorStandIn(IdOf(leftSensor), leftSensor));
             Adapter.InRange.Add(RightSensor = new PedallingSensorStandIn(IdOf(rightSensor), rightSensor));
+            // The cycle computer hears the two pedalling sensors (BLE) and an ANT+ heart-rate strap (ANT id 12345).
+            foreach (var sensor in new[] { (0x41, LeftSensor), (0x40, RightSensor) })
+                CycleComputer.SensorsInRange.Add(new byte[] { 1, (byte)sensor.Item1 }.Concat(sensor.Item2.Id.ToByteArray().Take(6)).Concat(Encoding.UTF8.GetBytes(sensor.Item2.Name)).ToArray());
+            CycleComputer.SensorsInRange.Add(new byte[] { 0, 0x78 }.Concat(BitConverter.GetBytes((ushort)12345)).ToArray());
             CrossBluetoothLE.Current = new StandInBluetoothLE(Adapter, isOn: true);
         }
 

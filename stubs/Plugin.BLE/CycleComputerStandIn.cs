@@ -9,6 +9,8 @@
 // - After a write, the WriteResult and GenericWriteResult descriptors hold its result.
 // - A request characteristic answers StartUpdatesAsync with one notification: [result][details].
 // - An upload is kept as a file under its FileName descriptor; FileList, Ready and Download serve it back.
+// - A sensor search notifies each sensor in range; the sensors added to a bike are kept per bike and type, with
+//   their last settings, and read back through SensorNumbers, SensorDetails and the maker and model records.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -54,7 +56,9 @@ namespace Plugin.BLE.StandIn
             Approval = Unit(0x9109), Generic = Unit(0x910c), BikeConfig = Bike(0x0812), BikeFocus = Bike(0x0814),
             SpeedPriority = Bike(0x080a), Sprocket = Bike(0x080f), FileList = FileControl(0x1c00), FileRemove = FileControl(0x1c01),
             Ready = FileControl(0x1c02), Download = FileControl(0x1c03), Upload = FileControl(0x1c04),
-            AddPartner = Partner(0x9a02);
+            AddPartner = Partner(0x9a02), SensorNumbers = Bike(0x0800), SensorDetails = Bike(0x0801), SensorMaker = Bike(0x0802),
+            SensorModel = Bike(0x0803), SensorAdd = Bike(0x0804), SensorDelete = Bike(0x0805), SensorSettings = Bike(0x0806);
+        internal static readonly Guid FindSensor = Bike(0x0813);
 
         // The characteristics whose request is answered by a notification of its result alone.
         static readonly Guid[] Requests = { Unit(0x9106), Map(0xa305), Map(0xa304), Wifi(0xdd01), Setting(0xab0a), Setting(0xab11) };
@@ -67,7 +71,8 @@ namespace Plugin.BLE.StandIn
             FileName = Guid.Parse("5adb4324-d153-4880-a822-5efece12a684"),
             FileType = Guid.Parse("4fabbc7d-e5eb-4a04-9a5d-781be246293f"),
             PartnerDevice = Guid.Parse("45253791-d0c2-4185-b8a9-44ec6d0f9c03");
-        internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba");
+        internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba"),
+            SensorSelect = Guid.Parse("58c55ec7-9942-4219-8320-2d29305cd98b");
 
         // The records the app reads before it writes them: their length in a reset unit and where they
         // carry the bike id (-1: one record for the whole unit). Generic information records go by
@@ -89,6 +94,8 @@ namespace Plugin.BLE.StandIn
         readonly ConcurrentDictionary<(Guid Id, int Type, int Bike), byte[]> records = new ConcurrentDictionary<(Guid, int, int), byte[]>();
         readonly ConcurrentDictionary<string, (int Type, long Date, byte[] Content)> files = new ConcurrentDictionary<string, (int, long, byte[])>();
         readonly MemoryStream upload = new MemoryStream();
+        // Each bike's sensors by type: what SensorAdd wrote ([flags][bike][type][id][name]) and the last SensorSettings.
+        readonly ConcurrentDictionary<(int Bike, byte Type), (byte[] Added, byte[] Settings)> sensors = new ConcurrentDictionary<(int, byte), (byte[], byte[])>();
         byte[] download = new byte[0];
 
         public CycleComputerStandIn(Guid id, string name)
@@ -107,6 +114,10 @@ namespace Plugin.BLE.StandIn
         public string SystemVersion { get; set; } = "20190625.03.0.00";
         /// <summary>Set when the app writes Initialize (the end of its setup); a reset unit is not.</summary>
         public bool IsInitialized { get; set; }
+        /// <summary>Recording a ride (the rider started it on the unit).</summary>
+        public bool IsLogging { get; set; }
+        /// <summary>The sensors the unit hears when it searches, as it notifies them: [flags (bit 0: BLE)][type][id: 6 bytes BLE, 2 ANT][name].</summary>
+        public List<byte[]> SensorsInRange { get; } = new List<byte[]>();
         /// <summary>When settings and page sets last changed on the unit (Unix ms; 0: never).</summary>
         public long SettingsChanged { get; set; }
         public long PageSetsChanged { get; set; }
@@ -120,7 +131,7 @@ namespace Plugin.BLE.StandIn
         /// <summary>A setting changed on the unit itself: the record is kept and the unit's settings date moves on.</summary>
         public void ChangeOnUnit(Guid characteristicId, byte[] record)
         {
-            Keep(characteristicId, record);
+            if (ChangedSensor(characteristicId, record) == null) Keep(characteristicId, record);
             SettingsChanged = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
 
@@ -133,6 +144,8 @@ namespace Plugin.BLE.StandIn
             }
             if (c.Id == FileList) return ListedFile(c);
             if (c.Id == Download) return c.Cursor * ChunkSize < download.Length ? Chunk(c.Cursor++) : new byte[0];
+            if (c.Id == SensorNumbers) return new[] { (byte)FocusedBike, (byte)BikeSensors().Count() }.Concat(BikeSensors().Select(x => x.Key.Type)).ToArray();
+            if (c.Id == SensorDetails || c.Id == SensorMaker || c.Id == SensorModel) return SensorRecord(c.Id, c.Descriptor(SensorSelect).Value.FirstOrDefault());
             return Computed(c.Id) ?? Record(c.Id, 0);
         }
 
@@ -142,6 +155,7 @@ namespace Plugin.BLE.StandIn
             if (c.Id == Upload) result = Uploaded(c, data);
             else if (c.Id == FileRemove && data.Length > 0) files.TryRemove(Encoding.UTF8.GetString(data, 1, data.Length - 1), out _);
             else if (c.Id == Initialize) IsInitialized = data.Length > 0 && data[0] == 1;
+            else if (ChangedSensor(c.Id, data) is byte changed) result = changed;
             else if (data.Length > 0) Keep(c.Id, data);
             c.Descriptor(c.Id == Generic ? GenericWriteResult : WriteResult).Value = new[] { result };
         }
@@ -185,7 +199,7 @@ namespace Plugin.BLE.StandIn
         byte[] Computed(Guid id)
         {
             if (id == Status)
-                return new[] { (byte)(IsInitialized ? 4 : 0) }.Concat(BitConverter.GetBytes(FreeSpace)).Concat(BitConverter.GetBytes(SettingsChanged))
+                return new[] { (byte)((IsInitialized ? 4 : 0) | (IsLogging ? 1 : 0)) }.Concat(BitConverter.GetBytes(FreeSpace)).Concat(BitConverter.GetBytes(SettingsChanged))
                     .Concat(BitConverter.GetBytes(PageSetsChanged)).Concat(Encoding.UTF8.GetBytes(SystemVersion)).ToArray();
             if (id == Battery) return new byte[] { 0, BatteryLevel }.Concat(BitConverter.GetBytes(0)).ToArray();
             if (id == Map(0xa306)) return BitConverter.GetBytes(FreeSpace);
@@ -193,6 +207,45 @@ namespace Plugin.BLE.StandIn
             var text = id == Bike(0x0809) || id == Sig(0x2a25) ? Digits : id == Sig(0x2a24) ? "CA600" : id == Sig(0x2a27) ? "1"
                 : id == Sig(0x2a26) || id == Sig(0x2a28) ? SystemVersion : id == Sig(0x2a29) ? "PioneerCorporation" : null;
             return text == null ? null : Encoding.UTF8.GetBytes(text);
+        }
+
+        IEnumerable<KeyValuePair<(int Bike, byte Type), (byte[] Added, byte[] Settings)>> BikeSensors()
+            => sensors.Where(x => x.Key.Bike == FocusedBike).OrderBy(x => x.Key.Type);
+
+        // SensorAdd, SensorDelete and SensorSettings: [..][bike][type].. (Add and Settings after a flags byte); null for other characteristics.
+        byte? ChangedSensor(Guid id, byte[] data)
+        {
+            if (id != SensorAdd && id != SensorDelete && id != SensorSettings) return null;
+            int at = id == SensorDelete ? 0 : 1;
+            if (data.Length < at + 2) return InvalidFormat;
+            var key = (data[at], data[at + 1]);
+            if (id == SensorAdd) sensors[key] = (data, null);
+            else if (!sensors.ContainsKey(key)) return FileNotFound;
+            else if (id == SensorDelete) sensors.TryRemove(key, out _);
+            else sensors[key] = (sensors[key].Added, data);
+            return NoError;
+        }
+
+        // Details: [flags u16: enabled, connected, BLE, torque present][bike][type][battery][PMS: torque, auto zero | trainer: links][id][name];
+        // maker and model: [bike][type] and an empty name (the unit reads none from these sensors).
+        byte[] SensorRecord(Guid id, byte type)
+        {
+            if (!sensors.TryGetValue((FocusedBike, type), out var sensor)) return new byte[0];
+            var (added, settings) = sensor;
+            if (id != SensorDetails) return new[] { (byte)FocusedBike, type };
+            bool ble = (added[0] & 1) == 1, pms = type == 0x40 || type == 0x41;
+            int idLength = ble ? 6 : 2;
+            var heard = new[] { added[0] }.Concat(added.Skip(2).Take(1 + idLength)).ToArray();
+            bool connected = SensorsInRange.Any(s => s.Take(heard.Length).SequenceEqual(heard));
+            int extraLength = type == 0x11 || pms ? 2 : 0;
+            var extra = settings == null ? new byte[extraLength] : pms ? new[] { settings[4], settings[3] } : settings.Skip(3).Take(extraLength).ToArray();
+            var named = settings ?? added;
+            int nameAt = settings == null ? 3 + idLength : 3 + extraLength;
+            string name = Encoding.UTF8.GetString(named, nameAt, named.Length - nameAt);
+            byte flags = (byte)((settings == null || (settings[0] & 1) == 1 ? 1 : 0) | (connected ? 2 : 0) | (ble ? 4 : 0) | (pms ? 16 : 0));
+            byte light = (byte)(type == 0x23 && settings != null ? (settings[0] >> 1) & 3 : 0);
+            return new[] { flags, light, (byte)FocusedBike, type, (byte)(connected ? 2 : 8) }.Concat(extra)
+                .Concat(added.Skip(3).Take(idLength)).Concat(Encoding.UTF8.GetBytes(name)).ToArray();
         }
 
         byte[] ProtocolVersionRecord()
@@ -284,6 +337,7 @@ namespace Plugin.BLE.StandIn
             await base.StartUpdatesAsync();
             var answer = unit.Answer(this);
             if (answer != null) _ = NotifyAsync(answer);
+            if (Id == CycleComputerStandIn.FindSensor) _ = Task.Run(async () => { foreach (var heard in unit.SensorsInRange.ToArray()) await NotifyAsync(heard); });
         }
 
         public override Task<IDescriptor> GetDescriptorAsync(Guid id, CancellationToken cancellationToken = default)

@@ -86,6 +86,21 @@ namespace DeviceApp.View.DataFieldLayouts
         private readonly SKTypeface skTypeface = null;
 
         /// <summary>
+        /// The Label only measures the text (it is not seen); the text canvas lies over the tab's.
+        /// </summary>
+        public DataFieldLayoutCellCompoundHeader()
+        {
+            label = new Label { FontSize = FontSize, Opacity = 0 };
+            sKCanvasBgView = new SKCanvasView();
+            sKCanvasBgView.PaintSurface += SKCanvasView_Bg_PaintSurface;
+            sKCanvasView = new SKCanvasView();
+            sKCanvasView.PaintSurface += SKCanvasView_PaintSurface;
+            Children.Add(label);
+            Children.Add(sKCanvasBgView);
+            Children.Add(sKCanvasView);
+        }
+
+        /// <summary>
         /// 取得用のTextプロパティ
         /// </summary>
         public string Text => LabelText + OptionLabelText + SubLabelText + UnitText;

@@ -46,6 +46,18 @@ namespace DeviceApp.View.DataFieldLayouts
         private readonly SKTypeface skTypeface = null;
 
         /// <summary>
+        /// The Label only measures the text (it is not seen); the canvas draws it.
+        /// </summary>
+        public DataFieldLayoutCellLabel()
+        {
+            label = new Label { FontSize = FontSize, Opacity = 0 };
+            sKCanvasView = new SKCanvasView();
+            sKCanvasView.PaintSurface += SKCanvasView_PaintSurface;
+            Children.Add(label);
+            Children.Add(sKCanvasView);
+        }
+
+        /// <summary>
         /// Canvasで表示したいテキスト
         /// </summary>
         public string Text

@@ -211,6 +211,19 @@ namespace DeviceApp.View.DataFieldLayouts
         private readonly SKCanvasView sKCanvasView;
         private readonly SKTypeface skTypeface;
 
+        /// <summary>
+        /// The Label only measures the text (it is not seen); the canvas draws it.
+        /// </summary>
+        public DataFieldLayoutCellSimpleCompoundHeader()
+        {
+            deviceDensity = 1.0f;
+            label = new Label { FontSize = FontSize, Opacity = 0 };
+            sKCanvasView = new SKCanvasView();
+            sKCanvasView.PaintSurface += SKCanvasView_PaintSurface;
+            Children.Add(label);
+            Children.Add(sKCanvasView);
+        }
+
 
         /// <summary>
         /// The label gets its unconstrained width (-1) so label.Width reflects the full text; the
