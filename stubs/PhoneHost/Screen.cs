@@ -139,12 +139,13 @@ namespace PhoneHost
             Label label => label.FormattedText?.ToString() ?? label.Text,
             Button button => button.Text,
             TextCell cell => (cell.Text + " " + cell.Detail).Trim(),
+            ToolbarItem item => item.Text,
             _ => null,
         }).Where(t => !string.IsNullOrWhiteSpace(t)));
 
-        /// <summary>Whether the element's name, placeholder, title (a picker: as listed) or text is the key (exact), or holds it.</summary>
+        /// <summary>Whether the element's name, placeholder, title or text is the key (exact), or holds it.</summary>
         static bool Matches(Element element, string key, bool exact) =>
-            new[] { Names.GetValueOrDefault(element), (element as InputView)?.Placeholder, element is Picker ? NameOf(element) : null, (element as MenuItem)?.Text, TextOf(element) }
+            new[] { Names.GetValueOrDefault(element), (element as InputView)?.Placeholder, (element as Picker)?.Title, TextOf(element), exact ? NameOf(element) : null }
                 .Any(t => t != null && (exact ? t.Equals(key, StringComparison.OrdinalIgnoreCase) : t.Contains(key, StringComparison.OrdinalIgnoreCase)));
 
         /// <summary>The innermost visible element that is the key (else holds it) and holds a usable T, or is one.</summary>
