@@ -43,14 +43,15 @@ namespace DeviceApp.Droid
 
             // A fragment "state" equal to SyvoTorAccessor.State marks the return from the
             // app's own browser sign-in. Every other redirect goes to the current Xamarin.Auth
-            // authenticator.
+            // authenticator, if one is pending (C004's sign-up and forgotten-password pages
+            // return with none).
             if (fragmentDic.ContainsKey("state") && fragmentDic["state"].Equals(SyvoTorAccessor.State))
             {
                 var account = App.GetSyvoTorAccessor().ReceivedLoginResultFromBrowserAsync(uri);
             }
             else
             {
-                ((Xamarin.Auth.WebAuthenticator)AuthenticationState.Authenticator).OnPageLoading(uri);
+                ((Xamarin.Auth.WebAuthenticator)AuthenticationState.Authenticator)?.OnPageLoading(uri);
             }
 
             // ClearTop with SingleTop brings the existing MainActivity forward instead of stacking

@@ -71,7 +71,7 @@ namespace DeviceApp.Droid
             {
                 if (!string.IsNullOrEmpty(title) && (!string.IsNullOrEmpty(text) || !string.IsNullOrEmpty(bigText)))
                 {
-                    type = ANCS_CATEGORY.MESSAGE;
+                    type = ANCS_CATEGORY.SOCIAL;
                     // The expanded text is preferred when present.
                     content = string.IsNullOrEmpty(bigText) ? text : bigText;
                 }

@@ -59,7 +59,8 @@ namespace PhoneHost
                 case "wait": Thread.Sleep(int.TryParse(arg, out var ms) ? ms : 0); break;
                 case "sleep": OnUi(() => { App.SendSleep(); return null; }); break;
                 case "resume": OnUi(() => { App.SendResume(); return null; }); break;
-                case "open": case "notify": note = $"'{command}' is not there yet (it comes with the Android issue)"; break;
+                case "open": note = OnUiAsync(() => AndroidPart.Open(arg)); break;
+                case "notify": note = OnUi(() => AndroidPart.Notify(arg)); break;
                 case "quit": OnUi(() => { App.SendSleep(); return null; }); return null;
                 default: note = "commands: show, tab N, tap TEXT, type NAME TEXT, toggle NAME, pick NAME ITEM, answer TEXT, back, wait MS, sleep, resume, open ARG, notify APP TITLE TEXT, quit"; break;
             }

@@ -7,6 +7,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
+using CacheDataProvider;
 using DeviceApp;
 using DeviceApp.Model;
 using DeviceApp.Model.ANCS;
@@ -124,6 +125,10 @@ namespace PhoneHost
 
         public void Start(IncomingNotification incommingNotification) => Listening = incommingNotification != null && incommingNotification.Value.Validation;
         public void ToSetting() => Console.WriteLine("(the phone opens the notification access settings)");
+
+        /// <summary>As ANCSAgentFork.Notify, which MyNotificationReceiver calls while the fork listens.</summary>
+        public void Notify(ANCS_CATEGORY category, string title, string content, string displayName) =>
+            Notification?.Invoke(this, new NotificationEventArgs(category, title, content, displayName));
     }
 
     /// <summary>The phone's DFU library: none here, so every update ends aborted, reported as the caller's own failures are.</summary>
