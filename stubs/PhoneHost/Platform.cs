@@ -1,7 +1,8 @@
 // The part of Xamarin.Forms' Android platform that the shared code needs when no renderer exists
 // (what Forms.Init and LoadApplication set up on the phone): the platform services on the UI
 // thread, a ticker, the device info, the system resources, Application.Properties in a file,
-// the alert / action-sheet / prompt dialogs, and IsPlatformEnabled on every page as it is added.
+// the alert / action-sheet / prompt dialogs, IsPlatformEnabled on every page as it is added, and
+// the scroll a ScrollView asks its renderer for.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,10 +60,24 @@ namespace PhoneHost
 
         static void OnDescendantAdded(object sender, ElementEventArgs e) => Enable(e.Element);
 
+        static void OnScrollToRequested(object sender, ScrollToRequestedEventArgs e)
+        {
+            var scroll = (ScrollView)sender;
+            var to = e.Mode == ScrollToMode.Element ? scroll.GetScrollPositionForElement((VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
+            ((IScrollViewController)scroll).SetScrolledPosition(to.X, to.Y);
+            ((IScrollViewController)scroll).SendScrollFinished();
+        }
+
         static void Enable(Element element)
         {
             if (element is VisualElement visual)
                 visual.IsPlatformEnabled = true;
+            if (element is ScrollView scroll)
+            {
+                // The scroll renderer's part: a requested scroll moves there and reports it done.
+                scroll.ScrollToRequested -= OnScrollToRequested;
+                scroll.ScrollToRequested += OnScrollToRequested;
+            }
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Enable(child);
         }

@@ -150,6 +150,9 @@ namespace Plugin.BLE.StandIn
             SettingsChanged = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
 
+        /// <summary>The record the unit keeps for a bike (or for the unit: bike 0), as last written; null if never written.</summary>
+        public byte[] Kept(Guid characteristicId, int bike) => records.TryGetValue((characteristicId, 0, bike), out var kept) ? kept : null;
+
         internal byte[] Read(UnitCharacteristic c)
         {
             if (c.Id == Generic)
@@ -176,6 +179,8 @@ namespace Plugin.BLE.StandIn
             else if (c.Id == RemoveWifi) { string ssid = Encoding.UTF8.GetString(data); WifiSaved.TryRemove(ssid, out _); if (WifiJoined == ssid) WifiJoined = null; }
             else if (ChangedSensor(c.Id, data) is byte changed) result = changed;
             else if (data.Length > 0) Keep(c.Id, data);
+            // Switching the current bike ([auto select][current bike]) moves the unit's bike records to that bike.
+            if (c.Id == BikeConfig && data.Length > 1) Keep(BikeFocus, new[] { data[1] });
             if (c.Id == WifiOn && data.FirstOrDefault() == 0) WifiJoined = null;
             c.Descriptor(c.Id == Generic ? GenericWriteResult : WriteResult).Value = new[] { result };
         }
