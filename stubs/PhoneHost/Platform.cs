@@ -47,7 +47,7 @@ namespace PhoneHost
         static void Open(object dialog, Task answered)
         {
             lock (Dialogs) Dialogs.Add(dialog);
-            answered.ContinueWith(_ => { lock (Dialogs) Dialogs.Remove(dialog); });
+            answered.ContinueWith(_ => { lock (Dialogs) Dialogs.Remove(dialog); }, TaskContinuationOptions.ExecuteSynchronously);
         }
 
         /// <summary>Marks the element and all below it as shown on the platform, and what is added to it later.</summary>

@@ -81,7 +81,8 @@ namespace DeviceApp.Tests
             Assert.Contains("(C059)", Do("tap " + AppResources.C022NotSetupBtn));
             Assert.Contains("(C029)", Do("tap " + AppResources.C059SelectFromDefaultLayout));
             Assert.Contains("(C030)", Do("tap Page set 2"));
-            Assert.Contains("(C025)", Do("tap " + AppResources.C030PageSetSelect));
+            Do("tap " + AppResources.C030PageSetSelect); // the page set goes to the unit as a file
+            Assert.Contains("(C025)", TestApp.WaitFor(30000, "(C025)"));
             FinishWizardWithoutWifi();
 
             Assert.Equal(TWENTYFOUR_HOUR_CLOCK.TWENTY_FOUR, Unit().CreateSystemConfig3().Value.TwentyFourHourClock);
