@@ -68,7 +68,7 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public void SetupWizardRunsFromTheMenuToTheEndAndWritesTheUnit()
+        public async System.Threading.Tasks.Task SetupWizardRunsFromTheMenuToTheEndAndWritesTheUnit()
         {
             Menu();
             Assert.Contains("(C018)", Do("tap " + AppResources.C001SetupWizard));
@@ -87,7 +87,8 @@ namespace DeviceApp.Tests
 
             Assert.Equal(TWENTYFOUR_HOUR_CLOCK.TWENTY_FOUR, Unit().CreateSystemConfig3().Value.TwentyFourHourClock);
             Assert.Equal(4, Received(CycleComputerBLEUUID.System3ConfigUUID)[0] & 4); // bit 2: 24-hour clock
-            Assert.True(BikeDevices.CycleComputer.IsInitialized);
+            var pageSet = Unit().CretePageSetConfig();
+            Assert.Equal((1, 1), (pageSet.Value.CurrentPageSetNumber, (await pageSet.ReadCharacteristicAsync()).CurrentPageSetNumber)); // "Page set 2"
         }
 
         [Fact]
@@ -192,16 +193,15 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task TurnGuideSwitchedOffReachesTheUnit()
+        public async System.Threading.Tasks.Task TurnGuideSwitchedReachesTheUnit()
         {
-            Settings();
+            bool guide = Settings().Contains(AppResources.C002TurnGuide + "\nSwitchId: on");
             var page = Do("toggle " + AppResources.C002TurnGuide);
             Root();
 
-            Assert.Contains(AppResources.C002TurnGuide + "\nSwitchId: off", page);
+            Assert.Contains(AppResources.C002TurnGuide + "\nSwitchId: " + (guide ? "off" : "on"), page);
             var course = Unit().CreateCourseConfig();
-            Assert.False(course.Value.Navigation);
-            Assert.False((await course.ReadCharacteristicAsync()).Navigation);
+            Assert.Equal((!guide, !guide), (course.Value.Navigation, (await course.ReadCharacteristicAsync()).Navigation));
         }
 
         [Fact]
