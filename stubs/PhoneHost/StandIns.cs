@@ -6,6 +6,8 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using DeviceApp;
 using DeviceApp.Model;
@@ -15,6 +17,7 @@ using DeviceApp.Model.BLE.PMS;
 using DeviceApp.Model.CycleComputer.Config.Device;
 using DeviceApp.ViewModel;
 using Plugin.BLE.Abstractions.Contracts;
+using Plugin.BLE.StandIn;
 using Xamarin.Forms;
 
 namespace PhoneHost
@@ -126,17 +129,86 @@ namespace PhoneHost
         public void ToSetting() => Console.WriteLine("(the phone opens the notification access settings)");
     }
 
-    /// <summary>The phone's DFU library: none here, so every update ends aborted, reported as the caller's own failures are.</summary>
+    /// <summary>
+    /// The phone's DFU library (Nordic's, outside code): sends the package's image (manifest.json names
+    /// the .bin and the .dat init packet) in 20-byte packets, reporting the share sent, then validates it
+    /// as the sensor's bootloader does: the init packet's CRC-16 must match the image. A valid image
+    /// leaves the sensor running the init packet's application version (1002: "1.002"); any other
+    /// package ends aborted, reported as the caller's own failures are.
+    /// </summary>
     sealed class DFUService : IDFUService
     {
         DFUState state = DFUState.INIT;
         public event EventHandler<FirmwareUpdateBLEEventArgs> ProgressEvent;
 
-        public Task<bool> UpdateFirmwareAsync(string filePath, IAdapter adapter, IDevice device)
+        public async Task<bool> UpdateFirmwareAsync(string filePath, IAdapter adapter, IDevice device)
         {
-            state = DFUState.Aborted;
-            ProgressEvent?.Invoke(this, new FirmwareUpdateBLEEventArgs(device.Id.ToString(), device.Name, PMS_OPERATION.PMS_OPE_START, int.MaxValue, ERROR.UNKNOWN_ERROR, new PMSError()));
-            return Task.FromResult(false);
+            void Report(PMS_OPERATION operation, int progress, ERROR error)
+                => ProgressEvent?.Invoke(this, new FirmwareUpdateBLEEventArgs(device.Id.ToString(), device.Name, operation, progress, error, new PMSError()));
+            byte[] image = null, init = null;
+            try
+            {
+                using (var zip = ZipFile.OpenRead(filePath))
+                {
+                    var application = JsonNode.Parse(zip.GetEntry("manifest.json").Open())["manifest"]["application"];
+                    image = Read(zip, (string)application["bin_file"]);
+                    init = Read(zip, (string)application["dat_file"]);
+                }
+            }
+            catch (Exception e) { Console.Error.WriteLine("DFU: " + e.Message); }
+            // Init packet: device type, revision (u16 each), application version (u32), soft-device count
+            // and list (u16 each), CRC-16 of the image.
+            if (image == null || init == null || init.Length < 12 || init.Length != 12 + 2 * BitConverter.ToUInt16(init, 8))
+            {
+                state = DFUState.Aborted;
+                Report(PMS_OPERATION.PMS_OPE_START, int.MaxValue, ERROR.UNKNOWN_ERROR);
+                return false;
+            }
+            state = DFUState.Uploading;
+            Report(PMS_OPERATION.PMS_OPE_START, 0, ERROR.SUCCESS);
+            for (int sent = 0; sent < image.Length; )
+            {
+                await Task.Delay(20);
+                int before = sent * 100 / image.Length;
+                sent = Math.Min(image.Length, sent + 20);
+                if (sent * 100 / image.Length != before) Report(PMS_OPERATION.PMS_OPE_NOTIFY, sent * 100 / image.Length, ERROR.SUCCESS);
+            }
+            state = DFUState.Validating;
+            if (Crc16(image) != BitConverter.ToUInt16(init, init.Length - 2))
+            {
+                state = DFUState.Aborted;
+                Report(PMS_OPERATION.PMS_OPE_START, int.MaxValue, ERROR.UNKNOWN_ERROR);
+                return false;
+            }
+            uint version = BitConverter.ToUInt32(init, 4);
+            if (device is PedallingSensorStandIn sensor) sensor.FirmwareVersion = $"{version / 1000}.{version % 1000:000}";
+            state = DFUState.Completed;
+            Report(PMS_OPERATION.PMS_OPE_STOP, 100, ERROR.SUCCESS);
+            return true;
+        }
+
+        static byte[] Read(ZipArchive zip, string name)
+        {
+            using (var stream = new MemoryStream())
+            {
+                zip.GetEntry(name).Open().CopyTo(stream);
+                return stream.ToArray();
+            }
+        }
+
+        // CRC-16-CCITT (initial 0xFFFF), as the DFU bootloader computes it.
+        static ushort Crc16(byte[] data)
+        {
+            ushort crc = 0xFFFF;
+            foreach (byte b in data)
+            {
+                crc = (ushort)((crc >> 8) | (crc << 8));
+                crc ^= b;
+                crc ^= (ushort)((crc & 0xFF) >> 4);
+                crc ^= (ushort)(crc << 12);
+                crc ^= (ushort)((crc & 0xFF) << 5);
+            }
+            return crc;
         }
 
         public void DeviceDisconnected() { }

@@ -7,7 +7,12 @@
 // - Each command written to a control characteristic is answered by one notification on it that echoes
 //   the command: [0][command][1: done][sub-command on Maintenance, else 0][details], after the data the
 //   command asks for on the service's notify characteristic. The details come from the sensor's state,
-//   which the commands change (mode, magnet calibration).
+//   which the commands change (mode, magnet calibration, force preview); a switched mode takes effect on
+//   a restart, which drops the link.
+// - Its crank turns at the rider's steady Cadence with a mean Torque (a plain pedalling model, Force):
+//   every 100 ms a force-preview sample while one is asked for, and at each revolution the magnet
+//   calibration's count while it runs, else a live-pedalling frame, on the notify characteristics that
+//   the app has started.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +28,7 @@ namespace Plugin.BLE.StandIn
     {
         static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
         static Guid Numbered(Guid service, int n) => Guid.Parse(service.ToString().Substring(0, 7) + n + service.ToString().Substring(8));
-        static readonly Guid Maintenance = Guid.Parse("83481400-4741-49EF-B97E-1B850FB4243B");
+        internal static readonly Guid Maintenance = Guid.Parse("83481400-4741-49EF-B97E-1B850FB4243B");
         static readonly Guid LivePedalling = Guid.Parse("E5FD1400-0D1A-41E8-A1C4-9CA68B089B42");
 
         public PedallingSensorStandIn(Guid id, string name, string model = "PM930")
@@ -38,6 +43,7 @@ namespace Plugin.BLE.StandIn
                 var service = new StandInService(serviceId, this);
                 var notify = new SensorCharacteristic(Numbered(serviceId, 1), service, this, false);
                 service.Characteristics.Add(notify);
+                if (serviceId == Maintenance) maintenanceNotify = notify; else livePedallingNotify = notify;
                 service.Characteristics.Add(new SensorCharacteristic(Numbered(serviceId, 2), service, this, true, notify));
                 Services.Add(service);
             }
@@ -47,6 +53,7 @@ namespace Plugin.BLE.StandIn
             dfu.Characteristics.Add(new SensorCharacteristic(Guid.Parse("8ec90003-f315-4f60-9fb8-838830daea50"), dfu, this, true));
             Services.Add(information);
             Services.Add(dfu);
+            _ = Task.Run(TurnAsync);
         }
 
         public string Model { get; }
@@ -57,6 +64,13 @@ namespace Plugin.BLE.StandIn
         public byte Battery { get; set; } = 1;
         public bool MagnetCalibrated { get; set; }
         public string FirmwareVersion { get; set; } = "1.000";
+        /// <summary>The rider's steady pedalling on this side: crank revolutions a minute (0: the crank at
+        /// rest, without load) and the mean torque on the crank, N·m.</summary>
+        public int Cadence { get; set; } = 50;
+        public double Torque { get; set; } = 10;
+        readonly StandInCharacteristic maintenanceNotify, livePedallingNotify;
+        volatile bool magnetCalibrating, forcePreview;
+        int revolutions, frames;
         byte PedallingMode => (byte)(IsRight ? 0x04 : 0x05);
         string Digits => Name.Substring(Name.Length - 5);
 
@@ -82,15 +96,87 @@ namespace Plugin.BLE.StandIn
         internal byte[] Answer(Guid service, byte[] command)
         {
             var answer = new List<byte> { 0, command[0], 1, service == Maintenance && command.Length > 1 ? command[1] : (byte)0 };
+            if (service == LivePedalling)
+            {
+                if (command[0] != 0x01) forcePreview = command[0] == 0x02;
+                // A zero calibration fails on a low battery: state 4, detail 1.
+                else if (Battery >= 4) { answer[2] = 4; answer[3] = 1; }
+            }
             if (service != Maintenance) return answer.ToArray();
             switch (command[0])
             {
                 case 0x02: answer.Add(Mode); break;
                 case 0x03: Mode = Switched(command.Length > 1 ? command[1] : (byte)0); break;
-                case 0x04: if (command.Length > 1 && command[1] == 0x01) MagnetCalibrated = true; break;
+                case 0x04:
+                    // Sub-commands: 0 start, 1 stop and keep, 2 cancel.
+                    if (command.Length > 1 && command[1] <= 0x02) magnetCalibrating = command[1] == 0x00;
+                    if (command.Length > 1 && command[1] == 0x01) MagnetCalibrated = true;
+                    break;
                 case 0x07: answer.AddRange(new byte[] { 0, 0, Battery }); break;
             }
             return answer.ToArray();
+        }
+
+        async Task TurnAsync()
+        {
+            double turns = 0;
+            for (var last = DateTime.UtcNow; ; )
+            {
+                await Task.Delay(100);
+                var now = DateTime.UtcNow;
+                turns += Cadence * (now - last).TotalMinutes;
+                last = now;
+                if (forcePreview)
+                {
+                    var (tangent, normal) = Cadence > 0 ? Force(2 * Math.PI * turns) : (0, 0);
+                    await livePedallingNotify.NotifyAsync(new byte[2].Concat(BitConverter.GetBytes((short)Math.Round(normal)))
+                        .Concat(BitConverter.GetBytes((short)Math.Round(tangent))).ToArray());
+                }
+                for (; turns >= revolutions + 1; revolutions++)
+                    if (magnetCalibrating) await maintenanceNotify.NotifyAsync(new[] { (byte)(revolutions + 1), (byte)Math.Min(Cadence, 255) });
+                    else if (!forcePreview) foreach (var fragment in Frame()) await livePedallingNotify.NotifyAsync(fragment);
+            }
+        }
+
+        const double CrankLength = 0.17;
+        // The mean tangential force of Force's shape over the 12 samples of a revolution.
+        static readonly double MeanShape = Enumerable.Range(0, 12).Average(i => Shape(i * Math.PI / 6).tangent);
+
+        static (double tangent, double normal) Shape(double angle)
+            => (Math.Sin(angle) >= 0 ? Math.Sin(angle) : 0.1 * Math.Sin(angle), 0.3 * Math.Cos(angle));
+
+        /// <summary>The force on the pedal, N, at a crank angle (radians from the top): forward on the downstroke,
+        /// a slight drag on the upstroke, radial along the crank; its mean tangential force gives Torque.</summary>
+        (double tangent, double normal) Force(double angle)
+        {
+            var (tangent, normal) = Shape(angle);
+            double scale = Torque / CrankLength / MeanShape;
+            return (tangent * scale, normal * scale);
+        }
+
+        /// <summary>A live-pedalling frame as three fragments (markers F0-F2, F3-F5, F6-F8 in turn, then 7 bytes
+        /// each): torque (u16, 1/256 N·m), cadence, efficiency (%: tangential over total force), the 12 radial
+        /// forces as sign-and-3-bit nibbles and the 12 tangential ones as sign-and-6-bit fields, each scaled to
+        /// the largest tangential force (a radial step being 9 tangential ones).</summary>
+        IEnumerable<byte[]> Frame()
+        {
+            var forces = Enumerable.Range(0, 12).Select(i => Force(i * Math.PI / 6)).ToArray();
+            double largest = forces.Max(f => Math.Abs(f.tangent)), total = forces.Sum(f => Math.Sqrt(f.tangent * f.tangent + f.normal * f.normal));
+            int Step(double value, double step, int most) => Math.Min(most, (int)Math.Round(Math.Abs(value) / step));
+            var raw = new byte[21];
+            BitConverter.GetBytes((ushort)Math.Round(Torque * 256)).CopyTo(raw, 0);
+            raw[2] = (byte)Cadence;
+            raw[3] = (byte)(total > 0 ? Math.Round(100 * forces.Sum(f => f.tangent) / total) : 0);
+            for (int i = 0; i < 12 && largest > 0; i++)
+            {
+                int nibble = (forces[i].normal < 0 ? 8 : 0) | Step(forces[i].normal, largest * 9 / 63, 7);
+                raw[4 + i / 2] |= (byte)(i % 2 == 0 ? nibble << 4 : nibble);
+                int field = (forces[i].tangent < 0 ? 64 : 0) | Step(forces[i].tangent, largest / 63, 63);
+                for (int bit = 0; bit < 7; bit++)
+                    if ((field & (64 >> bit)) != 0) raw[10 + (7 * i + bit) / 8] |= (byte)(0x80 >> ((7 * i + bit) % 8));
+            }
+            int set = frames++ % 3;
+            return Enumerable.Range(0, 3).Select(k => new[] { (byte)(0xF0 + 3 * set + k) }.Concat(raw.Skip(7 * k).Take(7)).ToArray());
         }
 
         // Switching to pedalling monitoring, to power on both sides (right main, left sub), to power on
@@ -131,6 +217,9 @@ namespace Plugin.BLE.StandIn
                     var asked = sensor.Data(Service.Id, data);
                     if (asked != null) await notify.NotifyAsync(asked);
                     await NotifyAsync(sensor.Answer(Service.Id, data));
+                    // A switched mode takes effect on a restart: the link drops, and the sensor is
+                    // back in range at once.
+                    if (Service.Id == PedallingSensorStandIn.Maintenance && data[0] == 0x03) await BikeDevices.Adapter.LoseConnectionAsync(sensor);
                 });
             return true;
         }

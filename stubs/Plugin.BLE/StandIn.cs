@@ -169,6 +169,13 @@ namespace Plugin.BLE.StandIn
                 await Task.Run(() => DeviceDisconnected?.Invoke(this, new DeviceEventArgs { Device = device })).ConfigureAwait(false);
         }
 
+        /// <summary>A device comes within reach (back in range, switched on): a running scan hears it at once.</summary>
+        public void ComeIntoRange(IDevice device)
+        {
+            if (!InRange.Contains(device)) InRange.Add(device);
+            Task.Run(() => Advertise(device));
+        }
+
         /// <summary>The link drops without the app asking (device out of range, switched off): raises DeviceConnectionLost.</summary>
         public Task LoseConnectionAsync(IDevice device)
         {
