@@ -1,6 +1,10 @@
 using System;
-using System.Threading;
+using System.IO;
+using CacheDataProvider;
+using DeviceApp.Model;
+using DeviceApp.Model.PMS;
 using DeviceApp.Resource;
+using Plugin.Clipboard;
 using PhoneHost;
 using Plugin.BLE.StandIn;
 using Xunit;
@@ -58,6 +62,18 @@ namespace DeviceApp.Tests
             return screen;
         }
 
+        static PedallingMonitorSensor InApp(PedallingSensorStandIn sensor)
+            => App.GetPedallingMonitorSensorAccessor().GetCurrentPedallingMonitorSensor(sensor.IsRight ? SENSOR_TYPE.PMS_R : SENSOR_TYPE.PMS_L);
+
+        /// <summary>The sensor restarts (a new battery, say): the app connects again and reads it anew.</summary>
+        static void Restart(PedallingSensorStandIn sensor)
+        {
+            BikeDevices.Adapter.LoseConnectionAsync(sensor).Wait();
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (!InApp(sensor).HasCompletedInitializeServices && DateTime.UtcNow < until)
+                Phone.Do("wait 100");
+        }
+
         static void OutOfRange(params PedallingSensorStandIn[] sensors)
         {
             foreach (var sensor in sensors)
@@ -101,6 +117,226 @@ namespace DeviceApp.Tests
                 BackInRange(Left, Right);
                 (Left.Cadence, Left.Torque, Right.Cadence, Right.Torque) = (50, 10, 50, 10);
                 Phone.Do("tab 2");
+            }
+        }
+    
+        /// <summary>
+        /// J42: the setup wizard from S001: S004 (the update declined), S003, S005 (the magnet
+        /// calibration skipped), S002 (zero calibration); its last Next returns to the device list
+        /// with the wizard's closing alert and, the pair monitoring pedalling, opens the Live tab.
+        /// </summary>
+        [Fact]
+        public void SetupWizardRunsThroughItsPagesAndOpensTheLiveTab()
+        {
+            Settings();
+            Assert.Contains("(S004PMSFirmwareUpdate)", Phone.Do("tap " + AppResources.S001SetupWizard));
+            if (TestApp.WaitFor(2000, "alert: ").Contains("alert: "))
+                Phone.Do("answer " + AppResources.Cancel);
+            Assert.Contains("(S003ModeSelection)", Phone.Do("tap " + AppResources.InitNext));
+            Phone.Do("tap " + AppResources.InitNext);
+            Assert.Contains("(S005)", TestApp.WaitFor(5000, "alert: " + AppResources.S005Popup));
+            Phone.Do("answer " + AppResources.OK);
+            Assert.Contains("(S002PmsZeroPointCalibrate)", Phone.Do("tap " + AppResources.InitNext));
+            Phone.Do("tap " + AppResources.S002Btn);
+            TestApp.WaitFor(10000, AppResources.S002RResult + AppResources.S002ResultSuccess);
+            Phone.Do("tap " + AppResources.InitNext);
+            var done = TestApp.WaitFor(5000, "alert: " + AppResources.G003SetupWizardPopup);
+            Assert.Contains("(G003)", done);
+            Assert.Contains("(L001)", Phone.Do("answer " + AppResources.DialogOk));
+            Phone.Do("tab 2");
+        }
+
+        /// <summary>
+        /// J43: with the cranks at rest the force preview reads 0 N on both sides; calibrating, both
+        /// sensors succeed;
+        /// a sensor whose battery is low fails, with the app's low-battery message.
+        /// </summary>
+        [Fact]
+        public void ZeroCalibrationAtRestSucceedsAndALowBatteryFailsWithItsMessage()
+        {
+            Settings();
+            (Left.Cadence, Right.Cadence) = (0, 0);
+            try
+            {
+                Phone.Do("tap " + AppResources.S001ZeroCalibration);
+                var atRest = TestApp.WaitFor(5000, "PowerSensor_L00001\nConnected\n0 N\n0 N", "PowerSensor_R00001\nConnected\n0 N\n0 N");
+                Assert.Contains("PowerSensor_R00001\nConnected\n0 N\n0 N", atRest);
+
+                Phone.Do("tap " + AppResources.S002Btn);
+                var done = TestApp.WaitFor(10000, AppResources.S002LResult + AppResources.S002ResultSuccess, AppResources.S002RResult + AppResources.S002ResultSuccess);
+                Assert.Contains(AppResources.S002RResult + AppResources.S002ResultSuccess, done);
+
+                Right.Battery = 4;
+                Phone.Do("tap " + AppResources.S002Btn);
+                var failed = TestApp.WaitFor(10000, AppResources.S002ResultLowBattery);
+                Assert.Contains(AppResources.S002RResult + string.Format(AppResources.S002ResultFailure, 1), failed);
+                Assert.Contains(AppResources.S002LResult + AppResources.S002ResultSuccess, failed);
+            }
+            finally
+            {
+                (Left.Cadence, Right.Cadence, Right.Battery) = (50, 50, 1);
+                Phone.Do("tap " + AppResources.Close);
+                Phone.Do("back");
+            }
+        }
+
+        /// <summary>
+        /// J44: dual power mode switches both sensors (the right one told the left one's ANT id,
+        /// 00001); each restarts and the app reads its mode back. From dual, pedalling-monitor mode
+        /// goes to the right sensor only, and a second tap brings the left one. With a side gone,
+        /// the page searches for it and nothing can be switched.
+        /// </summary>
+        [Fact]
+        public void ModeSelectionSwitchesThePairAndWaitsForAMissingSide()
+        {
+            Settings();
+            Phone.Do("tap " + AppResources.S001ModeSelect);
+            Phone.Do("tap " + AppResources.S003DualPowerMode);
+            var dual = TestApp.WaitFor(20000, AppResources.S003SuccessMode);
+            Assert.Contains($"PowerSensor_L00001\nConnected\n{AppResources.S003Mode_DUAL}\n", dual);
+            Assert.Contains($"PowerSensor_R00001\nConnected\n{AppResources.S003Mode_DUAL}\n", dual);
+            Assert.Equal((0x03, 0x02), (Left.Mode, Right.Mode));
+
+            Phone.Do("tap " + AppResources.S003PedalingMonitorMode);
+            var rightOnly = TestApp.WaitFor(20000, $"PowerSensor_R00001\nConnected\n{AppResources.PedalingMonitor}\n");
+            Assert.Contains($"PowerSensor_L00001\nConnected\n{AppResources.S003Mode_DUAL}\n", rightOnly);
+            Phone.Do("tap " + AppResources.S003PedalingMonitorMode);
+            TestApp.WaitFor(20000, $"PowerSensor_L00001\nConnected\n{AppResources.PedalingMonitor}\n");
+            Assert.Equal((0x05, 0x04), (Left.Mode, Right.Mode));
+
+            try
+            {
+                OutOfRange(Right);
+                var searching = TestApp.WaitFor(5000, AppResources.CommonSearchDevice);
+                Assert.Contains(AppResources.CommonSearchDevice, searching);
+                Assert.DoesNotContain(AppResources.S003DualPowerMode, searching);
+            }
+            finally
+            {
+                BackInRange(Right);
+                WaitWithout(10000, AppResources.CommonSearchDevice);
+                Phone.Do("tap " + AppResources.Close);
+                Phone.Do("back");
+            }
+        }
+
+        /// <summary>
+        /// J45: the magnet calibration counts each side's crank turns from its start; turning too
+        /// fast brings the app's warning, turning slowly again clears it; after five turns on each
+        /// side Save stores the calibration, which the app reads back from the sensor.
+        /// </summary>
+        [Fact]
+        public void MagnetCalibrationCountsFiveTurnsWarnsWhenTooFastAndSaves()
+        {
+            Settings();
+            try
+            {
+                Phone.Do("tap " + AppResources.S001MagnetCalibration);
+                TestApp.WaitFor(5000, "alert: " + AppResources.S005Popup);
+                Phone.Do("answer " + AppResources.OK);
+                (Left.Cadence, Right.Cadence) = (70, 70);
+                Phone.Do("tap " + AppResources.S005CalibrationStart);
+                Assert.Contains(AppResources.S005Popup2, TestApp.WaitFor(5000, AppResources.S005Popup2));
+                (Left.Cadence, Right.Cadence) = (59, 59);
+                var counted = TestApp.WaitFor(10000, "5/5\n", "[" + AppResources.S005Save + "]");
+                Assert.DoesNotContain(AppResources.S005Popup2, counted);
+                Assert.Contains("[" + AppResources.S005Save + "]", counted);
+
+                Phone.Do("tap " + AppResources.S005Save);
+                Assert.Contains("[" + AppResources.S005Saved + "]", TestApp.WaitFor(10000, AppResources.S005Saved));
+                Assert.True(InApp(Left).GetMaintenanceInfo().MagnetCalibrated && InApp(Right).GetMaintenanceInfo().MagnetCalibrated);
+            }
+            finally
+            {
+                (Left.Cadence, Right.Cadence) = (50, 50);
+                Phone.Do("tap " + AppResources.Close);
+                Phone.Do("back");
+            }
+        }
+
+        /// <summary>
+        /// J46: the firmware update downloads the server's pm930 firmware and flashes each side in
+        /// turn through IDFUService, which leaves the sensors running the image's version; a sensor
+        /// whose battery is low is refused first, with the app's message.
+        /// </summary>
+        [Fact]
+        public void FirmwareUpdateFlashesTheServersImageAndRefusesALowBattery()
+        {
+            PairedSensors();
+            (Left.FirmwareVersion, Left.Battery, Right.FirmwareVersion) = ("1.000", 4, "1.000");
+            Restart(Left);
+            Restart(Right);
+            try
+            {
+                Phone.Do("tap PowerSensor_L00001");
+                Phone.Do("tap " + AppResources.S001FWUpdate);
+                TestApp.WaitFor(5000, "alert: ");
+                Phone.Do("answer " + AppResources.S004Update);
+                Assert.Contains("alert: " + AppResources.LowBatteryRemainWarning, TestApp.WaitFor(5000, AppResources.LowBatteryRemainWarning));
+                Phone.Do("answer " + AppResources.OK);
+                Phone.Do("tap " + AppResources.Close);
+
+                Left.Battery = 1;
+                Restart(Left);
+                Phone.Do("tap " + AppResources.S001FWUpdate);
+                TestApp.WaitFor(5000, "alert: ");
+                Phone.Do("answer " + AppResources.S004Update);
+                var done = TestApp.WaitFor(20000, AppResources.ProcessDone);
+                Assert.Contains("PowerSensor_L00001\nConnected\n" + AppResources.S004CurrentVersion + "\n1.002\n[" + AppResources.S004Latest + "]", done);
+                Assert.Contains("PowerSensor_R00001\nConnected\n" + AppResources.S004CurrentVersion + "\n1.002\n[" + AppResources.S004Latest + "]", done);
+                Assert.Equal(("1.002", "1.002"), (Left.FirmwareVersion, Right.FirmwareVersion));
+                Assert.True(File.Exists(Path.Combine(DeviceAppPath.GetFirmwareDirectory(), "pm930", "1.002.zip")));
+            }
+            finally
+            {
+                Left.Battery = 1;
+                Phone.Do("tap " + AppResources.Close);
+                Phone.Do("back");
+            }
+        }
+
+        /// <summary>
+        /// J47: S006 shows each side's device information as the sensor reports it (the left one,
+        /// then the right one on a tap); S007 shows the maintenance information read at connection,
+        /// with the app's diagnosis (a low battery asks for a new one, an uncalibrated magnet for
+        /// the calibration), and copies both sides' raw data to the clipboard.
+        /// </summary>
+        [Fact]
+        public void DeviceAndMaintenanceInformationShowWhatTheSensorsReport()
+        {
+            PairedSensors();
+            (Left.MagnetCalibrated, Right.MagnetCalibrated, Right.Battery) = (false, true, 4);
+            Restart(Left);
+            Restart(Right);
+            try
+            {
+                Phone.Do("tap PowerSensor_L00001");
+                var left = Phone.Do("tap " + AppResources.S001DeviceInfo);
+                Assert.Contains("SGY-PM930\n", left);
+                Assert.Contains("PMSL000001AA", left);
+                Assert.Contains("\n" + Left.FirmwareVersion + "\n", left);
+                Assert.Contains("PMSR000001AA", Phone.Do("tap PowerSensor_R00001"));
+                Phone.Do("tap " + AppResources.Close);
+
+                var maintenance = Phone.Do("tap " + AppResources.S001MaintenanceInfo);
+                Assert.Contains(AppResources.S007MessageCalibration, maintenance);
+                Assert.Contains("\nNEW\n", maintenance);
+                Assert.Contains("\n" + AppResources.S007NotMagnetCalibrated + "\n", maintenance);
+                var right = Phone.Do("tap PowerSensor_R00001");
+                Assert.Contains(AppResources.S007MessageBattery, right);
+                Assert.Contains("\nLOW\n", right);
+                Assert.Contains("\n" + AppResources.S007MagnetCalibrated + "\n", right);
+                Phone.Do("tap " + AppResources.S007DiagnosticInfo);
+                var copied = ((MemoryClipboard)CrossClipboard.Current).Text;
+                Assert.Contains(InApp(Left).GetMaintenanceInfo().RawData, copied);
+                Assert.Contains(InApp(Right).GetMaintenanceInfo().RawData, copied);
+            }
+            finally
+            {
+                Right.Battery = 1;
+                Restart(Right);
+                Phone.Do("tap " + AppResources.Close);
+                Phone.Do("back");
             }
         }
     }
