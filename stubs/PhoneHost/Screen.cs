@@ -100,6 +100,7 @@ namespace PhoneHost
                 Picker picker => $"{NameOf(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")} v",
                 Cell cell => "- " + TextOf(cell),
                 WebView web => "web: " + (web.Source as UrlWebViewSource)?.Url,
+                ProgressBar bar => $"progress: {Math.Round(bar.Progress * 100)}%",
                 _ => null,
             };
             if (!string.IsNullOrWhiteSpace(line))

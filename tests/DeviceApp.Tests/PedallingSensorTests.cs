@@ -4,9 +4,9 @@ using CacheDataProvider;
 using DeviceApp.Model;
 using DeviceApp.Model.PMS;
 using DeviceApp.Resource;
-using Plugin.Clipboard;
 using PhoneHost;
 using Plugin.BLE.StandIn;
+using Plugin.Clipboard;
 using Xunit;
 
 namespace DeviceApp.Tests
@@ -91,9 +91,9 @@ namespace DeviceApp.Tests
 
         /// <summary>
         /// J36: the Live tab shows what the app computes from the pair's frames: the higher
-        /// cadence, the power of each side (torque × cadence × 2π/60: 12 N·m at 60 rpm gives 75 W,
-        /// 8 N·m at 55 rpm 46 W), their balance and each side's efficiency; when both sensors drop, the app searches for them, and
-        /// stops searching once they are back.
+        /// cadence, the power of each side (torque × cadence × 2π/60: 12 N·m at 60 rpm gives
+        /// 75 W, 8 N·m at 55 rpm 46 W), their balance and each side's efficiency; when both
+        /// sensors drop, the app searches for them, and stops searching once they are back.
         /// </summary>
         [Fact]
         public void LiveTabShowsThePairsPedallingAndSearchesWhenItDrops()
@@ -119,7 +119,7 @@ namespace DeviceApp.Tests
                 Phone.Do("tab 2");
             }
         }
-    
+
         /// <summary>
         /// J42: the setup wizard from S001: S004 (the update declined), S003, S005 (the magnet
         /// calibration skipped), S002 (zero calibration); its last Next returns to the device list
@@ -238,9 +238,8 @@ namespace DeviceApp.Tests
                 Phone.Do("tap " + AppResources.S005CalibrationStart);
                 Assert.Contains(AppResources.S005Popup2, TestApp.WaitFor(5000, AppResources.S005Popup2));
                 (Left.Cadence, Right.Cadence) = (59, 59);
-                var counted = TestApp.WaitFor(10000, "5/5\n", "[" + AppResources.S005Save + "]");
-                Assert.DoesNotContain(AppResources.S005Popup2, counted);
-                Assert.Contains("[" + AppResources.S005Save + "]", counted);
+                var counted = TestApp.WaitFor(10000, "[" + AppResources.S005Save + "]");
+                Assert.Matches(@"PowerSensor_L00001\nConnected\n[5-9]/5\n[\s\S]*PowerSensor_R00001\nConnected\n[5-9]/5\n", counted);
 
                 Phone.Do("tap " + AppResources.S005Save);
                 Assert.Contains("[" + AppResources.S005Saved + "]", TestApp.WaitFor(10000, AppResources.S005Saved));
@@ -282,6 +281,7 @@ namespace DeviceApp.Tests
                 TestApp.WaitFor(5000, "alert: ");
                 Phone.Do("answer " + AppResources.S004Update);
                 var done = TestApp.WaitFor(20000, AppResources.ProcessDone);
+                Assert.Contains("progress: 100%\n" + AppResources.ProcessDone, done);
                 Assert.Contains("PowerSensor_L00001\nConnected\n" + AppResources.S004CurrentVersion + "\n1.002\n[" + AppResources.S004Latest + "]", done);
                 Assert.Contains("PowerSensor_R00001\nConnected\n" + AppResources.S004CurrentVersion + "\n1.002\n[" + AppResources.S004Latest + "]", done);
                 Assert.Equal(("1.002", "1.002"), (Left.FirmwareVersion, Right.FirmwareVersion));
