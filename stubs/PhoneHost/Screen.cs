@@ -136,6 +136,7 @@ namespace PhoneHost
 
         static string TextOf(Element element) => string.Join(" | ", Visible(element).Select(e => e switch
         {
+            Label label when label.TextColor == Color.Transparent => null, // drawn unseen (G003's idle log rows)
             Label label => label.FormattedText?.ToString() ?? label.Text,
             Button button => button.Text,
             TextCell cell => (cell.Text + " " + cell.Detail).Trim(),

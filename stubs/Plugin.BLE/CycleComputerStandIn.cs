@@ -190,7 +190,7 @@ namespace Plugin.BLE.StandIn
             if (id == Battery) return new byte[] { 0, BatteryLevel }.Concat(BitConverter.GetBytes(0)).ToArray();
             if (id == Map(0xa306)) return BitConverter.GetBytes(FreeSpace);
             if (id == Bike(0x0808)) return BitConverter.GetBytes((ushort)(int.Parse(Digits) % 65536));
-            var text = id == Bike(0x0809) || id == Sig(0x2a25) ? Digits : id == Sig(0x2a24) ? "CA600" : id == Sig(0x2a27) ? "1"
+            var text = id == Bike(0x0809) || id == Sig(0x2a25) ? Digits : id == Sig(0x2a24) ? "SGX-CA600" : id == Sig(0x2a27) ? "1"
                 : id == Sig(0x2a26) || id == Sig(0x2a28) ? SystemVersion : id == Sig(0x2a29) ? "PioneerCorporation" : null;
             return text == null ? null : Encoding.UTF8.GetBytes(text);
         }
