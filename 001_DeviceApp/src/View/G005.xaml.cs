@@ -627,8 +627,6 @@ namespace DeviceApp.View
                     }
                     else
                     {
-                        // A blank unit gets the default page sets, which are read for the configuration target.
-                        Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] = e.Cycom;
                         popup = new ProcessingPopup(AppResources.G005AcquiringDataCycleComputer);
                         await PopupNavigation.Instance.PushAsync(popup);
                         try
