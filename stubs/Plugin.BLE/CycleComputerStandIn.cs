@@ -8,7 +8,8 @@
 //   unit holds it: zeros in the length the app's parser reads, the bike id, and the few values noted below.
 // - After a write, the WriteResult and GenericWriteResult descriptors hold its result.
 // - A request characteristic answers StartUpdatesAsync with one notification: [result][details].
-// - An upload is kept as a file under its FileName descriptor; FileList, Ready and Download serve it back.
+// - An upload is kept as a file under its FileName descriptor; FileList, Ready and Download serve it back. A
+//   reset unit holds its factory page sets.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -100,6 +101,14 @@ namespace Plugin.BLE.StandIn
                 for (int n = first; n < first + count; n++) service.Characteristics.Add(new UnitCharacteristic(family(n), service, this));
                 Services.Add(service);
             }
+            // A reset unit holds its factory page sets (the app's defaults): PageSet1.xml to PageSet6.xml and Training.xml.
+            foreach (var resource in GetType().Assembly.GetManifestResourceNames().Where(r => r.StartsWith("DefaultPageSet")))
+                using (var stream = GetType().Assembly.GetManifestResourceStream(resource))
+                using (var content = new MemoryStream())
+                {
+                    stream.CopyTo(content);
+                    files[resource == "DefaultPageSetTraining.xml" ? "Training.xml" : resource.Substring("Default".Length)] = (0, 0, content.ToArray());
+                }
         }
 
         public string ProtocolVersion { get; set; } = "P_004.004";
