@@ -23,7 +23,7 @@ namespace Plugin.BLE.StandIn
     {
         static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
         static Guid Numbered(Guid service, int n) => Guid.Parse(service.ToString().Substring(0, 7) + n + service.ToString().Substring(8));
-        static readonly Guid Maintenance = Guid.Parse("83481400-4741-49EF-B97E-1B850FB4243B");
+        internal static readonly Guid Maintenance = Guid.Parse("83481400-4741-49EF-B97E-1B850FB4243B");
         static readonly Guid LivePedalling = Guid.Parse("E5FD1400-0D1A-41E8-A1C4-9CA68B089B42");
 
         public PedallingSensorStandIn(Guid id, string name, string model = "PM930")
@@ -131,6 +131,9 @@ namespace Plugin.BLE.StandIn
                     var asked = sensor.Data(Service.Id, data);
                     if (asked != null) await notify.NotifyAsync(asked);
                     await NotifyAsync(sensor.Answer(Service.Id, data));
+                    // A switched mode takes effect on a restart: the link drops, and the sensor is
+                    // back in range at once.
+                    if (Service.Id == PedallingSensorStandIn.Maintenance && data[0] == 0x03) await BikeDevices.Adapter.LoseConnectionAsync(sensor);
                 });
             return true;
         }
