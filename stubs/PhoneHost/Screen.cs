@@ -125,7 +125,8 @@ namespace PhoneHost
         }
 
         static IEnumerable<Element> Visible(Element element) =>
-            element is VisualElement v && !v.IsVisible ? Enumerable.Empty<Element>() : Children(element).SelectMany(Visible).Prepend(element);
+            element is VisualElement v && !v.IsVisible || element is Label { TextColor: var c } && c == Color.Transparent // drawn unseen (G003's idle log rows)
+                ? Enumerable.Empty<Element>() : Children(element).SelectMany(Visible).Prepend(element);
 
         /// <summary>The visible elements in screen order, each after its children: the innermost match comes first.</summary>
         static IEnumerable<Element> InnermostFirst(Element element) =>
@@ -136,9 +137,9 @@ namespace PhoneHost
 
         static string TextOf(Element element) => string.Join(" | ", Visible(element).Select(e => e switch
         {
-            Label label when label.TextColor == Color.Transparent => null, // drawn unseen (G003's idle log rows)
             Label label => label.FormattedText?.ToString() ?? label.Text,
             Button button => button.Text,
+            ToolbarItem item => item.Text,
             TextCell cell => (cell.Text + " " + cell.Detail).Trim(),
             _ => null,
         }).Where(t => !string.IsNullOrWhiteSpace(t)));

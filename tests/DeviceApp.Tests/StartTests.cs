@@ -36,12 +36,5 @@ namespace DeviceApp.Tests
             Assert.Contains($"# {AppResources.G006DeviceAppSetting} (G010DeviceSetting)", settings);
             Assert.Contains("(G006)", Phone.Do("back"));
         }
-
-        /// <summary>Temporary check of the shared pairing helper (jobs J2).</summary>
-        [Fact]
-        public void PairingHelperRegistersTheCycleComputer()
-        {
-            Assert.Contains("P-000001", TestApp.PairedCycleComputer());
-        }
     }
 }
