@@ -45,7 +45,7 @@ namespace DeviceApp.Tests
             }).Wait();
             var screen = AnswerSetupQuestions();
 
-            Assert.Contains($"- SGX-CA600 | ID {Unit} | Connected", screen);
+            Assert.Contains($"- SGX-CA600 | ID {Unit} | {AppResources.Connected}", screen);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
             var unit = Units.GetRegisteredCycleComputer(Unit);
             Assert.True(unit.Value.IsConnect && unit.Value.IsInitialized);
@@ -74,6 +74,124 @@ namespace DeviceApp.Tests
             Assert.Contains("(G003)", Phone.Do("tap " + AppResources.Close));
         }
 
+        /// <summary>
+        /// J1 with J4's auto-connect switch: the pair is one row, marked for its uncalibrated
+        /// magnets, after the connected unit; switched off in C001, the unit disconnects and its
+        /// row moves below the connected pair; switched on, it connects again.
+        /// </summary>
+        [Fact]
+        public void DeviceListPutsConnectedDevicesFirstAndAutoConnectOffMovesTheUnitDown()
+        {
+            TestApp.PairedCycleComputer();
+            PairedSensorSet();
+            var rows = Rows(Home());
+            Assert.Equal(2, rows.Length);
+            Assert.Equal($"- SGX-CA600 | ID {Unit} | {AppResources.Connected}", rows[0]);
+            Assert.Equal($"- SGY-PM930 L | {Left} | {AppResources.MaintenanceInformation} | {AppResources.Connected} | SGY-PM930 R | {Right} | {AppResources.MaintenanceInformation} | {AppResources.Connected}", rows[1]);
+
+            Phone.Do("tap " + Unit);
+            Phone.Do("toggle SwitchId");
+            Assert.Contains(AppResources.Disconnected, TestApp.WaitFor(5000, "SwitchId: off", AppResources.Disconnected));
+            Assert.False(Units.GetRegisteredCycleComputer(Unit).Value.IsConnect);
+            Assert.DoesNotContain(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
+            rows = Rows(Phone.Do("back"));
+            Assert.Contains(Left, rows[0]);
+            Assert.Equal($"- SGX-CA600 | ID {Unit} | {AppResources.Disconnected}", rows[1]);
+
+            Phone.Do("tap " + Unit);
+            Phone.Do("toggle SwitchId");
+            TestApp.WaitFor(10000, "SwitchId: on", AppResources.Connected);
+            Assert.StartsWith("- SGX-CA600", Rows(Phone.Do("back"))[0]);
+            Assert.Contains(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
+        }
+
+        /// <summary>J3: a left+right set pairs left, then right, into one row; a sensor of a pair is refused with the app's alert.</summary>
+        [Fact]
+        public void PairingASensorSetMakesOnePairAndRefusesAPairedSensor()
+        {
+            RemoveSensors();
+            PairedSensorSet();
+            var sensors = App.GetPedallingMonitorSensorAccessor().GetRegisteredPedallingMonitorSensors();
+            Assert.Equal(new[] { (Left, Right), (Right, Left) }, sensors.Select(s => (s.DeviceID, s.PairDeviceId)).OrderBy(p => p.Item1));
+
+            Phone.Do("tap " + AppResources.G003AddNewDevice);
+            Phone.Do("tap " + AppResources.SGY_PM930L);
+            TestApp.WaitFor(10000, Left);
+            Assert.Contains("alert: " + AppResources.G005PairPMSError, Phone.Do("tap " + Left));
+            Phone.Do("answer " + AppResources.OK);
+            Assert.Equal(2, App.GetPedallingMonitorSensorAccessor().GetRegisteredPedallingMonitorSensors().Count);
+            Phone.Do("back");
+            Assert.Contains("(G003)", Phone.Do("tap " + AppResources.Close));
+        }
+
+        /// <summary>
+        /// J5 (S001), from a left sensor paired alone (J3): adding the right side makes the pair,
+        /// the switch turns it off and on, "independent" splits it (the right side switches to
+        /// single mode and restarts), and delete removes each.
+        /// </summary>
+        [Fact]
+        public void ManagingASensorPairAddsASideSwitchesSplitsAndDeletes()
+        {
+            RemoveSensors();
+            Phone.Do("tap " + AppResources.G003AddNewDevice);
+            Phone.Do("tap " + AppResources.SGY_PM930L);
+            TestApp.WaitFor(10000, Left);
+            Phone.Do("tap " + Left);
+            TestApp.WaitFor(10000, "alert: " + AppResources.G003DialogToWizard);
+            Assert.Equal($"- SGY-PM930 L | {Left} | {AppResources.MaintenanceInformation} | {AppResources.Connected}", Rows(Phone.Do("answer " + AppResources.Cancel)).Single());
+
+            OpenSensor(Left);
+            Phone.Do("tap " + AppResources.S001AddRightSensor);
+            TestApp.WaitFor(10000, Right);
+            Phone.Do("tap " + Right);
+            TestApp.WaitFor(10000, "alert: " + AppResources.G003DialogToWizard);
+            Assert.Contains(Right, Rows(Phone.Do("answer " + AppResources.Cancel)).Single());
+            Assert.Equal(Right, App.GetPedallingMonitorSensorAccessor().GetRegisteredPedallingMonitorSensors().Single(s => s.DeviceID == Left).PairDeviceId);
+
+            OpenSensor(Left);
+            Phone.Do("toggle SwitchId");
+            Assert.Contains(AppResources.Disconnected, TestApp.WaitFor(5000, AppResources.Disconnected));
+            Assert.DoesNotContain(BikeDevices.LeftSensor, BikeDevices.Adapter.ConnectedDevices);
+            Phone.Do("toggle SwitchId");
+            TestApp.WaitFor(10000, "SwitchId: on", AppResources.Connected);
+            Assert.Contains("alert: " + AppResources.S001LeftRightIndependentDialogSingle, Phone.Do("tap " + AppResources.S001LeftRightIndependent));
+            Phone.Do("answer " + AppResources.OK);
+            var rows = Rows(WaitUntil(20000, screen => screen.Contains("(G003)") && Rows(screen).Length == 2));
+            Assert.Equal(new[] { $"- SGY-PM930 R | {Right}", $"- SGY-PM930 L | {Left}" }, rows.Select(r => r.Substring(0, r.IndexOf(" | ", 16))));
+            Assert.All(App.GetPedallingMonitorSensorAccessor().GetRegisteredPedallingMonitorSensors(), s => Assert.True(string.IsNullOrEmpty(s.PairDeviceId)));
+
+            RemoveSensors();
+            Assert.Empty(App.GetPedallingMonitorSensorAccessor().GetRegisteredPedallingMonitorSensors());
+        }
+
+        /// <summary>
+        /// J4 (C001 delete): keeping the settings leaves the unit's row marked deleted, and a new
+        /// pairing asks whether to restore them; deleting them removes the row and its data-field
+        /// folder, and a new pairing asks nothing.
+        /// </summary>
+        [Fact]
+        public void DeletingTheUnitKeepsOrDropsItsSettings()
+        {
+            TestApp.PairedCycleComputer();
+            var pageSets = System.IO.Path.Combine(DeviceApp.Model.DeviceAppPath.GetDataFieldDirectory(), Unit);
+            DeleteCycleComputer(AppResources.C001Leave);
+            Assert.True(Units.GetRegisteredCycleComputerIncludeDeleted(Unit).Value.DeleteFlag);
+            Assert.True(System.IO.Directory.Exists(pageSets));
+            Assert.DoesNotContain(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
+
+            StartPairing();
+            Assert.Contains(string.Format(AppResources.WizardExistSettings, "ID " + Unit), TestApp.WaitFor(10000, "alert: " + AppResources.WizardConnected));
+            Phone.Do("answer " + AppResources.Cancel);
+            Assert.Contains(Unit, AnswerSetupQuestions());
+            Assert.False(Units.GetRegisteredCycleComputer(Unit).Value.DeleteFlag);
+
+            DeleteCycleComputer(AppResources.C001Delete);
+            Assert.Null(Units.GetRegisteredCycleComputerIncludeDeleted(Unit));
+            Assert.False(System.IO.Directory.Exists(pageSets));
+            StartPairing();
+            Assert.Contains(Unit, AnswerSetupQuestions());
+        }
+
         // ---- helpers ----
 
         /// <summary>The device list, with no page pushed over it.</summary>
@@ -99,14 +217,78 @@ namespace DeviceApp.Tests
         /// <summary>Deletes the cycle computer and its settings through C001, if it is registered.</summary>
         static void RemoveCycleComputer()
         {
-            if (!Home().Contains(Unit))
-                return;
+            if (Home().Contains(Unit))
+                DeleteCycleComputer(AppResources.C001Delete);
+        }
+
+        /// <summary>Shows the screen until it is as asked, for at most the time given.</summary>
+        static string WaitUntil(int milliseconds, Func<string, bool> done)
+        {
+            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            var screen = Phone.Show();
+            while (!done(screen) && DateTime.UtcNow < until)
+                screen = Phone.Do("wait 100");
+            return screen;
+        }
+
+        /// <summary>The rows of the device list on the screen.</summary>
+        static string[] Rows(string screen) => screen.Split('\n').Where(line => line.StartsWith("- ")).ToArray();
+
+        /// <summary>Pairs the stand-in cycle computer from G003 up to its tap in G005.</summary>
+        static void StartPairing()
+        {
+            Home();
+            Phone.Do("tap " + AppResources.G003AddNewDevice);
+            Phone.Do("tap " + AppResources.SGX_CA600);
+            TestApp.WaitFor(10000, Unit);
+            Phone.Do("tap " + Unit);
+        }
+
+        /// <summary>C001's delete, with the answer given to "delete the settings too?".</summary>
+        static void DeleteCycleComputer(string answer)
+        {
+            Home();
             Phone.Do("tap " + Unit);
             TestApp.WaitFor(5000, "(C001)");
             Phone.Do("tap " + AppResources.C001DeleteDevice);
             Phone.Do("answer " + AppResources.OK);
-            Phone.Do("answer " + AppResources.C001Delete);
-            TestApp.WaitFor(5000, "(G003)");
+            Phone.Do("answer " + answer);
+            Assert.DoesNotContain(Unit, TestApp.WaitFor(5000, "(G003)"));
+        }
+
+        /// <summary>Pairs the left and right stand-in sensors as a set (G004's first pedalling row), unless a pair is listed.</summary>
+        static void PairedSensorSet()
+        {
+            if (Rows(Home()).Any(row => row.Contains(Left) && row.Contains(Right)))
+                return;
+            RemoveSensors();
+            Phone.Do("tap " + AppResources.G003AddNewDevice);
+            Phone.Do("tap " + AppResources.SGY_PM930);
+            TestApp.WaitFor(10000, Left);
+            Phone.Do("tap " + Left);
+            TestApp.WaitFor(10000, Right);
+            Phone.Do("tap " + Right);
+            TestApp.WaitFor(10000, "alert: " + AppResources.G003DialogToWizard);
+            Phone.Do("answer " + AppResources.Cancel);
+        }
+
+        static void OpenSensor(string id)
+        {
+            Home();
+            Phone.Do("tap " + id);
+            TestApp.WaitFor(5000, "(S001)");
+        }
+
+        /// <summary>Deletes every registered sensor through S001.</summary>
+        static void RemoveSensors()
+        {
+            for (string id; (id = new[] { Left, Right }.FirstOrDefault(Home().Contains)) != null;)
+            {
+                OpenSensor(id);
+                Phone.Do("tap " + AppResources.S001SensorDelete);
+                Phone.Do("answer " + AppResources.Delete);
+                TestApp.WaitFor(5000, "(G003)");
+            }
         }
 
         static IEnumerable<Element> Descendants(Element element)
