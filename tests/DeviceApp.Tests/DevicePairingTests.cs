@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using CacheDataProvider;
 using DeviceApp.Model.BLE.CycleComputer;
 using DeviceApp.Model.CycleComputer;
 using DeviceApp.Resource;
@@ -192,6 +193,78 @@ namespace DeviceApp.Tests
             Assert.Contains(Unit, AnswerSetupQuestions());
         }
 
+        /// <summary>
+        /// BG13 with BG9 and BG12: a unit that drops out of reach is connected again; one that
+        /// dropped while the app slept is connected on resume, synced under the watcher's popup,
+        /// and given the phone's new time zone.
+        /// </summary>
+        [Fact]
+        public void ALostUnitIsReconnectedAndOnResumeGetsThePhonesTimeZone()
+        {
+            TestApp.PairedCycleComputer();
+            Home();
+            BikeDevices.Adapter.LoseConnectionAsync(BikeDevices.CycleComputer).Wait();
+            TestApp.WaitFor(20000, $"ID {Unit} | {AppResources.Connected}");
+            Assert.Contains(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
+
+            Phone.Do("sleep");
+            BikeDevices.Adapter.LoseConnectionAsync(BikeDevices.CycleComputer).Wait();
+            Assert.Contains($"ID {Unit} | {AppResources.Searching}", Phone.Do("wait 500"));
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            var popups = new List<string>();
+            EventHandler<Page> shown = (o, page) => { if (page is ProcessingPopup) lock (popups) popups.Add("shown"); };
+            EventHandler<Page> closed = (o, page) => { if (page is ProcessingPopup) lock (popups) popups.Add("closed"); };
+            Phone.App.PageAppearing += shown;
+            Phone.App.PageDisappearing += closed;
+            try
+            {
+                // The phone has moved to Tokyo.
+                Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+                TimeZoneInfo.ClearCachedData();
+                Phone.Do("resume");
+                WaitUntil(20000, _ => { lock (popups) return popups.Contains("closed"); });
+                Assert.Equal("Asia/Tokyo", Units.GetRegisteredCycleComputer(Unit).CreateSystemConfig3().Value.TimeZone);
+                Assert.EndsWith("Asia/Tokyo", System.Text.Encoding.UTF8.GetString(BikeDevices.CycleComputer.Received(CycleComputerBLEUUID.ControlUUID)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+                Phone.App.PageAppearing -= shown;
+                Phone.App.PageDisappearing -= closed;
+            }
+            Assert.Equal(new[] { "shown", "closed" }, popups);
+            Assert.Contains($"ID {Unit} | {AppResources.Connected}", Phone.Show());
+        }
+
+        /// <summary>
+        /// BG15: while the unit was off, a setting changed on it and another in the app; when it
+        /// connects again, each side takes the newer one, and the app's store and the unit agree.
+        /// </summary>
+        [Fact]
+        public void OnConnectTheNewerSideOfEachSettingWins()
+        {
+            TestApp.PairedCycleComputer();
+            var unit = Units.GetRegisteredCycleComputer(Unit);
+            SwitchAutoConnect("off");
+
+            // On the unit: live segments on, with auto page and alert; then in the app: the other units of measure.
+            BikeDevices.CycleComputer.ChangeOnUnit(CycleComputerBLEUUID.LiveSegmentUUID, new byte[] { 0b111 });
+            Thread.Sleep(20);
+            var system = unit.CreateSystemConfig1();
+            var units = system.Value.UnitType == UNIT_TYPE.SI ? UNIT_TYPE.NOT_SI : UNIT_TYPE.SI;
+            system.Value.UnitType = units;
+            Assert.NotEqual(ERROR_CODE.NO_ERROR, system.SyncToCycleComputerAsync().Result);
+
+            SwitchAutoConnect("on");
+            var liveSegment = unit.CreateLiveSegmentConfig();
+            Assert.True(liveSegment.Value.Validation && liveSegment.Value.AutoPage && liveSegment.Value.Alert);
+            var onUnit = liveSegment.ReadCharacteristicAsync().Result;
+            Assert.True(onUnit.Validation && onUnit.AutoPage && onUnit.Alert);
+            Assert.Equal(units, unit.CreateSystemConfig1().Value.UnitType);
+            Assert.Equal(units, unit.CreateSystemConfig1().ReadCharacteristicAsync().Result.UnitType);
+        }
+
         // ---- helpers ----
 
         /// <summary>The device list, with no page pushed over it.</summary>
@@ -242,6 +315,19 @@ namespace DeviceApp.Tests
             Phone.Do("tap " + AppResources.SGX_CA600);
             TestApp.WaitFor(10000, Unit);
             Phone.Do("tap " + Unit);
+        }
+
+        /// <summary>C001's "connect to cycle computer" switch, turned to the state given (on: until the unit's sync has ended).</summary>
+        static void SwitchAutoConnect(string state)
+        {
+            Home();
+            Phone.Do("tap " + Unit);
+            TestApp.WaitFor(5000, "(C001)");
+            if (!Phone.Show().Contains("SwitchId: " + state))
+                Phone.Do("toggle SwitchId");
+            TestApp.WaitFor(10000, "SwitchId: " + state, state == "on" ? AppResources.Connected : AppResources.Disconnected);
+            WaitUntil(10000, _ => PopupNavigation.Instance.PopupStack.Count == 0);
+            Home();
         }
 
         /// <summary>C001's delete, with the answer given to "delete the settings too?".</summary>
