@@ -5,6 +5,7 @@ using System.Threading;
 using CacheDataProvider;
 using DeviceApp.Model.BLE.CycleComputer;
 using DeviceApp.Model.CycleComputer;
+using DeviceApp.Model.CycleComputer.Config.Log;
 using DeviceApp.Resource;
 using DeviceApp.View;
 using DeviceApp.View.Popup;
@@ -265,6 +266,36 @@ namespace DeviceApp.Tests
             Assert.Equal(units, unit.CreateSystemConfig1().ReadCharacteristicAsync().Result.UnitType);
         }
 
+        /// <summary>
+        /// BG2's cap, which start and resume apply: logs waiting for upload past 100 MB give the
+        /// "log is full" alert, and are kept.
+        /// </summary>
+        [Fact]
+        public void UnsentLogsPastTheCapGiveTheFullAlertOnResume()
+        {
+            Home();
+            var folder = System.IO.Path.Combine(DeviceApp.Model.DeviceAppPath.GetWorkoutLogDirectory(), Unit);
+            System.IO.Directory.CreateDirectory(folder);
+            var name = Guid.NewGuid().ToString("N") + ".fit";
+            using (var file = System.IO.File.Create(System.IO.Path.Combine(folder, name)))
+                file.SetLength(101L * 1024 * 1024);
+            // A log of no registered unit, so that nothing uploads it.
+            var log = new CycleComputerLog(0, Unit, name);
+            try
+            {
+                Assert.True(log.RegisterConfig());
+                Phone.Do("sleep");
+                Phone.Do("resume");
+                Assert.Contains("alert: " + AppResources.LogIsFull, TestApp.WaitFor(5000, "alert: " + AppResources.LogIsFull));
+                Phone.Do("answer " + AppResources.OK);
+                Assert.Contains(log, CycleComputerLog.AllLogs);
+            }
+            finally
+            {
+                log.Delete();
+            }
+        }
+
         // ---- helpers ----
 
         /// <summary>The device list, with no page pushed over it.</summary>
@@ -281,9 +312,13 @@ namespace DeviceApp.Tests
         static string AnswerSetupQuestions()
         {
             TestApp.WaitFor(30000, "alert: " + AppResources.G003DialogToWizard);
+            var blank = !BikeDevices.CycleComputer.IsInitialized;
             var screen = Phone.Do("answer " + AppResources.Cancel);
-            if (TestApp.WaitFor(2000, "alert: " + AppResources.C019SetupFinishedPopup).Contains("alert: "))
+            if (blank)
+            {
+                TestApp.WaitFor(5000, "alert: " + AppResources.C019SetupFinishedPopup);
                 screen = Phone.Do("answer " + AppResources.OK);
+            }
             return screen;
         }
 
