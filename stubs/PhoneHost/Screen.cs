@@ -126,7 +126,8 @@ namespace PhoneHost
         }
 
         static IEnumerable<Element> Visible(Element element) =>
-            element is VisualElement v && !v.IsVisible ? Enumerable.Empty<Element>() : Children(element).SelectMany(Visible).Prepend(element);
+            element is VisualElement v && !v.IsVisible || element is Label { TextColor: var c } && c == Color.Transparent // drawn unseen (G003's idle log rows)
+                ? Enumerable.Empty<Element>() : Children(element).SelectMany(Visible).Prepend(element);
 
         /// <summary>The visible elements in screen order, each after its children: the innermost match comes first.</summary>
         static IEnumerable<Element> InnermostFirst(Element element) =>
