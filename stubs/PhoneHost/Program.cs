@@ -61,6 +61,8 @@ namespace PhoneHost
             SyvoTorAccessor.CYCLO_SPHERE_URI = SyvoTorAccessor.VERI_CYCLO_SPHERE_URI = server + "/portal/";
             SyvoTorAccessor.CYCLO_SPHERE_RESOURCES_URI = SyvoTorAccessor.VERI_CYCLO_SPHERE_RESOURCES_URI = server + "/api/v1/resources/";
             SyvoTorAccessor.CYCLO_SPHERE_DEVICES_URI = SyvoTorAccessor.VERI_CYCLO_SPHERE_DEVICES_URI = server + "/api/v2/devices/";
+            CycleComputerStandIn.CloudTokenUrl = SyvoTorAccessor.CYCLO_SPHERE_URI + SyvoTorAccessor.CYCLO_SPHERE_ACCOUNT + SyvoTorAccessor.CLIENT_ID;
+            CycleComputerStandIn.CloudUsersUrl = SyvoTorAccessor.CYCLO_SPHERE_RESOURCES_URI + SyvoTorAccessor.CYCLO_SPHERE_USERS;
             AGPSAccessor.AGPS_URL = server + "/ublox/GetOfflineData.ashx";
             DeviceApp.Model.Weather.OpenWeatherMap.URL_OWM_INFO = server + "/openweathermap/data/2.5/weather?lat={0}&lon={1}&appid={2}";
             var address = new Uri(server);

@@ -94,7 +94,7 @@ namespace PhoneHost
         public float GetDeviceDensity() => (float)Device.Info.ScalingFactor;
         public bool ExistsResource(string image) => false;
         public void CheckDozeWhiteList() { }
-        public void ShowWebPageWithExternalBrowzer(string url) => Console.WriteLine("(the phone's browser opens " + url + ")");
+        public void ShowWebPageWithExternalBrowzer(string url) => Browser.Open(url);
 
         public bool OpenPDFWithOtherViewerForAndroid(string uri)
         {

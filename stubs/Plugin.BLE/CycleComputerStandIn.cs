@@ -23,7 +23,7 @@ using Plugin.BLE.Abstractions.Contracts;
 
 namespace Plugin.BLE.StandIn
 {
-    public class CycleComputerStandIn : StandInDevice
+    public partial class CycleComputerStandIn : StandInDevice
     {
         // The app's ERROR_CODE values the unit answers with.
         const byte NoError = 1, InvalidFormat = 3, FileNotFound = 5;
@@ -152,6 +152,8 @@ namespace Plugin.BLE.StandIn
             if (c.Id == Approval) return new[] { (byte)(c.Descriptor(PhoneUuid).Value.Length > 0 ? 1 : 0) };
             if (c.Id == AddPartner) return new[] { NoError }.Concat(c.Descriptor(PartnerDevice).Value.Skip(4)).ToArray();
             if (c.Id == Ready) return ReadyFile(c);
+            if (c.Id == SyvoTorLogin) { _ = AnswerSignInAsync(c); return null; }
+            if (c.Id == SyvoTorLogout) SignedInAs = null;
             return Requests.Contains(c.Id) ? new[] { NoError } : null;
         }
 
@@ -185,10 +187,11 @@ namespace Plugin.BLE.StandIn
         byte[] Computed(Guid id)
         {
             if (id == Status)
-                return new[] { (byte)(IsInitialized ? 4 : 0) }.Concat(BitConverter.GetBytes(FreeSpace)).Concat(BitConverter.GetBytes(SettingsChanged))
+                return new[] { (byte)((IsInitialized ? 4 : 0) | LoginStatusBits) }.Concat(BitConverter.GetBytes(FreeSpace)).Concat(BitConverter.GetBytes(SettingsChanged))
                     .Concat(BitConverter.GetBytes(PageSetsChanged)).Concat(Encoding.UTF8.GetBytes(SystemVersion)).ToArray();
             if (id == Battery) return new byte[] { 0, BatteryLevel }.Concat(BitConverter.GetBytes(0)).ToArray();
             if (id == Map(0xa306)) return BitConverter.GetBytes(FreeSpace);
+            if (id == SyvoTorNickName) return Encoding.UTF8.GetBytes(SignedInAs ?? "");
             if (id == Bike(0x0808)) return BitConverter.GetBytes((ushort)(int.Parse(Digits) % 65536));
             var text = id == Bike(0x0809) || id == Sig(0x2a25) ? Digits : id == Sig(0x2a24) ? "CA600" : id == Sig(0x2a27) ? "1"
                 : id == Sig(0x2a26) || id == Sig(0x2a28) ? SystemVersion : id == Sig(0x2a29) ? "PioneerCorporation" : null;

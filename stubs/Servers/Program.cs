@@ -96,7 +96,8 @@ app.MapPost("/portal/account/token/{client}", async (HttpRequest r, string clien
                 return Json(new JsonObject { ["status"] = 102, ["message"] = "The e-mail address or the password is wrong." });
             break;
         case ("password", "google"):
-            if (Valid((string?)body!["id_token"], "google", "id") is JsonObject g) email = (string?)g["user"];
+            // An OpenID id_token: Google's, or the one this service issued at sign-in (a unit signs in with it).
+            if ((Valid((string?)body!["id_token"], "google", "id") ?? Valid((string?)body["id_token"], "cloud", "id")) is JsonObject g) email = (string?)g["user"];
             break;
         case ("password", "facebook"):
             if (Valid((string?)Payload((string?)body!["id_token"])?["token"], "facebook", "access") is JsonObject f) email = (string?)f["user"];
@@ -105,7 +106,7 @@ app.MapPost("/portal/account/token/{client}", async (HttpRequest r, string clien
     if (email == null) return Error(400, 101, "The grant is not valid.");
     if (!accounts.ContainsKey(email)) AddAccount(email, null, null);
     var reply = Granted(Issue("cloud", "user", email));
-    reply["id_token"] = UnsignedJwt(new JsonObject { ["email"] = email });
+    reply["id_token"] = CloudIdToken(email);
     reply["document_version"] = (string)state["legal_version"]!;
     return Json(reply);
 });
@@ -119,9 +120,13 @@ app.MapDelete("/portal/account/token/{client}/{token}", (string token) =>
 app.MapGet("/portal/account/authorize/{client}", (HttpRequest r) =>
 {
     var email = (string?)r.Query["login_hint"] ?? defaultUser;
+    var state = Uri.EscapeDataString(r.Query["state"].ToString());
+    // The page's form, where the browser sends it: a wrong password is refused as OAuth refuses.
+    if (r.Query.ContainsKey("password") && (!accounts.ContainsKey(email) || (string?)accounts[email]!["password"] != r.Query["password"]))
+        return Results.Redirect($"{r.Query["redirect_uri"]}#error=access_denied&error_description=wrong%20e-mail%20or%20password&state={state}");
     if (!accounts.ContainsKey(email)) AddAccount(email, null, null);
     return Results.Redirect($"{r.Query["redirect_uri"]}#access_token={Issue("cloud", "user", email)}" +
-        $"&id_token={UnsignedJwt(new JsonObject { ["email"] = email })}&token_type=Bearer&expires_in=3600&state={Uri.EscapeDataString(r.Query["state"].ToString())}");
+        $"&id_token={CloudIdToken(email)}&token_type=Bearer&expires_in=3600&state={state}");
 });
 app.MapPost("/portal/workouts", async (HttpRequest r) =>
 {
@@ -376,6 +381,7 @@ JsonObject Without(JsonNode node, params string[] keys)
     foreach (var key in keys) copy.Remove(key);
     return copy;
 }
+string CloudIdToken(string email) => Issue("cloud", "id", email, null, UnsignedJwt(new JsonObject { ["email"] = email }));
 static string UnsignedJwt(JsonObject payload) =>
     string.Join(".", new[] { "{\"alg\":\"none\"}", payload.ToJsonString() }.Select(s => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('='))) + ".";
 static JsonObject? Payload(string? jwt)

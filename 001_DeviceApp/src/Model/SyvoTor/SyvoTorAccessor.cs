@@ -397,12 +397,10 @@ namespace DeviceApp.Model.SyvoTor
 			json.id_token = jsonWebtoken;
 
 			AccountJson res = await PostAsync<AccountJson, OAuthJson>(uri, json, false);
-			// AccessToken is assigned before the null check, so a null response throws
-			// NullReferenceException here rather than returning null.
-			AccessToken = res.access_token;
 
 			if (null != res && res.status == 0)
 			{
+				AccessToken = res.access_token;
 				res.userId = user;
 				res.userPass = pass;
 
@@ -604,10 +602,10 @@ namespace DeviceApp.Model.SyvoTor
 			json.id_token = jsonWebtoken;
 
 			AccountJson res = await PostAsync<AccountJson, OAuthJson>(uri, json, false, false);
-			AccessToken = res.access_token;
 
 			if (null != res && res.status == 0)
 			{
+				AccessToken = res.access_token;
 				res.userId = "facebook";
 				res.id_token = accessToken;
 
@@ -650,10 +648,10 @@ namespace DeviceApp.Model.SyvoTor
 			json.id_token = idToken;
 
 			AccountJson res = await PostAsync<AccountJson, OAuthJson>(uri, json, false, false);
-			AccessToken = res.access_token;
 
 			if (null != res && res.status == 0)
 			{
+				AccessToken = res.access_token;
 				res.userId = "google";
 				res.id_token = idToken;
 

@@ -51,7 +51,7 @@ namespace DeviceApp.Model.SyvoTor
         /// (0-59), not a Unix time, so a value written here does not read back as the same
         /// DateTime.
         /// </summary>
-        public DateTime FtpUpdate { get { return Common.Utility.ConvertUnixTimeToDateTime(Self.ftp == null || Self.ftp.timestamp == null ? 0 : Self.ftp.timestamp.Value); } set { EditFlag |= (int)CONFIG_ITEM.FTP; if (Self.ftp == null) { Self.ftp = new UsersJson.Ftp(); } Self.ftp.timestamp = value.Second; } }
+        public DateTime FtpUpdate { get { return Common.Utility.ConvertUnixMilliTimeToDateTime(Self.ftp == null || Self.ftp.timestamp == null ? 0 : Self.ftp.timestamp.Value); } set { EditFlag |= (int)CONFIG_ITEM.FTP; if (Self.ftp == null) { Self.ftp = new UsersJson.Ftp(); } Self.ftp.timestamp = value.Second; } }
         public GENDER Gender { get { return Self.gender.GetValueOrDefault(); } set { EditFlag |= (int)CONFIG_ITEM.GENDER; Self.gender = value; } }
         public string LanguageCode { get { return Self.language_code; } set { EditFlag |= (int)CONFIG_ITEM.LANGUAGE_CODE; Self.language_code = value; } }
         public int MeasurementUnit { get { return Self.measurement_unit.GetValueOrDefault(); } set { EditFlag |= (int)CONFIG_ITEM.MEASUREMENT_UNIT; Self.measurement_unit = value; } }
@@ -67,7 +67,7 @@ namespace DeviceApp.Model.SyvoTor
         /// <summary>
         /// Same as FtpUpdate: stores only the seconds part (0-59) of the given time.
         /// </summary>
-        public DateTime WeightUpdate { get { return Common.Utility.ConvertUnixTimeToDateTime(Self.weight == null || Self.weight.timestamp == null ? 0 : Self.weight.timestamp.Value); } set { EditFlag |= (int)CONFIG_ITEM.WEIGHT; if (Self.weight == null) { Self.weight = new UsersJson.Weight(); } Self.weight.timestamp = value.Second; } }
+        public DateTime WeightUpdate { get { return Common.Utility.ConvertUnixMilliTimeToDateTime(Self.weight == null || Self.weight.timestamp == null ? 0 : Self.weight.timestamp.Value); } set { EditFlag |= (int)CONFIG_ITEM.WEIGHT; if (Self.weight == null) { Self.weight = new UsersJson.Weight(); } Self.weight.timestamp = value.Second; } }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Users"/> class.
