@@ -51,7 +51,7 @@ namespace PhoneHost
                 case "show": break;
                 case "tab": note = OnUi(() => int.TryParse(arg, out var n) ? Screen.Tab(n) : "tab N"); break;
                 case "tap": note = OnUi(() => Screen.Tap(arg)); break;
-                case "type": note = OnUi(() => args.Length == 2 ? Screen.Type(args[0], args[1]) : "type NAME TEXT"); break;
+                case "type": note = OnUi(() => args.Length > 0 ? Screen.Type(args[0], args.Length == 2 ? args[1] : "") : "type NAME TEXT"); break;
                 case "toggle": note = OnUi(() => Screen.Toggle(arg)); break;
                 case "pick": note = OnUi(() => args.Length == 2 ? Screen.Pick(args[0], args[1]) : "pick NAME ITEM"); break;
                 case "answer": note = OnUi(() => Screen.Answer(arg)); break;

@@ -98,6 +98,7 @@ namespace PhoneHost
                 Switch s => $"{NameOf(s)}: {(s.IsToggled ? "on" : "off")}",
                 CheckBox box => $"{NameOf(box)}: {(box.Checked ? "[x]" : "[ ]")}",
                 Picker picker => $"{NameOf(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")} v",
+                DatePicker date => $"{NameOf(date)}: {date.Date:yyyy-MM-dd} v",
                 Cell cell => "- " + TextOf(cell),
                 WebView web => "web: " + (web.Source as UrlWebViewSource)?.Url,
                 _ => null,
@@ -144,7 +145,7 @@ namespace PhoneHost
 
         /// <summary>Whether the element's name, placeholder, title or text is the key (exact), or holds it.</summary>
         static bool Matches(Element element, string key, bool exact) =>
-            new[] { Names.GetValueOrDefault(element), (element as InputView)?.Placeholder, (element as Picker)?.Title, TextOf(element) }
+            new[] { Names.GetValueOrDefault(element), (element as InputView)?.Placeholder, (element as Picker)?.Title, TextOf(element), exact ? NameOf(element) : null }
                 .Any(t => t != null && (exact ? t.Equals(key, StringComparison.OrdinalIgnoreCase) : t.Contains(key, StringComparison.OrdinalIgnoreCase)));
 
         /// <summary>The innermost visible element that is the key (else holds it) and holds a usable T, or is one.</summary>
@@ -214,6 +215,11 @@ namespace PhoneHost
 
         public static string Pick(string name, string item)
         {
+            if (Find<DatePicker>(name) is DatePicker date && DateTime.TryParse(item, out var day))
+            {
+                date.Date = day;
+                return null;
+            }
             var picker = Find<Picker>(name);
             var index = picker?.Items.ToList().FindIndex(i => i.Contains(item, StringComparison.OrdinalIgnoreCase)) ?? -1;
             if (index < 0)

@@ -170,6 +170,9 @@ app.MapPut("/api/v1/resources/users", async (HttpRequest r) =>
     var profile = accounts[(string)t["user"]!]!["profile"]!.AsObject();
     foreach (var (key, value) in body.ToList())
         if (key != "status") profile[key] = value?.DeepClone();
+    // A weight or FTP sent without its time is stamped with the time of this change.
+    foreach (var key in new[] { "weight", "ftp" })
+        if (body[key] is JsonObject sent && sent["timestamp"] == null) profile[key]!["timestamp"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
     Save();
     return Json(Profile(t));
 });
