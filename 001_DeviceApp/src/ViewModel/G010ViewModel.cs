@@ -210,6 +210,7 @@ namespace DeviceApp.ViewModel
                 // Values are copied field by field into the existing devConfig, not by replacing
                 // the object.
                 var isFileSendWifiOnly = config.IsFileSendWifiOnly; 
+                this.devConfig.ID = config.ID;
                 this.devConfig.UnitType = config.UnitType;
                 this.devConfig.DateType = config.DateType;
                 this.devConfig.IsFileSendWifiOnly = isFileSendWifiOnly;
