@@ -100,6 +100,7 @@ namespace Plugin.BLE.StandIn
                 for (int n = first; n < first + count; n++) service.Characteristics.Add(new UnitCharacteristic(family(n), service, this));
                 Services.Add(service);
             }
+            Ride(DateTime.UtcNow.AddHours(-2), TimeSpan.FromMinutes(30));
         }
 
         public string ProtocolVersion { get; set; } = "P_004.004";
@@ -132,7 +133,7 @@ namespace Plugin.BLE.StandIn
                 return type == 0 ? ProtocolVersionRecord() : Record(Generic, type);
             }
             if (c.Id == FileList) return ListedFile(c);
-            if (c.Id == Download) return c.Cursor * ChunkSize < download.Length ? Chunk(c.Cursor++) : new byte[0];
+            if (c.Id == Download) return c.Cursor * ChunkSize < download.Length ? Delivered(c, Chunk(c.Cursor++)) : new byte[0];
             return Computed(c.Id) ?? Record(c.Id, 0);
         }
 
@@ -152,6 +153,7 @@ namespace Plugin.BLE.StandIn
             if (c.Id == Approval) return new[] { (byte)(c.Descriptor(PhoneUuid).Value.Length > 0 ? 1 : 0) };
             if (c.Id == AddPartner) return new[] { NoError }.Concat(c.Descriptor(PartnerDevice).Value.Skip(4)).ToArray();
             if (c.Id == Ready) return ReadyFile(c);
+            if (c.Id == LogNotification) return UnsentLogCount();
             if (c.Id == SyvoTorLogin) { _ = AnswerSignInAsync(c); return null; }
             if (c.Id == SyvoTorLogout) SignedInAs = null;
             return Requests.Contains(c.Id) ? new[] { NoError } : null;
@@ -191,6 +193,7 @@ namespace Plugin.BLE.StandIn
                     .Concat(BitConverter.GetBytes(PageSetsChanged)).Concat(Encoding.UTF8.GetBytes(SystemVersion)).ToArray();
             if (id == Battery) return new byte[] { 0, BatteryLevel }.Concat(BitConverter.GetBytes(0)).ToArray();
             if (id == Map(0xa306)) return BitConverter.GetBytes(FreeSpace);
+            if (id == LogNotification) return UnsentLogCount();
             if (id == SyvoTorNickName) return Encoding.UTF8.GetBytes(SignedInAs ?? "");
             if (id == Bike(0x0808)) return BitConverter.GetBytes((ushort)(int.Parse(Digits) % 65536));
             var text = id == Bike(0x0809) || id == Sig(0x2a25) ? Digits : id == Sig(0x2a24) ? "CA600" : id == Sig(0x2a27) ? "1"
@@ -240,7 +243,7 @@ namespace Plugin.BLE.StandIn
         // Ready: [result][chunk count u16][name]; the file, zipped under its name, is what Download then reads.
         byte[] ReadyFile(UnitCharacteristic c)
         {
-            string name = Encoding.UTF8.GetString(c.Descriptor(FileName).Value);
+            string name = readied = Encoding.UTF8.GetString(c.Descriptor(FileName).Value);
             if (!files.TryGetValue(name, out var file)) return new[] { FileNotFound };
             using (var zipped = new MemoryStream())
             {
