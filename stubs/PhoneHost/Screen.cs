@@ -143,7 +143,6 @@ namespace PhoneHost
             Button button => button.Text,
             ToolbarItem item => item.Text,
             TextCell cell => (cell.Text + " " + cell.Detail).Trim(),
-            ToolbarItem item => item.Text,
             _ => null,
         }).Where(t => !string.IsNullOrWhiteSpace(t)));
 
