@@ -49,7 +49,10 @@ namespace DeviceApp.Tests
             WaitFor(10000, "P-000001");
             Phone.Do("tap P-000001");
             WaitFor(30000, "alert: " + AppResources.G003DialogToWizard);
-            Phone.Do("answer " + AppResources.Cancel);
+            var blank = !Plugin.BLE.StandIn.BikeDevices.CycleComputer.IsInitialized;
+            var screen = Phone.Do("answer " + AppResources.Cancel);
+            if (!blank)
+                return screen;
             WaitFor(30000, "alert: " + AppResources.C019SetupFinishedPopup);
             return Phone.Do("answer " + AppResources.OK);
         }
