@@ -139,6 +139,7 @@ namespace PhoneHost
             Label label => label.FormattedText?.ToString() ?? label.Text,
             Button button => button.Text,
             TextCell cell => (cell.Text + " " + cell.Detail).Trim(),
+            ToolbarItem item => item.Text,
             _ => null,
         }).Where(t => !string.IsNullOrWhiteSpace(t)));
 

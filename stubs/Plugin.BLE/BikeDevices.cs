@@ -14,11 +14,13 @@ namespace Plugin.BLE.StandIn
         public static PedallingSensorStandIn LeftSensor { get; private set; }
         public static PedallingSensorStandIn RightSensor { get; private set; }
 
-        /// <summary>Bluetooth on, with one cycle computer and a left and a right pedalling sensor in range.</summary>
+        /// <summary>Bluetooth on, with one cycle computer (which hears one WiFi network, lab-ap, and one partner's unit, P-000002) and a left and a right pedalling sensor in range.</summary>
         public static void Install(string cycleComputer = "P-000001", string leftSensor = "PowerSensor_L00001", string rightSensor = "PowerSensor_R00001")
         {
             Adapter = new StandInAdapter();
             Adapter.InRange.Add(CycleComputer = new CycleComputerStandIn(IdOf(cycleComputer), cycleComputer));
+            CycleComputer.WifiInRange["lab-ap"] = "correct-horse";
+            CycleComputer.PartnersInRange[2] = ("00:1B:2C:00:00:02", "P-000002");
             Adapter.InRange.Add(LeftSensor = new PedallingSensorStandIn(IdOf(leftSensor), leftSensor));
             Adapter.InRange.Add(RightSensor = new PedallingSensorStandIn(IdOf(rightSensor), rightSensor));
             CrossBluetoothLE.Current = new StandInBluetoothLE(Adapter, isOn: true);

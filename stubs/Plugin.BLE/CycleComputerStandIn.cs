@@ -9,6 +9,11 @@
 // - After a write, the WriteResult and GenericWriteResult descriptors hold its result.
 // - A request characteristic answers StartUpdatesAsync with one notification: [result][details].
 // - An upload is kept as a file under its FileName descriptor; FileList, Ready and Download serve it back.
+// - WiFi: with WiFi on, a search reports each network in range (one notification each); a connect joins a
+//   network in range when its password is right (or was saved by an earlier connect), and is refused while
+//   the unit records a ride; RemoveWifi forgets a saved network.
+// - Live partners: a search reports each partner unit in range; one added to a channel is kept there (its
+//   details read back for the channel last written), until deleted.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -26,7 +31,7 @@ namespace Plugin.BLE.StandIn
     public class CycleComputerStandIn : StandInDevice
     {
         // The app's ERROR_CODE values the unit answers with.
-        const byte NoError = 1, InvalidFormat = 3, FileNotFound = 5;
+        const byte NoError = 1, Logging = 2, InvalidFormat = 3, ConnectionFailed = 4, FileNotFound = 5;
         const int ChunkSize = 240;
 
         static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
@@ -54,10 +59,11 @@ namespace Plugin.BLE.StandIn
             Approval = Unit(0x9109), Generic = Unit(0x910c), BikeConfig = Bike(0x0812), BikeFocus = Bike(0x0814),
             SpeedPriority = Bike(0x080a), Sprocket = Bike(0x080f), FileList = FileControl(0x1c00), FileRemove = FileControl(0x1c01),
             Ready = FileControl(0x1c02), Download = FileControl(0x1c03), Upload = FileControl(0x1c04),
-            AddPartner = Partner(0x9a02);
+            AddPartner = Partner(0x9a02), FindPartner = Partner(0x9a00), PartnerDetails = Partner(0x9a01),
+            DeletePartner = Partner(0x9a03), PartnerSettings = Partner(0x9a05), FindWifi = Wifi(0xdd00), ConnectWifi = Wifi(0xdd01), RemoveWifi = Wifi(0xdd02), WifiOn = Wifi(0xdd03);
 
         // The characteristics whose request is answered by a notification of its result alone.
-        static readonly Guid[] Requests = { Unit(0x9106), Map(0xa305), Map(0xa304), Wifi(0xdd01), Setting(0xab0a), Setting(0xab11) };
+        static readonly Guid[] Requests = { Unit(0x9106), Map(0xa305), Map(0xa304), Setting(0xab0a), Setting(0xab11) };
 
         // The descriptors the app writes or reads (CharacteristicBase).
         internal static readonly Guid WriteResult = Guid.Parse("30a822cc-8b31-11e8-9eb6-529269fb1459"),
@@ -66,7 +72,8 @@ namespace Plugin.BLE.StandIn
             PhoneUuid = Guid.Parse("32352038-1baa-46f8-9273-09673ebcde69"),
             FileName = Guid.Parse("5adb4324-d153-4880-a822-5efece12a684"),
             FileType = Guid.Parse("4fabbc7d-e5eb-4a04-9a5d-781be246293f"),
-            PartnerDevice = Guid.Parse("45253791-d0c2-4185-b8a9-44ec6d0f9c03");
+            PartnerDevice = Guid.Parse("45253791-d0c2-4185-b8a9-44ec6d0f9c03"), PartnerChannel = Guid.Parse("a9d4b89b-96c2-4634-b4aa-573892b6ccda"),
+            AccessPointName = Guid.Parse("573415f9-1842-4df0-88a3-26ccd32b0e22"), WifiPassword = Guid.Parse("616bfff4-48bb-4911-b39f-65ec19e5f216");
         internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba");
 
         // The records the app reads before it writes them: their length in a reset unit and where they
@@ -111,6 +118,16 @@ namespace Plugin.BLE.StandIn
         public long SettingsChanged { get; set; }
         public long PageSetsChanged { get; set; }
         public byte BatteryLevel { get; set; } = 100;
+        /// <summary>Whether the unit records a ride (set on the unit itself).</summary>
+        public bool IsRecording { get; set; }
+        /// <summary>The WiFi networks the unit can hear: name and password ("" for an open network).</summary>
+        public ConcurrentDictionary<string, string> WifiInRange { get; } = new ConcurrentDictionary<string, string>();
+        /// <summary>The networks the unit saved on joining them, and the one it is joined to (null: none).</summary>
+        public ConcurrentDictionary<string, string> WifiSaved { get; } = new ConcurrentDictionary<string, string>();
+        public string WifiJoined { get; private set; }
+        /// <summary>The partners' units in range, by device number: their Bluetooth address and name.</summary>
+        public ConcurrentDictionary<int, (string Address, string Name)> PartnersInRange { get; } = new ConcurrentDictionary<int, (string, string)>();
+        readonly ConcurrentDictionary<int, (int Number, string Name, byte PartnerNumber)> channels = new ConcurrentDictionary<int, (int, string, byte)>();
         /// <summary>Free storage in MB.</summary>
         public int FreeSpace { get; set; } = 1024;
         public int CharacteristicCount => Services.OfType<StandInService>().Sum(s => s.Characteristics.Count);
@@ -132,6 +149,7 @@ namespace Plugin.BLE.StandIn
                 return type == 0 ? ProtocolVersionRecord() : Record(Generic, type);
             }
             if (c.Id == FileList) return ListedFile(c);
+            if (c.Id == PartnerDetails) return ChannelRecord(c.Descriptor(PartnerChannel).Value.FirstOrDefault());
             if (c.Id == Download) return c.Cursor * ChunkSize < download.Length ? Chunk(c.Cursor++) : new byte[0];
             return Computed(c.Id) ?? Record(c.Id, 0);
         }
@@ -142,7 +160,11 @@ namespace Plugin.BLE.StandIn
             if (c.Id == Upload) result = Uploaded(c, data);
             else if (c.Id == FileRemove && data.Length > 0) files.TryRemove(Encoding.UTF8.GetString(data, 1, data.Length - 1), out _);
             else if (c.Id == Initialize) IsInitialized = data.Length > 0 && data[0] == 1;
+            else if (c.Id == DeletePartner && data.Length > 0) channels.TryRemove(data[0], out _);
+            else if (c.Id == PartnerSettings && data.Length > 1 && channels.TryGetValue(data[0], out var p)) channels[data[0]] = (p.Number, p.Name, data[1]);
+            else if (c.Id == RemoveWifi) { string ssid = Encoding.UTF8.GetString(data); WifiSaved.TryRemove(ssid, out _); if (WifiJoined == ssid) WifiJoined = null; }
             else if (data.Length > 0) Keep(c.Id, data);
+            if (c.Id == WifiOn && data.FirstOrDefault() == 0) WifiJoined = null;
             c.Descriptor(c.Id == Generic ? GenericWriteResult : WriteResult).Value = new[] { result };
         }
 
@@ -150,9 +172,46 @@ namespace Plugin.BLE.StandIn
         internal byte[] Answer(UnitCharacteristic c)
         {
             if (c.Id == Approval) return new[] { (byte)(c.Descriptor(PhoneUuid).Value.Length > 0 ? 1 : 0) };
-            if (c.Id == AddPartner) return new[] { NoError }.Concat(c.Descriptor(PartnerDevice).Value.Skip(4)).ToArray();
+            if (c.Id == AddPartner) return Added(c.Descriptor(PartnerChannel).Value.FirstOrDefault(), c.Descriptor(PartnerDevice).Value);
             if (c.Id == Ready) return ReadyFile(c);
+            if (c.Id == ConnectWifi) return new[] { JoinWifi(Encoding.UTF8.GetString(c.Descriptor(AccessPointName).Value), Encoding.UTF8.GetString(c.Descriptor(WifiPassword).Value)) };
             return Requests.Contains(c.Id) ? new[] { NoError } : null;
+        }
+
+        /// <summary>What a search hears: a partner search, [device number i32][address] per partner unit in range;
+        /// a WiFi search with WiFi on, [joined 1, encrypted 2, saved 4][signal][name] per network.</summary>
+        internal IEnumerable<byte[]> Heard(UnitCharacteristic c)
+        {
+            if (c.Id == FindPartner)
+                return PartnersInRange.ToArray().Select(p => BitConverter.GetBytes(p.Key).Concat(Encoding.UTF8.GetBytes(p.Value.Address)).ToArray());
+            return c.Id != FindWifi || Record(WifiOn, 0).FirstOrDefault() == 0 ? Enumerable.Empty<byte[]>() : WifiInRange.ToArray().Select(n => new[]
+                { (byte)((n.Key == WifiJoined ? 1 : 0) | (n.Value.Length > 0 ? 2 : 0) | (WifiSaved.ContainsKey(n.Key) ? 4 : 0)), (byte)60 }
+                .Concat(Encoding.UTF8.GetBytes(n.Key)).ToArray());
+        }
+
+        // AddPartner after PartnerChannel and PartnerDevice ([device number i32][address]): [result][name].
+        byte[] Added(byte channel, byte[] device)
+        {
+            int number = device.Length >= 4 ? BitConverter.ToInt32(device, 0) : 0;
+            if (!PartnersInRange.TryGetValue(number, out var partner) || partner.Address != Encoding.UTF8.GetString(device.Skip(4).ToArray()))
+                return new[] { ConnectionFailed };
+            channels[channel] = (number, partner.Name, 1);
+            return new[] { NoError }.Concat(Encoding.UTF8.GetBytes(partner.Name)).ToArray();
+        }
+
+        // PartnerDetails: [enabled 1, connected 2][channel], then [device number i32][partner number][name] when enabled.
+        byte[] ChannelRecord(byte channel)
+            => !channels.TryGetValue(channel, out var p) ? new byte[] { 0, channel } : new[] { (byte)(1 | (PartnersInRange.ContainsKey(p.Number) ? 2 : 0)), channel }
+                .Concat(BitConverter.GetBytes(p.Number)).Append(p.PartnerNumber).Concat(Encoding.UTF8.GetBytes(p.Name)).ToArray();
+
+        byte JoinWifi(string ssid, string password)
+        {
+            if (IsRecording) return Logging;
+            if (!WifiInRange.TryGetValue(ssid, out var key) || (password != key && !(password.Length == 0 && WifiSaved.TryGetValue(ssid, out var saved) && saved == key)))
+                return ConnectionFailed;
+            WifiSaved[ssid] = key;
+            WifiJoined = ssid;
+            return NoError;
         }
 
         void Keep(Guid id, byte[] data)
@@ -185,7 +244,7 @@ namespace Plugin.BLE.StandIn
         byte[] Computed(Guid id)
         {
             if (id == Status)
-                return new[] { (byte)(IsInitialized ? 4 : 0) }.Concat(BitConverter.GetBytes(FreeSpace)).Concat(BitConverter.GetBytes(SettingsChanged))
+                return new[] { (byte)((IsRecording ? 1 : 0) | (WifiJoined != null ? 2 : 0) | (IsInitialized ? 4 : 0)) }.Concat(BitConverter.GetBytes(FreeSpace)).Concat(BitConverter.GetBytes(SettingsChanged))
                     .Concat(BitConverter.GetBytes(PageSetsChanged)).Concat(Encoding.UTF8.GetBytes(SystemVersion)).ToArray();
             if (id == Battery) return new byte[] { 0, BatteryLevel }.Concat(BitConverter.GetBytes(0)).ToArray();
             if (id == Map(0xa306)) return BitConverter.GetBytes(FreeSpace);
@@ -284,6 +343,8 @@ namespace Plugin.BLE.StandIn
             await base.StartUpdatesAsync();
             var answer = unit.Answer(this);
             if (answer != null) _ = NotifyAsync(answer);
+            var heard = unit.Heard(this).ToList();
+            if (heard.Count > 0) _ = Task.Run(async () => { foreach (var network in heard) await NotifyAsync(network); });
         }
 
         public override Task<IDescriptor> GetDescriptorAsync(Guid id, CancellationToken cancellationToken = default)
