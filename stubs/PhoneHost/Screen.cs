@@ -1,13 +1,17 @@
 // The phone's screen and touch as text: what is on top (the top popup, else the current page of
 // the selected tab, through the navigation and modal stacks), listed line by line, and what a
-// tap, typing, a switch or a picker does there, as the Android renderers (003) do it.
+// tap, typing, a switch or a picker does there, as the Android renderers (003) do it. A data-field
+// cell shows the text its canvases draw, a tappable image its file; a page carousel lists its pages
+// ("NAME: 1 *2 3", picked by number as a swipe selects one; "page" picks the first carousel).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
+using DeviceApp.View;
 using DeviceApp.View.Controls;
+using DeviceApp.View.DataFieldLayouts;
 using DeviceApp.View.MenuItems;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -69,7 +73,7 @@ namespace PhoneHost
             var top = Top();
             if (top == null)
                 return text.Append("(no page)").ToString();
-            text.AppendLine($"# {top.Title} ({top.GetType().Name})" + string.Concat(top.ToolbarItems.Select(item => " [" + item.Text + "]")));
+            text.AppendLine($"# {top.Title} ({top.GetType().Name})" + string.Concat(top.ToolbarItems.Select(item => " [" + TextOf(item) + "]")));
             List(top, text);
             lock (Platform.Dialogs)
                 foreach (var dialog in Platform.Dialogs)
@@ -93,12 +97,15 @@ namespace PhoneHost
             {
                 VisualElement v when !v.IsVisible => "",
                 Label label => TextOf(label),
-                Button button => "[" + button.Text + "]",
+                Button button => "[" + TextOf(button) + "]",
                 InputView input => $"{NameOf(input)}: \"{input.Text}\"",
                 Switch s => $"{NameOf(s)}: {(s.IsToggled ? "on" : "off")}",
                 CheckBox box => $"{NameOf(box)}: {(box.Checked ? "[x]" : "[ ]")}",
                 Picker picker => $"{NameOf(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")} v",
                 Cell cell => "- " + TextOf(cell),
+                DataFieldLayoutCell cell => "[" + TextOf(cell) + "]",
+                TapEffectImageView image => "[" + TextOf(image) + "]",
+                DataFieldPagesViewBase pages => NameOf(pages) + ": " + string.Join(" ", pages.Items.Select((p, i) => (i == pages.SelectedIndex ? "*" : "") + (i + 1))),
                 WebView web => "web: " + (web.Source as UrlWebViewSource)?.Url,
                 _ => null,
             };
@@ -137,9 +144,11 @@ namespace PhoneHost
         static string TextOf(Element element) => string.Join(" | ", Visible(element).Select(e => e switch
         {
             Label label => label.FormattedText?.ToString() ?? label.Text,
-            Button button => button.Text,
+            Button button => string.IsNullOrEmpty(button.Text) ? (button.ImageSource as FileImageSource)?.File : button.Text,
             TextCell cell => (cell.Text + " " + cell.Detail).Trim(),
-            ToolbarItem item => item.Text,
+            TapEffectImageView image => (image.Source as FileImageSource)?.File,
+            ToolbarItem item => string.IsNullOrEmpty(item.Text) ? (item.IconImageSource as FileImageSource)?.File : item.Text,
+            AbsoluteLayout drawn when drawn.GetType().GetProperty("Text")?.GetValue(drawn) is string text => text,
             _ => null,
         }).Where(t => !string.IsNullOrWhiteSpace(t)));
 
@@ -164,6 +173,7 @@ namespace PhoneHost
                 case AbsMenuItem menu when menu.canLineTap && !menu.IsGrayOut && !menu.IsDisableTapped: return menu.OnSingleTap;
                 case MenuItemView menu: return menu.OnLongPress;
                 case TapEffectImageView image: return image.OnClick;
+                case DataFieldLayoutCell cell: return () => { cell.OnTouched(); cell.OnReleased(); };
                 case Cell cell when cell.Parent is ListView list: return () => list.NotifyRowTapped(list.TemplatedItems.IndexOf(cell), cell);
                 case Cell cell when cell.Parent is TableView table: return () => ((ITableViewController)table).Model.RowSelected(cell);
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap:
@@ -215,6 +225,12 @@ namespace PhoneHost
 
         public static string Pick(string name, string item)
         {
+            var pages = Find<DataFieldPagesViewBase>(name) ?? (name == "page" ? InnermostFirst(Top()).OfType<DataFieldPagesViewBase>().FirstOrDefault() : null);
+            if (pages != null && int.TryParse(item, out var number) && number >= 1 && number <= pages.Items.Count)
+            {
+                pages.SelectedIndex = number - 1;
+                return null;
+            }
             var picker = Find<Picker>(name);
             var index = picker?.Items.ToList().FindIndex(i => i.Contains(item, StringComparison.OrdinalIgnoreCase)) ?? -1;
             if (index < 0)

@@ -130,6 +130,8 @@ namespace Plugin.BLE.StandIn
         readonly ConcurrentDictionary<int, (int Number, string Name, byte PartnerNumber)> channels = new ConcurrentDictionary<int, (int, string, byte)>();
         /// <summary>Free storage in MB.</summary>
         public int FreeSpace { get; set; } = 1024;
+        /// <summary>The content of a file the app uploaded, under its name, or null.</summary>
+        public byte[] FileContent(string name) => files.TryGetValue(name, out var file) ? file.Content : null;
         public int CharacteristicCount => Services.OfType<StandInService>().Sum(s => s.Characteristics.Count);
         int FocusedBike => Record(BikeFocus, 0)[0];
         string Digits => Name.Substring(2);

@@ -43,6 +43,19 @@ namespace DeviceApp.View.DataFieldLayouts
         private readonly SKCanvasView sKCanvasBgView = null;
         private readonly SKTypeface skTypeface = null;
 
+        public DataFieldLayoutCellHeader()
+        {
+            // The hidden Label only measures the text; the canvases draw it.
+            label = new Label { IsVisible = false, FontSize = FontSize };
+            sKCanvasBgView = new SKCanvasView();
+            sKCanvasBgView.PaintSurface += SKCanvasView_Bg_PaintSurface;
+            sKCanvasView = new SKCanvasView();
+            sKCanvasView.PaintSurface += SKCanvasView_PaintSurface;
+            Children.Add(label);
+            Children.Add(sKCanvasBgView);
+            Children.Add(sKCanvasView);
+        }
+
         /// <summary>
         /// 取得用のTextプロパティ
         /// </summary>

@@ -45,6 +45,16 @@ namespace DeviceApp.View.DataFieldLayouts
         private readonly SKCanvasView sKCanvasView = null;
         private readonly SKTypeface skTypeface = null;
 
+        public DataFieldLayoutCellLabel()
+        {
+            // The hidden Label only measures the text; the canvas draws it.
+            label = new Label { IsVisible = false, FontSize = FontSize };
+            sKCanvasView = new SKCanvasView();
+            sKCanvasView.PaintSurface += SKCanvasView_PaintSurface;
+            Children.Add(label);
+            Children.Add(sKCanvasView);
+        }
+
         /// <summary>
         /// Canvasで表示したいテキスト
         /// </summary>

@@ -211,6 +211,17 @@ namespace DeviceApp.View.DataFieldLayouts
         private readonly SKCanvasView sKCanvasView;
         private readonly SKTypeface skTypeface;
 
+        public DataFieldLayoutCellSimpleCompoundHeader()
+        {
+            // The hidden Label only measures the text; the canvas draws it.
+            deviceDensity = 1.0f;
+            label = new Label { IsVisible = false, FontSize = FontSize };
+            sKCanvasView = new SKCanvasView();
+            sKCanvasView.PaintSurface += SKCanvasView_PaintSurface;
+            Children.Add(label);
+            Children.Add(sKCanvasView);
+        }
+
 
         /// <summary>
         /// The label gets its unconstrained width (-1) so label.Width reflects the full text; the
