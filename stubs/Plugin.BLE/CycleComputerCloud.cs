@@ -22,7 +22,7 @@ namespace Plugin.BLE.StandIn
         static readonly Guid SyvoTorLogin = Setting(0xab0a), SyvoTorLogout = Setting(0xab11), SyvoTorNickName = Setting(0xab12);
         // FILE_TYPE.CYCLO_SPHERE_LOGIN_FILE; the ERROR_CODE values of a refused sign-in and an unreachable cloud.
         const int LoginFileType = 6;
-        const byte UnknownError = 0, ConnectionFailed = 4;
+        const byte UnknownError = 0;
         static readonly HttpClient Http = new HttpClient();
 
         /// <summary>The cloud's token endpoint (account/token/CLIENT) and its users resource.</summary>
