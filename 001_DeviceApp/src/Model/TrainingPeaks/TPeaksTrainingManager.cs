@@ -398,11 +398,9 @@ namespace DeviceApp.Model.TrainingPeaks
                 // file, so the format must stay stable between runs.
                 trainingInfo.LastModifiedDate = lastModified.ToString();
 
-                string dt = workoutDay.ToString(); // 2018-01-20 00:00:00
-                // Takes the date part before the first space. The sample shown assumes a culture
-                // that prints dates as yyyy-MM-dd; other cultures give other text.
+                string dt = ((DateTime)workoutDay.Value).ToString("yyyyMMdd"); // 20180120
                 string[] split = dt.Split(' ');
-                trainingInfo.WorkoutDay = split[0]; // 2018-01-20
+                trainingInfo.WorkoutDay = split[0]; // 20180120, as GetWorkoutDay and G013 read it
 
                 trainingInfo.Title = title.ToString();
 
