@@ -785,6 +785,8 @@ namespace DeviceApp.Model.CycleComputer
         {
             try
             {
+                // The default page sets are read for the protocol version of the target unit: this one.
+                Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] = this;
                 PageSetManager.SetPageSets(PageSetManager.GetDefaultPageSet(true), DeviceID);
 
                 for(int bikeNum = 0; bikeNum < CacheDataProvider.Define.BIKE_NUMBER; bikeNum++)
