@@ -8,7 +8,9 @@
 //   unit holds it: zeros in the length the app's parser reads, the bike id, and the few values noted below.
 // - After a write, the WriteResult and GenericWriteResult descriptors hold its result.
 // - A request characteristic answers StartUpdatesAsync with one notification: [result][details].
-// - An upload is kept as a file under its FileName descriptor; FileList, Ready and Download serve it back.
+// - Map areas the app asks for are on the unit at once (it fetches them over its own WiFi) and listed by continent.
+// - An upload is kept as a file under its FileName descriptor (a live segment directory as "id=" and its digests);
+//   FileList, Ready and Download serve it back.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,6 +29,8 @@ namespace Plugin.BLE.StandIn
     {
         // The app's ERROR_CODE values the unit answers with.
         const byte NoError = 1, InvalidFormat = 3, FileNotFound = 5;
+        // The app's FILE_TYPE of a live segment directory.
+        const int LiveSegmentFile = 2;
         const int ChunkSize = 240;
 
         static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
@@ -54,7 +58,8 @@ namespace Plugin.BLE.StandIn
             Approval = Unit(0x9109), Generic = Unit(0x910c), BikeConfig = Bike(0x0812), BikeFocus = Bike(0x0814),
             SpeedPriority = Bike(0x080a), Sprocket = Bike(0x080f), FileList = FileControl(0x1c00), FileRemove = FileControl(0x1c01),
             Ready = FileControl(0x1c02), Download = FileControl(0x1c03), Upload = FileControl(0x1c04),
-            AddPartner = Partner(0x9a02);
+            AddPartner = Partner(0x9a02), ContinentList = Map(0xa300), AreaList = Map(0xa301), DeleteArea = Map(0xa302),
+            DeleteAllArea = Map(0xa303), UpdateArea = Map(0xa304), AddArea = Map(0xa305);
 
         // The characteristics whose request is answered by a notification of its result alone.
         static readonly Guid[] Requests = { Unit(0x9106), Map(0xa305), Map(0xa304), Wifi(0xdd01), Setting(0xab0a), Setting(0xab11) };
@@ -66,7 +71,8 @@ namespace Plugin.BLE.StandIn
             PhoneUuid = Guid.Parse("32352038-1baa-46f8-9273-09673ebcde69"),
             FileName = Guid.Parse("5adb4324-d153-4880-a822-5efece12a684"),
             FileType = Guid.Parse("4fabbc7d-e5eb-4a04-9a5d-781be246293f"),
-            PartnerDevice = Guid.Parse("45253791-d0c2-4185-b8a9-44ec6d0f9c03");
+            PartnerDevice = Guid.Parse("45253791-d0c2-4185-b8a9-44ec6d0f9c03"),
+            Area = Guid.Parse("ab51b1cf-090f-448a-b650-2de9914a20b3"), Continent = Guid.Parse("2ee2222f-d5b0-485f-9565-5d306c060439");
         internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba");
 
         // The records the app reads before it writes them: their length in a reset unit and where they
@@ -89,6 +95,8 @@ namespace Plugin.BLE.StandIn
         readonly ConcurrentDictionary<(Guid Id, int Type, int Bike), byte[]> records = new ConcurrentDictionary<(Guid, int, int), byte[]>();
         readonly ConcurrentDictionary<string, (int Type, long Date, byte[] Content)> files = new ConcurrentDictionary<string, (int, long, byte[])>();
         readonly MemoryStream upload = new MemoryStream();
+        // The areas asked for since the last AddArea or UpdateArea request.
+        readonly ConcurrentQueue<(string Name, long Size)> askedAreas = new ConcurrentQueue<(string, long)>();
         byte[] download = new byte[0];
 
         public CycleComputerStandIn(Guid id, string name)
@@ -111,6 +119,8 @@ namespace Plugin.BLE.StandIn
         public long SettingsChanged { get; set; }
         public long PageSetsChanged { get; set; }
         public byte BatteryLevel { get; set; } = 100;
+        /// <summary>The map areas on the unit: "continent_area_version" and the size in bytes.</summary>
+        public ConcurrentDictionary<string, long> Maps { get; } = new ConcurrentDictionary<string, long>();
         /// <summary>Free storage in MB.</summary>
         public int FreeSpace { get; set; } = 1024;
         public int CharacteristicCount => Services.OfType<StandInService>().Sum(s => s.Characteristics.Count);
@@ -132,6 +142,10 @@ namespace Plugin.BLE.StandIn
                 return type == 0 ? ProtocolVersionRecord() : Record(Generic, type);
             }
             if (c.Id == FileList) return ListedFile(c);
+            if (c.Id == ContinentList) return Listed(c, Maps.Keys.Select(m => m.Split('_')[0]).Distinct().Select(Encoding.UTF8.GetBytes));
+            if (c.Id == AreaList)
+                return Listed(c, Maps.Where(m => m.Key.Split('_')[0] == Encoding.UTF8.GetString(c.Descriptor(Continent).Value))
+                    .Select(m => BitConverter.GetBytes(m.Value).Concat(Encoding.UTF8.GetBytes(m.Key)).ToArray()));
             if (c.Id == Download) return c.Cursor * ChunkSize < download.Length ? Chunk(c.Cursor++) : new byte[0];
             return Computed(c.Id) ?? Record(c.Id, 0);
         }
@@ -140,8 +154,9 @@ namespace Plugin.BLE.StandIn
         {
             byte result = data.Length == 0 ? InvalidFormat : NoError;
             if (c.Id == Upload) result = Uploaded(c, data);
-            else if (c.Id == FileRemove && data.Length > 0) files.TryRemove(Encoding.UTF8.GetString(data, 1, data.Length - 1), out _);
+            else if (c.Id == FileRemove && data.Length > 0) Remove(data[0], Encoding.UTF8.GetString(data, 1, data.Length - 1));
             else if (c.Id == Initialize) IsInitialized = data.Length > 0 && data[0] == 1;
+            else if (c.Id == DeleteArea || c.Id == DeleteAllArea) result = DeletedAreas(c.Id == DeleteArea, Encoding.UTF8.GetString(data));
             else if (data.Length > 0) Keep(c.Id, data);
             c.Descriptor(c.Id == Generic ? GenericWriteResult : WriteResult).Value = new[] { result };
         }
@@ -152,6 +167,7 @@ namespace Plugin.BLE.StandIn
             if (c.Id == Approval) return new[] { (byte)(c.Descriptor(PhoneUuid).Value.Length > 0 ? 1 : 0) };
             if (c.Id == AddPartner) return new[] { NoError }.Concat(c.Descriptor(PartnerDevice).Value.Skip(4)).ToArray();
             if (c.Id == Ready) return ReadyFile(c);
+            if (c.Id == AddArea || c.Id == UpdateArea) return new[] { AreasFetched(c.Id == UpdateArea) };
             return Requests.Contains(c.Id) ? new[] { NoError } : null;
         }
 
@@ -212,15 +228,72 @@ namespace Plugin.BLE.StandIn
             try
             {
                 using (var zip = new ZipArchive(new MemoryStream(upload.ToArray()), ZipArchiveMode.Read))
+                {
+                    if (type == LiveSegmentFile)
+                    {
+                        // A live segment directory is listed as "id=" and the SHA-1 of its segment, leaderboard and live JSON.
+                        Remove(type, name);
+                        files[name + "=" + string.Join("/", new[] { "segment.json", "leaderboard.json", "live.json" }.Select(e => Sha1(zip.GetEntry(e))))] =
+                            (type, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), upload.ToArray());
+                        return NoError;
+                    }
                     foreach (var entry in zip.Entries)
                         using (var content = new MemoryStream())
                         {
                             using (var s = entry.Open()) s.CopyTo(content);
                             files[zip.Entries.Count == 1 ? name : name + "/" + entry.FullName] = (type, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), content.ToArray());
                         }
+                }
                 return NoError;
             }
             catch (InvalidDataException) { return InvalidFormat; }
+        }
+
+        /// <summary>An area the app asks for (AddArea, UpdateArea): [size i64][name].</summary>
+        internal void AreaAsked(byte[] area)
+        {
+            if (area.Length > 8) askedAreas.Enqueue((Encoding.UTF8.GetString(area, 8, area.Length - 8), BitConverter.ToInt64(area, 0)));
+        }
+
+        /// <summary>
+        /// The unit fetches the areas asked for over its own WiFi (not rebuilt): each is then on it, an update in place of
+        /// the area's other version, and the free space shrinks by its size; it refuses what does not fit.
+        /// </summary>
+        byte AreasFetched(bool update)
+        {
+            var asked = new List<(string Name, long Size)>();
+            while (askedAreas.TryDequeue(out var area)) asked.Add(area);
+            string AreaOf(string name) => name.Substring(0, Math.Max(0, name.LastIndexOf('_')));
+            var replaced = update ? Maps.Where(m => asked.Any(a => AreaOf(a.Name) == AreaOf(m.Key))).ToList() : new List<KeyValuePair<string, long>>();
+            if (asked.Count == 0 || asked.Sum(a => a.Size) - replaced.Sum(m => m.Value) > FreeSpace * 1024L * 1024L) return InvalidFormat;
+            foreach (var old in replaced) Maps.TryRemove(old.Key, out _);
+            foreach (var area in asked) Maps[area.Name] = area.Size;
+            FreeSpace -= (int)((asked.Sum(a => a.Size) - replaced.Sum(m => m.Value)) / (1024 * 1024));
+            return NoError;
+        }
+
+        byte DeletedAreas(bool one, string name)
+        {
+            var gone = Maps.Keys.Where(m => one ? m == name : m.Split('_')[0] == name).ToList();
+            foreach (var m in gone)
+                if (Maps.TryRemove(m, out var size)) FreeSpace += (int)(size / (1024 * 1024));
+            return gone.Count > 0 ? NoError : FileNotFound;
+        }
+
+        static byte[] Listed(UnitCharacteristic c, IEnumerable<byte[]> entries) => entries.Skip(c.Cursor++).FirstOrDefault() ?? new byte[0];
+
+        static string Sha1(ZipArchiveEntry entry)
+        {
+            if (entry == null) return "";
+            using (var s = entry.Open()) using (var sha1 = System.Security.Cryptography.SHA1.Create())
+                return string.Concat(sha1.ComputeHash(s).Select(b => b.ToString("x2")));
+        }
+
+        /// <summary>Removes the file of that name, or the live segment listed under that id.</summary>
+        void Remove(int type, string name)
+        {
+            foreach (var key in files.Keys.Where(k => k == name || type == LiveSegmentFile && files[k].Type == type && k.StartsWith(name + "=")).ToList())
+                files.TryRemove(key, out _);
         }
 
         // FileList after FileType and Reset: [size i64][date i64][name] per file of that type, then empty.
@@ -302,6 +375,7 @@ namespace Plugin.BLE.StandIn
         protected internal override void DescriptorWritten(StandInDescriptor descriptor)
         {
             if (descriptor.Id == CycleComputerStandIn.ResetList) Cursor = 0;
+            if (descriptor.Id == CycleComputerStandIn.Area) unit.AreaAsked(descriptor.Value);
         }
     }
 }
