@@ -8,7 +8,8 @@
 //   unit holds it: zeros in the length the app's parser reads, the bike id, and the few values noted below.
 // - After a write, the WriteResult and GenericWriteResult descriptors hold its result.
 // - A request characteristic answers StartUpdatesAsync with one notification: [result][details].
-// - Map areas the app asks for are on the unit at once (it fetches them over its own WiFi) and listed by continent.
+// - Map areas and firmware the app asks for are on the unit at once (it fetches them over its own WiFi; not rebuilt);
+//   the areas are listed by continent. It reports a location when NotifyLocationAsync is called.
 // - An upload is kept as a file under its FileName descriptor (a live segment directory as "id=" and its digests);
 //   FileList, Ready and Download serve it back.
 using System;
@@ -29,8 +30,8 @@ namespace Plugin.BLE.StandIn
     {
         // The app's ERROR_CODE values the unit answers with.
         const byte NoError = 1, InvalidFormat = 3, FileNotFound = 5;
-        // The app's FILE_TYPE of a live segment directory.
-        const int LiveSegmentFile = 2;
+        // The app's FILE_TYPE of a live segment directory and of an A-GPS file.
+        const int LiveSegmentFile = 2, AgpsFile = 5;
         const int ChunkSize = 240;
 
         static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
@@ -59,7 +60,8 @@ namespace Plugin.BLE.StandIn
             SpeedPriority = Bike(0x080a), Sprocket = Bike(0x080f), FileList = FileControl(0x1c00), FileRemove = FileControl(0x1c01),
             Ready = FileControl(0x1c02), Download = FileControl(0x1c03), Upload = FileControl(0x1c04),
             AddPartner = Partner(0x9a02), ContinentList = Map(0xa300), AreaList = Map(0xa301), DeleteArea = Map(0xa302),
-            DeleteAllArea = Map(0xa303), UpdateArea = Map(0xa304), AddArea = Map(0xa305);
+            DeleteAllArea = Map(0xa303), UpdateArea = Map(0xa304), AddArea = Map(0xa305), AgpsTransferDate = Setting(0xab0e),
+            FirmwareUpdate = Unit(0x9106);
 
         // The characteristics whose request is answered by a notification of its result alone.
         static readonly Guid[] Requests = { Unit(0x9106), Map(0xa305), Map(0xa304), Wifi(0xdd01), Setting(0xab0a), Setting(0xab11) };
@@ -72,7 +74,8 @@ namespace Plugin.BLE.StandIn
             FileName = Guid.Parse("5adb4324-d153-4880-a822-5efece12a684"),
             FileType = Guid.Parse("4fabbc7d-e5eb-4a04-9a5d-781be246293f"),
             PartnerDevice = Guid.Parse("45253791-d0c2-4185-b8a9-44ec6d0f9c03"),
-            Area = Guid.Parse("ab51b1cf-090f-448a-b650-2de9914a20b3"), Continent = Guid.Parse("2ee2222f-d5b0-485f-9565-5d306c060439");
+            Area = Guid.Parse("ab51b1cf-090f-448a-b650-2de9914a20b3"), Continent = Guid.Parse("2ee2222f-d5b0-485f-9565-5d306c060439"),
+            Version = Guid.Parse("9deed786-2511-4a69-96ef-93ee40885298");
         internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba");
 
         // The records the app reads before it writes them: their length in a reset unit and where they
@@ -127,6 +130,14 @@ namespace Plugin.BLE.StandIn
         int FocusedBike => Record(BikeFocus, 0)[0];
         string Digits => Name.Substring(2);
 
+        /// <summary>
+        /// The unit has a position fix and reports it (LocationNotification: latitude and longitude in 1e-7 degrees, as
+        /// Int32); false while the app is not listening.
+        /// </summary>
+        public Task<bool> NotifyLocationAsync(double latitude, double longitude)
+            => Services.OfType<StandInService>().SelectMany(s => s.Characteristics).OfType<UnitCharacteristic>().First(c => c.Id == Unit(0x910d))
+                .NotifyAsync(BitConverter.GetBytes((int)Math.Round(latitude * 1e7)).Concat(BitConverter.GetBytes((int)Math.Round(longitude * 1e7))).ToArray());
+
         /// <summary>A setting changed on the unit itself: the record is kept and the unit's settings date moves on.</summary>
         public void ChangeOnUnit(Guid characteristicId, byte[] record)
         {
@@ -168,6 +179,8 @@ namespace Plugin.BLE.StandIn
             if (c.Id == AddPartner) return new[] { NoError }.Concat(c.Descriptor(PartnerDevice).Value.Skip(4)).ToArray();
             if (c.Id == Ready) return ReadyFile(c);
             if (c.Id == AddArea || c.Id == UpdateArea) return new[] { AreasFetched(c.Id == UpdateArea) };
+            // The unit fetches the firmware version asked for over its own WiFi (not rebuilt) and runs it.
+            if (c.Id == FirmwareUpdate && c.Descriptor(Version).Value.Length > 0) SystemVersion = Encoding.UTF8.GetString(c.Descriptor(Version).Value);
             return Requests.Contains(c.Id) ? new[] { NoError } : null;
         }
 
@@ -237,6 +250,8 @@ namespace Plugin.BLE.StandIn
                             (type, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), upload.ToArray());
                         return NoError;
                     }
+                    // The unit keeps when it last took an A-GPS file (Unix ms).
+                    if (type == AgpsFile) Keep(AgpsTransferDate, BitConverter.GetBytes(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()));
                     foreach (var entry in zip.Entries)
                         using (var content = new MemoryStream())
                         {

@@ -1147,9 +1147,7 @@ namespace DeviceApp.Model.SyvoTor
 			}
 
 			var firmFile = Path.Combine(firmDir, version + ".zip");
-			// OpenOrCreate does not truncate, so if a longer file with the same version name
-			// already exists its trailing bytes stay after the new content.
-			using ( var fileToSave = new FileStream( firmFile, FileMode.OpenOrCreate, FileAccess.Write ) )
+			using ( var fileToSave = new FileStream( firmFile, FileMode.Create, FileAccess.Write ) )
 			{
 				int readsize = 0;
 				byte[] buffer = new byte[1024];

@@ -48,11 +48,10 @@ namespace DeviceApp.Model.Weather
             // ヘッダ情報初期化
             WeatherHttpClient.DefaultRequestHeaders.Clear();
 
-            // string.Format uses the current culture, so a locale with a decimal comma would
-            // render 35.5 as "35,5" in the query.
-            string url = string.Format(URL_OWM_INFO, lat, lon, ApiKey);
+            // The position goes in with a decimal point whatever the phone's language.
+            string url = string.Format(System.Globalization.CultureInfo.InvariantCulture, URL_OWM_INFO, lat, lon, ApiKey);
             // The same URL with the key masked, used only for logging.
-            string logUrl = string.Format(URL_OWM_INFO, lat, lon, "***");
+            string logUrl = string.Format(System.Globalization.CultureInfo.InvariantCulture, URL_OWM_INFO, lat, lon, "***");
             try
             {
                 DebugModeUtility.WriteILog("Start Download from OWM:" + logUrl);
