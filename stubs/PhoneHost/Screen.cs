@@ -138,6 +138,7 @@ namespace PhoneHost
         {
             Label label => label.FormattedText?.ToString() ?? label.Text,
             Button button => button.Text,
+            ToolbarItem item => item.Text,
             TextCell cell => (cell.Text + " " + cell.Detail).Trim(),
             _ => null,
         }).Where(t => !string.IsNullOrWhiteSpace(t)));
