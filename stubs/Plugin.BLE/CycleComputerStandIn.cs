@@ -17,6 +17,8 @@
 //   the unit records a ride; RemoveWifi forgets a saved network.
 // - Live partners: a search reports each partner unit in range; one added to a channel is kept there (its
 //   details read back for the channel last written), until deleted.
+// - A sensor search notifies each sensor in range; the sensors added to a bike are kept per bike and type, with
+//   their last settings, and read back through SensorNumbers, SensorDetails and the maker and model records.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -66,6 +68,9 @@ namespace Plugin.BLE.StandIn
             Ready = FileControl(0x1c02), Download = FileControl(0x1c03), Upload = FileControl(0x1c04),
             AddPartner = Partner(0x9a02), FindPartner = Partner(0x9a00), PartnerDetails = Partner(0x9a01),
             DeletePartner = Partner(0x9a03), PartnerSettings = Partner(0x9a05), FindWifi = Wifi(0xdd00), ConnectWifi = Wifi(0xdd01), RemoveWifi = Wifi(0xdd02), WifiOn = Wifi(0xdd03),
+            SensorNumbers = Bike(0x0800),
+            SensorDetails = Bike(0x0801), SensorMaker = Bike(0x0802), SensorModel = Bike(0x0803), SensorAdd = Bike(0x0804), SensorDelete = Bike(0x0805),
+            SensorSettings = Bike(0x0806), FindSensor = Bike(0x0813),
             ContinentList = Map(0xa300), AreaList = Map(0xa301), DeleteArea = Map(0xa302),
             DeleteAllArea = Map(0xa303), UpdateArea = Map(0xa304), AddArea = Map(0xa305), AgpsTransferDate = Setting(0xab0e),
             FirmwareUpdate = Unit(0x9106);
@@ -84,7 +89,8 @@ namespace Plugin.BLE.StandIn
             AccessPointName = Guid.Parse("573415f9-1842-4df0-88a3-26ccd32b0e22"), WifiPassword = Guid.Parse("616bfff4-48bb-4911-b39f-65ec19e5f216"),
             Area = Guid.Parse("ab51b1cf-090f-448a-b650-2de9914a20b3"), Continent = Guid.Parse("2ee2222f-d5b0-485f-9565-5d306c060439"),
             Version = Guid.Parse("9deed786-2511-4a69-96ef-93ee40885298");
-        internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba");
+        internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba"),
+            SensorSelect = Guid.Parse("58c55ec7-9942-4219-8320-2d29305cd98b");
 
         // The records the app reads before it writes them: their length in a reset unit and where they
         // carry the bike id (-1: one record for the whole unit). Generic information records go by
@@ -108,6 +114,8 @@ namespace Plugin.BLE.StandIn
         readonly MemoryStream upload = new MemoryStream();
         // The areas asked for since the last AddArea or UpdateArea request.
         readonly ConcurrentQueue<(string Name, long Size)> askedAreas = new ConcurrentQueue<(string, long)>();
+        // Each bike's sensors by type: what SensorAdd wrote ([flags][bike][type][id][name]) and the last SensorSettings.
+        readonly ConcurrentDictionary<(int Bike, byte Type), (byte[] Added, byte[] Settings)> sensors = new ConcurrentDictionary<(int, byte), (byte[], byte[])>();
         byte[] download = new byte[0];
 
         public CycleComputerStandIn(Guid id, string name)
@@ -135,6 +143,8 @@ namespace Plugin.BLE.StandIn
         public string SystemVersion { get; set; } = "20190625.03.0.00";
         /// <summary>Set when the app writes Initialize (the end of its setup); a reset unit is not.</summary>
         public bool IsInitialized { get; set; }
+        /// <summary>The sensors the unit hears when it searches, as it notifies them: [flags (bit 0: BLE)][type][id: 6 bytes BLE, 2 ANT][name].</summary>
+        public List<byte[]> SensorsInRange { get; } = new List<byte[]>();
         /// <summary>When settings and page sets last changed on the unit (Unix ms; 0: never).</summary>
         public long SettingsChanged { get; set; }
         public long PageSetsChanged { get; set; }
@@ -170,9 +180,12 @@ namespace Plugin.BLE.StandIn
         /// <summary>A setting changed on the unit itself: the record is kept and the unit's settings date moves on.</summary>
         public void ChangeOnUnit(Guid characteristicId, byte[] record)
         {
-            Keep(characteristicId, record);
+            if (ChangedSensor(characteristicId, record) == null) Keep(characteristicId, record);
             SettingsChanged = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
+
+        /// <summary>The record the unit keeps for a bike (or for the unit: bike 0), as last written; null if never written.</summary>
+        public byte[] Kept(Guid characteristicId, int bike) => records.TryGetValue((characteristicId, 0, bike), out var kept) ? kept : null;
 
         internal byte[] Read(UnitCharacteristic c)
         {
@@ -187,7 +200,8 @@ namespace Plugin.BLE.StandIn
             if (c.Id == AreaList)
                 return Listed(c, Maps.Where(m => m.Key.Split('_')[0] == Encoding.UTF8.GetString(c.Descriptor(Continent).Value))
                     .Select(m => BitConverter.GetBytes(m.Value).Concat(Encoding.UTF8.GetBytes(m.Key)).ToArray()));
-            if (c.Id == Download) return c.Cursor * ChunkSize < download.Length ? Delivered(c, Chunk(c.Cursor++)) : new byte[0];
+            if (c.Id == SensorNumbers) return new[] { (byte)FocusedBike, (byte)BikeSensors().Count() }.Concat(BikeSensors().Select(x => x.Key.Type)).ToArray();
+            if (c.Id == SensorDetails || c.Id == SensorMaker || c.Id == SensorModel) return SensorRecord(c.Id, c.Descriptor(SensorSelect).Value.FirstOrDefault());
             return Computed(c.Id) ?? Record(c.Id, 0);
         }
 
@@ -201,7 +215,10 @@ namespace Plugin.BLE.StandIn
             else if (c.Id == PartnerSettings && data.Length > 1 && channels.TryGetValue(data[0], out var p)) channels[data[0]] = (p.Number, p.Name, data[1]);
             else if (c.Id == RemoveWifi) { string ssid = Encoding.UTF8.GetString(data); WifiSaved.TryRemove(ssid, out _); if (WifiJoined == ssid) WifiJoined = null; }
             else if (c.Id == DeleteArea || c.Id == DeleteAllArea) result = DeletedAreas(c.Id == DeleteArea, Encoding.UTF8.GetString(data));
+            else if (ChangedSensor(c.Id, data) is byte changed) result = changed;
             else if (data.Length > 0) Keep(c.Id, data);
+            // Switching the current bike ([auto select][current bike]) moves the unit's bike records to that bike.
+            if (c.Id == BikeConfig && data.Length > 1) Keep(BikeFocus, new[] { data[1] });
             if (c.Id == WifiOn && data.FirstOrDefault() == 0) WifiJoined = null;
             c.Descriptor(c.Id == Generic ? GenericWriteResult : WriteResult).Value = new[] { result };
         }
@@ -223,9 +240,10 @@ namespace Plugin.BLE.StandIn
         }
 
         /// <summary>What a search hears: a partner search, [device number i32][address] per partner unit in range;
-        /// a WiFi search with WiFi on, [joined 1, encrypted 2, saved 4][signal][name] per network.</summary>
+        /// a WiFi search with WiFi on, [joined 1, encrypted 2, saved 4][signal][name] per network; a sensor search, each sensor in range.</summary>
         internal IEnumerable<byte[]> Heard(UnitCharacteristic c)
         {
+            if (c.Id == FindSensor) return SensorsInRange.ToArray();
             if (c.Id == FindPartner)
                 return PartnersInRange.ToArray().Select(p => BitConverter.GetBytes(p.Key).Concat(Encoding.UTF8.GetBytes(p.Value.Address)).ToArray());
             return c.Id != FindWifi || Record(WifiOn, 0).FirstOrDefault() == 0 ? Enumerable.Empty<byte[]>() : WifiInRange.ToArray().Select(n => new[]
@@ -298,6 +316,45 @@ namespace Plugin.BLE.StandIn
             var text = id == Bike(0x0809) || id == Sig(0x2a25) ? Digits : id == Sig(0x2a24) ? "SGX-CA600" : id == Sig(0x2a27) ? "1"
                 : id == Sig(0x2a26) || id == Sig(0x2a28) ? SystemVersion : id == Sig(0x2a29) ? "PioneerCorporation" : null;
             return text == null ? null : Encoding.UTF8.GetBytes(text);
+        }
+
+        IEnumerable<KeyValuePair<(int Bike, byte Type), (byte[] Added, byte[] Settings)>> BikeSensors()
+            => sensors.Where(x => x.Key.Bike == FocusedBike).OrderBy(x => x.Key.Type);
+
+        // SensorAdd, SensorDelete and SensorSettings: [..][bike][type].. (Add and Settings after a flags byte); null for other characteristics.
+        byte? ChangedSensor(Guid id, byte[] data)
+        {
+            if (id != SensorAdd && id != SensorDelete && id != SensorSettings) return null;
+            int at = id == SensorDelete ? 0 : 1;
+            if (data.Length < at + 2) return InvalidFormat;
+            var key = (data[at], data[at + 1]);
+            if (id == SensorAdd) sensors[key] = (data, null);
+            else if (!sensors.ContainsKey(key)) return FileNotFound;
+            else if (id == SensorDelete) sensors.TryRemove(key, out _);
+            else sensors[key] = (sensors[key].Added, data);
+            return NoError;
+        }
+
+        // Details: [flags u16: enabled, connected, BLE, torque present][bike][type][battery][PMS: torque, auto zero | trainer: links][id][name];
+        // maker and model: [bike][type] and an empty name (the unit reads none from these sensors).
+        byte[] SensorRecord(Guid id, byte type)
+        {
+            if (!sensors.TryGetValue((FocusedBike, type), out var sensor)) return new byte[0];
+            var (added, settings) = sensor;
+            if (id != SensorDetails) return new[] { (byte)FocusedBike, type };
+            bool ble = (added[0] & 1) == 1, pms = type == 0x40 || type == 0x41;
+            int idLength = ble ? 6 : 2;
+            var heard = new[] { added[0] }.Concat(added.Skip(2).Take(1 + idLength)).ToArray();
+            bool connected = SensorsInRange.Any(s => s.Take(heard.Length).SequenceEqual(heard));
+            int extraLength = type == 0x11 || pms ? 2 : 0;
+            var extra = settings == null ? new byte[extraLength] : pms ? new[] { settings[4], settings[3] } : settings.Skip(3).Take(extraLength).ToArray();
+            var named = settings ?? added;
+            int nameAt = settings == null ? 3 + idLength : 3 + extraLength;
+            string name = Encoding.UTF8.GetString(named, nameAt, named.Length - nameAt);
+            byte flags = (byte)((settings == null || (settings[0] & 1) == 1 ? 1 : 0) | (connected ? 2 : 0) | (ble ? 4 : 0) | (pms ? 16 : 0));
+            byte light = (byte)(type == 0x23 && settings != null ? (settings[0] >> 1) & 3 : 0);
+            return new[] { flags, light, (byte)FocusedBike, type, (byte)(connected ? 2 : 8) }.Concat(extra)
+                .Concat(added.Skip(3).Take(idLength)).Concat(Encoding.UTF8.GetBytes(name)).ToArray();
         }
 
         byte[] ProtocolVersionRecord()
