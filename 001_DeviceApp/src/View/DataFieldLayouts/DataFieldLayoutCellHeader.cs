@@ -43,12 +43,10 @@ namespace DeviceApp.View.DataFieldLayouts
         private readonly SKCanvasView sKCanvasBgView = null;
         private readonly SKTypeface skTypeface = null;
 
-        /// <summary>
-        /// The Label only measures the text (it is not seen); the text canvas lies over the tab's.
-        /// </summary>
         public DataFieldLayoutCellHeader()
         {
-            label = new Label { FontSize = FontSize, Opacity = 0 };
+            // The hidden Label only measures the text; the canvases draw it.
+            label = new Label { IsVisible = false, FontSize = FontSize };
             sKCanvasBgView = new SKCanvasView();
             sKCanvasBgView.PaintSurface += SKCanvasView_Bg_PaintSurface;
             sKCanvasView = new SKCanvasView();

@@ -45,12 +45,10 @@ namespace DeviceApp.View.DataFieldLayouts
         private readonly SKCanvasView sKCanvasView = null;
         private readonly SKTypeface skTypeface = null;
 
-        /// <summary>
-        /// The Label only measures the text (it is not seen); the canvas draws it.
-        /// </summary>
         public DataFieldLayoutCellLabel()
         {
-            label = new Label { FontSize = FontSize, Opacity = 0 };
+            // The hidden Label only measures the text; the canvas draws it.
+            label = new Label { IsVisible = false, FontSize = FontSize };
             sKCanvasView = new SKCanvasView();
             sKCanvasView.PaintSurface += SKCanvasView_PaintSurface;
             Children.Add(label);

@@ -211,13 +211,11 @@ namespace DeviceApp.View.DataFieldLayouts
         private readonly SKCanvasView sKCanvasView;
         private readonly SKTypeface skTypeface;
 
-        /// <summary>
-        /// The Label only measures the text (it is not seen); the canvas draws it.
-        /// </summary>
         public DataFieldLayoutCellSimpleCompoundHeader()
         {
+            // The hidden Label only measures the text; the canvas draws it.
             deviceDensity = 1.0f;
-            label = new Label { FontSize = FontSize, Opacity = 0 };
+            label = new Label { IsVisible = false, FontSize = FontSize };
             sKCanvasView = new SKCanvasView();
             sKCanvasView.PaintSurface += SKCanvasView_PaintSurface;
             Children.Add(label);
