@@ -63,7 +63,7 @@ namespace Plugin.BLE.StandIn
         /// <summary>The battery byte MaintenanceService reads (1: new … 5: critical).</summary>
         public byte Battery { get; set; } = 1;
         public bool MagnetCalibrated { get; set; }
-        public string FirmwareVersion { get; set; } = "1.000";
+        public string FirmwareVersion { get; set; } = "1.002";
         /// <summary>The rider's steady pedalling on this side: crank revolutions a minute (0: the crank at
         /// rest, without load) and the mean torque on the crank, N·m.</summary>
         public int Cadence { get; set; } = 50;

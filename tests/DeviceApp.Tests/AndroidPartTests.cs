@@ -67,13 +67,13 @@ namespace DeviceApp.Tests
                 Phone.Do("answer " + AppResources.OK);
                 Phone.Do("tap " + AppResources.G006SyvotorSetting);
             }
-            var browser = Browser("tap " + AppResources.G006AppTitle, "answer " + AppResources.OK);
+            var browser = Browser("tap " + AppResources.G006AppTitle, "answer " + AppResources.OK, "answer Cancel");
             Assert.Contains("/portal/account/authorize/", browser);
             Assert.Contains("alert: " + AppResources.FailureInvalidAccount,
                 Phone.Do("open " + SyvoTorAccessor.RedirectUrl + "#error=access_denied&state=" + SyvoTorAccessor.State));
             Phone.Do("answer " + AppResources.OK);
 
-            browser = Browser("tap " + AppResources.G006AppTitle, "answer " + AppResources.OK);
+            browser = Browser("tap " + AppResources.G006AppTitle, "answer " + AppResources.OK, "answer Cancel");
             string redirect;
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
                 redirect = http.GetAsync(browser).Result.Headers.Location.OriginalString;
