@@ -39,6 +39,8 @@ namespace DeviceApp.Tests
         {
             Root();
             var menu = Do("tap P-000001");
+            if (!TestApp.WaitFor(3000, "(C001)").Contains("(C001)"))
+                menu = Do("tap P-000001"); // the row is drawn again while the unit syncs
             if (menu.Contains(AppResources.C001ConnectToCycleComputer + "\nSwitchId: off"))
                 Do("toggle " + AppResources.C001ConnectToCycleComputer);
             return TestApp.WaitFor(15000, "\n" + AppResources.Connected + "\n");
