@@ -264,7 +264,10 @@ namespace DeviceApp.Tests
             {
                 Assert.Contains("(C005)", Menu(AppResources.C001DataFieldSettings));
                 var set = Unit.CretePageSetConfig().Value.CurrentPageSetNumber == 1 ? 2 : 1;
-                Phone.Do("tap " + PageSetName(Unit.CretePageSetConfig().Value.CurrentPageSetNumber));
+                var current = PageSetName(Unit.CretePageSetConfig().Value.CurrentPageSetNumber);
+                TestApp.WaitFor(5000, current);
+                Phone.Do("tap " + current);
+                TestApp.WaitFor(5000, "[" + AppResources.Update + "]");
                 Pick(AppResources.C005ChangePageSetTitle, PageSetName(set));
                 Assert.Contains(PageSetName(set), Phone.Do("tap " + AppResources.Update));
                 Assert.Contains("*3", Phone.Do("pick page 3"));
