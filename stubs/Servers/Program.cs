@@ -167,7 +167,6 @@ app.MapPut("/api/v1/resources/users", async (HttpRequest r) =>
 {
     if (Valid(Bearer(r), "cloud", "user") is not JsonObject t) return Error(401, 102, "The token is not valid.");
     if (await Body(r) is not JsonObject body) return Error(400, 101, "The body is not JSON.");
-    Console.WriteLine("DEBUG PUT " + body.ToJsonString());
     var profile = accounts[(string)t["user"]!]!["profile"]!.AsObject();
     foreach (var (key, value) in body.ToList())
         if (key != "status") profile[key] = value?.DeepClone();

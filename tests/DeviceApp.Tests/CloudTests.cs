@@ -79,9 +79,15 @@ namespace DeviceApp.Tests
             return Phone.Do("answer rider@example.com " + password);
         }
 
-        /// <summary>Signs in afresh (a new token), and returns to the Other tab.</summary>
+        /// <summary>Signs in (afresh, unless the app's token is one the cloud still takes), and returns to the Other tab.</summary>
         static void SignIn()
         {
+            TestApp.PastTerms();
+            if (Store()["tokens"]![App.GetSyvoTorAccessor().AccessToken] is JsonObject token && !(bool)token["expired"]!)
+            {
+                OtherMenu();
+                return;
+            }
             SignedOutG011();
             BrowserSignIn("pedal-on");
             TestApp.WaitFor(5000, AppResources.C003Auth + " (");
