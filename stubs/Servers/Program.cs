@@ -14,7 +14,8 @@
 //   /admin           a test's own switches (maintenance, Strava paid, legal version, token expiry)
 //                    and a view of what the server keeps
 // Sign-in pages are not rebuilt: each oauth/authorize answers at once with the redirect that a
-// signed-in user would get (the user is login_hint, else the first account of data/cloud.json).
+// signed-in user would get (the user is login_hint, else the first account of data/cloud.json);
+// the cloud's account/authorize refuses (error=access_denied) where a password is sent and is wrong.
 // What the app sends (accounts, tokens, profiles, uploaded logs) is kept in memory and in
 // STORE_DIR (state.json, uploads/); what it asks for is served from data/.
 // Usage: Servers STORE_DIR [PORT]   (PORT 0 picks a free port; the first line printed is the address)

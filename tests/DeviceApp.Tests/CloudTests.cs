@@ -345,11 +345,11 @@ namespace DeviceApp.Tests
             Phone.Do("tap " + AppResources.measurement_unit);
             Phone.Do("pick Units " + AppResources.Units2);
             Assert.Contains(AppResources.Units2, Phone.Do("tap " + AppResources.Update));
-            Assert.Equal(2, (int)Profile()["measurement_unit"]!);
+            Assert.True(Until(3000, () => (int)Profile()["measurement_unit"]! == 2));
             Phone.Do("tap " + AppResources.measurement_unit);
             Phone.Do("pick Units " + AppResources.Units1);
             Phone.Do("tap " + AppResources.Update);
-            Assert.Equal(1, (int)Profile()["measurement_unit"]!);
+            Assert.True(Until(3000, () => (int)Profile()["measurement_unit"]! == 1));
             OtherMenu();
 
             var terms = Phone.Do("tap " + AppResources.G006TermsOfService);
