@@ -8,13 +8,17 @@
 //   unit holds it: zeros in the length the app's parser reads, the bike id, and the few values noted below.
 // - After a write, the WriteResult and GenericWriteResult descriptors hold its result.
 // - A request characteristic answers StartUpdatesAsync with one notification: [result][details].
-// - An upload is kept as a file under its FileName descriptor; FileList, Ready and Download serve it back. A
+// - Map areas and firmware the app asks for are on the unit at once (it fetches them over its own WiFi; not rebuilt);
+//   the areas are listed by continent. It reports a location when NotifyLocationAsync is called.
+// - An upload is kept as a file under its FileName descriptor (a live segment directory as "id=" and its digests); FileList, Ready and Download serve it back. A
 //   reset unit holds its factory page sets.
 // - WiFi: with WiFi on, a search reports each network in range (one notification each); a connect joins a
 //   network in range when its password is right (or was saved by an earlier connect), and is refused while
 //   the unit records a ride; RemoveWifi forgets a saved network.
 // - Live partners: a search reports each partner unit in range; one added to a channel is kept there (its
 //   details read back for the channel last written), until deleted.
+// - A sensor search notifies each sensor in range; the sensors added to a bike are kept per bike and type, with
+//   their last settings, and read back through SensorNumbers, SensorDetails and the maker and model records.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -33,6 +37,8 @@ namespace Plugin.BLE.StandIn
     {
         // The app's ERROR_CODE values the unit answers with.
         const byte NoError = 1, Logging = 2, InvalidFormat = 3, ConnectionFailed = 4, FileNotFound = 5;
+        // The app's FILE_TYPE of a live segment directory and of an A-GPS file.
+        const int LiveSegmentFile = 2, AgpsFile = 5;
         const int ChunkSize = 240;
 
         static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
@@ -61,7 +67,13 @@ namespace Plugin.BLE.StandIn
             SpeedPriority = Bike(0x080a), Sprocket = Bike(0x080f), FileList = FileControl(0x1c00), FileRemove = FileControl(0x1c01),
             Ready = FileControl(0x1c02), Download = FileControl(0x1c03), Upload = FileControl(0x1c04),
             AddPartner = Partner(0x9a02), FindPartner = Partner(0x9a00), PartnerDetails = Partner(0x9a01),
-            DeletePartner = Partner(0x9a03), PartnerSettings = Partner(0x9a05), FindWifi = Wifi(0xdd00), ConnectWifi = Wifi(0xdd01), RemoveWifi = Wifi(0xdd02), WifiOn = Wifi(0xdd03);
+            DeletePartner = Partner(0x9a03), PartnerSettings = Partner(0x9a05), FindWifi = Wifi(0xdd00), ConnectWifi = Wifi(0xdd01), RemoveWifi = Wifi(0xdd02), WifiOn = Wifi(0xdd03),
+            SensorNumbers = Bike(0x0800),
+            SensorDetails = Bike(0x0801), SensorMaker = Bike(0x0802), SensorModel = Bike(0x0803), SensorAdd = Bike(0x0804), SensorDelete = Bike(0x0805),
+            SensorSettings = Bike(0x0806), FindSensor = Bike(0x0813),
+            ContinentList = Map(0xa300), AreaList = Map(0xa301), DeleteArea = Map(0xa302),
+            DeleteAllArea = Map(0xa303), UpdateArea = Map(0xa304), AddArea = Map(0xa305), AgpsTransferDate = Setting(0xab0e),
+            FirmwareUpdate = Unit(0x9106);
 
         // The characteristics whose request is answered by a notification of its result alone.
         static readonly Guid[] Requests = { Unit(0x9106), Map(0xa305), Map(0xa304), Setting(0xab0a), Setting(0xab11) };
@@ -74,8 +86,11 @@ namespace Plugin.BLE.StandIn
             FileName = Guid.Parse("5adb4324-d153-4880-a822-5efece12a684"),
             FileType = Guid.Parse("4fabbc7d-e5eb-4a04-9a5d-781be246293f"),
             PartnerDevice = Guid.Parse("45253791-d0c2-4185-b8a9-44ec6d0f9c03"), PartnerChannel = Guid.Parse("a9d4b89b-96c2-4634-b4aa-573892b6ccda"),
-            AccessPointName = Guid.Parse("573415f9-1842-4df0-88a3-26ccd32b0e22"), WifiPassword = Guid.Parse("616bfff4-48bb-4911-b39f-65ec19e5f216");
-        internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba");
+            AccessPointName = Guid.Parse("573415f9-1842-4df0-88a3-26ccd32b0e22"), WifiPassword = Guid.Parse("616bfff4-48bb-4911-b39f-65ec19e5f216"),
+            Area = Guid.Parse("ab51b1cf-090f-448a-b650-2de9914a20b3"), Continent = Guid.Parse("2ee2222f-d5b0-485f-9565-5d306c060439"),
+            Version = Guid.Parse("9deed786-2511-4a69-96ef-93ee40885298");
+        internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba"),
+            SensorSelect = Guid.Parse("58c55ec7-9942-4219-8320-2d29305cd98b");
 
         // The records the app reads before it writes them: their length in a reset unit and where they
         // carry the bike id (-1: one record for the whole unit). Generic information records go by
@@ -97,6 +112,10 @@ namespace Plugin.BLE.StandIn
         readonly ConcurrentDictionary<(Guid Id, int Type, int Bike), byte[]> records = new ConcurrentDictionary<(Guid, int, int), byte[]>();
         readonly ConcurrentDictionary<string, (int Type, long Date, byte[] Content)> files = new ConcurrentDictionary<string, (int, long, byte[])>();
         readonly MemoryStream upload = new MemoryStream();
+        // The areas asked for since the last AddArea or UpdateArea request.
+        readonly ConcurrentQueue<(string Name, long Size)> askedAreas = new ConcurrentQueue<(string, long)>();
+        // Each bike's sensors by type: what SensorAdd wrote ([flags][bike][type][id][name]) and the last SensorSettings.
+        readonly ConcurrentDictionary<(int Bike, byte Type), (byte[] Added, byte[] Settings)> sensors = new ConcurrentDictionary<(int, byte), (byte[], byte[])>();
         byte[] download = new byte[0];
 
         public CycleComputerStandIn(Guid id, string name)
@@ -124,6 +143,8 @@ namespace Plugin.BLE.StandIn
         public string SystemVersion { get; set; } = "20190625.03.0.00";
         /// <summary>Set when the app writes Initialize (the end of its setup); a reset unit is not.</summary>
         public bool IsInitialized { get; set; }
+        /// <summary>The sensors the unit hears when it searches, as it notifies them: [flags (bit 0: BLE)][type][id: 6 bytes BLE, 2 ANT][name].</summary>
+        public List<byte[]> SensorsInRange { get; } = new List<byte[]>();
         /// <summary>When settings and page sets last changed on the unit (Unix ms; 0: never).</summary>
         public long SettingsChanged { get; set; }
         public long PageSetsChanged { get; set; }
@@ -138,6 +159,8 @@ namespace Plugin.BLE.StandIn
         /// <summary>The partners' units in range, by device number: their Bluetooth address and name.</summary>
         public ConcurrentDictionary<int, (string Address, string Name)> PartnersInRange { get; } = new ConcurrentDictionary<int, (string, string)>();
         readonly ConcurrentDictionary<int, (int Number, string Name, byte PartnerNumber)> channels = new ConcurrentDictionary<int, (int, string, byte)>();
+        /// <summary>The map areas on the unit: "continent_area_version" and the size in bytes.</summary>
+        public ConcurrentDictionary<string, long> Maps { get; } = new ConcurrentDictionary<string, long>();
         /// <summary>Free storage in MB.</summary>
         public int FreeSpace { get; set; } = 1024;
         /// <summary>The content of a file the app uploaded, under its name, or null.</summary>
@@ -146,12 +169,23 @@ namespace Plugin.BLE.StandIn
         int FocusedBike => Record(BikeFocus, 0)[0];
         string Digits => Name.Substring(2);
 
+        /// <summary>
+        /// The unit has a position fix and reports it (LocationNotification: latitude and longitude in 1e-7 degrees, as
+        /// Int32); false while the app is not listening.
+        /// </summary>
+        public Task<bool> NotifyLocationAsync(double latitude, double longitude)
+            => Services.OfType<StandInService>().SelectMany(s => s.Characteristics).OfType<UnitCharacteristic>().First(c => c.Id == Unit(0x910d))
+                .NotifyAsync(BitConverter.GetBytes((int)Math.Round(latitude * 1e7)).Concat(BitConverter.GetBytes((int)Math.Round(longitude * 1e7))).ToArray());
+
         /// <summary>A setting changed on the unit itself: the record is kept and the unit's settings date moves on.</summary>
         public void ChangeOnUnit(Guid characteristicId, byte[] record)
         {
-            Keep(characteristicId, record);
+            if (ChangedSensor(characteristicId, record) == null) Keep(characteristicId, record);
             SettingsChanged = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
+
+        /// <summary>The record the unit keeps for a bike (or for the unit: bike 0), as last written; null if never written.</summary>
+        public byte[] Kept(Guid characteristicId, int bike) => records.TryGetValue((characteristicId, 0, bike), out var kept) ? kept : null;
 
         internal byte[] Read(UnitCharacteristic c)
         {
@@ -162,7 +196,12 @@ namespace Plugin.BLE.StandIn
             }
             if (c.Id == FileList) return ListedFile(c);
             if (c.Id == PartnerDetails) return ChannelRecord(c.Descriptor(PartnerChannel).Value.FirstOrDefault());
-            if (c.Id == Download) return c.Cursor * ChunkSize < download.Length ? Delivered(c, Chunk(c.Cursor++)) : new byte[0];
+            if (c.Id == ContinentList) return Listed(c, Maps.Keys.Select(m => m.Split('_')[0]).Distinct().Select(Encoding.UTF8.GetBytes));
+            if (c.Id == AreaList)
+                return Listed(c, Maps.Where(m => m.Key.Split('_')[0] == Encoding.UTF8.GetString(c.Descriptor(Continent).Value))
+                    .Select(m => BitConverter.GetBytes(m.Value).Concat(Encoding.UTF8.GetBytes(m.Key)).ToArray()));
+            if (c.Id == SensorNumbers) return new[] { (byte)FocusedBike, (byte)BikeSensors().Count() }.Concat(BikeSensors().Select(x => x.Key.Type)).ToArray();
+            if (c.Id == SensorDetails || c.Id == SensorMaker || c.Id == SensorModel) return SensorRecord(c.Id, c.Descriptor(SensorSelect).Value.FirstOrDefault());
             return Computed(c.Id) ?? Record(c.Id, 0);
         }
 
@@ -170,12 +209,16 @@ namespace Plugin.BLE.StandIn
         {
             byte result = data.Length == 0 ? InvalidFormat : NoError;
             if (c.Id == Upload) result = Uploaded(c, data);
-            else if (c.Id == FileRemove && data.Length > 0) files.TryRemove(Encoding.UTF8.GetString(data, 1, data.Length - 1), out _);
+            else if (c.Id == FileRemove && data.Length > 0) Remove(data[0], Encoding.UTF8.GetString(data, 1, data.Length - 1));
             else if (c.Id == Initialize) IsInitialized = data.Length > 0 && data[0] == 1;
             else if (c.Id == DeletePartner && data.Length > 0) channels.TryRemove(data[0], out _);
             else if (c.Id == PartnerSettings && data.Length > 1 && channels.TryGetValue(data[0], out var p)) channels[data[0]] = (p.Number, p.Name, data[1]);
             else if (c.Id == RemoveWifi) { string ssid = Encoding.UTF8.GetString(data); WifiSaved.TryRemove(ssid, out _); if (WifiJoined == ssid) WifiJoined = null; }
+            else if (c.Id == DeleteArea || c.Id == DeleteAllArea) result = DeletedAreas(c.Id == DeleteArea, Encoding.UTF8.GetString(data));
+            else if (ChangedSensor(c.Id, data) is byte changed) result = changed;
             else if (data.Length > 0) Keep(c.Id, data);
+            // Switching the current bike ([auto select][current bike]) moves the unit's bike records to that bike.
+            if (c.Id == BikeConfig && data.Length > 1) Keep(BikeFocus, new[] { data[1] });
             if (c.Id == WifiOn && data.FirstOrDefault() == 0) WifiJoined = null;
             c.Descriptor(c.Id == Generic ? GenericWriteResult : WriteResult).Value = new[] { result };
         }
@@ -190,13 +233,17 @@ namespace Plugin.BLE.StandIn
             if (c.Id == SyvoTorLogin) { _ = AnswerSignInAsync(c); return null; }
             if (c.Id == SyvoTorLogout) SignedInAs = null;
             if (c.Id == ConnectWifi) return new[] { JoinWifi(Encoding.UTF8.GetString(c.Descriptor(AccessPointName).Value), Encoding.UTF8.GetString(c.Descriptor(WifiPassword).Value)) };
+            if (c.Id == AddArea || c.Id == UpdateArea) return new[] { AreasFetched(c.Id == UpdateArea) };
+            // The unit fetches the firmware version asked for over its own WiFi (not rebuilt) and runs it.
+            if (c.Id == FirmwareUpdate && c.Descriptor(Version).Value.Length > 0) SystemVersion = Encoding.UTF8.GetString(c.Descriptor(Version).Value);
             return Requests.Contains(c.Id) ? new[] { NoError } : null;
         }
 
         /// <summary>What a search hears: a partner search, [device number i32][address] per partner unit in range;
-        /// a WiFi search with WiFi on, [joined 1, encrypted 2, saved 4][signal][name] per network.</summary>
+        /// a WiFi search with WiFi on, [joined 1, encrypted 2, saved 4][signal][name] per network; a sensor search, each sensor in range.</summary>
         internal IEnumerable<byte[]> Heard(UnitCharacteristic c)
         {
+            if (c.Id == FindSensor) return SensorsInRange.ToArray();
             if (c.Id == FindPartner)
                 return PartnersInRange.ToArray().Select(p => BitConverter.GetBytes(p.Key).Concat(Encoding.UTF8.GetBytes(p.Value.Address)).ToArray());
             return c.Id != FindWifi || Record(WifiOn, 0).FirstOrDefault() == 0 ? Enumerable.Empty<byte[]>() : WifiInRange.ToArray().Select(n => new[]
@@ -271,6 +318,45 @@ namespace Plugin.BLE.StandIn
             return text == null ? null : Encoding.UTF8.GetBytes(text);
         }
 
+        IEnumerable<KeyValuePair<(int Bike, byte Type), (byte[] Added, byte[] Settings)>> BikeSensors()
+            => sensors.Where(x => x.Key.Bike == FocusedBike).OrderBy(x => x.Key.Type);
+
+        // SensorAdd, SensorDelete and SensorSettings: [..][bike][type].. (Add and Settings after a flags byte); null for other characteristics.
+        byte? ChangedSensor(Guid id, byte[] data)
+        {
+            if (id != SensorAdd && id != SensorDelete && id != SensorSettings) return null;
+            int at = id == SensorDelete ? 0 : 1;
+            if (data.Length < at + 2) return InvalidFormat;
+            var key = (data[at], data[at + 1]);
+            if (id == SensorAdd) sensors[key] = (data, null);
+            else if (!sensors.ContainsKey(key)) return FileNotFound;
+            else if (id == SensorDelete) sensors.TryRemove(key, out _);
+            else sensors[key] = (sensors[key].Added, data);
+            return NoError;
+        }
+
+        // Details: [flags u16: enabled, connected, BLE, torque present][bike][type][battery][PMS: torque, auto zero | trainer: links][id][name];
+        // maker and model: [bike][type] and an empty name (the unit reads none from these sensors).
+        byte[] SensorRecord(Guid id, byte type)
+        {
+            if (!sensors.TryGetValue((FocusedBike, type), out var sensor)) return new byte[0];
+            var (added, settings) = sensor;
+            if (id != SensorDetails) return new[] { (byte)FocusedBike, type };
+            bool ble = (added[0] & 1) == 1, pms = type == 0x40 || type == 0x41;
+            int idLength = ble ? 6 : 2;
+            var heard = new[] { added[0] }.Concat(added.Skip(2).Take(1 + idLength)).ToArray();
+            bool connected = SensorsInRange.Any(s => s.Take(heard.Length).SequenceEqual(heard));
+            int extraLength = type == 0x11 || pms ? 2 : 0;
+            var extra = settings == null ? new byte[extraLength] : pms ? new[] { settings[4], settings[3] } : settings.Skip(3).Take(extraLength).ToArray();
+            var named = settings ?? added;
+            int nameAt = settings == null ? 3 + idLength : 3 + extraLength;
+            string name = Encoding.UTF8.GetString(named, nameAt, named.Length - nameAt);
+            byte flags = (byte)((settings == null || (settings[0] & 1) == 1 ? 1 : 0) | (connected ? 2 : 0) | (ble ? 4 : 0) | (pms ? 16 : 0));
+            byte light = (byte)(type == 0x23 && settings != null ? (settings[0] >> 1) & 3 : 0);
+            return new[] { flags, light, (byte)FocusedBike, type, (byte)(connected ? 2 : 8) }.Concat(extra)
+                .Concat(added.Skip(3).Take(idLength)).Concat(Encoding.UTF8.GetBytes(name)).ToArray();
+        }
+
         byte[] ProtocolVersionRecord()
             => new byte[2].Concat(Encoding.UTF8.GetBytes(ProtocolVersion.PadRight(9).Substring(0, 9)))
                 .Concat(BitConverter.GetBytes((ushort)CharacteristicCount)).Concat(new[] { DatabaseVersion }).ToArray();
@@ -288,15 +374,74 @@ namespace Plugin.BLE.StandIn
             try
             {
                 using (var zip = new ZipArchive(new MemoryStream(upload.ToArray()), ZipArchiveMode.Read))
+                {
+                    if (type == LiveSegmentFile)
+                    {
+                        // A live segment directory is listed as "id=" and the SHA-1 of its segment, leaderboard and live JSON.
+                        Remove(type, name);
+                        files[name + "=" + string.Join("/", new[] { "segment.json", "leaderboard.json", "live.json" }.Select(e => Sha1(zip.GetEntry(e))))] =
+                            (type, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), upload.ToArray());
+                        return NoError;
+                    }
+                    // The unit keeps when it last took an A-GPS file (Unix ms).
+                    if (type == AgpsFile) Keep(AgpsTransferDate, BitConverter.GetBytes(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()));
                     foreach (var entry in zip.Entries)
                         using (var content = new MemoryStream())
                         {
                             using (var s = entry.Open()) s.CopyTo(content);
                             files[zip.Entries.Count == 1 ? name : name + "/" + entry.FullName] = (type, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), content.ToArray());
                         }
+                }
                 return NoError;
             }
             catch (InvalidDataException) { return InvalidFormat; }
+        }
+
+        /// <summary>An area the app asks for (AddArea, UpdateArea): [size i64][name].</summary>
+        internal void AreaAsked(byte[] area)
+        {
+            if (area.Length > 8) askedAreas.Enqueue((Encoding.UTF8.GetString(area, 8, area.Length - 8), BitConverter.ToInt64(area, 0)));
+        }
+
+        /// <summary>
+        /// The unit fetches the areas asked for over its own WiFi (not rebuilt): each is then on it, an update in place of
+        /// the area's other version, and the free space shrinks by its size; it refuses what does not fit.
+        /// </summary>
+        byte AreasFetched(bool update)
+        {
+            var asked = new List<(string Name, long Size)>();
+            while (askedAreas.TryDequeue(out var area)) asked.Add(area);
+            string AreaOf(string name) => name.Substring(0, Math.Max(0, name.LastIndexOf('_')));
+            var replaced = update ? Maps.Where(m => asked.Any(a => AreaOf(a.Name) == AreaOf(m.Key))).ToList() : new List<KeyValuePair<string, long>>();
+            if (asked.Count == 0 || asked.Sum(a => a.Size) - replaced.Sum(m => m.Value) > FreeSpace * 1024L * 1024L) return InvalidFormat;
+            foreach (var old in replaced) Maps.TryRemove(old.Key, out _);
+            foreach (var area in asked) Maps[area.Name] = area.Size;
+            FreeSpace -= (int)((asked.Sum(a => a.Size) - replaced.Sum(m => m.Value)) / (1024 * 1024));
+            return NoError;
+        }
+
+        byte DeletedAreas(bool one, string name)
+        {
+            var gone = Maps.Keys.Where(m => one ? m == name : m.Split('_')[0] == name).ToList();
+            foreach (var m in gone)
+                if (Maps.TryRemove(m, out var size)) FreeSpace += (int)(size / (1024 * 1024));
+            return gone.Count > 0 ? NoError : FileNotFound;
+        }
+
+        static byte[] Listed(UnitCharacteristic c, IEnumerable<byte[]> entries) => entries.Skip(c.Cursor++).FirstOrDefault() ?? new byte[0];
+
+        static string Sha1(ZipArchiveEntry entry)
+        {
+            if (entry == null) return "";
+            using (var s = entry.Open()) using (var sha1 = System.Security.Cryptography.SHA1.Create())
+                return string.Concat(sha1.ComputeHash(s).Select(b => b.ToString("x2")));
+        }
+
+        /// <summary>Removes the file of that name, or the live segment listed under that id.</summary>
+        void Remove(int type, string name)
+        {
+            foreach (var key in files.Keys.Where(k => k == name || type == LiveSegmentFile && files[k].Type == type && k.StartsWith(name + "=")).ToList())
+                files.TryRemove(key, out _);
         }
 
         // FileList after FileType and Reset: [size i64][date i64][name] per file of that type, then empty.
@@ -380,6 +525,7 @@ namespace Plugin.BLE.StandIn
         protected internal override void DescriptorWritten(StandInDescriptor descriptor)
         {
             if (descriptor.Id == CycleComputerStandIn.ResetList) Cursor = 0;
+            if (descriptor.Id == CycleComputerStandIn.Area) unit.AreaAsked(descriptor.Value);
         }
     }
 }
