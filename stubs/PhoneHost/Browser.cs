@@ -2,8 +2,7 @@
 // ShowWebPageWithExternalBrowzer). The cloud's sign-in page (account/authorize) is not rebuilt: the
 // browser asks for what the user types into it, "E-MAIL PASSWORD", as a prompt on the screen (Cancel
 // closes the browser), loads the page with them (login_hint, password), and hands the redirect that
-// the service answers with to the app, as 003's CustomUrlSchemeInterceptorActivity does. A redirect
-// handed to the app otherwise (the `open` command) closes the page.
+// the service answers with to the app, as 003's CustomUrlSchemeInterceptorActivity does.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -29,13 +28,8 @@ namespace PhoneHost
         static async Task SignInAsync(string url)
         {
             var form = new PromptArguments("Sign in (browser)", url, "Sign in", "Cancel", "e-mail password");
-            // A redirect that reaches the app by another way (`open`) ends the page as well.
-            EventHandler<SyvoTorAccessor.AccountArgs> handedBack = (sender, e) => form.SetResult(null);
-            App.GetSyvoTorAccessor().Login += handedBack;
             MessagingCenter.Send(Application.Current.MainPage, Page.PromptSignalName, form);
-            string typed;
-            try { typed = await form.Result.Task; }
-            finally { App.GetSyvoTorAccessor().Login -= handedBack; }
+            var typed = await form.Result.Task;
             if (typed == null)
                 return;
             var words = typed.Trim().Split(' ', 2);
