@@ -195,6 +195,7 @@ namespace Plugin.BLE.StandIn
                 return type == 0 ? ProtocolVersionRecord() : Record(Generic, type);
             }
             if (c.Id == FileList) return ListedFile(c);
+            if (c.Id == Download) return c.Cursor * ChunkSize < download.Length ? Delivered(c, Chunk(c.Cursor++)) : new byte[0];
             if (c.Id == PartnerDetails) return ChannelRecord(c.Descriptor(PartnerChannel).Value.FirstOrDefault());
             if (c.Id == ContinentList) return Listed(c, Maps.Keys.Select(m => m.Split('_')[0]).Distinct().Select(Encoding.UTF8.GetBytes));
             if (c.Id == AreaList)
