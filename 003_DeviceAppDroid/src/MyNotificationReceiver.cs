@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace DeviceApp.Droid
 {
     [BroadcastReceiver(Enabled = true, Exported = false)]
-    [IntentFilter(new[] { ACTION_NOTIFICATION })]
+    [IntentFilter(new[] { "jp.pioneer.valronor.devicecontrol.NOTIFICATION" })]
     public class MyNotificationReceiver : BroadcastReceiver
     {
         public const string ACTION_NOTIFICATION = "jp.pioneer.valronor.devicecontrol.NOTIFICATION";
@@ -54,11 +54,11 @@ namespace DeviceApp.Droid
                 category = ANCSCategoryMapper.ToCategoryStr(packageName);
             }
 
-            ANCS_CATEGORY type = ANCS_CATEGORY.OTHER;
+            ANCS_CATEGORY? type = null;
             string content = "";
 
             // Each category needs a title, and messages and events also need body text. A
-            // notification that fails this is dropped as OTHER.
+            // notification that fails this is dropped. Messages go out as OTHER.
             if (category.Equals("call"))
             {
                 if (!string.IsNullOrEmpty(title))
@@ -71,7 +71,7 @@ namespace DeviceApp.Droid
             {
                 if (!string.IsNullOrEmpty(title) && (!string.IsNullOrEmpty(text) || !string.IsNullOrEmpty(bigText)))
                 {
-                    type = ANCS_CATEGORY.SOCIAL;
+                    type = ANCS_CATEGORY.OTHER;
                     // The expanded text is preferred when present.
                     content = string.IsNullOrEmpty(bigText) ? text : bigText;
                 }
@@ -93,7 +93,7 @@ namespace DeviceApp.Droid
                 }
             }
 
-            if (type == ANCS_CATEGORY.OTHER)
+            if (type == null)
             {
                 return;
             }
@@ -103,7 +103,7 @@ namespace DeviceApp.Droid
             // throws.
             foreach (var listener in Listeners)
             {
-                listener.Notify(type, title, content, displayName);
+                listener.Notify(type.Value, title, content, displayName);
             }
         }
     }

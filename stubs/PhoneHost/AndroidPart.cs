@@ -65,19 +65,19 @@ namespace PhoneHost
             var title = quote > 0 ? rest.Substring(1, quote - 1) : rest.Split(' ')[0];
             var text = rest.Substring(quote > 0 ? quote + 1 : title.Length).Trim();
 
-            var type = ANCS_CATEGORY.OTHER;
+            ANCS_CATEGORY? type = null;
             switch (ANCSCategoryMapper.ToCategoryStr(words[0]))
             {
                 case "call": type = ANCS_CATEGORY.INCOMING_CALL; break;
-                case "msg": if (text.Length > 0) type = ANCS_CATEGORY.SOCIAL; break;
+                case "msg": if (text.Length > 0) type = ANCS_CATEGORY.OTHER; break;
                 case "email": type = ANCS_CATEGORY.EMAIL; break;
                 case "event": if (text.Length > 0) type = ANCS_CATEGORY.SCHEDULE; break;
             }
-            if (type == ANCS_CATEGORY.OTHER)
+            if (type == null)
                 return $"(the app's receiver drops it: no category for {words[0]} with this text)";
             var fork = (ANCSFork)DependencyService.Get<IANCSFork>();
             if (fork.Listening)
-                fork.Notify(type, title, text, words[0]);
+                fork.Notify(type.Value, title, text, words[0]);
             return null;
         }
     }

@@ -31,7 +31,7 @@ namespace PhoneHost
         {
             servers ??= StartServers(dataFolder.TrimEnd('/') + ".servers");
             BikeDevices.Install();
-            OAuthLoginPresenter.PlatformLogin = SignIn;
+            OAuthLoginPresenter.PlatformLogin = Browser.SignIn;
             Phone.BackKeyAllowed = () => App.AllowBackButton;
             Phone.Start(() =>
             {
@@ -78,20 +78,6 @@ namespace PhoneHost
             Constants.Google_AuthorizeUrl = server + "/google/oauth/authorize";
             Constants.Google_AccessTokenUrl = server + "/google/oauth/token";
             Constants.Facebook_AuthorizeUrl = server + "/facebook/oauth/authorize";
-        }
-
-        static readonly HttpClient Browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-
-        /// <summary>
-        /// The phone's browser sign-in, not rebuilt: the replacement's authorize page answers at once with the
-        /// redirect a signed-in user gets, whose Location goes to the authenticator as 003's redirect activity hands it.
-        /// </summary>
-        static async void SignIn(Authenticator authenticator)
-        {
-            var oauth = (OAuth2Authenticator)authenticator;
-            var location = (await Browser.GetAsync($"{oauth.AuthorizeUrl}?client_id={Uri.EscapeDataString(oauth.ClientId)}&redirect_uri={Uri.EscapeDataString(oauth.RedirectUrl.AbsoluteUri)}"
-                + $"&response_type={(oauth.AccessTokenUrl == null ? "token" : "code")}&scope={Uri.EscapeDataString(oauth.Scope ?? "")}")).Headers.Location;
-            oauth.OnPageLoading(location);
         }
 
         public static void Main()

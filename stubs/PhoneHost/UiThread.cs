@@ -13,7 +13,7 @@ namespace PhoneHost
     {
         readonly BlockingCollection<(SendOrPostCallback, object)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
         readonly Thread thread;
-        int running;
+        int pending; // queued or running
         long lastWork = Environment.TickCount64;
 
         public UiThread()
@@ -25,9 +25,13 @@ namespace PhoneHost
         public bool IsCurrent => Thread.CurrentThread == thread;
 
         /// <summary>True when nothing is queued or running and nothing ran for quietMs.</summary>
-        public bool IsIdle(int quietMs) => queue.Count == 0 && running == 0 && Environment.TickCount64 - lastWork >= quietMs;
+        public bool IsIdle(int quietMs) => Volatile.Read(ref pending) == 0 && Environment.TickCount64 - lastWork >= quietMs;
 
-        public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            Interlocked.Increment(ref pending);
+            queue.Add((d, state));
+        }
 
         public override void Send(SendOrPostCallback d, object state)
         {
@@ -60,13 +64,12 @@ namespace PhoneHost
             SetSynchronizationContext(this);
             foreach (var (callback, state) in queue.GetConsumingEnumerable())
             {
-                Interlocked.Increment(ref running);
                 try { callback(state); }
                 catch (Exception e) { Console.Error.WriteLine("! unhandled on the main thread: " + e); }
                 finally
                 {
                     lastWork = Environment.TickCount64;
-                    Interlocked.Decrement(ref running);
+                    Interlocked.Decrement(ref pending);
                 }
             }
         }

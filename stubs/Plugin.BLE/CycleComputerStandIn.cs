@@ -75,9 +75,6 @@ namespace Plugin.BLE.StandIn
             DeleteAllArea = Map(0xa303), UpdateArea = Map(0xa304), AddArea = Map(0xa305), AgpsTransferDate = Setting(0xab0e),
             FirmwareUpdate = Unit(0x9106);
 
-        // The characteristics whose request is answered by a notification of its result alone.
-        static readonly Guid[] Requests = { Unit(0x9106), Map(0xa305), Map(0xa304), Setting(0xab0a), Setting(0xab11) };
-
         // The descriptors the app writes or reads (CharacteristicBase).
         internal static readonly Guid WriteResult = Guid.Parse("30a822cc-8b31-11e8-9eb6-529269fb1459"),
             GenericWriteResult = Guid.Parse("22910df7-c4cb-4724-a07f-84d5508d8556"),
@@ -100,7 +97,7 @@ namespace Plugin.BLE.StandIn
             [Bike(0x0800)] = (2, 0), [Bike(0x0807)] = (7, 1), [SpeedPriority] = (1, 0), [Bike(0x080b)] = (2, 1),
             [Bike(0x080c)] = (3, 1), [Bike(0x080d)] = (3, 1), [Bike(0x080e)] = (3, 0), [Sprocket] = (2, 0),
             [Bike(0x0810)] = (3, 0), [Bike(0x0811)] = (9, 0), [BikeConfig] = (2, -1), [BikeFocus] = (1, -1),
-            [Bike(0x0816)] = (4, 0), [Unit(0x9101)] = (1, -1), [Unit(0x9104)] = (2, -1), [Unit(0x9105)] = (3, -1),
+            [Bike(0x0816)] = (4, 0), [Unit(0x9101)] = (1, -1), [Unit(0x9105)] = (3, -1),
             [Unit(0x9107)] = (2, -1), [Setting(0xab00)] = (1, -1), [Setting(0xab01)] = (1, -1), [Setting(0xab02)] = (1, -1),
             [Setting(0xab03)] = (9, -1), [Setting(0xab04)] = (4, -1), [Setting(0xab05)] = (14, -1), [Setting(0xab06)] = (31, -1),
             [Setting(0xab07)] = (1, -1), [Setting(0xab08)] = (1, -1), [Setting(0xab09)] = (22, -1), [Setting(0xab0b)] = (1, -1),
@@ -237,7 +234,7 @@ namespace Plugin.BLE.StandIn
             if (c.Id == AddArea || c.Id == UpdateArea) return new[] { AreasFetched(c.Id == UpdateArea) };
             // The unit fetches the firmware version asked for over its own WiFi (not rebuilt) and runs it.
             if (c.Id == FirmwareUpdate && c.Descriptor(Version).Value.Length > 0) SystemVersion = Encoding.UTF8.GetString(c.Descriptor(Version).Value);
-            return Requests.Contains(c.Id) ? new[] { NoError } : null;
+            return c.Id == FirmwareUpdate || c.Id == SyvoTorLogout ? new[] { NoError } : null;
         }
 
         /// <summary>What a search hears: a partner search, [device number i32][address] per partner unit in range;

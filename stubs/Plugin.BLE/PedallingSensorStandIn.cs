@@ -70,7 +70,7 @@ namespace Plugin.BLE.StandIn
         public double Torque { get; set; } = 10;
         readonly StandInCharacteristic maintenanceNotify, livePedallingNotify;
         volatile bool magnetCalibrating, forcePreview;
-        int revolutions, frames;
+        int revolutions, frames, calibrationStart;
         byte PedallingMode => (byte)(IsRight ? 0x04 : 0x05);
         string Digits => Name.Substring(Name.Length - 5);
 
@@ -110,6 +110,8 @@ namespace Plugin.BLE.StandIn
                 case 0x04:
                     // Sub-commands: 0 start, 1 stop and keep, 2 cancel.
                     if (command.Length > 1 && command[1] <= 0x02) magnetCalibrating = command[1] == 0x00;
+                    // The count that the calibration reports starts with it.
+                    if (magnetCalibrating) calibrationStart = revolutions;
                     if (command.Length > 1 && command[1] == 0x01) MagnetCalibrated = true;
                     break;
                 case 0x07: answer.AddRange(new byte[] { 0, 0, Battery }); break;
@@ -133,7 +135,7 @@ namespace Plugin.BLE.StandIn
                         .Concat(BitConverter.GetBytes((short)Math.Round(tangent))).ToArray());
                 }
                 for (; turns >= revolutions + 1; revolutions++)
-                    if (magnetCalibrating) await maintenanceNotify.NotifyAsync(new[] { (byte)(revolutions + 1), (byte)Math.Min(Cadence, 255) });
+                    if (magnetCalibrating) await maintenanceNotify.NotifyAsync(new[] { (byte)(revolutions + 1 - calibrationStart), (byte)Math.Min(Cadence, 255) });
                     else if (!forcePreview) foreach (var fragment in Frame()) await livePedallingNotify.NotifyAsync(fragment);
             }
         }

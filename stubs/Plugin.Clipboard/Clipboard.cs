@@ -14,7 +14,7 @@ namespace Plugin.Clipboard
 {
     public static class CrossClipboard
     {
-        public static IClipboard Current { get; set; } = new MemoryClipboard();
+        public static IClipboard Current { get; } = new MemoryClipboard();
     }
 
     public class MemoryClipboard : IClipboard

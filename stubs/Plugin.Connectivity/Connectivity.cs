@@ -47,7 +47,7 @@ namespace Plugin.Connectivity
 {
     public static class CrossConnectivity
     {
-        public static IConnectivity Current { get; set; } = new MachineConnectivity();
+        public static IConnectivity Current { get; } = new MachineConnectivity();
     }
 
     /// <summary>The network state of the machine the app runs on.</summary>

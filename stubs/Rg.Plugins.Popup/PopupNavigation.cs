@@ -35,8 +35,6 @@ namespace Rg.Plugins.Popup.Services
         static readonly PopupStackNavigation instance = new PopupStackNavigation();
 
         public static IPopupNavigation Instance => instance;
-
-        internal static bool Contains(PopupPage page) => instance.Contains(page);
     }
 
     /// <summary>

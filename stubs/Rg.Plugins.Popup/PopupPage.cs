@@ -2,8 +2,6 @@
 // PopupPage is the base of the app's popups (View/Popup/*); ErrorPopup.xaml fills it through
 // <ContentPage.Content>, so it is a ContentPage.
 using Rg.Plugins.Popup.Interfaces.Animations;
-using Rg.Plugins.Popup.Services;
-using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Pages
@@ -32,20 +30,5 @@ namespace Rg.Plugins.Popup.Pages
 
         /// <summary>A tap on the dimmed background: returning true closes the popup.</summary>
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
-
-        /// <summary>
-        /// The tap on the background outside the popup's content, for a host that plays the
-        /// screen: asks <see cref="OnBackgroundClicked"/> and removes the popup when it says so.
-        /// Returns whether the popup was closed.
-        /// </summary>
-        public async Task<bool> SendBackgroundClicked()
-        {
-            if (!OnBackgroundClicked())
-                return false;
-            if (!PopupNavigation.Contains(this))
-                return false;
-            await PopupNavigation.Instance.RemovePageAsync(this);
-            return true;
-        }
     }
 }

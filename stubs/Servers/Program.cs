@@ -37,7 +37,6 @@ var rwgps = Data("ridewithgps.json").AsObject();
 var state = File.Exists(statePath) ? JsonNode.Parse(File.ReadAllText(statePath))!.AsObject() : new JsonObject
 {
     ["accounts"] = new JsonObject(), ["tokens"] = new JsonObject(), ["uploads"] = new JsonArray(),
-    ["maintenance"] = false, ["strava_paid"] = false, ["legal_version"] = (string)cloud["legal"]!["version"]!,
 };
 var accounts = state["accounts"]!.AsObject();
 var tokens = state["tokens"]!.AsObject();
@@ -45,6 +44,8 @@ var uploads = state["uploads"]!.AsArray();
 foreach (var seed in cloud["accounts"]!.AsArray())
     if (!accounts.ContainsKey((string)seed!["email"]!)) AddAccount((string)seed["email"]!, (string?)seed["password"], seed["profile"]?.AsObject());
 var defaultUser = (string)cloud["accounts"]![0]!["email"]!;
+// A test's switches last one run: each start is out of maintenance, unpaid, on the data's terms.
+state["maintenance"] = false; state["strava_paid"] = false; state["legal_version"] = (string)cloud["legal"]!["version"]!;
 Save();
 
 var builder = WebApplication.CreateSlimBuilder();
@@ -257,7 +258,13 @@ app.MapGet("/strava/api/v3/segments/starred", (HttpRequest r) =>
     return Json(Page(summaries, Number(r, "page", 1) - 1, Number(r, "per_page", 30)));
 });
 app.MapGet("/strava/api/v3/segments/{id:long}/leaderboard", (HttpRequest r, long id) =>
-    !StravaOk(r) ? stravaDenied : Segment(id) is JsonObject s ? Json(s["leaderboard"]) : stravaMissing);
+{
+    if (!StravaOk(r)) return stravaDenied;
+    if (Segment(id) is not JsonObject s) return stravaMissing;
+    var board = s["leaderboard"]!.DeepClone().AsObject();
+    board["entries"] = Page(board["entries"]!.AsArray(), Number(r, "page", 1) - 1, Number(r, "per_page", 10));
+    return Json(board);
+});
 app.MapGet("/strava/api/v3/segments/{id:long}", (HttpRequest r, long id) =>
     !StravaOk(r) ? stravaDenied : Segment(id) is JsonObject s ? Json(Without(s, "leaderboard", "live")) : stravaMissing);
 app.MapGet("/strava/api/v3/live/segments/{id:long}", (HttpRequest r, long id) =>

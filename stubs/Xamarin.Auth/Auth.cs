@@ -2,7 +2,7 @@
 // The sign-in pages are not rebuilt: OAuthLoginPresenter.Login hands the authenticator to a hook that
 // the host sets. The host completes it by passing the provider's redirect to OnPageLoading (as the
 // Android redirect activity does), after which OAuth2Authenticator takes the token from the redirect
-// or from its token endpoint; or it calls OnSucceeded / OnError / OnCancelled directly.
+// or from its token endpoint; a page that fails goes to OnError.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,14 +51,11 @@ namespace Xamarin.Auth
         public event EventHandler<AuthenticatorErrorEventArgs> Error;
 
         public void OnSucceeded(Account account) => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(account));
-        public void OnCancelled() => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(null));
         public void OnError(string message) => Error?.Invoke(this, new AuthenticatorErrorEventArgs(message));
     }
 
     public abstract class WebAuthenticator : Authenticator
     {
-        public bool IsUsingNativeUI { get; protected set; }
-
         /// <summary>A page of the sign-in is loading (on Android: the redirect came back to the app).</summary>
         public virtual void OnPageLoading(Uri url) { }
     }
@@ -107,7 +104,6 @@ namespace Xamarin.Auth
             Scope = scope;
             AuthorizeUrl = authorizeUrl;
             AccessTokenUrl = accessTokenUrl;
-            IsUsingNativeUI = isUsingNativeUI;
             // getUsernameAsync: every caller passes null; the account has no user name here.
         }
 
@@ -174,7 +170,7 @@ namespace Xamarin.Auth
         }
     }
 
-    public static class WebEx
+    internal static class WebEx
     {
         /// <summary>Decodes "a=1&amp;b=2" (a leading '?' or '#' is dropped) with URL-unescaped keys and
         /// values; '+' stays as is.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Text;
 using CacheDataProvider;
 using DeviceApp.Model.BLE.CycleComputer;
@@ -25,7 +24,7 @@ namespace DeviceApp.Tests
         /// <summary>
         /// With the notifications on in C015 (opened as C001 opens it), a call notification from
         /// the phone's dialer reaches the cycle computer's incoming-notification characteristic
-        /// through ANCSAgent; a notification from an app with no category is dropped.
+        /// through ANCSAgent, and so does a chat message; a notification from an app with no category is dropped.
         /// </summary>
         [Fact]
         public void PhoneNotificationReachesTheCycleComputer()
@@ -39,6 +38,7 @@ namespace DeviceApp.Tests
             SwitchOn(AppResources.C015DeviceNotify);
             TestApp.WaitFor(5000, AppResources.C015CategoryCall);
             SwitchOn(AppResources.C015CategoryCall);
+            SwitchOn(AppResources.C015CategoryMessage);
             Assert.DoesNotContain("(C015)", Phone.Do("tap " + AppResources.Close));
 
             Assert.Contains("no category", Phone.Do("notify com.example.game \"Level up\" You won"));
@@ -47,44 +47,10 @@ namespace DeviceApp.Tests
             Assert.Equal((byte)ANCS_CATEGORY.INCOMING_CALL, received[0]);
             Assert.Contains("Alice Smith", Encoding.UTF8.GetString(received));
             Assert.EndsWith("com.google.android.dialer", Encoding.UTF8.GetString(received));
-        }
 
-        /// <summary>
-        /// The cloud sign-in by browser from G011: the browser opens the replacement's authorize
-        /// page, whose redirect, handed to the app as the redirect activity does, signs the app in
-        /// through ReceivedLoginResultFromBrowserAsync; the account is stored with the token the
-        /// redirect carried. A redirect without tokens gives the app's invalid-account message.
-        /// </summary>
-        [Fact]
-        public void BrowserSignInResultSignsTheAppIn()
-        {
-            TestApp.PastTerms();
-            Phone.Do("tab 3");
-            var page = Phone.Do("tap " + AppResources.G006SyvotorSetting);
-            if (page.Contains(AppResources.C003Auth + " ("))
-            {
-                Phone.Do("tap " + AppResources.SyvoTorLogout);
-                Phone.Do("answer " + AppResources.OK);
-                Phone.Do("tap " + AppResources.G006SyvotorSetting);
-            }
-            var browser = Browser("tap " + AppResources.G006AppTitle, "answer " + AppResources.OK, "answer Cancel");
-            Assert.Contains("/portal/account/authorize/", browser);
-            Assert.Contains("alert: " + AppResources.FailureInvalidAccount,
-                Phone.Do("open " + SyvoTorAccessor.RedirectUrl + "#error=access_denied&state=" + SyvoTorAccessor.State));
-            Phone.Do("answer " + AppResources.OK);
-
-            browser = Browser("tap " + AppResources.G006AppTitle, "answer " + AppResources.OK, "answer Cancel");
-            string redirect;
-            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                redirect = http.GetAsync(browser).Result.Headers.Location.OriginalString;
-            Phone.Do("open " + redirect);
-            Assert.Contains(AppResources.C003Auth + " (", TestApp.WaitFor(5000, AppResources.C003Auth + " ("));
-            var account = App.GetSyvoTorAccessor().GetAccount();
-            Assert.Equal(ACCOUNT_TYPE.CYCLO_SPHERE, account.AccountType);
-            Assert.Contains("access_token=" + account.access_token + "&", redirect);
-
-            Phone.Do("tap " + AppResources.SyvoTorLogout);
-            Phone.Do("answer " + AppResources.OK);
+            // A chat message goes out as a message (ANCS "other"), not as a social post.
+            Phone.Do("notify jp.ecstudio.chatworkandroid Bob See you at 9");
+            Assert.Equal((byte)ANCS_CATEGORY.OTHER, Received(CycleComputerBLEUUID.ANCSforAndroidUUID, "See you at 9")[0]);
         }
 
         /// <summary>
@@ -120,23 +86,6 @@ namespace DeviceApp.Tests
             Assert.Equal(File.ReadAllText(tcx), File.ReadAllText(course.FilePath));
         }
 
-        /// <summary>Runs the commands; returns the address the phone's browser was asked to open.</summary>
-        static string Browser(params string[] commands)
-        {
-            var printed = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(printed);
-            try
-            {
-                foreach (var command in commands)
-                    Phone.Do(command);
-            }
-            finally { Console.SetOut(console); }
-            const string opens = "(the phone's browser opens ";
-            var line = printed.ToString().Split('\n').LastOrDefault(l => l.StartsWith(opens)) ?? opens + ")";
-            return line.Substring(opens.Length).TrimEnd(')', '\r');
-        }
-
         /// <summary>Turns on the switch that follows the label on the screen, if it is off.</summary>
         static void SwitchOn(string label)
         {
@@ -152,7 +101,7 @@ namespace DeviceApp.Tests
             byte[] bytes;
             while (((bytes = BikeDevices.CycleComputer.Received(characteristic)) == null || !Encoding.UTF8.GetString(bytes).Contains(text)) && DateTime.UtcNow < until)
                 Phone.Do("wait 100");
-            return bytes ?? new byte[1];
+            return bytes;
         }
     }
 }

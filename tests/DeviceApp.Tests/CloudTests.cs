@@ -24,15 +24,6 @@ namespace DeviceApp.Tests
         static void Admin(string query) => Http.PostAsync(Server + "/admin?" + query, null).Result.EnsureSuccessStatusCode();
         static bool Uploaded(string log) => Store()["uploads"]!.AsArray().Any(u => (string)u!["file"]! == log);
 
-        /// <summary>Waits (at most the time given) until the condition holds; returns whether it does.</summary>
-        static bool Until(int milliseconds, Func<bool> condition)
-        {
-            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
-            while (!condition() && DateTime.UtcNow < until)
-                Phone.Do("wait 100");
-            return condition();
-        }
-
         /// <summary>The Other tab's menu, with nothing pushed on it.</summary>
         static string OtherMenu()
         {
@@ -280,12 +271,12 @@ namespace DeviceApp.Tests
             var clientTokens = Store()["tokens"]!.AsObject().Count(t => (string)t.Value!["kind"]! == "client");
 
             var log = BikeDevices.CycleComputer.Ride(DateTime.UtcNow.AddMinutes(-90), TimeSpan.FromMinutes(15));
-            Assert.Contains("(ConfirmPopup)", UploadPopup(AppResources.UploadFailedFromExpiredLogin));
+            Assert.Contains(AppResources.UploadFailedFromExpiredLogin, UploadPopup(AppResources.UploadFailedFromExpiredLogin));
 
             Phone.Do("sleep");
             Phone.Do("resume");
-            Assert.Contains("(ConfirmPopup)", UploadPopup(AppResources.UploadFailedFromExpiredLogin));
-            Assert.True(Until(5000, () => Store()["tokens"]!.AsObject().Count(t => (string)t.Value!["kind"]! == "client") > clientTokens
+            Assert.Contains(AppResources.UploadFailedFromExpiredLogin, UploadPopup(AppResources.UploadFailedFromExpiredLogin));
+            Assert.True(TestApp.Until(5000, () => Store()["tokens"]!.AsObject().Count(t => (string)t.Value!["kind"]! == "client") > clientTokens
                 && App.GetSyvoTorAccessor().GetCacheMaps().Continents.Count > 0
                 && DeviceApp.Model.DataProvider.DataProviderAccessor.GetCacheDataProvider().GetFirmwares("ca600").Any()));
             Assert.False(Uploaded(log));
@@ -327,8 +318,8 @@ namespace DeviceApp.Tests
             }
             Phone.Do("sleep");
             Phone.Do("resume");
-            Assert.DoesNotContain(AppResources.ServerMaintenanceMsg, TestApp.WaitFor(2000, "(G006)"));
-            Assert.False(SyvoTorAccessor.IsMaintenanceNow);
+            Assert.True(TestApp.Until(5000, () => !SyvoTorAccessor.IsMaintenanceNow));
+            Assert.DoesNotContain(AppResources.ServerMaintenanceMsg, Phone.Show());
             OtherMenu();
         }
 
@@ -345,11 +336,11 @@ namespace DeviceApp.Tests
             Phone.Do("tap " + AppResources.measurement_unit);
             Phone.Do("pick Units " + AppResources.Units2);
             Assert.Contains(AppResources.Units2, Phone.Do("tap " + AppResources.Update));
-            Assert.True(Until(3000, () => (int)Profile()["measurement_unit"]! == 2));
+            Assert.True(TestApp.Until(3000, () => (int)Profile()["measurement_unit"]! == 2));
             Phone.Do("tap " + AppResources.measurement_unit);
             Phone.Do("pick Units " + AppResources.Units1);
             Phone.Do("tap " + AppResources.Update);
-            Assert.True(Until(3000, () => (int)Profile()["measurement_unit"]! == 1));
+            Assert.True(TestApp.Until(3000, () => (int)Profile()["measurement_unit"]! == 1));
             OtherMenu();
 
             var terms = Phone.Do("tap " + AppResources.G006TermsOfService);

@@ -180,6 +180,7 @@ namespace DeviceApp.Tests
         public void BikeNameOutsideAsciiAndTyreOver3000mmAreRefused()
         {
             Settings();
+            var before = Unit().CreateCurrentBike().Value.TirePerimeter;
             Do("tap " + AppResources.C002BikeName);
             var name = Do("type editText ロード");
             Assert.DoesNotContain("ロード", name);
@@ -191,7 +192,7 @@ namespace DeviceApp.Tests
             Assert.StartsWith("nothing to tap", Do("tap " + AppResources.Update));
             Do("tap " + AppResources.Cancel);
             Root();
-            Assert.InRange(Unit().CreateCurrentBike().Value.TirePerimeter, 1, 3000);
+            Assert.Equal(before, Unit().CreateCurrentBike().Value.TirePerimeter);
         }
 
         [Fact]

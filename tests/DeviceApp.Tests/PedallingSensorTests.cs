@@ -160,10 +160,12 @@ namespace DeviceApp.Tests
             {
                 Phone.Do("tap " + AppResources.S001ZeroCalibration);
                 var atRest = TestApp.WaitFor(5000, "PowerSensor_L00001\nConnected\n0 N\n0 N", "PowerSensor_R00001\nConnected\n0 N\n0 N");
+                Assert.Contains("PowerSensor_L00001\nConnected\n0 N\n0 N", atRest);
                 Assert.Contains("PowerSensor_R00001\nConnected\n0 N\n0 N", atRest);
 
                 Phone.Do("tap " + AppResources.S002Btn);
                 var done = TestApp.WaitFor(10000, AppResources.S002LResult + AppResources.S002ResultSuccess, AppResources.S002RResult + AppResources.S002ResultSuccess);
+                Assert.Contains(AppResources.S002LResult + AppResources.S002ResultSuccess, done);
                 Assert.Contains(AppResources.S002RResult + AppResources.S002ResultSuccess, done);
 
                 Right.Battery = 4;

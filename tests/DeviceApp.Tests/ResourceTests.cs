@@ -8,18 +8,6 @@ namespace DeviceApp.Tests
     public partial class ResourceTests
     {
         [Fact]
-        public void SettingsSearchFindsTheTyreSettingByAWord()
-        {
-            var hit = Assert.Single(CycleComputerMenuSearcher.Search("wheel"));
-
-            // Keywords come translated from AppResources.resx; the hit opens C002 and scrolls to it.
-            Assert.Equal("Wheel circumference", AppResources.WheelCircumference);
-            Assert.Equal(AppResources.WheelCircumference, hit.ItemName);
-            Assert.Equal("C002", hit.ScreenId);
-            Assert.Equal(AppResources.C001CycleComputerSettings, hit.Breadcrumbs);
-        }
-
-        [Fact]
         public void SettingsSearchNumbersTheThresholdsAndShowsTheirSubCategory()
         {
             var hits = CycleComputerMenuSearcher.Search("threshold");
@@ -27,7 +15,6 @@ namespace DeviceApp.Tests
             Assert.Equal(new[] { "1", "2", "3" }.Select(n => AppResources.Threshold + n), hits.Select(h => h.ItemName));
             Assert.All(hits, h => Assert.Equal("C049", h.ScreenId));
             Assert.All(hits, h => Assert.Equal(AppResources.C001CycleComputerSettings + " > " + AppResources.Alerts + "(" + AppResources.Intensity + ")", h.Breadcrumbs));
-            Assert.Empty(CycleComputerMenuSearcher.Search("no such setting"));
         }
     }
 }

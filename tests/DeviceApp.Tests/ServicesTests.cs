@@ -188,7 +188,7 @@ namespace DeviceApp.Tests
                 Assert.DoesNotContain(Course.GetCourseList(), c => c.FileName == course.FileName);
                 Assert.False(File.Exists(course.FilePath));
                 Resync();
-                Until(() => !OnUnit(FILE_TYPE.COURSE_FILE).Contains(course.FileName));
+                Assert.True(TestApp.Until(15000, () => !OnUnit(FILE_TYPE.COURSE_FILE).Contains(course.FileName)));
             }
             finally
             {
@@ -319,7 +319,7 @@ namespace DeviceApp.Tests
                 Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "agps.ubx")), File.ReadAllBytes(Model.DeviceAppPath.AGpsFileFullPath()));
 
                 Phone.Do("toggle " + AppResources.C014UseAGPS);
-                Until(() => !File.Exists(Model.DeviceAppPath.AGpsFileFullPath()));
+                Assert.True(TestApp.Until(15000, () => !File.Exists(Model.DeviceAppPath.AGpsFileFullPath())));
             }
             finally { Home(); }
         }
@@ -346,7 +346,7 @@ namespace DeviceApp.Tests
                 Assert.True(BikeDevices.CycleComputer.NotifyLocationAsync(35.68, 139.76).Result);
                 CultureInfo.CurrentCulture = culture;
                 byte[] weather = null;
-                Until(() => (weather = BikeDevices.CycleComputer.Received(CycleComputerBLEUUID.GenericCommunicationUUID)) != null && BitConverter.ToInt16(weather, 0) == 1);
+                TestApp.Until(15000, () => (weather = BikeDevices.CycleComputer.Received(CycleComputerBLEUUID.GenericCommunicationUUID)) != null && BitConverter.ToInt16(weather, 0) == 1);
                 Assert.Equal(1, BitConverter.ToInt16(weather, 0)); // wind information
                 Assert.Equal(356800000, BitConverter.ToInt32(weather, 2));
                 Assert.Equal(140, BitConverter.ToUInt16(weather, 10));
@@ -472,7 +472,7 @@ namespace DeviceApp.Tests
                 {
                     Phone.Do("toggle " + name);
                     Phone.Do("answer " + AppResources.Release);
-                    Until(() => string.IsNullOrEmpty(Token(kind)));
+                    TestApp.Until(15000, () => string.IsNullOrEmpty(Token(kind)));
                 }
             Home();
         }
@@ -488,7 +488,7 @@ namespace DeviceApp.Tests
         static List<string> OnUnit(FILE_TYPE type, params string[] texts)
         {
             List<string> names = null;
-            Until(() =>
+            TestApp.Until(15000, () =>
             {
                 var listed = CycleComputerAccessor.GetBLEAccessor().GetFileListAsync(App.GetCycleComputerAccessor().GetCurrentCycleComputer().BleID, type).Result;
                 names = listed?.Select(f => f.FileName).ToList() ?? new List<string>();
@@ -507,13 +507,6 @@ namespace DeviceApp.Tests
                 model.DeleteCommand.Execute(model.CourseContactList.First(c => c.CourseName.Contains(course)));
             }).Wait();
             Phone.Show();
-        }
-
-        static void Until(Func<bool> done, int milliseconds = 15000)
-        {
-            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
-            while (!done() && DateTime.UtcNow < until)
-                Phone.Do("wait 200");
         }
     }
 }

@@ -14,7 +14,7 @@ namespace DeviceApp.Tests
     {
         /// <summary>
         /// The start as on the phone (stubs/PhoneHost, with the local servers): on a fresh data
-        /// folder App first asks for the terms; once agreed, its tab page opens on the device tab
+        /// folder App first asks for the terms, and refused they stay with a popup that says why; once agreed, its tab page opens on the device tab
         /// with an empty device list, the third tab shows the Other menu, a tap on its app-settings
         /// row opens that page and the back arrow returns.
         /// </summary>
@@ -22,6 +22,8 @@ namespace DeviceApp.Tests
         public void AppStartsOnItsTabsAndOpensTheOtherMenu()
         {
             Assert.Contains($"# {AppResources.TermsAndConditionsTitle} (G002)", TestApp.FirstScreen);
+            Assert.Contains("(DisagreePopupPage)", TestApp.TermsRefused);
+            Assert.Contains(AppResources.DisagreePopup, TestApp.TermsRefused);
 
             var devices = TestApp.PastTerms();
             Assert.Contains($"tabs: 1 {AppResources.TabTitleLive} | *2 {AppResources.TabTitleDevice} | 3 {AppResources.TabTitleOther}", devices);

@@ -7,22 +7,37 @@ namespace DeviceApp.Tests
 {
     /// <summary>
     /// The app as the phone starts it (stubs/PhoneHost, with the local servers and the bike
-    /// devices), once for the whole test run: Xamarin.Forms' platform, the Bluetooth stand-in and
+    /// devices), once per test process: Xamarin.Forms' platform, the Bluetooth stand-in and
     /// the app's accessors are one per process.
     /// </summary>
     static class TestApp
     {
-        static readonly Lazy<(string, string)> firstLaunch = new Lazy<(string, string)>(() =>
+        static readonly Lazy<(string, string, string)> firstLaunch = new Lazy<(string, string, string)>(() =>
         {
             PhoneHost.Program.StartApp(Path.Combine(Path.GetTempPath(), "DeviceApp.Tests-" + Guid.NewGuid().ToString("N")));
-            return (Phone.Show(), Phone.Do("tap " + AppResources.AgreeButton));
+            var first = Phone.Show();
+            var refused = Phone.Do("tap " + AppResources.DisagreeButton);
+            Phone.Do("tap " + AppResources.OK);
+            return (first, refused, Phone.Do("tap " + AppResources.AgreeButton));
         });
 
         /// <summary>What the app showed right after its first start on a fresh data folder.</summary>
         public static string FirstScreen => firstLaunch.Value.Item1;
 
+        /// <summary>What the app showed when the terms were first refused.</summary>
+        public static string TermsRefused => firstLaunch.Value.Item2;
+
         /// <summary>Starts the app if needed; returns what it showed once the terms were accepted.</summary>
-        public static string PastTerms() => firstLaunch.Value.Item2;
+        public static string PastTerms() => firstLaunch.Value.Item3;
+
+        /// <summary>Waits (at most the time given) until the condition holds; returns whether it does.</summary>
+        public static bool Until(int milliseconds, Func<bool> condition)
+        {
+            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (!condition() && DateTime.UtcNow < until)
+                Phone.Do("wait 100");
+            return condition();
+        }
 
         /// <summary>Shows the screen until it holds every text given, for at most the time given.</summary>
         public static string WaitFor(int milliseconds, params string[] texts)

@@ -1,5 +1,6 @@
 using DeviceApp.View.MenuItems;
 using Plugin.BLE.Abstractions.Contracts;
+using ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ViewItem = DeviceApp.View.MenuItems;

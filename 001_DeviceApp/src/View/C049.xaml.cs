@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using DeviceApp.Resource;
 using DeviceApp.ViewModel;
 using Xamarin.Forms.Xaml;
 
@@ -13,6 +15,21 @@ namespace DeviceApp.View
         {
             InitializeComponent();
             BindingContext = new C049ViewModel();
+        }
+
+        /// <summary>The rows that the settings search scrolls to, under the names it gives them.</summary>
+        protected override void RegisteredJumpToDefinition()
+        {
+            Definitions.JumpToDictionary = new Dictionary<string, Xamarin.Forms.Element>()
+            {
+                {AppResources.TargetPowerAlert, TargetPower},
+                {AppResources.TargetHRAlert, TargetHR},
+                {AppResources.TargetCadenceAlert, TargetCadence},
+                {AppResources.Threshold + "1", Intensity1},
+                {AppResources.Threshold + "2", Intensity2},
+                {AppResources.Threshold + "3", Intensity3},
+            };
+            Definitions.ScrollViewForJumpTo = scrollView;
         }
 
         protected override void OnAppearing()

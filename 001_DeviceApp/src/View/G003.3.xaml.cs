@@ -25,9 +25,6 @@ namespace DeviceApp.View
         private void InitializeComponent()
         {
             Title = Localize("Device");
-            // App.xaml holds the theme two merges down, where the Resources indexer does not look.
-            Application.Current.Resources.TryGetValue("Label3Style", out object label3Style);
-            Application.Current.Resources.TryGetValue("Border2Style", out object border2Style);
 
             var content = new StackLayout
             {
@@ -45,7 +42,7 @@ namespace DeviceApp.View
             {
                 Margin = new Thickness(16, 0, 16, 0),
                 LineHeight = 10,
-                Style = (Style)label3Style,
+                Style = (Style)Application.Current.Resources["Label3Style"],
                 HorizontalTextAlignment = TextAlignment.Center,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Text = Localize("G003NoDevice")
@@ -74,7 +71,7 @@ namespace DeviceApp.View
             };
             footer.Children.Add(new BoxView
             {
-                Style = (Style)border2Style
+                Style = (Style)Application.Current.Resources["Border2Style"]
             });
 
             var buttonGrid = new Grid

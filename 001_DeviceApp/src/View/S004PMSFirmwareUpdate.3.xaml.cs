@@ -4,12 +4,19 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using DeviceApp.Model.ResultCode;
 using DeviceApp.Model;
 using Newtonsoft.Json;
 using System.Threading;
 using Rg.Plugins.Popup.Services;
+using DeviceApp.Component;
+using DeviceApp.OBD2.Elm327;
+using DeviceApp.Model.Projo;
+using DeviceApp.Model.Unit;
+using DeviceApp.Model.Elm327.Base;
 using DeviceApp.View.Popup;
 using System.Runtime.CompilerServices;
+using DeviceApp.Component.DeviceManager;
 
 namespace DeviceApp.View
 {

@@ -276,7 +276,7 @@ namespace DeviceApp.View
             // running update can still report progress and finish.
             switch (State)
             {
-                case STATUS.IDLE:
+                case STATUS.WAITTING:
                 case STATUS.PREPARE:
                 case STATUS.COMPLETING:
                 case STATUS.COMPLETEED:

@@ -12,7 +12,7 @@ using Page = DeviceApp.Model.DataField.Page;
 namespace DeviceApp.ViewModel
 {
     /// <summary>
-    /// View model for the layout pattern screen. Opened from C033 it keeps a multi-selection of
+    /// View model for the layout pattern screen. Opened from C018 it keeps a multi-selection of
     /// sample patterns in application properties; opened from C035 it switches one existing page to
     /// a single pattern and writes it to the device at once.
     /// </summary>
@@ -88,7 +88,7 @@ namespace DeviceApp.ViewModel
 
         public void OnAttachView()
         {
-            if (C034.TransitionSource == C034.C034TransitionSource.C033)
+            if (C034.TransitionSource == C034.C034TransitionSource.C018)
             {
                 if (!Xamarin.Forms.Application.Current.Properties.ContainsKey(PropertiesKey.SelectedSampleLayoutPattern))
                 {
@@ -167,7 +167,7 @@ namespace DeviceApp.ViewModel
 
         private async Task Cancel()
         {
-            // From C033 nothing was sent to the device, so there is nothing to undo; only the
+            // From C018 nothing was sent to the device, so there is nothing to undo; only the
             // unsaved selection is dropped.
             if (C034.TransitionSource == C034.C034TransitionSource.C035)
             {
@@ -183,9 +183,9 @@ namespace DeviceApp.ViewModel
 
         private async void Completion()
         {
-            if (C034.TransitionSource == C034.C034TransitionSource.C033)
+            if (C034.TransitionSource == C034.C034TransitionSource.C018)
             {
-                // Only here is the C033 selection kept; from C035 each choice has already been
+                // Only here is the C018 selection kept; from C035 each choice has already been
                 // applied.
                 this.SavePropertiesSampleLayoutPattern(this.TransformationData());
             }
@@ -217,7 +217,7 @@ namespace DeviceApp.ViewModel
             // The sender is the item position as text, for example "2" for ItemDataList[2].
             var index = int.Parse(sender.ToString());
             var item = this.ItemDataList[index];
-            if (C034.TransitionSource == C034.C034TransitionSource.C033)
+            if (C034.TransitionSource == C034.C034TransitionSource.C018)
             {
                 item.IsSelectedLayoutPattern = !item.IsSelectedLayoutPattern;
             }

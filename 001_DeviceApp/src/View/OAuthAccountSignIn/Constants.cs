@@ -2,24 +2,25 @@ namespace DeviceApp.View.OAuthAccountSignIn
 {
     /// <summary>
     /// Sign-in values of the outside services. The ids and secrets are the app owner's and stay
-    /// placeholders, as the code's other credentials are. Each server address is a setting that
+    /// placeholders, as the code's other credentials are (in the forms that the redirect
+    /// addresses and the service's JSON need). Each server address is a setting that
     /// keeps the service's own address as its default; the addresses of one host are built on it.
     /// </summary>
     public static class Constants
     {
         // Facebook (implicit flow, redirect "fb{app id}://authorize")
-        public static readonly string AndroidFacebookAppID = "YOUR_FACEBOOK_APP_ID_1";
-        public static readonly string AndroidFacebook_RedirectUrl = "fbYOUR_FACEBOOK_APP_ID_1://authorize";
-        public static readonly string iOSFacebookAppID = "YOUR_FACEBOOK_APP_ID_2";
-        public static readonly string iOSFacebook_RedirectUrl = "fbYOUR_FACEBOOK_APP_ID_2://authorize";
+        public static readonly string AndroidFacebookAppID = "0000000000000001";
+        public static readonly string AndroidFacebook_RedirectUrl = "fb0000000000000001://authorize";
+        public static readonly string iOSFacebookAppID = "0000000000000002";
+        public static readonly string iOSFacebook_RedirectUrl = "fb0000000000000002://authorize";
         public static readonly string Facebook_Scope = "email";
         public static string Facebook_AuthorizeUrl { get; set; } = "https://www.facebook.com/dialog/oauth/";
 
         // Google (code flow, the id_token goes to the cloud service)
-        public static readonly string AndroidGoogleClientID = "YOUR_GOOGLE_CLIENT_ID.apps.googleusercontent.com";
-        public static readonly string AndroidGoogleRedirectUrl = "com.googleusercontent.apps.YOUR_GOOGLE_CLIENT_ID:/oauth2redirect";
-        public static readonly string iOSGoogleClientID = "YOUR_GOOGLE_IOS_CLIENT_ID.apps.googleusercontent.com";
-        public static readonly string iOSGoogleRedirectUrl = "com.googleusercontent.apps.YOUR_GOOGLE_IOS_CLIENT_ID:/oauth2redirect";
+        public static readonly string AndroidGoogleClientID = "YOUR-GOOGLE-CLIENT-ID.apps.googleusercontent.com";
+        public static readonly string AndroidGoogleRedirectUrl = "com.googleusercontent.apps.YOUR-GOOGLE-CLIENT-ID:/oauth2redirect";
+        public static readonly string iOSGoogleClientID = "YOUR-GOOGLE-IOS-CLIENT-ID.apps.googleusercontent.com";
+        public static readonly string iOSGoogleRedirectUrl = "com.googleusercontent.apps.YOUR-GOOGLE-IOS-CLIENT-ID:/oauth2redirect";
         public static readonly string Google_Scope = "openid email";
         public static string Google_AuthorizeUrl { get; set; } = "https://accounts.google.com/o/oauth2/auth";
         public static string Google_AccessTokenUrl { get; set; } = "https://www.googleapis.com/oauth2/v4/token";

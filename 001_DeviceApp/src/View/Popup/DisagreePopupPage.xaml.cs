@@ -1,8 +1,4 @@
-using System;
-using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Services;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using DeviceApp.Resource;
 
 namespace DeviceApp.View.Popup
 {
@@ -10,23 +6,10 @@ namespace DeviceApp.View.Popup
     /// Tells the user that the app can't be used without agreeing to the terms; OK closes it and
     /// the terms screen stays open.
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class DisagreePopupPage : PopupPage
+    public class DisagreePopupPage : ConfirmPopup
     {
-        public DisagreePopupPage()
+        public DisagreePopupPage() : base(AppResources.DisagreePopup)
         {
-            InitializeComponent();
-            BackgroundColor = new Color(0, 0, 0, 0.4);
-        }
-
-        protected override bool OnBackgroundClicked()
-        {
-            return false;
-        }
-
-        private async void Button_Clicked(object sender, EventArgs e)
-        {
-            await PopupNavigation.Instance.RemovePageAsync(this, true);
         }
     }
 }

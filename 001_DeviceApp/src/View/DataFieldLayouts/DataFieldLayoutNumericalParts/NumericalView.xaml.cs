@@ -460,7 +460,7 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
             CacheDataProvider.TWENTYFOUR_HOUR_CLOCK twentyFourHourClock = systemConfig3.Value.TwentyFourHourClock;
 
             // The parameter document is cached across all instances and reloaded only when the
-            // device's unit type changes, so switching between JPN and another unit type swaps the
+            // device's unit type changes, so switching between NOT_SI and SI swaps the
             // table on the next call.
             if (UnitType == null || Enum.GetName(typeof(CacheDataProvider.UNIT_TYPE), unitType) != UnitType)
             {
