@@ -44,7 +44,7 @@ namespace PhoneHost
             int dialogs;
             lock (Platform.Dialogs)
                 dialogs = Platform.Dialogs.Count;
-            if (dialogs > 0 && new[] { "tab", "tap", "type", "toggle", "pick", "back" }.Contains(command))
+            if (dialogs > 0 && new[] { "tab", "tap", "type", "toggle", "pick", "pull", "back" }.Contains(command))
                 return "a dialog is open: answer it\n" + Show();
             switch (command)
             {
@@ -54,6 +54,7 @@ namespace PhoneHost
                 case "type": note = OnUi(() => args.Length > 0 ? Screen.Type(args[0], args.Length == 2 ? args[1] : "") : "type NAME TEXT"); break;
                 case "toggle": note = OnUi(() => Screen.Toggle(arg)); break;
                 case "pick": note = OnUi(() => args.Length == 2 ? Screen.Pick(args[0], args[1]) : "pick NAME ITEM"); break;
+                case "pull": note = OnUi(() => Screen.Pull()); break;
                 case "answer": note = OnUi(() => Screen.Answer(arg)); break;
                 case "back": note = OnUiAsync(() => Screen.Back(BackKeyAllowed())); break;
                 case "wait": Thread.Sleep(int.TryParse(arg, out var ms) ? ms : 0); break;
@@ -62,7 +63,7 @@ namespace PhoneHost
                 case "open": note = OnUiAsync(() => AndroidPart.Open(arg)); break;
                 case "notify": note = OnUi(() => AndroidPart.Notify(arg)); break;
                 case "quit": OnUi(() => { App.SendSleep(); return null; }); return null;
-                default: note = "commands: show, tab N, tap TEXT, type NAME TEXT, toggle NAME, pick NAME ITEM, answer TEXT, back, wait MS, sleep, resume, open ARG, notify APP TITLE TEXT, quit"; break;
+                default: note = "commands: show, tab N, tap TEXT, type NAME TEXT, toggle NAME, pick NAME ITEM, pull, answer TEXT, back, wait MS, sleep, resume, open ARG, notify APP TITLE TEXT, quit"; break;
             }
             return (note == null ? "" : note + "\n") + Show();
         }

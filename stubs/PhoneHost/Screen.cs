@@ -13,6 +13,7 @@ using DeviceApp.View;
 using DeviceApp.View.Controls;
 using DeviceApp.View.DataFieldLayouts;
 using DeviceApp.View.MenuItems;
+using Refractored.XamForms.PullToRefresh;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using ActionSheetArguments = Xamarin.Forms.Internals.ActionSheetArguments;
@@ -194,6 +195,10 @@ namespace PhoneHost
             TapOf(tap)();
             return null;
         }
+
+        /// <summary>The pull-down gesture on the page's pull-to-refresh content.</summary>
+        public static string Pull()
+            => InnermostFirst(Top()).OfType<PullToRefreshLayout>().FirstOrDefault()?.Pull() == true ? null : "nothing to pull";
 
         public static string Tab(int number)
         {

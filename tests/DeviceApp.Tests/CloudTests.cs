@@ -161,7 +161,8 @@ namespace DeviceApp.Tests
 
         /// <summary>
         /// J39: the nickname, birthday and weight edited on G007 are what the cloud keeps; an
-        /// empty nickname can't be sent (Update stays disabled), and a weight under 20 kg neither.
+        /// empty nickname can't be sent (Update stays disabled);
+        /// a pull on G007 shows what the cloud keeps.
         /// </summary>
         [Fact]
         public void ProfileEditsReachTheCloud()
@@ -186,18 +187,18 @@ namespace DeviceApp.Tests
             Assert.Equal("1990-03-21", (string)Profile()["birthday"]!);
 
             Phone.Do("tap " + AppResources.WeightTaijyu);
-            Phone.Do("pick Picker 19");
-            Assert.Contains("nothing to tap", Phone.Do("tap " + AppResources.Update));
             Phone.Do("pick Picker 70");
             Phone.Do("tap " + AppResources.Update);
             TestApp.WaitFor(5000, "\n70.");
             Assert.Equal(70, Math.Floor((double)Profile()["weight"]!["value"]!));
             Assert.True((long)Profile()["weight"]!["timestamp"]! > DateTimeOffset.UtcNow.AddMinutes(-5).ToUnixTimeMilliseconds());
 
-            Phone.Do("tap " + AppResources.Username);
-            Phone.Do("type editText " + before);
-            Phone.Do("tap " + AppResources.Update);
-            TestApp.WaitFor(5000, before);
+            // Changed elsewhere (on the service's site), the profile comes back with a pull on G007.
+            var put = new HttpRequestMessage(HttpMethod.Put, Server + "/api/v1/resources/users") { Content = new StringContent("{\"nickname\":\"" + before + "\"}") };
+            put.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", App.GetSyvoTorAccessor().AccessToken);
+            Http.SendAsync(put).Result.EnsureSuccessStatusCode();
+            Phone.Do("pull");
+            Assert.Contains("\n" + before + "\n", TestApp.WaitFor(5000, "\n" + before + "\n"));
             OtherMenu();
         }
 

@@ -10,6 +10,8 @@ using DeviceApp.Model.ServiceProvider;
 using System.Threading.Tasks;
 
 namespace DeviceApp.Model.Strava {
+    using Common = global::DeviceApp.Common;
+
     /// <summary>
     /// Keeps the locally stored Strava routes in step with the rider's starred routes and notifies
     /// registered listeners when the stored set changes.
@@ -60,7 +62,7 @@ namespace DeviceApp.Model.Strava {
         /// is awaited outside it. The method always returns true; failures are only logged.
         /// </summary>
         public static async Task<bool> DownloadAndTransmit() {
-            global::DeviceApp.Common.Logger.D("[S]DownloadAndTransmit");
+            Common.Logger.D("[S]DownloadAndTransmit");
             await SyncCycleComputer.SemaphoreForBLE.WaitAsync().ConfigureAwait(false);
             Cts = new CancellationTokenSource();
             try {
@@ -71,7 +73,7 @@ namespace DeviceApp.Model.Strava {
                 }
             }
             catch (Exception e) {
-                global::DeviceApp.Common.Logger.W(e.ToString());
+                Common.Logger.W(e.ToString());
             }
             Cts = null;
             SyncCycleComputer.SemaphoreForBLE.Release();
@@ -80,9 +82,9 @@ namespace DeviceApp.Model.Strava {
                 await SyncCycleComputer.CourseTransmitToCycleComputer();
             }
             catch (Exception e) {
-                global::DeviceApp.Common.Logger.W(e.ToString());
+                Common.Logger.W(e.ToString());
             }
-            global::DeviceApp.Common.Logger.D("[E]DownloadAndTransmit");
+            Common.Logger.D("[E]DownloadAndTransmit");
             return true;
         }
 
@@ -91,7 +93,7 @@ namespace DeviceApp.Model.Strava {
         /// here.
         /// </summary>
         public static async Task<bool> Download(bool doNotRefreshToken = false) {
-            global::DeviceApp.Common.Logger.D("[S]Download");
+            Common.Logger.D("[S]Download");
             await SyncCycleComputer.SemaphoreForBLE.WaitAsync().ConfigureAwait(false);
             Cts = new CancellationTokenSource();
             try {
@@ -100,15 +102,15 @@ namespace DeviceApp.Model.Strava {
                 }
             }
             catch (Exception e) {
-                global::DeviceApp.Common.Logger.W(e.ToString());
+                Common.Logger.W(e.ToString());
             }
             Cts = null;
             SyncCycleComputer.SemaphoreForBLE.Release();
-            global::DeviceApp.Common.Logger.D("[E]Download");
+            Common.Logger.D("[E]Download");
             return true;
         }
         public static void Cancel() {
-            global::DeviceApp.Common.Logger.D("Cancel,CourseManager");
+            Common.Logger.D("Cancel,CourseManager");
             if (Cts != null) {
                 Cts.Cancel();
             }
@@ -116,11 +118,11 @@ namespace DeviceApp.Model.Strava {
 
         // 保存済みのコースを削除する strava関係のみ
         private static bool DeleteAll() {
-            global::DeviceApp.Common.Logger.D("DeleteAll");
+            Common.Logger.D("DeleteAll");
             bool changed = false;
             foreach (Course c in Course.GetCourseList()) {
                 if (c.Sourse == CacheDataProvider.COURSE_SOURCE.STRAVA) {
-                    global::DeviceApp.Common.Logger.I("delete course:" + c.FileName);
+                    Common.Logger.I("delete course:" + c.FileName);
                     Course.DeleteCourse(c);
                     changed = true;
                 }
@@ -130,7 +132,7 @@ namespace DeviceApp.Model.Strava {
 
         private static async Task<DOWNLOAD_RESULT> DownloadInternal() {
             if (!App.GetDeviceAppConfigAccessor().CanDownload()) {
-                global::DeviceApp.Common.Logger.D("invalid network");
+                Common.Logger.D("invalid network");
                 return DOWNLOAD_RESULT.FAILURE;
             }
             var account = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.STRAVA);
@@ -191,7 +193,7 @@ namespace DeviceApp.Model.Strava {
                     }
                     if (!find) {
                         // starがはずれたコースの削除
-                        global::DeviceApp.Common.Logger.I("delete course:" + stravaCourseId + ":" + c.FileName);
+                        Common.Logger.I("delete course:" + stravaCourseId + ":" + c.FileName);
                         Course.DeleteCourse(c);
                         changed = true;
                     }
@@ -226,7 +228,7 @@ namespace DeviceApp.Model.Strava {
 
             var response = await MyHttpClient.GetAsync(URL_STRAVA_ATHLETE, Cts.Token);
             if (response.StatusCode != System.Net.HttpStatusCode.OK) {
-                global::DeviceApp.Common.Logger.E("response code ng:" + response.StatusCode.ToString() + ":" + URL_STRAVA_ATHLETE);
+                Common.Logger.E("response code ng:" + response.StatusCode.ToString() + ":" + URL_STRAVA_ATHLETE);
                 if (!doNotRefreshToken) {
                     // アクセストークンの期限切れ対応。
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized) {
@@ -244,18 +246,18 @@ namespace DeviceApp.Model.Strava {
                 // responseのJSONパース/エラーチェック
                 JObject json = JObject.Parse(responseStr);
                 if (!json.ContainsKey("id")) {
-                    global::DeviceApp.Common.Logger.W("not found id:" + responseStr);
+                    Common.Logger.W("not found id:" + responseStr);
                     return -1;
                 }
                 JValue id = (JValue)json["id"];
                 if ((id.Type != JTokenType.Integer)) {
-                    global::DeviceApp.Common.Logger.W("illegal json data:" + responseStr);
+                    Common.Logger.W("illegal json data:" + responseStr);
                     return -1;
                 }
                 return (long)id.Value;
             }
             catch {
-                global::DeviceApp.Common.Logger.W("json parse failure:" + URL_STRAVA_ATHLETE + ":" + responseStr);
+                Common.Logger.W("json parse failure:" + URL_STRAVA_ATHLETE + ":" + responseStr);
                 return -1;
             }
         }
@@ -281,7 +283,7 @@ namespace DeviceApp.Model.Strava {
                 string url = string.Format(URL_STRAVA_ROUTES_LIST, athleteId, page);
                 var response = await MyHttpClient.GetAsync(url, Cts.Token);
                 if (response.StatusCode != System.Net.HttpStatusCode.OK) {
-                    global::DeviceApp.Common.Logger.E("response code ng:" + response.StatusCode.ToString() + ":" + url);
+                    Common.Logger.E("response code ng:" + response.StatusCode.ToString() + ":" + url);
                     return null;
                 }
                 var responseStr = await response.Content.ReadAsStringAsync();
@@ -291,20 +293,20 @@ namespace DeviceApp.Model.Strava {
                     jarray = JArray.Parse(responseStr);
                 }
                 catch {
-                    global::DeviceApp.Common.Logger.W("json parse failure:" + responseStr);
+                    Common.Logger.W("json parse failure:" + responseStr);
                     return null;
                 }
 
-                global::DeviceApp.Common.Logger.D("array count=" + jarray.Count.ToString());
+                Common.Logger.D("array count=" + jarray.Count.ToString());
                 if (jarray.Count == 0) {
-                    global::DeviceApp.Common.Logger.D("GetCourseList:complete");
+                    Common.Logger.D("GetCourseList:complete");
                     break;
                 }
                 foreach (JObject j in jarray) {
                     if (!j.ContainsKey("id") || !j.ContainsKey("name")
                         || !j.ContainsKey("distance") || !j.ContainsKey("elevation_gain")
                         || !j.ContainsKey("updated_at") || !j.ContainsKey("starred")) {
-                        global::DeviceApp.Common.Logger.W("not found (id|name|distance|elevation_gain|updated_at|starred):" + responseStr);
+                        Common.Logger.W("not found (id|name|distance|elevation_gain|updated_at|starred):" + responseStr);
                         return null;
                     }
                     JValue jId = (JValue)j["id"];
@@ -319,7 +321,7 @@ namespace DeviceApp.Model.Strava {
                         || jElevationGain.Type != JTokenType.Float
                         || jUpdate_at.Type != JTokenType.Date
                         || jStarred.Type != JTokenType.Boolean) {
-                        global::DeviceApp.Common.Logger.W("illegal json data:" + responseStr);
+                        Common.Logger.W("illegal json data:" + responseStr);
                         return null;
                     }
                     long id = (long)jId.Value;
@@ -331,7 +333,7 @@ namespace DeviceApp.Model.Strava {
                     // The starred flag is checked only after all fields are validated, so a
                     // malformed unstarred item still fails the list.
                     if (!(bool)jStarred.Value) {
-                        global::DeviceApp.Common.Logger.D("not starred:" + id.ToString());
+                        Common.Logger.D("not starred:" + id.ToString());
                         continue;
                     }
                     string fileDir = DeviceAppPath.GetCourseDirectory();
@@ -386,17 +388,17 @@ namespace DeviceApp.Model.Strava {
                 // UpdatedAt is compared as a string, so any change in the text of the date
                 // triggers a new download.
                 if (registeredCourse != null && registeredCourse.UpdatedAt.Equals(course.UpdatedAt)) {
-                    global::DeviceApp.Common.Logger.D("skip:" + course.FileName);
+                    Common.Logger.D("skip:" + course.FileName);
                     continue;
                 }
 
-                global::DeviceApp.Common.Logger.D("Download Course:" + course.FileName);
+                Common.Logger.D("Download Course:" + course.FileName);
 
                 // コースファイルのダウンロード
                 string routeDownloadUrl = string.Format(URL_STRAVA_ROUTE_DOWNLOAD, stravaCourseId);
                 var routeResponse = await MyHttpClient.GetAsync(routeDownloadUrl, Cts.Token);
                 if (routeResponse.StatusCode != System.Net.HttpStatusCode.OK) {
-                    global::DeviceApp.Common.Logger.E("response code ng:" + routeResponse.StatusCode.ToString() + ":" + routeDownloadUrl);
+                    Common.Logger.E("response code ng:" + routeResponse.StatusCode.ToString() + ":" + routeDownloadUrl);
                     continue;
                 }
                 var courseStr = await routeResponse.Content.ReadAsStringAsync();

@@ -10,6 +10,8 @@ using DeviceApp.View;
 using OAuthAccountSignIn = DeviceApp.View.OAuthAccountSignIn;
 
 namespace DeviceApp.Model.TrainingPeaks {
+    using Common = global::DeviceApp.Common;
+
     class TPeaksUtility {
         /// <summary>
         /// Renews the TrainingPeaks access token with the stored refresh token and saves both new
@@ -18,16 +20,16 @@ namespace DeviceApp.Model.TrainingPeaks {
         /// </summary>
         public static async System.Threading.Tasks.Task<bool> TokenRefresh(System.Threading.CancellationTokenSource cts) {
             if (!App.GetDeviceAppConfigAccessor().CanDownload()) {
-                global::DeviceApp.Common.Logger.D("invalid network");
+                Common.Logger.D("invalid network");
                 return false;
             }
 
-            global::DeviceApp.Common.Logger.D("start TokenRefresh:");
+            Common.Logger.D("start TokenRefresh:");
             var client = new HttpClient();
             var tpeaksAccount = App.GetServiceProviderAccessor().GetAccount(CacheDataProvider.SERVICE_KIND.TRAINING_PEAKS);
 
             if (tpeaksAccount == null || string.IsNullOrEmpty(tpeaksAccount.AccessToken)) {
-                global::DeviceApp.Common.Logger.E("not saved access token");
+                Common.Logger.E("not saved access token");
                 return false;
             }
             var accessToken = tpeaksAccount.AccessToken;
@@ -60,7 +62,7 @@ namespace DeviceApp.Model.TrainingPeaks {
 
             var response = await client.PostAsync(OAuthAccountSignIn.Constants.TrainingPeaksAccessTokenUrl, formData, cts.Token);
             if (response.StatusCode != System.Net.HttpStatusCode.OK) {
-                global::DeviceApp.Common.Logger.W("refresh token failure:" + response.StatusCode.ToString());
+                Common.Logger.W("refresh token failure:" + response.StatusCode.ToString());
                 return false;
             }
             var responseStr = await response.Content.ReadAsStringAsync();
@@ -78,7 +80,7 @@ namespace DeviceApp.Model.TrainingPeaks {
                 // Only the refresh token's type is checked; the access token is cast as it comes
                 // and a non-string makes the cast throw into the catch below.
                 if ((resRefreshToken.Type != JTokenType.String)) {
-                    global::DeviceApp.Common.Logger.W("illegal json data #1");
+                    Common.Logger.W("illegal json data #1");
                     return false;
                 }
                 var accessTokenString = (string)resAccessToken.Value;
@@ -90,10 +92,10 @@ namespace DeviceApp.Model.TrainingPeaks {
                 App.GetServiceProviderAccessor().SaveAccount(tpeaksAccount);
             }
             catch {
-                global::DeviceApp.Common.Logger.W("json parse failure");
+                Common.Logger.W("json parse failure");
                 return false;
             }
-            global::DeviceApp.Common.Logger.I("refresh token success");
+            Common.Logger.I("refresh token success");
             return true;
         }
 
@@ -119,7 +121,7 @@ namespace DeviceApp.Model.TrainingPeaks {
             Match m = Regex.Match(fileName, "_trainingpeaks[0-9]+.fit", RegexOptions.IgnoreCase);
             if (!m.Success) {
                 var msg = "illegal file name:" + fileName;
-                global::DeviceApp.Common.Logger.W(msg);
+                Common.Logger.W(msg);
                 return "";
             }
             // Digits are taken from the matched piece only, so digits in the title or day cannot
@@ -127,7 +129,7 @@ namespace DeviceApp.Model.TrainingPeaks {
             Match m2 = Regex.Match(m.Value, "[0-9]+", RegexOptions.IgnoreCase);
             if (!m2.Success) {
                 var msg = "illegal file name:" + fileName;
-                global::DeviceApp.Common.Logger.W(msg);
+                Common.Logger.W(msg);
                 return "";
             }
             return m2.Value;
@@ -140,14 +142,14 @@ namespace DeviceApp.Model.TrainingPeaks {
             Match m = Regex.Match(fileName, "_[0-9]{8}_trainingpeaks", RegexOptions.IgnoreCase);
             if (!m.Success) {
                 var msg = "illegal file name:" + fileName;
-                global::DeviceApp.Common.Logger.W(msg);
+                Common.Logger.W(msg);
                 return "";
             }
 
             Match m2 = Regex.Match(m.Value, "[0-9]{8}", RegexOptions.IgnoreCase);
             if (!m2.Success) {
                 var msg = "illegal file name:" + fileName;
-                global::DeviceApp.Common.Logger.W(msg);
+                Common.Logger.W(msg);
                 return "";
             }
             return m2.Value;

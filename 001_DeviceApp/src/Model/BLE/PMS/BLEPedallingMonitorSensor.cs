@@ -10,6 +10,8 @@ using CacheDataProvider.Table;
 
 namespace DeviceApp.Model.BLE.PMS
 {
+    using Common = global::DeviceApp.Common;
+
     /// <summary>
     /// A BLE pedalling monitor sensor that owns one wrapper per recognised GATT service, keyed by
     /// service UUID.
@@ -72,12 +74,12 @@ namespace DeviceApp.Model.BLE.PMS
             });
             foreach (var service in services)
             {
-                global::DeviceApp.Common.Logger.D($"Service UUID : {service.Id.ToString()}");
+                Common.Logger.D($"Service UUID : {service.Id.ToString()}");
                 // Makes repeated initialisation skip services it already has instead of throwing
                 // on a duplicate key.
                 if (this.PMSServices.ContainsKey(service.Id))
                 {
-                    global::DeviceApp.Common.Logger.D($"already exist : {service.Id.ToString()}");
+                    Common.Logger.D($"already exist : {service.Id.ToString()}");
                     continue;
                 }
 

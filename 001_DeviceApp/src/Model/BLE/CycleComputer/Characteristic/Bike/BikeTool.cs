@@ -11,6 +11,8 @@ using ICharacteristic = Plugin.BLE.Abstractions.Contracts.ICharacteristic;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {
+    using Common = global::DeviceApp.Common;
+
     /// <summary>
     /// Reads and writes one shared characteristic that holds pedal-copy type, power-resend flags,
     /// right pedal balance and the four shifter-button commands, tagged with the bike they belong
@@ -23,7 +25,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         /// <summary> Select a bike. </summary>
         public async Task<BikeToolTable> ReadToolAsync(int bikeId)
         {
-            global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
+            Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
             byte[] hexData = await ReadCharacteristicAsync(TaskPriority.Middle);
 
             // An empty read gives null rather than a table with default values.
@@ -78,7 +80,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 Convert.ToByte((int)bikeToolTable.DiTwoRemoteLLong)
             };
 
-            global::DeviceApp.Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
+            Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
             return await WriteCharacteristicAsync(hexData.ToArray(), TaskPriority.Middle);
         }
 

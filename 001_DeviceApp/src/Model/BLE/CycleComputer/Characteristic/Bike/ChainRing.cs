@@ -8,6 +8,8 @@ using ICharacteristic = Plugin.BLE.Abstractions.Contracts.ICharacteristic;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {
+    using Common = global::DeviceApp.Common;
+
     /// <summary>
     /// Chainring sizes per bike, laid out as three bytes: bike, inner ring, outer ring.
     /// </summary>
@@ -18,7 +20,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         /// <summary> Select a bike. </summary>
         public async Task<BikeChainRingTable> ReadChainRingAsync(int bikeId)
         {
-            global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
+            Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
             byte[] hexData = await ReadCharacteristicAsync(TaskPriority.Middle);
             if (IsEmptyArray(hexData)) return null;
 
@@ -45,7 +47,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 (byte)chainRingTable.ChainOuter
             };
 
-            global::DeviceApp.Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
+            Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
             return await WriteCharacteristicAsync(hexData.ToArray(), TaskPriority.Middle);
         }
 

@@ -8,6 +8,8 @@ using ICharacteristic = Plugin.BLE.Abstractions.Contracts.ICharacteristic;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {
+    using Common = global::DeviceApp.Common;
+
     /// <summary>
     /// Backlight timer, bike and brightness as three bytes; owns an executor, so it must be
     /// disposed.
@@ -19,7 +21,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         /// <summary> Select a bike. </summary>
         public async Task<BikeDisplayTable> ReadDisplayAsync(int bikeId)
         {
-            global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
+            Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
             byte[] hexData = await ReadCharacteristicAsync(TaskPriority.Middle);
             if (IsEmptyArray(hexData)) return null;
 
@@ -48,7 +50,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                     Convert.ToByte(displayTable.Brightness)
                 };
 
-                global::DeviceApp.Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
+                Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
                 return WriteCharacteristicAsync(hexData.ToArray(), TaskPriority.Middle);
             });
         }

@@ -12,6 +12,8 @@ using ICharacteristic = Plugin.BLE.Abstractions.Contracts.ICharacteristic;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {
+    using Common = global::DeviceApp.Common;
+
     /// <summary>
     /// Turns notifications from the sensor-search characteristic into SensorDiscovered events.
     /// </summary>
@@ -29,7 +31,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
             {
                 // The handler is attached before notifications start so the first one is not lost.
                 this.Characteristic.ValueUpdated += this.SensorDiscoveredEvent;
-                global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Start notify {GetType().Name}.");
+                Common.Logger.D($"[{Device.Name}:{Device.Id}] Start notify {GetType().Name}.");
                 await StartUpdatesAsync();
                 IsStartSearch = true;
             }
@@ -40,7 +42,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         {
             if (IsStartSearch)
             {
-                global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Stop notify {GetType().Name}.");
+                Common.Logger.D($"[{Device.Name}:{Device.Id}] Stop notify {GetType().Name}.");
                 await StopUpdatesAsync();
                 IsStartSearch = false;
                 // The handler is detached only after updates have stopped.
@@ -64,14 +66,14 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 // as "01:02:03:04:05:06"; the name is the UTF-8 text from byte 8 to the end.
                 string deviceID = BitConverter.ToString(hex, DeviceIDIdx, WidthOf6Byte).Replace("-", ":");
                 string deviceName = Encoding.UTF8.GetString(hex, SensorNameIdx, hex.Length - SensorNameIdx);
-                global::DeviceApp.Common.Logger.D($"Discovered {DEVICE_TYPE.BLE} Sensor(Type:{sensorType})");
+                Common.Logger.D($"Discovered {DEVICE_TYPE.BLE} Sensor(Type:{sensorType})");
                 this.SensorDiscovered?.Invoke(this, new SensorDiscoveredEventArgs(Device.Id.ToString(), sensorType, deviceID, deviceName));
             }
             else
             {
                 // An ANT sensor ID is the two bytes at offset 2, read with the platform byte order.
                 var deviceID = BitConverter.ToUInt16(hex, DeviceIDIdx);
-                global::DeviceApp.Common.Logger.D($"Discovered {DEVICE_TYPE.ANT} Sensor(Type:{sensorType})");
+                Common.Logger.D($"Discovered {DEVICE_TYPE.ANT} Sensor(Type:{sensorType})");
                 this.SensorDiscovered?.Invoke(this, new SensorDiscoveredEventArgs(Device.Id.ToString(), sensorType, (int)deviceID));
             }
         }

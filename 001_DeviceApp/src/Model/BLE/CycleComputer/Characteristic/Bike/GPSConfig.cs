@@ -10,6 +10,8 @@ using ICharacteristic = Plugin.BLE.Abstractions.Contracts.ICharacteristic;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {
+    using Common = global::DeviceApp.Common;
+
     /// <summary>
     /// GPS use and GPS speed flags for one bike: byte 0 holds the flags, byte 1 the bike.
     /// </summary>
@@ -20,7 +22,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         /// <summary> Select a bike. </summary>
         public async Task<BikeGPSTable> ReadGPSAsync(int bikeID)
         {
-            global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
+            Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
             byte[] hexData = await ReadCharacteristicAsync(TaskPriority.Middle);
             if (IsEmptyArray(hexData)) return null;
 
@@ -53,7 +55,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 (byte)gpsTable.BikeID,
             };
 
-            global::DeviceApp.Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
+            Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
             return await WriteCharacteristicAsync(hexData.ToArray(), TaskPriority.Middle);
         }
 

@@ -13,6 +13,8 @@ using ICharacteristic = Plugin.BLE.Abstractions.Contracts.ICharacteristic;
 
 namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 {
+    using Common = global::DeviceApp.Common;
+
     /// <summary>
     /// Per-light details for a bike. The light to read is chosen by a write, then read back, so
     /// both steps run under the base-class semaphore to keep another call from changing the
@@ -32,7 +34,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                     // Select the light sensor
                     await WriteLightSelectAsync(lightId);
 
-                    global::DeviceApp.Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
+                    Common.Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
                     byte[] hexData = await ReadCharacteristicAsync(TaskPriority.Middle);
                     // Returns null on an empty read, a bike mismatch or a light mismatch, so a
                     // stale selection never passes as the requested light.
@@ -97,7 +99,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 }
                 catch (Exception)
                 {
-                    global::DeviceApp.Common.Logger.D("LightSensorDetails Read Failure.");
+                    Common.Logger.D("LightSensorDetails Read Failure.");
                     return null;
                 }
             });
@@ -139,7 +141,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 // device takes it as the rest of the block.
                 hexData.AddRange(Encoding.UTF8.GetBytes(lightDetailsTable.Name));
 
-                global::DeviceApp.Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
+                Common.Logger.D($"[{this.Device.Name}:{this.Device.Id}] Write {this.GetType().Name}.");
                 var result = await WriteCharacteristicAsync(hexData.ToArray(), TaskPriority.Middle);
                 // A failed write is reported as a communication failure; otherwise the device's
                 // own error code is fetched and returned.
