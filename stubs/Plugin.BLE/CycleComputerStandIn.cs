@@ -17,8 +17,9 @@
 //   the unit records a ride; RemoveWifi forgets a saved network.
 // - Live partners: a search reports each partner unit in range; one added to a channel is kept there (its
 //   details read back for the channel last written), until deleted.
-// - A sensor search notifies each sensor in range; the sensors added to a bike are kept per bike and type, with
-//   their last settings, and read back through SensorNumbers, SensorDetails and the maker and model records.
+// - A sensor search notifies each sensor in range; the sensors added to a bike are kept per bike and type (lights
+//   also per light number), with their last settings, and read back through SensorNumbers, SensorDetails, the maker
+//   and model records, SensorDetailsExtends and LightSensorDetails.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -70,7 +71,7 @@ namespace Plugin.BLE.StandIn
             DeletePartner = Partner(0x9a03), PartnerSettings = Partner(0x9a05), FindWifi = Wifi(0xdd00), ConnectWifi = Wifi(0xdd01), RemoveWifi = Wifi(0xdd02), WifiOn = Wifi(0xdd03),
             SensorNumbers = Bike(0x0800),
             SensorDetails = Bike(0x0801), SensorMaker = Bike(0x0802), SensorModel = Bike(0x0803), SensorAdd = Bike(0x0804), SensorDelete = Bike(0x0805),
-            SensorSettings = Bike(0x0806), FindSensor = Bike(0x0813),
+            SensorSettings = Bike(0x0806), FindSensor = Bike(0x0813), LightDetails = Bike(0x0815), SensorsExtended = Bike(0x0816),
             ContinentList = Map(0xa300), AreaList = Map(0xa301), DeleteArea = Map(0xa302),
             DeleteAllArea = Map(0xa303), UpdateArea = Map(0xa304), AddArea = Map(0xa305), AgpsTransferDate = Setting(0xab0e),
             FirmwareUpdate = Unit(0x9106);
@@ -87,7 +88,8 @@ namespace Plugin.BLE.StandIn
             Area = Guid.Parse("ab51b1cf-090f-448a-b650-2de9914a20b3"), Continent = Guid.Parse("2ee2222f-d5b0-485f-9565-5d306c060439"),
             Version = Guid.Parse("9deed786-2511-4a69-96ef-93ee40885298");
         internal static readonly Guid ResetList = Guid.Parse("7720c7fb-9228-428e-9e81-8c207db28bba"),
-            SensorSelect = Guid.Parse("58c55ec7-9942-4219-8320-2d29305cd98b");
+            SensorSelect = Guid.Parse("58c55ec7-9942-4219-8320-2d29305cd98b"), LightSelect = Guid.Parse("ac94d8ed-7c66-4b97-be97-9a06b3c7641e");
+        const byte Light = 0x23;
 
         // The records the app reads before it writes them: their length in a reset unit and where they
         // carry the bike id (-1: one record for the whole unit). Generic information records go by
@@ -97,7 +99,7 @@ namespace Plugin.BLE.StandIn
             [Bike(0x0800)] = (2, 0), [Bike(0x0807)] = (7, 1), [SpeedPriority] = (1, 0), [Bike(0x080b)] = (2, 1),
             [Bike(0x080c)] = (3, 1), [Bike(0x080d)] = (3, 1), [Bike(0x080e)] = (3, 0), [Sprocket] = (2, 0),
             [Bike(0x0810)] = (3, 0), [Bike(0x0811)] = (9, 0), [BikeConfig] = (2, -1), [BikeFocus] = (1, -1),
-            [Bike(0x0816)] = (4, 0), [Unit(0x9101)] = (1, -1), [Unit(0x9105)] = (3, -1),
+            [Unit(0x9101)] = (1, -1), [Unit(0x9105)] = (3, -1),
             [Unit(0x9107)] = (2, -1), [Setting(0xab00)] = (1, -1), [Setting(0xab01)] = (1, -1), [Setting(0xab02)] = (1, -1),
             [Setting(0xab03)] = (9, -1), [Setting(0xab04)] = (4, -1), [Setting(0xab05)] = (14, -1), [Setting(0xab06)] = (31, -1),
             [Setting(0xab07)] = (1, -1), [Setting(0xab08)] = (1, -1), [Setting(0xab09)] = (22, -1), [Setting(0xab0b)] = (1, -1),
@@ -111,8 +113,10 @@ namespace Plugin.BLE.StandIn
         readonly MemoryStream upload = new MemoryStream();
         // The areas asked for since the last AddArea or UpdateArea request.
         readonly ConcurrentQueue<(string Name, long Size)> askedAreas = new ConcurrentQueue<(string, long)>();
-        // Each bike's sensors by type: what SensorAdd wrote ([flags][bike][type][id][name]) and the last SensorSettings.
-        readonly ConcurrentDictionary<(int Bike, byte Type), (byte[] Added, byte[] Settings)> sensors = new ConcurrentDictionary<(int, byte), (byte[], byte[])>();
+        // Each bike's sensors by type and light number (0 but for lights): what SensorAdd wrote ([flags][bike][type][id][name]),
+        // the last SensorSettings and, for a light, the last LightSensorDetails.
+        readonly ConcurrentDictionary<(int Bike, byte Type, byte Light), (byte[] Added, byte[] Settings, byte[] Details)> sensors =
+            new ConcurrentDictionary<(int, byte, byte), (byte[], byte[], byte[])>();
         byte[] download = new byte[0];
 
         public CycleComputerStandIn(Guid id, string name)
@@ -142,6 +146,8 @@ namespace Plugin.BLE.StandIn
         public bool IsInitialized { get; set; }
         /// <summary>The sensors the unit hears when it searches, as it notifies them: [flags (bit 0: BLE)][type][id: 6 bytes BLE, 2 ANT][name].</summary>
         public List<byte[]> SensorsInRange { get; } = new List<byte[]>();
+        /// <summary>What each light in range reports of itself, by its ANT id: its LIGHT_TYPE and the LIGHT_UP_MODE bits it offers.</summary>
+        public ConcurrentDictionary<ushort, (byte Type, uint Modes)> Lights { get; } = new ConcurrentDictionary<ushort, (byte, uint)>();
         /// <summary>When settings and page sets last changed on the unit (Unix ms; 0: never).</summary>
         public long SettingsChanged { get; set; }
         public long PageSetsChanged { get; set; }
@@ -198,7 +204,10 @@ namespace Plugin.BLE.StandIn
             if (c.Id == AreaList)
                 return Listed(c, Maps.Where(m => m.Key.Split('_')[0] == Encoding.UTF8.GetString(c.Descriptor(Continent).Value))
                     .Select(m => BitConverter.GetBytes(m.Value).Concat(Encoding.UTF8.GetBytes(m.Key)).ToArray()));
-            if (c.Id == SensorNumbers) return new[] { (byte)FocusedBike, (byte)BikeSensors().Count() }.Concat(BikeSensors().Select(x => x.Key.Type)).ToArray();
+            var types = BikeSensors().Select(x => x.Key.Type).Distinct().ToList();
+            if (c.Id == SensorNumbers) return new[] { (byte)FocusedBike, (byte)types.Count }.Concat(types).ToArray();
+            if (c.Id == SensorsExtended) return LightBits(c.Descriptor(SensorSelect).Value.FirstOrDefault());
+            if (c.Id == LightDetails) return LightRecord(c.Descriptor(LightSelect).Value.FirstOrDefault());
             if (c.Id == SensorDetails || c.Id == SensorMaker || c.Id == SensorModel) return SensorRecord(c.Id, c.Descriptor(SensorSelect).Value.FirstOrDefault());
             return Computed(c.Id) ?? Record(c.Id, 0);
         }
@@ -214,6 +223,7 @@ namespace Plugin.BLE.StandIn
             else if (c.Id == RemoveWifi) { string ssid = Encoding.UTF8.GetString(data); WifiSaved.TryRemove(ssid, out _); if (WifiJoined == ssid) WifiJoined = null; }
             else if (c.Id == DeleteArea || c.Id == DeleteAllArea) result = DeletedAreas(c.Id == DeleteArea, Encoding.UTF8.GetString(data));
             else if (ChangedSensor(c.Id, data) is byte changed) result = changed;
+            else if (c.Id == LightDetails) result = LightWritten(data);
             else if (data.Length > 0) Keep(c.Id, data);
             // Switching the current bike ([auto select][current bike]) moves the unit's bike records to that bike.
             if (c.Id == BikeConfig && data.Length > 1) Keep(BikeFocus, new[] { data[1] });
@@ -316,43 +326,88 @@ namespace Plugin.BLE.StandIn
             return text == null ? null : Encoding.UTF8.GetBytes(text);
         }
 
-        IEnumerable<KeyValuePair<(int Bike, byte Type), (byte[] Added, byte[] Settings)>> BikeSensors()
-            => sensors.Where(x => x.Key.Bike == FocusedBike).OrderBy(x => x.Key.Type);
+        IEnumerable<KeyValuePair<(int Bike, byte Type, byte Light), (byte[] Added, byte[] Settings, byte[] Details)>> BikeSensors()
+            => sensors.Where(x => x.Key.Bike == FocusedBike).OrderBy(x => x.Key.Type).ThenBy(x => x.Key.Light);
 
         // SensorAdd, SensorDelete and SensorSettings: [..][bike][type].. (Add and Settings after a flags byte); null for other characteristics.
+        // An added light takes the first free light number; a light is deleted by its number ([bike][type][light]), every light by 0.
         byte? ChangedSensor(Guid id, byte[] data)
         {
             if (id != SensorAdd && id != SensorDelete && id != SensorSettings) return null;
             int at = id == SensorDelete ? 0 : 1;
             if (data.Length < at + 2) return InvalidFormat;
-            var key = (data[at], data[at + 1]);
-            if (id == SensorAdd) sensors[key] = (data, null);
-            else if (!sensors.ContainsKey(key)) return FileNotFound;
-            else if (id == SensorDelete) sensors.TryRemove(key, out _);
-            else sensors[key] = (sensors[key].Added, data);
+            byte bike = data[at], type = data[at + 1], number = id == SensorDelete && type == Light && data.Length > 2 ? data[2] : (byte)0;
+            var kept = sensors.Keys.Where(k => k.Bike == bike && k.Type == type && (number == 0 || k.Light == number)).ToList();
+            if (id == SensorAdd) sensors[(bike, type, type == Light ? (byte)Enumerable.Range(1, 8).First(n => !kept.Any(k => k.Light == n)) : (byte)0)] = (data, null, null);
+            else if (kept.Count == 0) return FileNotFound;
+            foreach (var key in kept.Where(k => id != SensorAdd))
+                if (id == SensorDelete) sensors.TryRemove(key, out _);
+                else sensors[key] = (sensors[key].Added, data, sensors[key].Details);
             return NoError;
+        }
+
+        // Whether the unit hears the sensor that SensorAdd wrote: [flags][type][id] as in SensorsInRange.
+        bool IsInRange(byte[] added)
+        {
+            var heard = new[] { added[0] }.Concat(added.Skip(2).Take(1 + ((added[0] & 1) == 1 ? 6 : 2))).ToArray();
+            return SensorsInRange.Any(s => s.Take(heard.Length).SequenceEqual(heard));
         }
 
         // Details: [flags u16: enabled, connected, BLE, torque present][bike][type][battery][PMS: torque, auto zero | trainer: links][id][name];
         // maker and model: [bike][type] and an empty name (the unit reads none from these sensors).
         byte[] SensorRecord(Guid id, byte type)
         {
-            if (!sensors.TryGetValue((FocusedBike, type), out var sensor)) return new byte[0];
-            var (added, settings) = sensor;
+            var sensor = BikeSensors().FirstOrDefault(x => x.Key.Type == type).Value;
+            if (sensor.Added == null) return new byte[0];
+            var (added, settings, _) = sensor;
             if (id != SensorDetails) return new[] { (byte)FocusedBike, type };
             bool ble = (added[0] & 1) == 1, pms = type == 0x40 || type == 0x41;
             int idLength = ble ? 6 : 2;
-            var heard = new[] { added[0] }.Concat(added.Skip(2).Take(1 + idLength)).ToArray();
-            bool connected = SensorsInRange.Any(s => s.Take(heard.Length).SequenceEqual(heard));
+            bool connected = IsInRange(added);
             int extraLength = type == 0x11 || pms ? 2 : 0;
             var extra = settings == null ? new byte[extraLength] : pms ? new[] { settings[4], settings[3] } : settings.Skip(3).Take(extraLength).ToArray();
             var named = settings ?? added;
             int nameAt = settings == null ? 3 + idLength : 3 + extraLength;
             string name = Encoding.UTF8.GetString(named, nameAt, named.Length - nameAt);
             byte flags = (byte)((settings == null || (settings[0] & 1) == 1 ? 1 : 0) | (connected ? 2 : 0) | (ble ? 4 : 0) | (pms ? 16 : 0));
-            byte light = (byte)(type == 0x23 && settings != null ? (settings[0] >> 1) & 3 : 0);
+            byte light = (byte)(type == Light && settings != null ? (settings[0] >> 1) & 3 : 0);
             return new[] { flags, light, (byte)FocusedBike, type, (byte)(connected ? 2 : 8) }.Concat(extra)
                 .Concat(added.Skip(3).Take(idLength)).Concat(Encoding.UTF8.GetBytes(name)).ToArray();
+        }
+
+        // SensorDetailsExtends after SensorSelect: [bike][type][bit n-1: light n kept][bit n-1: light n heard].
+        byte[] LightBits(byte type)
+        {
+            var lights = BikeSensors().Where(x => x.Key.Type == type && x.Key.Light > 0).ToList();
+            byte Bits(Func<byte[], bool> which) => (byte)lights.Where(x => which(x.Value.Added)).Sum(x => 1 << (x.Key.Light - 1));
+            return new[] { (byte)FocusedBike, type, Bits(a => true), Bits(IsInRange) };
+        }
+
+        // LightSensorDetails after LightSelect: [flags u16: enabled, connected][bike][light][battery][light type][modes u32][day][night]
+        // [ANT id][4 reserved][maker length 0][name]; firmware older than 20190611.03 has [modes u16][day u16][night u16] at 6.
+        // Day and night modes and the name are as the app last wrote them ([1][0][bike][light] and the modes at the same places, name at 19).
+        byte[] LightRecord(byte number)
+        {
+            if (!sensors.TryGetValue((FocusedBike, Light, number), out var light)) return new byte[0];
+            var (added, settings, details) = light;
+            bool connected = IsInRange(added), older = string.CompareOrdinal(SystemVersion, "20190611.03") < 0;
+            var reported = Lights.TryGetValue(BitConverter.ToUInt16(added, 3), out var l) ? l : (Type: (byte)15, Modes: 0u);
+            var record = new byte[19];
+            record[0] = (byte)((settings == null || (settings[0] & 1) == 1 ? 1 : 0) | (connected ? 2 : 0));
+            (record[2], record[3], record[4], record[5]) = ((byte)FocusedBike, number, (byte)(connected ? 2 : 8), reported.Type);
+            BitConverter.GetBytes(reported.Modes).CopyTo(record, 6);
+            if (details != null) Array.Copy(details, older ? 8 : 10, record, older ? 8 : 10, older ? 4 : 2);
+            Array.Copy(added, 3, record, 12, 2);
+            return record.Concat(details?.Skip(19) ?? added.Skip(5)).ToArray();
+        }
+
+        // LightSensorDetails written: kept for that light of the bike.
+        byte LightWritten(byte[] data)
+        {
+            if (data.Length < 19) return InvalidFormat;
+            if (!sensors.TryGetValue((data[2], Light, data[3]), out var light)) return FileNotFound;
+            sensors[(data[2], Light, data[3])] = (light.Added, light.Settings, data);
+            return NoError;
         }
 
         byte[] ProtocolVersionRecord()

@@ -1,17 +1,28 @@
-using DeviceApp.View.Popup;
+using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace DeviceApp.View
 {
     /// <summary>
-    /// The busy popup: ProcessingPopup's spinner over the dimmed page, with no message and no
-    /// cancel button, pushed before a wait and removed by the code that pushed it.
+    /// The busy popup: a spinner over the dimmed page, pushed before a wait and removed by the
+    /// code that pushed it.
     /// </summary>
-    public class ActiveIndicator : ProcessingPopup
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ActiveIndicator : PopupPage
     {
-        public ActiveIndicator() : base(string.Empty, true, false)
+        public ActiveIndicator()
         {
+            InitializeComponent();
             BackgroundColor = new Color(0, 0, 0, 0.4);
+        }
+
+        /// <summary>
+        /// Returning false keeps a tap on the background from closing it.
+        /// </summary>
+        protected override bool OnBackgroundClicked()
+        {
+            return false;
         }
     }
 }
