@@ -53,7 +53,9 @@ namespace DeviceApp.Tests
 
             Do("tap " + AppResources.C041DelectSensor);
             Assert.DoesNotContain(AppResources.BikeLights, Do("answer " + AppResources.OK));
-            Do("tap " + AppResources.Close);
+            Do("back");
+            // The app keeps the bike's lights row (BikeSensors reuses its id) after the last light goes: drop it for the other tests.
+            DataProviderAccessor.GetCacheDataProvider().DeleteBikeSensors<BikeLightTable>(sensors.CycleComputerID, sensors.BikeID);
         }
     }
 }

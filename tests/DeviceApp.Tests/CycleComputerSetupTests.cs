@@ -242,10 +242,11 @@ namespace DeviceApp.Tests
             var sensors = Unit().CreateCurrentBike().CreateBikeSensors();
             Do("tap " + AppResources.Sensors);
             Do("tap " + AppResources.C040AddSensor);
-            TestApp.WaitFor(10000, "#12345", "PowerSensor_L00001", "PowerSensor_R00001");
-            // Found together, all three start checked: the pedalling monitors are unchecked.
+            TestApp.WaitFor(10000, "#12345", "#23456", "PowerSensor_L00001", "PowerSensor_R00001");
+            // Found together, all four start checked: the pedalling monitors and the light are unchecked.
             Do("tap PowerSensor_L00001");
             Do("tap PowerSensor_R00001");
+            Do("tap #23456");
             var added = Do("tap " + AppResources.C023AddSensor);
             Root();
             try
