@@ -204,8 +204,8 @@ namespace Plugin.BLE.StandIn
             if (c.Id == AreaList)
                 return Listed(c, Maps.Where(m => m.Key.Split('_')[0] == Encoding.UTF8.GetString(c.Descriptor(Continent).Value))
                     .Select(m => BitConverter.GetBytes(m.Value).Concat(Encoding.UTF8.GetBytes(m.Key)).ToArray()));
-            var types = BikeSensors().Select(x => x.Key.Type).Distinct().ToList();
-            if (c.Id == SensorNumbers) return new[] { (byte)FocusedBike, (byte)types.Count }.Concat(types).ToArray();
+            if (c.Id == SensorNumbers) return new[] { (byte)FocusedBike, (byte)BikeSensors().Select(x => x.Key.Type).Distinct().Count() }
+                .Concat(BikeSensors().Select(x => x.Key.Type).Distinct()).ToArray();
             if (c.Id == SensorsExtended) return LightBits(c.Descriptor(SensorSelect).Value.FirstOrDefault());
             if (c.Id == LightDetails) return LightRecord(c.Descriptor(LightSelect).Value.FirstOrDefault());
             if (c.Id == SensorDetails || c.Id == SensorMaker || c.Id == SensorModel) return SensorRecord(c.Id, c.Descriptor(SensorSelect).Value.FirstOrDefault());
@@ -391,7 +391,7 @@ namespace Plugin.BLE.StandIn
             if (!sensors.TryGetValue((FocusedBike, Light, number), out var light)) return new byte[0];
             var (added, settings, details) = light;
             bool connected = IsInRange(added), older = string.CompareOrdinal(SystemVersion, "20190611.03") < 0;
-            var reported = Lights.TryGetValue(BitConverter.ToUInt16(added, 3), out var l) ? l : (Type: (byte)15, Modes: 0u);
+            var reported = Lights.TryGetValue(BitConverter.ToUInt16(added, 3), out var l) ? l : (Type: (byte)15, Modes: 0u); // 15: INVALID
             var record = new byte[19];
             record[0] = (byte)((settings == null || (settings[0] & 1) == 1 ? 1 : 0) | (connected ? 2 : 0));
             (record[2], record[3], record[4], record[5]) = ((byte)FocusedBike, number, (byte)(connected ? 2 : 8), reported.Type);

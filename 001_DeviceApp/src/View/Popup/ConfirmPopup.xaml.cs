@@ -23,7 +23,7 @@ namespace DeviceApp.View.Popup
         {
             return false;
         }
-        protected async void Button_Clicked(object sender, EventArgs e)
+        private async void Button_Clicked(object sender, EventArgs e)
         {
             // A subscribed handler replaces the default close, so it must remove the popup itself.
             if (ButtonClicked != null)

@@ -76,7 +76,7 @@ namespace DeviceApp.View.Popup
         /// <summary>
         /// Only raises the event; the popup stays open unless a subscriber closes it.
         /// </summary>
-        protected void Cancel_Clicked(object sender, EventArgs e)
+        private void Cancel_Clicked(object sender, EventArgs e)
         {
             CancelButtonClicked?.Invoke(this, e);
         }
