@@ -219,9 +219,13 @@ namespace Plugin.BLE.StandIn
                     var asked = sensor.Data(Service.Id, data);
                     if (asked != null) await notify.NotifyAsync(asked);
                     await NotifyAsync(sensor.Answer(Service.Id, data));
-                    // A switched mode takes effect on a restart: the link drops, and the sensor is
-                    // back in range at once.
-                    if (Service.Id == PedallingSensorStandIn.Maintenance && data[0] == 0x03) await BikeDevices.Adapter.LoseConnectionAsync(sensor);
+                    // A switched mode takes effect on a restart, once the answer is out: the link drops,
+                    // and the sensor is back in range at once.
+                    if (Service.Id == PedallingSensorStandIn.Maintenance && data[0] == 0x03)
+                    {
+                        await Task.Delay(300);
+                        await BikeDevices.Adapter.LoseConnectionAsync(sensor);
+                    }
                 });
             return true;
         }
