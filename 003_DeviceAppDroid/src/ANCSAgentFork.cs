@@ -4,7 +4,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Android.Support.V4.App;
+using AndroidX.Core.App;
 using Android.Views;
 using Android.Widget;
 using DeviceApp.Common;

@@ -9,7 +9,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using Android.Support.V4.View;
+using AndroidX.ViewPager.Widget;
 using Rect = Xamarin.Forms.Rectangle;
 using Xamarin.Forms.Internals;
 using Android.Widget;

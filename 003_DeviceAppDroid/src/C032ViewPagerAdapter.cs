@@ -64,7 +64,7 @@ namespace DeviceApp.Droid
                 }
 
                 Android.Views.ViewGroup nativeView = NativeViews[position];
-                RelativeLayout parent = layout.FindViewById<RelativeLayout>(Resource.Id.c005_layout);
+                Android.Widget.RelativeLayout parent = layout.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.c005_layout);
 
 
                 Android.Views.ViewGroup vp = (Android.Views.ViewGroup)nativeView.Parent;
@@ -169,7 +169,7 @@ namespace DeviceApp.Droid
             ViewPager = viewPager;
             Renderer = renderer;
             var cellContent = NativeViews[index];
-            var viewparent = (RelativeLayout)cellContent.Parent;
+            var viewparent = (Android.Widget.RelativeLayout)cellContent.Parent;
             var nativeView = ViewConverter.ConvertFormsToNative(PageView.GetItemContent(ConvertToDummyPosition(index)), new Xamarin.Forms.Rectangle(0, 0, 154.0, 194.0));
             var parent = (Android.Views.ViewGroup)nativeView.Parent;
             // 別のもので利用していた場合、取り外す
@@ -246,7 +246,7 @@ namespace DeviceApp.Droid
             // Once the slide finishes, the dimmed original is detached and the cache is rebuilt.
             // Only after that does selection run, and the tap lock is released last.
             var cellContent = NativeViews[TargetIndex];
-            var parent = (RelativeLayout)cellContent.Parent;
+            var parent = (Android.Widget.RelativeLayout)cellContent.Parent;
 
             if (parent != null)
             {

@@ -14,7 +14,7 @@ using System.Text;
 
 namespace DeviceApp.Droid
 {
-    [Service(Enabled = true, Exported = false, Permission = "android.permission.BIND_NOTIFICATION_LISTENER_SERVICE", Process =":controlnotificationservice")]
+    [Service(Name = "deviceapp.droid.ControlAppNotificationService", Enabled = true, Exported = false, Permission = "android.permission.BIND_NOTIFICATION_LISTENER_SERVICE", Process =":controlnotificationservice")]
     [IntentFilter(new[] { "android.service.notification.NotificationListenerService" })]
     public class ControlAppNotificationService : NotificationListenerService
     {

@@ -9,11 +9,11 @@ using Android.Runtime;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using Android.Support.V7.App;
+using AndroidX.AppCompat.App;
 using Android.Graphics;
-using Android.Support.V4.Widget;
-using Android.Support.V4.View;
-using Android.Support.V4.Content;
+using AndroidX.Core.Widget;
+using AndroidX.ViewPager.Widget;
+using AndroidX.Core.Content;
 using Android.Graphics.Drawables;
 using Android.Net;
 using Xamarin.Forms.Platform.Android;
@@ -66,7 +66,7 @@ namespace DeviceApp.Droid
                 LocalApp = MainActivity.app ?? LocalApp ?? new App();
             }
             // Popup is initialised on every launch because it binds to this activity instance.
-            Popup.Init(this, savedInstanceState);
+            Popup.Init(this);
 
             MainActivity.OverridePopupInit = true;
             LoadApplication(LocalApp);
@@ -81,7 +81,7 @@ namespace DeviceApp.Droid
             if (Intent.Action == ShareIntent.ActionSend)
             {
                 // A send intent carries the file as a stream URI instead of data.
-                IntentData = Android.Support.V4.App.ShareCompat.IntentReader.From(this).Stream;
+                IntentData = AndroidX.Core.App.ShareCompat.IntentReader.From(this).Stream;
                 
                 // AndroidによってはFilePathを取得できないため、IMPORT中は以下を参照すること
                 // https://forums.xamarin.com/discussion/16434/read-content-from-mimetype-vnd-ant-fit

@@ -20,8 +20,8 @@ namespace DeviceApp.Droid
     [IntentFilter(new[] { Intent.ActionView },
         Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable },
         DataSchemes = new[] {
-            "com.googleusercontent.apps.YOUR_GOOGLE_CLIENT_ID",
-            "fbYOUR_FACEBOOK_APP_ID_1",
+            "com.googleusercontent.apps.YOUR-GOOGLE-CLIENT-ID",
+            "fb0000000000000001",
             "fbYOUR_FACEBOOK_APP_ID_2",
             "cys-control",
             "sample-control",

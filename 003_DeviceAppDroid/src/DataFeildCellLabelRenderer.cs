@@ -6,6 +6,7 @@ using DeviceApp.View.DataFieldLayouts;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.DataFieldLayouts.DataFeildCellLabel), typeof(DeviceApp.Droid.DataFeildCellLabelRenderer))]
 namespace DeviceApp.Droid
 {
     public class DataFeildCellLabelRenderer : LabelRenderer

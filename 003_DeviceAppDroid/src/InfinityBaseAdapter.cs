@@ -1,7 +1,7 @@
 using Android.Runtime;
 using Android.Views;
 using Java.Lang;
-using Android.Support.V4.View;
+using AndroidX.ViewPager.Widget;
 using System;
 
 namespace DeviceApp.Droid

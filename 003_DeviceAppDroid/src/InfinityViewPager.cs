@@ -4,7 +4,7 @@ using Android.Content.PM;
 using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
-using Android.Support.V4.View;
+using AndroidX.ViewPager.Widget;
 using Android.Util;
 using Android.Views;
 using Android.Widget;

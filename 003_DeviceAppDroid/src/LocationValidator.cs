@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Locations;
-using Android.Support.V4.Content;
+using AndroidX.Core.Content;
 using Xamarin.Forms;
 using DeviceApp.Resource;
 

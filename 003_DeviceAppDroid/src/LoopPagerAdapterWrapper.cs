@@ -1,7 +1,7 @@
 using System;
 using Android.OS;
-using Android.Support.V4.App;
-using Android.Support.V4.View;
+using AndroidX.Fragment.App;
+using AndroidX.ViewPager.Widget;
 using Android.Util;
 using Android.Views;
 
@@ -10,7 +10,7 @@ namespace DeviceApp.Droid
     /// <summary>
     /// ループ用Adapterをラップするクラス
     /// </summary>
-    internal class LoopPagerAdapterWrapper : Android.Support.V4.View.PagerAdapter
+    internal class LoopPagerAdapterWrapper : AndroidX.ViewPager.Widget.PagerAdapter
     {
         PagerAdapter Adapter;
         bool BoundaryCaching;

@@ -3,7 +3,7 @@ using Android.Content;
 using Android.Graphics;
 using Android.Util;
 using Android.Views;
-using Android.Support.V4.View;
+using AndroidX.ViewPager.Widget;
 using DeviceApp.Droid.Common;
 
 namespace DeviceApp.Droid

@@ -16,7 +16,7 @@ namespace DeviceApp.Droid
 {
     [Activity(Icon = "@mipmap/p1401_app_icon", Theme = "@style/TranslucentTheme.Main",
         RoundIcon = "@mipmap/p1401_app_icon",
-        MainLauncher = false, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, ScreenOrientation = ScreenOrientation.Portrait, ResizeableActivity = false)]
+        MainLauncher = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, ScreenOrientation = ScreenOrientation.Portrait, ResizeableActivity = false)]
     public class MainActivity : FormsAppCompatActivity
     {
         public static App app;
@@ -59,7 +59,7 @@ namespace DeviceApp.Droid
             DisplayMetrics dm = new DisplayMetrics();
             this.WindowManager.DefaultDisplay.GetMetrics(dm);
             Logger.I(string.Format("DisplayMetrics For Android({0}/{1}/{2}x{3}", dm.Density, dm.DensityDpi, dm.WidthPixels, dm.HeightPixels));
-            Rg.Plugins.Popup.Popup.Init(Instance, savedInstanceState);
+            Rg.Plugins.Popup.Popup.Init(Instance);
 
             // app is static and survives the activity being recreated. One-time setup, the
             // permission request and the receiver registration run only for the first instance in
@@ -115,7 +115,7 @@ namespace DeviceApp.Droid
                 IntentFilter intentFilter = new IntentFilter();
                 // Must match the action in MyNotificationReceiver's IntentFilter, or its
                 // broadcasts are not received here.
-                intentFilter.AddAction("jp.pioneer.valronor.devicecontrol.NOTIFICATION");
+                intentFilter.AddAction("DeviceApp.Droid.NOTIFICATION");
                 this.RegisterReceiver(mReceiver, intentFilter);
 
                 app = new App();
@@ -154,11 +154,10 @@ namespace DeviceApp.Droid
         protected override async void OnResume()
         {
             base.OnResume();
-            // Set elsewhere to make Popup re-initialise against this activity on the next resume,
-            // using the bundle kept from OnCreate.
+            // Set elsewhere to make Popup re-initialise against this activity on the next resume.
             if (OverridePopupInit)
             {
-                Rg.Plugins.Popup.Popup.Init(Instance, SavedInstanceState);
+                Rg.Plugins.Popup.Popup.Init(Instance);
                 OverridePopupInit = false;
             }
 

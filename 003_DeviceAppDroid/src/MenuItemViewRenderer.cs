@@ -4,6 +4,7 @@ using DeviceApp.View.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.Controls.MenuItemView), typeof(DeviceApp.Droid.MenuItemViewRenderer))]
 namespace DeviceApp.Droid
 {
     class MenuItemViewRenderer : ViewRenderer<MenuItemView, Android.Views.View>

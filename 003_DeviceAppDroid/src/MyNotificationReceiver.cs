@@ -6,11 +6,11 @@ using System.Collections.Generic;
 
 namespace DeviceApp.Droid
 {
-    [BroadcastReceiver(Enabled = true, Exported = false)]
-    [IntentFilter(new[] { "jp.pioneer.valronor.devicecontrol.NOTIFICATION" })]
+    [BroadcastReceiver(Name = "deviceapp.droid.MyNotificationReceiver", Enabled = true, Exported = false)]
+    [IntentFilter(new[] { "DeviceApp.Droid.NOTIFICATION" })]
     public class MyNotificationReceiver : BroadcastReceiver
     {
-        public const string ACTION_NOTIFICATION = "jp.pioneer.valronor.devicecontrol.NOTIFICATION";
+        public const string ACTION_NOTIFICATION = "DeviceApp.Droid.NOTIFICATION";
 
         public interface INotificationListener
         {

@@ -5,7 +5,7 @@ using Android.Net;
 using Android.OS;
 using Android.Provider;
 using Android.Runtime;
-using Android.Support.CustomTabs;
+using AndroidX.Browser.CustomTabs;
 using Android.Util;
 using Android.Views;
 using System;

@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Views;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.Controls.TapEffectImageView), typeof(DeviceApp.Droid.TapEffectImageViewRenderer))]
 namespace DeviceApp.Droid
 {
     class TapEffectImageViewRenderer : Xamarin.Forms.Platform.Android.VisualElementRenderer<TapEffectImageView>, global::Android.Views.View.IOnTouchListener, global::Android.Views.View.IOnClickListener

@@ -63,7 +63,7 @@ namespace DeviceApp.Droid.Common
             {
                 if (pf.Name == "mSelectionDivider") {
                     pf.Accessible = true;
-                    Android.Graphics.Color flagColor = new Android.Graphics.Color(Android.Support.V4.Content.ContextCompat.GetColor(context, Resource.Color.blue));
+                    Android.Graphics.Color flagColor = new Android.Graphics.Color(AndroidX.Core.Content.ContextCompat.GetColor(context, Resource.Color.blue));
                     ColorDrawable colorDrawable = new ColorDrawable(flagColor);
                     pf.Set(target, colorDrawable);
                     return;

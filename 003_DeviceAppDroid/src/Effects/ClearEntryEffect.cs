@@ -6,6 +6,8 @@ using DeviceApp.Droid.Effects;
 using System;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("Effects")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(DeviceApp.Droid.Effects.ClearEntryEffect), "ClearEntryEffect")]
 namespace DeviceApp.Droid.Effects
 {
     public class ClearEntryEffect : PlatformEffect

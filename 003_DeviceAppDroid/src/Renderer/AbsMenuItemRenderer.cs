@@ -16,6 +16,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.MenuItems.AbsMenuItem), typeof(DeviceApp.Droid.Renderer.AbsMenuItemRenderer))]
 namespace DeviceApp.Droid.Renderer
 {
     /// <summary>

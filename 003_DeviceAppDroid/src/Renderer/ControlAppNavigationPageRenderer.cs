@@ -1,5 +1,5 @@
 using Android.Content;
-using Android.Support.V7.Widget;
+using AndroidX.AppCompat.Widget;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
@@ -7,11 +7,12 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.ControlAppNavigationPage), typeof(DeviceApp.Droid.Renderer.ControlAppNavigationPageRenderer))]
 namespace DeviceApp.Droid.Renderer
 {
     public class ControlAppNavigationPageRenderer : NavigationPageRenderer
     {
-        private Android.Support.V7.Widget.Toolbar toolbar;
+        private AndroidX.AppCompat.Widget.Toolbar toolbar;
 
         public ControlAppNavigationPageRenderer(Context context) : base(context)
         {
@@ -33,7 +34,7 @@ namespace DeviceApp.Droid.Renderer
                 string title = e.NewElement.Title;
 
 
-                toolbar = this.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
+                toolbar = this.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
                 toolbar.Background = this.Context.GetDrawable(Resource.Drawable.toolbar_back);
 
                 // Toolbarに子Viewが追加された時
@@ -54,7 +55,7 @@ namespace DeviceApp.Droid.Renderer
             }
         }
 
-        private void TextView_TextChanged(object sender, TextChangedEventArgs e)
+        private void TextView_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
         {
             var renderer = sender as TextView;
             var text = e.Text.ToString();
@@ -89,7 +90,7 @@ namespace DeviceApp.Droid.Renderer
         {
             base.OnLayout(changed, l, t, r, b);
 
-            var toolbar = this.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
+            var toolbar = this.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             toolbar.Background = this.Context.GetDrawable(Resource.Drawable.toolbar_back);
 
             for (int i = 0; i < toolbar.ChildCount; i++)

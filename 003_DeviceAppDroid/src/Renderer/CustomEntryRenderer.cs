@@ -4,6 +4,7 @@ using Android.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.Controls.CustomEntry), typeof(DeviceApp.Droid.Renderer.CustomEntryRenderer))]
 namespace DeviceApp.Droid.Renderer
 {
     public class CustomEntryRenderer : EntryRenderer

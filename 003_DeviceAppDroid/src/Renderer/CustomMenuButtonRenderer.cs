@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.Controls.CustomMenuButton), typeof(DeviceApp.Droid.Renderer.CustomMenuButtonRenderer))]
 namespace DeviceApp.Droid.Renderer
 {
     class CustomMenuButtonRenderer : ViewRenderer<CustomMenuButton, Android.Views.View>

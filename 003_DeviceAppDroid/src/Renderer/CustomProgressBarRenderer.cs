@@ -12,6 +12,7 @@ using Android.Graphics.Drawables;
 using Android.Content.Res;
 using Color = Xamarin.Forms.Color;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.Controls.CustomProgressBar), typeof(DeviceApp.Droid.Renderer.CustomProgressBarRenderer))]
 namespace DeviceApp.Droid.Renderer
 {
     /// <summary>

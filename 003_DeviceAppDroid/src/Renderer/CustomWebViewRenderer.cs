@@ -10,6 +10,7 @@ using static Android.Widget.RatingBar;
 using Android.Util;
 using Android.Graphics.Drawables;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.Controls.CustomWebView), typeof(DeviceApp.Droid.Renderer.CustomWebViewRenderer))]
 namespace DeviceApp.Droid.Renderer
 {
     /// <summary>

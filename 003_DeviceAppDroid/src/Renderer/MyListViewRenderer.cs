@@ -2,6 +2,7 @@ using Android.Content;
 using DeviceApp.Droid.Common;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DeviceApp.View.Controls.MyListView), typeof(DeviceApp.Droid.Renderer.MyListViewRenderer))]
 namespace DeviceApp.Droid.Renderer
 {
     public class MyListViewRenderer : ListViewRenderer

@@ -9,6 +9,7 @@ using DeviceApp.ViewModel;
 using DeviceApp.Droid.Common;
 using Android.Text;
 
+[assembly: ExportRenderer(typeof(DeviceApp.View.Controls.TailEllipsizeLabel), typeof(DeviceApp.Droid.Renderer.TailEllipsizeLabelRenderer))]
 namespace DeviceApp.Droid.Renderer
 {
     public class TailEllipsizeLabelRenderer : LabelRenderer
