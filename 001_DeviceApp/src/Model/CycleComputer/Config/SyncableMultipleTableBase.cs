@@ -111,6 +111,8 @@ namespace DeviceApp.Model.CycleComputer.Config
             var lastUpdate = result == ERROR_CODE.NO_ERROR
                     ? global::System.DateTime.MinValue
                     : global::System.DateTime.UtcNow;
+            // A first write inserts the row, and an insert keeps the row's own date: set it here.
+            Value.LastUpdateDateTime = lastUpdate;
             var ret = DataProvider.RegisterCycleComputerMultipleConfig(Value, lastUpdate);
             if (!ret)
             {

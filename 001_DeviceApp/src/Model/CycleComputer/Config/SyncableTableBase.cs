@@ -99,6 +99,8 @@ namespace DeviceApp.Model.CycleComputer.Config
             // time as the time stamp.
             var datetime = result == ERROR_CODE.NO_ERROR ?
                             DateTime.MinValue : DateTime.UtcNow;
+            // A first write inserts the row, and an insert keeps the row's own date: set it here.
+            Value.LastUpdateDateTime = datetime;
             var r = this.DataProvider.RegisterCycleComputerConfig(Value, datetime);
             if (r == false)
             {
