@@ -7,7 +7,7 @@
 //   the bike id (read back for the bike last written to BikeFocus). A record never written reads as a reset
 //   unit holds it: zeros in the length the app's parser reads, the bike id, and the few values noted below.
 // - After a write, the WriteResult and GenericWriteResult descriptors hold its result.
-// - A request characteristic answers StartUpdatesAsync with one notification: [result][details].
+// - A request characteristic answers StartUpdatesAsync with one notification: [result][details]; the battery, its level.
 // - Map areas and firmware the app asks for are on the unit at once (it fetches them over its own WiFi; not rebuilt);
 //   the areas are listed by continent. It reports a location when NotifyLocationAsync is called.
 // - An upload is kept as a file under its FileName descriptor (a live segment directory as "id=" and its digests); FileList, Ready and Download serve it back. A
@@ -238,6 +238,7 @@ namespace Plugin.BLE.StandIn
             if (c.Id == AddPartner) return Added(c.Descriptor(PartnerChannel).Value.FirstOrDefault(), c.Descriptor(PartnerDevice).Value);
             if (c.Id == Ready) return ReadyFile(c);
             if (c.Id == LogNotification) return UnsentLogCount();
+            if (c.Id == Battery) return Computed(Battery);
             if (c.Id == SyvoTorLogin) { _ = AnswerSignInAsync(c); return null; }
             if (c.Id == SyvoTorLogout) SignedInAs = null;
             if (c.Id == ConnectWifi) return new[] { JoinWifi(Encoding.UTF8.GetString(c.Descriptor(AccessPointName).Value), Encoding.UTF8.GetString(c.Descriptor(WifiPassword).Value)) };
