@@ -102,7 +102,7 @@ namespace DeviceApp.Tests
 
             Phone.Do("tap " + Unit);
             Phone.Do("toggle SwitchId");
-            TestApp.WaitFor(10000, "SwitchId: on", AppResources.Connected);
+            Assert.Contains($"{BikeDevices.CycleComputer.BatteryLevel} %", TestApp.WaitFor(10000, "SwitchId: on", AppResources.Connected, " %"));
             Assert.StartsWith("- SGX-CA600", Rows(Phone.Do("back"))[0]);
             Assert.Contains(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
         }
@@ -239,7 +239,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// BG15: while the unit was off, a setting changed on it and another in the app; when it
+        /// BG15: while the unit was off, a setting changed on it and others in the app; when it
         /// connects again, each side takes the newer one, and the app's store and the unit agree.
         /// </summary>
         [Fact]
@@ -256,8 +256,15 @@ namespace DeviceApp.Tests
             var units = system.Value.UnitType == UNIT_TYPE.SI ? UNIT_TYPE.NOT_SI : UNIT_TYPE.SI;
             system.Value.UnitType = units;
             Assert.NotEqual(ERROR_CODE.NO_ERROR, system.SyncToCycleComputerAsync().Result);
+            // And C048's audible selection, a setting the app has stored no row of yet.
+            Phone.Do("tap " + Unit);
+            Phone.Do("tap " + AppResources.C001CycleComputerSettings);
+            Phone.Do("tap " + AppResources.Sound);
+            Phone.Do("toggle " + AppResources.AudibleSelection);
+            var clickSound = unit.CreateCurrentBike().CreateSoundConfig().Value.ClickSound;
 
             SwitchAutoConnect("on");
+            Assert.Equal(clickSound, unit.CreateCurrentBike().CreateSoundConfig().ReadCharacteristicAsync().Result.ClickSound);
             var liveSegment = unit.CreateLiveSegmentConfig();
             Assert.True(liveSegment.Value.Validation && liveSegment.Value.AutoPage && liveSegment.Value.Alert);
             var onUnit = liveSegment.ReadCharacteristicAsync().Result;
