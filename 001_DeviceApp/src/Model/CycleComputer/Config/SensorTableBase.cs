@@ -56,6 +56,8 @@ namespace DeviceApp.Model.CycleComputer.Config
                 var ret = await BleAccessor.WriteSensorAddAsync(BleID, CreateAddData(Sensor));
                 if (ret == ERROR_CODE.NO_ERROR)
                 {
+                    // The unit takes an added sensor in enabled (as it reads back): the cache says so too.
+                    Sensor.Enable = true;
                     // Cached entries of the same sensor kind are removed first, so re-adding
                     // leaves a single entry. The result of the delete is not checked, because
                     // Register follows.
