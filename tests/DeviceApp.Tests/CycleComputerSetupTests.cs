@@ -80,7 +80,14 @@ namespace DeviceApp.Tests
             Assert.Contains("(C054)", Do("tap " + AppResources.InitNext));
             Assert.Contains("(C021)", Do("tap " + AppResources.InitNext));
             Assert.Contains("(C022)", Do("tap " + AppResources.InitNext));
-            Assert.Contains("(C059)", Do("tap " + AppResources.C022NotSetupBtn));
+            // The heart-rate strap that the unit hears is added; the others, found with it, are unchecked.
+            Do("tap " + AppResources.C022SetupBtn);
+            TestApp.WaitFor(10000, "#12345", "#23456", "PowerSensor_L00001", "PowerSensor_R00001");
+            Do("tap PowerSensor_L00001");
+            Do("tap PowerSensor_R00001");
+            Do("tap #23456");
+            Assert.Contains("(C024)", Do("tap " + AppResources.C023AddSensor));
+            Assert.Contains("(C059)", Do("tap " + AppResources.InitNext));
             Assert.Contains("(C029)", Do("tap " + AppResources.C059SelectFromDefaultLayout));
             Assert.Contains("(C030)", Do("tap Page set 2"));
             Do("tap " + AppResources.C030PageSetSelect); // the page set goes to the unit as a file
@@ -91,6 +98,11 @@ namespace DeviceApp.Tests
             Assert.Equal(4, Received(CycleComputerBLEUUID.System3ConfigUUID)[0] & 4); // bit 2: 24-hour clock
             var pageSet = Unit().CretePageSetConfig();
             Assert.Equal((1, 1), (pageSet.Value.CurrentPageSetNumber, (await pageSet.ReadCharacteristicAsync()).CurrentPageSetNumber)); // "Page set 2"
+            var sensors = Unit().CreateCurrentBike().CreateBikeSensors();
+            var strap = await sensors.GetSensorConfigable(SENSOR_TYPE.HEARTRATE);
+            DeletedOnUnit(sensors.BikeID, (byte)SENSOR_TYPE.HEARTRATE);
+            Assert.True(strap.Value.Enable);
+            Assert.True(sensors.GetRegisteredSensorConfigables().Single(s => s.Value.SensorType == SENSOR_TYPE.HEARTRATE).Value.Enable); // stored as the unit holds it
         }
 
         [Fact]
