@@ -223,11 +223,11 @@ namespace DeviceApp.View
                 case DeviceType.PMS_L:
                     // Left sensors are told apart by model text first; any unrecognised model
                     // yields an empty icon rather than a guess.
-                    if (this.Model == "SGY-PM930 L")
+                    if (this.Model == Resource.AppResources.SGY_PM930L)
                     {
                         DeviceIcon = "p3004_Device_.png";
                     }
-                    else if (this.Model == "SGY-PW530 L")
+                    else if (this.Model == Resource.AppResources.SGY_PW530L)
                     {
                         DeviceIcon = "p3005_Device_.png";
                     }
