@@ -76,6 +76,16 @@ namespace DeviceApp.View
         private string TotalDistanceFormat;
         private bool isSecond;
 
+#if C002_OTHER_VERSION // another version's format fields: C002.4.xaml.cs holds this version's
+        /// <summary>
+        /// Index {0} is never used in this format. The picker text only shows the name ({1}), while
+        /// the number argument is still passed so the text lines up with the bike position.
+        /// </summary>
+        private static readonly String BikeNameString = AppResources.Dm07_Param1 + @" : {1}";
+        private static readonly String TirePerimeterFormat = @"{0} " + AppResources.MilliUnit;
+        private static readonly String TotalTimeFormat     = @"{0} " + AppResources.Hour;
+#endif
+
         /// <summary>
         /// サイクルコンピュータの状態変更によって呼ばれる処理.
         /// </summary>
@@ -568,7 +578,44 @@ namespace DeviceApp.View
                     var changedBikeId = arg.SelectedIndex + 1;
                     if (arg.Update && AllBikes.Value.CurrentBikeID != changedBikeId)
                     {
+#if C002_OTHER_VERSION // another version's bike switch: C002.4.xaml.cs's ChangeSelectBikeAsync is this version's
+                        await PopupUtility.ExecuteAsyncTaskWithActiveIndicatiorAsync(async () =>
+                        {
+                            if (CycleComputerConnectionStatePresenter != null)
+                            {
+                                // Leaving the connection-state presenter is blocked while the bike
+                                // switch talks to the device. It is re-enabled only after Refresh
+                                // has been started. If any awaited step throws, CanEscape stays
+                                // false.
+                                CycleComputerConnectionStatePresenter.CanEscape = false;
+                            }
+                            // The new current ID is written to the device before the boot command
+                            // and restart of sync. The two steps after it depend on the device
+                            // already having the new bike selected.
+                            AllBikes.Value.CurrentBikeID = changedBikeId;
+                            await AllBikes.SyncToCycleComputerAsync();
+                            //開始コマンドでオートスリープ防止
+                            await CycleComputer.SyncBootAsync();
+
+                            EventManager eventManater = new EventManager(CycleComputer.CreateControlSetting());
+                            // This expects the app properties to hold a Tuple<bool, bool> under
+                            // this key. If the entry is missing or of another type, boms is null
+                            // and the next line throws inside the activity indicator task.
+                            Tuple<bool, bool> boms = ((Application)Application.Current).Properties[PropertiesKey.CurrentBleOperationStatus] as Tuple<bool, bool>;
+                            await eventManater.PushCloseAsync(true, boms.Item1);
+
+                            await CycleComputer.StartSyncAsync();
+
+                            //最後に表示更新
+                            Refresh();
+                            if (CycleComputerConnectionStatePresenter != null)
+                            {
+                                CycleComputerConnectionStatePresenter.CanEscape = true;
+                            }
+                        });
+#else
                         await PopupUtility.ExecuteAsyncTaskWithActiveIndicatiorAsync(() => ChangeSelectBikeAsync(changedBikeId, arg));
+#endif
                     }
                     MessagingCenter.Unsubscribe<PickerPopupViewModel, PickerPopupResult>(this, AppResources.C002BikeSelect);
                 }, null);

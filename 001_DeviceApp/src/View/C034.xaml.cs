@@ -14,6 +14,15 @@ namespace DeviceApp.View
         /// </summary>
         public static C034TransitionSource TransitionSource { get; set; }
 
+#if C034_REPEAT // a repeat of the constructor: C034.2.xaml.cs holds the one that is built
+        public C034()
+        {
+            InitializeComponent();
+
+            BindingContext = new C034ViewModel(Navigation);
+        }
+#endif
+
         protected override void OnAppearing()
         {
             // Runs on each appearance, not once, so returning to this page restarts the view
