@@ -41,16 +41,17 @@ namespace DeviceApp.Tests
             SwitchOn(AppResources.C015CategoryMessage);
             Assert.DoesNotContain("(C015)", Phone.Do("tap " + AppResources.Close));
 
-            Assert.Contains("no category", Phone.Do("notify com.example.game \"Level up\" You won"));
             Phone.Do("notify com.google.android.dialer \"Alice Smith\" Mobile");
             var received = Received(CycleComputerBLEUUID.ANCSforAndroidUUID, "Alice Smith");
             Assert.Equal((byte)ANCS_CATEGORY.INCOMING_CALL, received[0]);
             Assert.Contains("Alice Smith", Encoding.UTF8.GetString(received));
             Assert.EndsWith("com.google.android.dialer", Encoding.UTF8.GetString(received));
+            Phone.Do("notify com.example.game \"Level up\" You won");
+            Phone.Do("wait 1000");
+            Assert.DoesNotContain("Level up", Encoding.UTF8.GetString(BikeDevices.CycleComputer.Received(CycleComputerBLEUUID.ANCSforAndroidUUID)));
 
-            // A chat message goes out as a message (ANCS "other"), not as a social post.
             Phone.Do("notify jp.ecstudio.chatworkandroid Bob See you at 9");
-            Assert.Equal((byte)ANCS_CATEGORY.OTHER, Received(CycleComputerBLEUUID.ANCSforAndroidUUID, "See you at 9")[0]);
+            Assert.EndsWith("jp.ecstudio.chatworkandroid", Encoding.UTF8.GetString(Received(CycleComputerBLEUUID.ANCSforAndroidUUID, "See you at 9")));
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace DeviceApp.Tests
     /// </summary>
     public class ServicesTests
     {
-        static readonly string Server = Constants.StravaServerUrl.Substring(0, Constants.StravaServerUrl.Length - "strava/".Length);
+        static string Server => Constants.StravaServerUrl.Substring(0, Constants.StravaServerUrl.Length - "strava/".Length);
         static readonly HttpClient Http = new HttpClient();
 
         /// <summary>
