@@ -96,10 +96,7 @@ namespace DeviceApp.ViewModel
 
                     DateTime now = DateTime.Now;
                     now = now.ToLocalTime();
-                    // "hh" is the 12-hour clock, so a morning and an evening import in the same
-                    // minute of the same day get the same suffix, and the second one hits the
-                    // same-name check.
-                    var nowString = now.ToString("yyyyMMddhhmm");
+                    var nowString = now.ToString("yyyyMMddHHmm");
 
                     // The original extension is kept, so the importer and the course registry see
                     // .fit or .tcx.
