@@ -431,7 +431,7 @@ namespace DeviceApp.View
                 switch (args.Operation)
                 {
                     // Start
-                    case PMS_OPERATION.PMS_OPE_START:
+                    case PMS_OPERATION.PMS_OPE_START when args.Error == ERROR.SUCCESS:
                         UpdatingPMS = args.PMS;
                         UpdateStatusLabel();
                         UpdateButton();
