@@ -39,13 +39,19 @@ namespace PhoneHost
             var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             var command = words.Length > 0 ? words[0] : "show";
             var arg = words.Length > 1 ? words[1] : "";
-            var args = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            // NAME in double quotes may hold spaces (type, pick, slide).
+            var quoted = arg.StartsWith('"') && arg.IndexOf('"', 1) > 0;
+            var args = quoted ? new[] { arg[1..arg.IndexOf('"', 1)], arg[(arg.IndexOf('"', 1) + 1)..].Trim() }.Where(a => a != "").ToArray()
+                : arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            var last = arg.LastIndexOf(' ');
             string note = null;
             int dialogs;
             lock (Platform.Dialogs)
                 dialogs = Platform.Dialogs.Count;
-            if (dialogs > 0 && new[] { "tab", "tap", "type", "toggle", "pick", "pull", "back" }.Contains(command))
+            if (dialogs > 0 && new[] { "tab", "tap", "type", "toggle", "pick", "pull", "back", "hold", "slide", "drag" }.Contains(command))
                 return "a dialog is open: answer it\n" + Show();
+            if (!new[] { "show", "wait", "hold", "tap" }.Contains(command))
+                Screen.Held = null;
             switch (command)
             {
                 case "show": break;
@@ -54,6 +60,9 @@ namespace PhoneHost
                 case "type": note = OnUi(() => args.Length > 0 ? Screen.Type(args[0], args.Length == 2 ? args[1] : "") : "type NAME TEXT"); break;
                 case "toggle": note = OnUi(() => Screen.Toggle(arg)); break;
                 case "pick": note = OnUi(() => args.Length == 2 ? Screen.Pick(args[0], args[1]) : "pick NAME ITEM"); break;
+                case "hold": note = OnUi(() => Screen.Hold(arg)); break;
+                case "slide": note = OnUi(() => args.Length == 2 ? Screen.Slide(args[0], args[1]) : "slide NAME VALUE"); break;
+                case "drag": note = OnUi(() => last > 0 ? Screen.Drag(arg[..last], arg[(last + 1)..]) : "drag ROW POSITION"); break;
                 case "pull": note = OnUi(() => Screen.Pull()); break;
                 case "answer": note = OnUi(() => Screen.Answer(arg)); break;
                 case "back": note = OnUiAsync(() => Screen.Back(BackKeyAllowed())); break;
@@ -63,7 +72,7 @@ namespace PhoneHost
                 case "open": note = OnUiAsync(() => AndroidPart.Open(arg)); break;
                 case "notify": note = OnUi(() => AndroidPart.Notify(arg)); break;
                 case "quit": OnUi(() => { App.SendSleep(); return null; }); return null;
-                default: note = "commands: show, tab N, tap TEXT, type NAME TEXT, toggle NAME, pick NAME ITEM, pull, answer TEXT, back, wait MS, sleep, resume, open ARG, notify APP TITLE TEXT, quit"; break;
+                default: note = "commands: show, tab N, tap TEXT, hold TEXT, type NAME TEXT, toggle NAME, pick NAME ITEM, slide NAME VALUE, drag ROW POSITION, pull, answer TEXT, back, wait MS, sleep, resume, open ARG, notify APP TITLE TEXT, quit"; break;
             }
             return (note == null ? "" : note + "\n") + Show();
         }

@@ -3,16 +3,21 @@
 // tap, typing, a switch or a picker does there, as the Android renderers (003) do it. A data-field
 // cell shows the text its canvases draw, a tappable image its file; a page carousel lists its pages
 // ("NAME: 1 *2 3", picked by number as a swipe selects one; "page" picks the first carousel).
+// A long-pressed row shows its context actions; pickers of one name are numbered (NAME#N); a check
+// image shows [x] or [ ]; 003's CustomListViewRenderer's part: a CustomListView lists ListItem's
+// rows, a drag reorders them and reports the order to its Listener.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using DeviceApp.View;
 using DeviceApp.View.Controls;
 using DeviceApp.View.DataFieldLayouts;
 using DeviceApp.View.MenuItems;
+using DeviceApp.Resource;
 using Refractored.XamForms.PullToRefresh;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -28,6 +33,11 @@ namespace PhoneHost
         public static readonly Rectangle Bounds = new Rectangle(0, 0, 360, 640);
         static readonly HashSet<Page> Shown = new HashSet<Page>();
         static readonly Dictionary<Element, string> Names = new Dictionary<Element, string>();
+        /// <summary>The renderer's copy of each CustomListView's ListItem, which a drag reorders.</summary>
+        static readonly ConditionalWeakTable<CustomListView, List<string>> Rows = new ConditionalWeakTable<CustomListView, List<string>>();
+
+        /// <summary>The row long-pressed last: its context actions show until the next command.</summary>
+        public static Cell Held;
 
         static Page Main => Application.Current?.MainPage;
 
@@ -76,6 +86,8 @@ namespace PhoneHost
                 return text.Append("(no page)").ToString();
             text.AppendLine($"# {top.Title} ({top.GetType().Name})" + string.Concat(top.ToolbarItems.Select(item => " [" + TextOf(item) + "]")));
             List(top, text);
+            if (Held != null && Visible(top).Contains(Held))
+                text.AppendLine("actions: " + Buttons(Held.ContextActions.Select(TextOf).ToArray()));
             lock (Platform.Dialogs)
                 foreach (var dialog in Platform.Dialogs)
                     text.AppendLine(dialog switch
@@ -102,11 +114,14 @@ namespace PhoneHost
                 InputView input => $"{NameOf(input)}: \"{input.Text}\"",
                 Switch s => $"{NameOf(s)}: {(s.IsToggled ? "on" : "off")}",
                 CheckBox box => $"{NameOf(box)}: {(box.Checked ? "[x]" : "[ ]")}",
-                Picker picker => $"{NameOf(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")} v",
+                Picker picker => $"{NumberedName(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")} v",
+                Slider slider => $"{NameOf(slider)}: {slider.Value} ({slider.Minimum}-{slider.Maximum})",
+                CustomListView list => string.Join("\n", RowsOf(list).Select((row, i) => $"- {AppResources.Priority}{i + 1}  {row}")),
                 DatePicker date => $"{NameOf(date)}: {date.Date:yyyy-MM-dd} v",
                 Cell cell => "- " + TextOf(cell),
                 DataFieldLayoutCell cell => "[" + TextOf(cell) + "]",
                 TapEffectImageView image => "[" + TextOf(image) + "]",
+                Image image when image.GestureRecognizers.Count > 0 => "[" + TextOf(image) + "]",
                 DataFieldPagesViewBase pages => NameOf(pages) + ": " + string.Join(" ", pages.Items.Select((p, i) => (i == pages.SelectedIndex ? "*" : "") + (i + 1))),
                 WebView web => "web: " + (web.Source as UrlWebViewSource)?.Url,
                 ProgressBar bar => $"progress: {Math.Round(bar.Progress * 100)}%",
@@ -151,10 +166,40 @@ namespace PhoneHost
             Button button => string.IsNullOrEmpty(button.Text) ? (button.ImageSource as FileImageSource)?.File : button.Text,
             TextCell cell => (cell.Text + " " + cell.Detail).Trim(),
             TapEffectImageView image => (image.Source as FileImageSource)?.File,
-            ToolbarItem item => string.IsNullOrEmpty(item.Text) ? (item.IconImageSource as FileImageSource)?.File : item.Text,
+            Image image => CheckOf(image) ?? (image.GestureRecognizers.Count > 0 ? (image.Source as FileImageSource)?.File : null),
+            MenuItem item => string.IsNullOrEmpty(item.Text) ? (item.IconImageSource as FileImageSource)?.File : item.Text,
             AbsoluteLayout drawn when drawn.GetType().GetProperty("Text")?.GetValue(drawn) is string text => text,
             _ => null,
         }).Where(t => !string.IsNullOrWhiteSpace(t)));
+
+        /// <summary>A check image's state: the tick or box it shows, or its empty place (C008/C023's rows).</summary>
+        static string CheckOf(Image image)
+        {
+            bool IsTick(object source) => source is "Check.png" || (source as FileImageSource)?.File == "Check.png";
+            var file = (image.Source as FileImageSource)?.File;
+            if (IsTick(image.Source) || file == "p0027_box.png")
+                return "[x]";
+            return file == "p0026_box.png" || image.Triggers.OfType<DataTrigger>().SelectMany(t => t.Setters).Any(s => IsTick(s.Value)) ? "[ ]" : null;
+        }
+
+        static List<Picker> Pickers(string name) => Visible(Top()).OfType<Picker>().Where(p => NameOf(p).Equals(name, StringComparison.OrdinalIgnoreCase)).ToList();
+
+        /// <summary>The picker's name, with its number among the pickers of that name when there are more.</summary>
+        static string NumberedName(Picker picker)
+        {
+            var same = Pickers(NameOf(picker));
+            return NameOf(picker) + (same.Count > 1 ? "#" + (same.IndexOf(picker) + 1) : "");
+        }
+
+        static List<string> RowsOf(CustomListView list) => Rows.GetValue(list, l => new List<string>(l.ListItem));
+
+        /// <summary>The item that is the key, else the first that holds it; -1 when none.</summary>
+        static int IndexOf(IEnumerable<string> items, string key)
+        {
+            var list = items.ToList();
+            var exact = list.FindIndex(i => i.Equals(key, StringComparison.OrdinalIgnoreCase));
+            return exact >= 0 ? exact : list.FindIndex(i => i.Contains(key, StringComparison.OrdinalIgnoreCase));
+        }
 
         /// <summary>Whether the element's name, placeholder, title or text is the key (exact), or holds it.</summary>
         static bool Matches(Element element, string key, bool exact) =>
@@ -173,7 +218,7 @@ namespace PhoneHost
             {
                 case VisualElement v when !v.IsEnabled: return null;
                 case Button button: return button.SendClicked;
-                case ToolbarItem item: return ((IMenuItemController)item).Activate;
+                case MenuItem item: return ((IMenuItemController)item).Activate;
                 case AbsMenuItem menu when menu.canLineTap && !menu.IsGrayOut && !menu.IsDisableTapped: return menu.OnSingleTap;
                 case MenuItemView menu: return menu.OnLongPress;
                 case TapEffectImageView image: return image.OnClick;
@@ -189,10 +234,46 @@ namespace PhoneHost
         public static string Tap(string text)
         {
             var top = Top();
-            var tap = new[] { true, false }.SelectMany(exact => InnermostFirst(top).Concat(top.ToolbarItems).Where(e => TapOf(e) != null && Matches(e, text, exact))).FirstOrDefault();
+            var actions = (IEnumerable<Element>)Held?.ContextActions ?? Enumerable.Empty<Element>();
+            Held = null;
+            var tap = new[] { true, false }.SelectMany(exact => actions.Concat(InnermostFirst(top)).Concat(top.ToolbarItems).Where(e => TapOf(e) != null && Matches(e, text, exact))).FirstOrDefault();
             if (tap == null)
                 return $"nothing to tap holds \"{text}\"";
             TapOf(tap)();
+            return null;
+        }
+
+        /// <summary>A long press on the row that holds the text: its context actions show.</summary>
+        public static string Hold(string text)
+        {
+            Held = new[] { true, false }.SelectMany(exact => InnermostFirst(Top()).OfType<Cell>().Where(c => c.ContextActions.Count > 0 && Matches(c, text, exact))).FirstOrDefault();
+            return Held == null ? $"no row with actions holds \"{text}\"" : null;
+        }
+
+        /// <summary>A drag of the slider's thumb to the value.</summary>
+        public static string Slide(string name, string value)
+        {
+            var slider = Find<Slider>(name);
+            if (slider == null || !double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var to))
+                return slider == null ? $"no slider \"{name}\"" : "slide NAME VALUE";
+            ((ISliderController)slider).SendDragStarted();
+            slider.Value = to;
+            ((ISliderController)slider).SendDragCompleted();
+            return null;
+        }
+
+        /// <summary>A drag of the reorderable list's row to the position (1-based); the new order goes to the list's Listener.</summary>
+        public static string Drag(string row, string position)
+        {
+            var list = InnermostFirst(Top()).OfType<CustomListView>().FirstOrDefault();
+            var rows = list == null ? null : RowsOf(list);
+            var from = rows == null ? -1 : IndexOf(rows, row);
+            if (from < 0 || !int.TryParse(position, out var to) || to < 1 || to > rows.Count)
+                return $"no row \"{row}\" to drag to {position}";
+            var moved = rows[from];
+            rows.RemoveAt(from);
+            rows.Insert(to - 1, moved);
+            list.Listener.OnSort(rows);
             return null;
         }
 
@@ -244,8 +325,9 @@ namespace PhoneHost
                 pages.SelectedIndex = number - 1;
                 return null;
             }
-            var picker = Find<Picker>(name);
-            var index = picker?.Items.ToList().FindIndex(i => i.Contains(item, StringComparison.OrdinalIgnoreCase)) ?? -1;
+            var numbered = System.Text.RegularExpressions.Regex.Match(name, @"^(.+)#(\d+)$");
+            var picker = numbered.Success ? Pickers(numbered.Groups[1].Value).ElementAtOrDefault(int.Parse(numbered.Groups[2].Value) - 1) : Find<Picker>(name);
+            var index = picker == null ? -1 : IndexOf(picker.Items, item);
             if (index < 0)
                 return picker == null ? $"no picker \"{name}\"" : $"\"{item}\" is not in {NameOf(picker)}";
             picker.SelectedIndex = index;

@@ -206,6 +206,7 @@ namespace DeviceApp.Tests
         /// J37, J38, BG10: a ride on the cycle computer is downloaded and uploaded by the app; the
         /// server keeps the unit's file, the success popup names it and G008 lists it as sent. A
         /// second upload of the same file is answered "uploaded before" (112), which counts as sent.
+        /// Deleting its row (long press, confirmed) takes it off the list.
         /// </summary>
         [Fact]
         public void RideLogReachesTheCloudAndIsListedAsSent()
@@ -231,6 +232,12 @@ namespace DeviceApp.Tests
             Assert.Contains(log, UploadPopup(AppResources.UploadedLogdataList, log));
             Assert.Contains(row, Phone.Show());
             Assert.Equal(uploads + 1, Store()["uploads"]!.AsArray().Count);
+
+            Assert.Contains("actions: [" + AppResources.Delete + "]", Phone.Do("hold " + log.Replace(".fit", "")));
+            Phone.Do("tap " + AppResources.Delete);
+            Assert.DoesNotContain(log.Replace(".fit", ""), Phone.Do("answer " + AppResources.OK));
+            OtherMenu();
+            Assert.DoesNotContain(log.Replace(".fit", ""), Phone.Do("tap " + AppResources.G006SyvotorLog));
             OtherMenu();
         }
 

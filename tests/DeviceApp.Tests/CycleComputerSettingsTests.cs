@@ -221,7 +221,7 @@ namespace DeviceApp.Tests
             finally { BackToDeviceList(); }
         }
 
-        /// <summary>J21: the rider's weight reaches the unit; outside 20-400 kg the picker refuses it.</summary>
+        /// <summary>J21: the rider's weight, its decimal too, reaches the unit; outside 20-400 kg the picker refuses it.</summary>
         [Fact]
         public async Task J21_RiderWeightReachesTheUnitAndOutOfRangeIsRefused()
         {
@@ -234,9 +234,10 @@ namespace DeviceApp.Tests
                 Assert.Contains(AppResources.RangeOfTheValidValues, refused);
                 Assert.Contains("(NumberPicker1Plus1)", Phone.Do("tap " + AppResources.Update));
                 Phone.Do($"pick {unit} {whole}");
-                Assert.Contains(whole + ".", Phone.Do("tap " + AppResources.Update));
+                Assert.Contains("Picker#2: 5 v", Phone.Do("pick Picker#2 5"));
+                Assert.Contains(whole + ".5", Phone.Do("tap " + AppResources.Update));
 
-                Assert.True(await Within(async () => (int)((await Unit.CreateRiderConfig().ReadCharacteristicAsync()).Weight * perKg + 0.01) == whole));
+                Assert.True(await Within(async () => Math.Abs((await Unit.CreateRiderConfig().ReadCharacteristicAsync()).Weight * perKg - whole - 0.5) < 0.06));
                 Assert.Equal(whole, Stored(whole, () => (int)(Unit.CreateRiderConfig().Value.Weight * perKg + 0.01)));
             }
             finally { BackToDeviceList(); }
@@ -380,15 +381,15 @@ namespace DeviceApp.Tests
                 OpenFirstNumericalField();
                 Phone.Do("tap " + AppResources.Battery);
                 var lights = Phone.Do("tap Light");
-                Assert.Contains("- L1", lights);
-                Assert.Contains("- L4", lights);
+                Assert.Contains("- [ ] | L1", lights);
+                Assert.Contains("- [ ] | L4", lights);
                 Phone.Do("tap data_field_cancel");
             }
             finally { BackToDeviceList(); }
         }
 
         [Fact]
-        public async Task J25_WifiJoinsWithItsPasswordAndIsRefusedWhileRecording()
+        public async Task J25_WifiJoinsWithItsPasswordIsRefusedWhileRecordingAndIsForgotten()
         {
             var unit = BikeDevices.CycleComputer;
             try
@@ -414,6 +415,15 @@ namespace DeviceApp.Tests
                 Assert.Contains(AppResources.CannotChangeInLogging, TestApp.WaitFor(5000, AppResources.CannotChangeInLogging));
                 Assert.True((await Unit.CreateWifiConfig().ReadCharacteristicAsync()).Validation);
                 Assert.Equal("lab-ap", unit.WifiJoined);
+
+                unit.IsRecording = false;
+                Phone.Do("tap " + AppResources.OK);
+                Phone.Do("tap " + AppResources.WiFiSettings);
+                TestApp.WaitFor(8000, "(C026)", "lab-ap");
+                Assert.Contains("actions: [" + AppResources.Delete + "]", Phone.Do("hold lab-ap"));
+                Phone.Do("tap " + AppResources.Delete);
+                Phone.Do("answer " + AppResources.Delete);
+                Assert.True(await Within(() => Task.FromResult(unit.WifiJoined == null && !unit.WifiSaved.ContainsKey("lab-ap"))));
             }
             finally
             {
@@ -447,7 +457,7 @@ namespace DeviceApp.Tests
             {
                 Assert.Contains("(C006)", Menu(AppResources.C001LivePartnerSettings));
                 Phone.Do("tap " + AppResources.AddPartner);
-                Assert.Contains("- #P-000002", TestApp.WaitFor(5000, "(C008)", "- #P-000002"));
+                Assert.Contains("- [ ] | #P-000002", TestApp.WaitFor(5000, "(C008)", "- [ ] | #P-000002"));
                 Assert.DoesNotContain("alert:", Phone.Do("tap " + AppResources.C008AddNewPartner));
                 Phone.Do("tap P-000002");
                 Phone.Do("tap " + AppResources.C008AddNewPartner);

@@ -246,11 +246,13 @@ namespace DeviceApp.Tests
             // Found together, all four start checked: the pedalling monitors and the light are unchecked.
             Do("tap PowerSensor_L00001");
             Do("tap PowerSensor_R00001");
-            Do("tap #23456");
+            var found = Do("tap #23456").Split('\n');
             var added = Do("tap " + AppResources.C023AddSensor);
             Root();
             try
             {
+                Assert.StartsWith("- [ ] |", found.Single(l => l.EndsWith("| #23456")));
+                Assert.StartsWith("- [x] |", found.Single(l => l.EndsWith("| #12345")));
                 Assert.Contains("(C040)", added);
                 Assert.Contains("| #12345 | " + AppResources.Connected, added);
                 Assert.DoesNotContain("PowerSensor", added);
@@ -371,24 +373,49 @@ namespace DeviceApp.Tests
             Settings();
             var bike = Unit().CreateCurrentBike();
             bool gps = bike.CreateGPSConfig().Value.Validation, click = bike.CreateSoundConfig().Value.ClickSound;
+            int brightness = bike.CreateDisplayConfig().Value.Brightness == 7 ? 6 : 7, volume = bike.CreateSoundConfig().Value.Volume == 2 ? 1 : 2;
             Do("tap " + AppResources.GPS);
             Do("toggle " + AppResources.GPS);
             Do("back");
             Do("tap " + AppResources.Display);
+            Assert.Contains($"Slider: {brightness} (0-10)", Do($"slide \"{AppResources.BrightnessSetting}\" {brightness}"));
             Do("tap " + AppResources.BackLightTimer);
             Do("pick Backlight 30");
             Do("tap " + AppResources.Update);
             Do("back");
             Do("tap " + AppResources.Sound);
+            Do("slide Slider " + volume);
             Do("toggle " + AppResources.AudibleSelection);
             Root();
 
             var gpsConfig = bike.CreateGPSConfig();
             Assert.Equal((!gps, !gps), (gpsConfig.Value.Validation, (await gpsConfig.ReadCharacteristicAsync()).Validation));
             var display = bike.CreateDisplayConfig();
-            Assert.Equal((BACK_LIGHT_TIMER.SEC_30, BACK_LIGHT_TIMER.SEC_30), (display.Value.BackLightTimerEnum, (await display.ReadCharacteristicAsync()).BackLightTimerEnum));
+            var shown = await display.ReadCharacteristicAsync();
+            Assert.Equal((BACK_LIGHT_TIMER.SEC_30, BACK_LIGHT_TIMER.SEC_30, brightness, brightness), (display.Value.BackLightTimerEnum, shown.BackLightTimerEnum, display.Value.Brightness, shown.Brightness));
             var sound = bike.CreateSoundConfig();
-            Assert.Equal((!click, !click), (sound.Value.ClickSound, (await sound.ReadCharacteristicAsync()).ClickSound));
+            var heard = await sound.ReadCharacteristicAsync();
+            Assert.Equal((!click, !click, volume, volume), (sound.Value.ClickSound, heard.ClickSound, sound.Value.Volume, heard.Volume));
+        }
+
+        /// <summary>J13: in C043 the GPS-speed row dragged to the top sends the new speed priority to the unit.</summary>
+        [Fact]
+        public async System.Threading.Tasks.Task SpeedPriorityDraggedToTheTopReachesTheUnit()
+        {
+            Settings();
+            var bike = Unit().CreateCurrentBike();
+            var was = bike.CreateSpeedPriorityConfig().Value.SpeedPriority.ToArray();
+            var order = was.Where(p => p != SPEED_PRIORITY.GPS).Prepend(SPEED_PRIORITY.GPS).ToArray();
+            Do("tap " + AppResources.Tools);
+            Do("tap " + AppResources.SpeedPriority);
+            try
+            {
+                Assert.Contains($"- {AppResources.Priority}1  {AppResources.GPSSpeed}\n", Do("drag " + AppResources.GPSSpeed + " 1"));
+                Assert.Equal(order, (await bike.CreateSpeedPriorityConfig().ReadCharacteristicAsync()).SpeedPriority);
+                Assert.Equal(order, bike.CreateSpeedPriorityConfig().Value.SpeedPriority);
+                Do($"drag {AppResources.GPSSpeed} {Array.IndexOf(was, SPEED_PRIORITY.GPS) + 1}");
+            }
+            finally { Root(); }
         }
     }
 }

@@ -11,7 +11,6 @@ using DeviceApp.Model.CycleComputer;
 using DeviceApp.Model.CycleComputer.Config.Map;
 using DeviceApp.Resource;
 using DeviceApp.View.OAuthAccountSignIn;
-using DeviceApp.ViewModel;
 using PhoneHost;
 using Plugin.BLE.StandIn;
 using Xamarin.Forms;
@@ -201,8 +200,8 @@ namespace DeviceApp.Tests
         /// J26-J27: C001 → C010 → C012 → C013: with nothing selected, the continent's areas go to the
         /// unit (AddArea) and C010 lists the continent; a selected area that does not fit in the
         /// free space is refused, and with nothing left to download the app says so. An area the
-        /// unit holds in an older version is updated from C011; "delete all" there empties the
-        /// continent on the unit.
+        /// unit holds in an older version is updated from C011; one area is deleted from its row's
+        /// long press, and "delete all" there empties the continent on the unit.
         /// </summary>
         [Fact]
         public void MapAreasAreDownloadedUpdatedAndDeleted()
@@ -247,6 +246,15 @@ namespace DeviceApp.Tests
                 Assert.Contains("europe_germany_2024.02", unit.Maps.Keys);
                 Assert.DoesNotContain("europe_germany_2023.10", unit.Maps.Keys);
                 Phone.Do("answer " + AppResources.OK);
+
+                Phone.Do("tap " + AppResources.C001MapControl);
+                Phone.Do("tap " + Translated("asia"));
+                Phone.Do("hold " + Translated("asia/taiwan"));
+                Phone.Do("tap " + AppResources.Delete);
+                Phone.Do("answer " + AppResources.Delete);
+                Assert.Contains(AppResources.C011MapDeleted, Phone.Show());
+                Phone.Do("answer " + AppResources.OK);
+                Assert.Equal(new[] { "asia_japan_2024.03", "europe_germany_2024.02" }, unit.Maps.Keys.OrderBy(k => k));
 
                 Phone.Do("tap " + AppResources.C001MapControl);
                 Phone.Do("tap " + Translated("asia"));
@@ -498,15 +506,11 @@ namespace DeviceApp.Tests
             return names;
         }
 
-        /// <summary>The delete of a G009 row (its context action, which Android shows on a long press).</summary>
+        /// <summary>The delete of a G009 row: its context action, shown on a long press.</summary>
         static void Delete(string course)
         {
-            Platform.Ui.Invoke(() =>
-            {
-                var model = (G009CourseListPageViewModel)Screen.Top().BindingContext;
-                model.DeleteCommand.Execute(model.CourseContactList.First(c => c.CourseName.Contains(course)));
-            }).Wait();
-            Phone.Show();
+            Assert.Contains("actions: [" + AppResources.Delete + "]", Phone.Do("hold " + course));
+            Phone.Do("tap " + AppResources.Delete);
         }
     }
 }
