@@ -122,6 +122,7 @@ namespace PhoneHost
                 DataFieldLayoutCell cell => "[" + TextOf(cell) + "]",
                 TapEffectImageView image => "[" + TextOf(image) + "]",
                 Image image when image.GestureRecognizers.Count > 0 => "[" + TextOf(image) + "]",
+                Image image => CheckOf(image) ?? "",
                 DataFieldPagesViewBase pages => NameOf(pages) + ": " + string.Join(" ", pages.Items.Select((p, i) => (i == pages.SelectedIndex ? "*" : "") + (i + 1))),
                 WebView web => "web: " + (web.Source as UrlWebViewSource)?.Url,
                 ProgressBar bar => $"progress: {Math.Round(bar.Progress * 100)}%",

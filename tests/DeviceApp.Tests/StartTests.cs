@@ -38,5 +38,25 @@ namespace DeviceApp.Tests
             Assert.Contains($"# {AppResources.G006DeviceAppSetting} (G010DeviceSetting)", settings);
             Assert.Contains("(G006)", Phone.Do("back"));
         }
+
+        /// <summary>
+        /// The developer menu: ten taps on the about page's logo ask for a code of six digits, a
+        /// picker each; the code that G006Popup compares with opens the debug menu.
+        /// </summary>
+        [Fact]
+        public void DeveloperCodeOnTheAboutPageOpensTheDebugMenu()
+        {
+            TestApp.PastTerms();
+            Phone.Do("tab 3");
+            Phone.Do("tap " + AppResources.G006AboutDeviceApp);
+            for (int i = 0; i < 9; i++)
+                Phone.Do("tap p0118_logo.png");
+            Assert.Contains("Picker#6: 0 v", Phone.Do("tap p0118_logo.png"));
+            for (int i = 1; i <= 6; i++)
+                Phone.Do($"pick Picker#{i} {"029253"[i - 1]}");
+            Assert.Contains("(DebugPopup)", Phone.Do("tap " + AppResources.Update));
+            Phone.Do("tap " + AppResources.OK);
+            Assert.Contains("(G006)", Phone.Do("tap " + AppResources.Close));
+        }
     }
 }
