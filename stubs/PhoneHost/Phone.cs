@@ -62,8 +62,10 @@ namespace PhoneHost
                 case "resume": OnUi(() => { App.SendResume(); return null; }); break;
                 case "open": note = OnUiAsync(() => AndroidPart.Open(arg)); break;
                 case "notify": note = OnUi(() => AndroidPart.Notify(arg)); break;
+                case "bluetooth": note = World.Bluetooth(arg); break;
+                case "bike": note = World.Bike(arg); break;
                 case "quit": OnUi(() => { App.SendSleep(); return null; }); return null;
-                default: note = "commands: show, tab N, tap TEXT, type NAME TEXT, toggle NAME, pick NAME ITEM, pull, answer TEXT, back, wait MS, sleep, resume, open ARG, notify APP TITLE TEXT, quit"; break;
+                default: note = "commands: show, tab N, tap TEXT, type NAME TEXT, toggle NAME, pick NAME ITEM, pull, answer TEXT, back, wait MS, sleep, resume, open ARG, notify APP TITLE TEXT, bluetooth on|off, bike gps LAT LON, bike battery DEVICE PERCENT, bike ride MINUTES, quit"; break;
             }
             return (note == null ? "" : note + "\n") + Show();
         }

@@ -4,7 +4,13 @@
 // standard error):
 //   show | tab N | tap TEXT | type NAME TEXT | toggle NAME | pick NAME ITEM | answer TEXT | back
 //   wait MS | sleep | resume | open ARG | notify APP TITLE TEXT | quit   (end of input quits)
-// The phone has Bluetooth on with the bike's devices in range (stubs/Plugin.BLE's BikeDevices), and
+// and what the user does outside the app (World.cs):
+//   bluetooth on|off                 the phone's Bluetooth switch (off drops every link; a scan finds nothing, a connect fails)
+//   bike gps LAT LON                 the cycle computer gets a GPS fix (its GPS-info record and location message report it)
+//   bike battery DEVICE PERCENT      DEVICE: unit, left, right or a device's name (e.g. P-000003)
+//   bike ride MINUTES                a ride of MINUTES minutes ending now is recorded on the cycle computer
+// The phone has Bluetooth on ($PHONEHOST_BLUETOOTH=off: off) with the bike's devices in range (stubs/Plugin.BLE's
+// BikeDevices), which keep their state in the folder beside the app's data (DATA.devices), and
 // the web services' addresses point at the local replacements: $PHONEHOST_SERVERS when given, else
 // stubs/Servers run in this process. The app's data folder: $PHONEHOST_DATA, else DeviceApp under
 // the user's data folder (the servers keep theirs next to it).
@@ -30,7 +36,7 @@ namespace PhoneHost
         public static void StartApp(string dataFolder, string servers = null)
         {
             servers ??= StartServers(dataFolder.TrimEnd('/') + ".servers");
-            BikeDevices.Install();
+            BikeDevices.Install(dataFolder.TrimEnd('/') + ".devices", Environment.GetEnvironmentVariable("PHONEHOST_BLUETOOTH") != "off");
             OAuthLoginPresenter.PlatformLogin = Browser.SignIn;
             Phone.BackKeyAllowed = () => App.AllowBackButton;
             Phone.Start(() =>

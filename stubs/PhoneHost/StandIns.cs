@@ -186,7 +186,11 @@ namespace PhoneHost
                 return false;
             }
             uint version = BitConverter.ToUInt32(init, 4);
-            if (device is PedallingSensorStandIn sensor) sensor.FirmwareVersion = $"{version / 1000}.{version % 1000:000}";
+            if (device is PedallingSensorStandIn sensor)
+            {
+                sensor.FirmwareVersion = $"{version / 1000}.{version % 1000:000}";
+                sensor.Save();
+            }
             state = DFUState.Completed;
             Report(PMS_OPERATION.PMS_OPE_STOP, 100, ERROR.SUCCESS);
             return true;

@@ -39,6 +39,7 @@ namespace Plugin.BLE.StandIn
             byte result;
             try { result = await SignInAsync(); }
             catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException || e is InvalidOperationException) { result = ConnectionFailed; }
+            Save();
             await c.NotifyAsync(new[] { result });
         }
 

@@ -2,7 +2,8 @@
 // as a FIT activity file (file_id, then a record every 5 s: time, position, distance, speed, cadence,
 // power), computed from the ride's start, length and speed. Until the app has read a log to its last
 // chunk it counts as not yet sent: LogNotification reads and notifies that count (u16), and a log
-// downloaded in full leaves the list. A reset unit holds one ride, taken two hours before it came in range.
+// downloaded in full leaves the list. A reset unit holds none; a ride is recorded on the unit itself (the host's
+// `bike ride`).
 using System;
 using System.IO;
 using System.Linq;
@@ -22,6 +23,7 @@ namespace Plugin.BLE.StandIn
         {
             var name = start.ToUniversalTime().ToString("yyyyMMdd_HHmmss") + ".fit";
             files[name] = (LogFileType, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), RideLog(start.ToUniversalTime(), length, kmh));
+            Save();
             _ = LogCountCharacteristic().NotifyAsync(UnsentLogCount());
             return name;
         }
@@ -35,7 +37,10 @@ namespace Plugin.BLE.StandIn
         {
             if (c.Cursor * ChunkSize >= download.Length && readied != null && files.TryGetValue(readied, out var file) && file.Type == LogFileType
                 && files.TryRemove(readied, out _))
+            {
+                Save();
                 _ = LogCountCharacteristic().NotifyAsync(UnsentLogCount());
+            }
             return chunk;
         }
 

@@ -3,12 +3,14 @@
 // - It advertises its device service as one 128-bit record, under the name "P-" and six digits.
 // - It has the ten services CycleComputerDevice requires, with every characteristic of CycleComputerBLEUUID
 //   (and the whole Device Information set 2a24-2a29); the protocol-version reply counts what it exposes.
+// - It keeps what it was told between runs (CycleComputerKept.cs), once a host gives it a file (BikeDevices.Install).
 // - It keeps what the app writes: one record per characteristic, or one per bike where the record carries
 //   the bike id (read back for the bike last written to BikeFocus). A record never written reads as a reset
 //   unit holds it: zeros in the length the app's parser reads, the bike id, and the few values noted below.
 // - After a write, the WriteResult and GenericWriteResult descriptors hold its result.
 // - A request characteristic answers StartUpdatesAsync with one notification: [result][details].
-// - Map areas and firmware the app asks for are on the unit at once (it fetches them over its own WiFi; not rebuilt);
+// - Map areas and firmware the app asks for are on the unit at once (it fetches them over its own WiFi; not rebuilt;
+//   a firmware update is refused with CONNECTION_FAILED while the unit is joined to no WiFi network);
 //   the areas are listed by continent. It reports a location when NotifyLocationAsync is called.
 // - An upload is kept as a file under its FileName descriptor (a live segment directory as "id=" and its digests); FileList, Ready and Download serve it back. A
 //   reset unit holds its factory page sets.
@@ -74,7 +76,7 @@ namespace Plugin.BLE.StandIn
             SensorSettings = Bike(0x0806), FindSensor = Bike(0x0813), LightDetails = Bike(0x0815), SensorsExtended = Bike(0x0816),
             ContinentList = Map(0xa300), AreaList = Map(0xa301), DeleteArea = Map(0xa302),
             DeleteAllArea = Map(0xa303), UpdateArea = Map(0xa304), AddArea = Map(0xa305), AgpsTransferDate = Setting(0xab0e),
-            FirmwareUpdate = Unit(0x9106);
+            FirmwareUpdate = Unit(0x9106), GpsInformation = Setting(0xab10);
 
         // The descriptors the app writes or reads (CharacteristicBase).
         internal static readonly Guid WriteResult = Guid.Parse("30a822cc-8b31-11e8-9eb6-529269fb1459"),
@@ -136,7 +138,6 @@ namespace Plugin.BLE.StandIn
                     stream.CopyTo(content);
                     files[resource == "DefaultPageSetTraining.xml" ? "Training.xml" : resource.Substring("Default".Length)] = (0, 0, content.ToArray());
                 }
-            Ride(DateTime.UtcNow.AddHours(-2), TimeSpan.FromMinutes(30));
         }
 
         public string ProtocolVersion { get; set; } = "P_004.004";
@@ -185,6 +186,7 @@ namespace Plugin.BLE.StandIn
         {
             if (ChangedSensor(characteristicId, record) == null) Keep(characteristicId, record);
             SettingsChanged = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            Save();
         }
 
         /// <summary>The record the unit keeps for a bike (or for the unit: bike 0), as last written; null if never written.</summary>
@@ -242,9 +244,10 @@ namespace Plugin.BLE.StandIn
             if (c.Id == SyvoTorLogout) SignedInAs = null;
             if (c.Id == ConnectWifi) return new[] { JoinWifi(Encoding.UTF8.GetString(c.Descriptor(AccessPointName).Value), Encoding.UTF8.GetString(c.Descriptor(WifiPassword).Value)) };
             if (c.Id == AddArea || c.Id == UpdateArea) return new[] { AreasFetched(c.Id == UpdateArea) };
-            // The unit fetches the firmware version asked for over its own WiFi (not rebuilt) and runs it.
-            if (c.Id == FirmwareUpdate && c.Descriptor(Version).Value.Length > 0) SystemVersion = Encoding.UTF8.GetString(c.Descriptor(Version).Value);
-            return c.Id == FirmwareUpdate || c.Id == SyvoTorLogout ? new[] { NoError } : null;
+            // The unit fetches the firmware version asked for over its own WiFi (not rebuilt) and runs it; joined to no network it cannot.
+            if (c.Id == FirmwareUpdate && WifiJoined != null && c.Descriptor(Version).Value.Length > 0) SystemVersion = Encoding.UTF8.GetString(c.Descriptor(Version).Value);
+            if (c.Id == FirmwareUpdate) return new[] { WifiJoined == null ? ConnectionFailed : NoError };
+            return c.Id == SyvoTorLogout ? new[] { NoError } : null;
         }
 
         /// <summary>What a search hears: a partner search, [device number i32][address] per partner unit in range;
@@ -550,6 +553,7 @@ namespace Plugin.BLE.StandIn
         {
             await base.WriteAsync(data, cancellationToken);
             unit.Write(this, data ?? new byte[0]);
+            unit.Save();
             return true;
         }
 
@@ -557,6 +561,7 @@ namespace Plugin.BLE.StandIn
         {
             await base.StartUpdatesAsync();
             var answer = unit.Answer(this);
+            unit.Save();
             if (answer != null) _ = NotifyAsync(answer);
             var heard = unit.Heard(this).ToList();
             if (heard.Count > 0) _ = Task.Run(async () => { foreach (var network in heard) await NotifyAsync(network); });

@@ -8,7 +8,8 @@
 //   the command: [0][command][1: done][sub-command on Maintenance, else 0][details], after the data the
 //   command asks for on the service's notify characteristic. The details come from the sensor's state,
 //   which the commands change (mode, magnet calibration, force preview); a switched mode takes effect on
-//   a restart, which drops the link.
+//   a restart, which drops the link. It keeps its mode, battery, magnet calibration and firmware between runs
+//   once a host gives it a file (BikeDevices.Install).
 // - Its crank turns at the rider's steady Cadence with a mean Torque (a plain pedalling model, Force):
 //   every 100 ms a force-preview sample while one is asked for, and at each revolution the magnet
 //   calibration's count while it runs, else a live-pedalling frame, on the notify characteristics that
@@ -92,6 +93,14 @@ namespace Plugin.BLE.StandIn
             return BitConverter.GetBytes((short)0).Concat(BitConverter.GetBytes((short)user.Length)).Concat(BitConverter.GetBytes((short)16))
                 .Concat(user).Concat(new byte[16]).ToArray();
         }
+
+        protected override Dictionary<string, byte[]> SavedState() => new Dictionary<string, byte[]>
+        {
+            ["mode"] = new[] { Mode }, ["battery"] = new[] { Battery }, ["magnet"] = new[] { (byte)(MagnetCalibrated ? 1 : 0) }, ["firmware"] = Encoding.UTF8.GetBytes(FirmwareVersion),
+        };
+
+        protected override void Restore(Dictionary<string, byte[]> state)
+            => (Mode, Battery, MagnetCalibrated, FirmwareVersion) = (state["mode"][0], state["battery"][0], state["magnet"][0] == 1, Encoding.UTF8.GetString(state["firmware"]));
 
         internal byte[] Answer(Guid service, byte[] command)
         {
@@ -219,6 +228,7 @@ namespace Plugin.BLE.StandIn
                     var asked = sensor.Data(Service.Id, data);
                     if (asked != null) await notify.NotifyAsync(asked);
                     await NotifyAsync(sensor.Answer(Service.Id, data));
+                    sensor.Save();
                     // A switched mode takes effect on a restart, once the answer is out: the link drops,
                     // and the sensor is back in range at once.
                     if (Service.Id == PedallingSensorStandIn.Maintenance && data[0] == 0x03)

@@ -6,6 +6,7 @@
 // stand-in subclasses these to answer.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -29,14 +30,17 @@ namespace Plugin.BLE.StandIn
 {
     public class StandInBluetoothLE : IBluetoothLE
     {
-        public StandInBluetoothLE(IAdapter adapter = null, bool isOn = false)
+        readonly StandInAdapter adapter;
+
+        public StandInBluetoothLE(StandInAdapter adapter = null, bool isOn = false)
         {
-            Adapter = adapter ?? new StandInAdapter();
+            this.adapter = adapter ?? new StandInAdapter();
             IsOn = isOn;
         }
 
-        public virtual bool IsOn { get; set; }
-        public IAdapter Adapter { get; }
+        /// <summary>The phone's Bluetooth switch, which is the adapter's.</summary>
+        public virtual bool IsOn { get => adapter.IsOn; set => adapter.IsOn = value; }
+        public IAdapter Adapter => adapter;
     }
 
     /// <summary>
@@ -67,10 +71,23 @@ namespace Plugin.BLE.StandIn
         /// <summary>The devices within reach of the phone.</summary>
         public IList<IDevice> InRange { get; } = new List<IDevice>();
 
+        bool isOn = true;
+        /// <summary>Whether the phone's Bluetooth is on. Switched off, every link drops; until it is on again a scan
+        /// hears nothing and a connect fails.</summary>
+        public bool IsOn
+        {
+            get => isOn;
+            set
+            {
+                isOn = value;
+                if (!value) foreach (var device in ConnectedDevices) LoseConnectionAsync(device).Wait();
+            }
+        }
+
         /// <summary>The devices advertising within reach, restricted to those advertising one of
         /// <paramref name="serviceUuids"/> when it is given.</summary>
         protected virtual IEnumerable<IDevice> DevicesInRange(Guid[] serviceUuids)
-            => InRange.ToArray().Where(d => serviceUuids == null || serviceUuids.Length == 0 || serviceUuids.Any(s => (d as StandInDevice)?.Advertises(s) == true));
+            => InRange.ToArray().Where(d => IsOn).Where(d => serviceUuids == null || serviceUuids.Length == 0 || serviceUuids.Any(s => (d as StandInDevice)?.Advertises(s) == true));
 
         /// <summary>Runs a scan: reports each device in range, then ends after <see cref="ScanTimeout"/>
         /// ms (raising ScanTimeoutElapsed) or when cancelled or stopped. Returns when the scan ends.</summary>
@@ -145,7 +162,7 @@ namespace Plugin.BLE.StandIn
         /// <summary>Makes the link; throws DeviceConnectionException when it cannot.</summary>
         protected virtual Task ConnectNativeAsync(IDevice device, ConnectParameters connectParameters, CancellationToken cancellationToken)
         {
-            if (!(device is StandInDevice standIn)) throw new DeviceConnectionException($"Cannot connect to {device.Name} ({device.Id}).");
+            if (!(device is StandInDevice standIn) || !IsOn) throw new DeviceConnectionException($"Cannot connect to {device.Name} ({device.Id}).");
             standIn.State = DeviceState.Connected;
             return Task.CompletedTask;
         }
@@ -231,6 +248,37 @@ namespace Plugin.BLE.StandIn
             .OfType<StandInCharacteristic>().FirstOrDefault(c => c.Id == characteristicId)?.Received;
 
         public override string ToString() => Name ?? Id.ToString();
+
+        /// <summary>The file that keeps the device's state between runs, as the hardware keeps what it was told (null: none).</summary>
+        public string StateFile { get; private set; }
+
+        /// <summary>The device's state by name, as Save keeps it (SavedState) and Restore takes it back.</summary>
+        protected virtual Dictionary<string, byte[]> SavedState() => new Dictionary<string, byte[]>();
+        protected virtual void Restore(Dictionary<string, byte[]> state) { }
+
+        /// <summary>Keeps the device's state in <paramref name="file"/> from now on, after taking back what it holds.</summary>
+        public void KeepIn(string file)
+        {
+            StateFile = file;
+            if (!File.Exists(file)) return;
+            var state = new Dictionary<string, byte[]>();
+            using (var r = new BinaryReader(File.OpenRead(file)))
+                for (int n = r.ReadInt32(); n > 0; n--) state[r.ReadString()] = r.ReadBytes(r.ReadInt32());
+            Restore(state);
+        }
+
+        /// <summary>Writes the device's state to its StateFile, if it has one.</summary>
+        public void Save()
+        {
+            if (StateFile == null) return;
+            lock (this)
+                using (var w = new BinaryWriter(File.Create(StateFile)))
+                {
+                    var state = SavedState();
+                    w.Write(state.Count);
+                    foreach (var entry in state) { w.Write(entry.Key); w.Write(entry.Value.Length); w.Write(entry.Value); }
+                }
+        }
     }
 
     public class StandInService : IService
