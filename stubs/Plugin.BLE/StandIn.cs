@@ -73,7 +73,7 @@ namespace Plugin.BLE.StandIn
 
         bool isOn = true;
         /// <summary>Whether the phone's Bluetooth is on. Switched off, every link drops; until it is on again a scan
-        /// hears nothing and a connect fails.</summary>
+        /// hears nothing and a connect fails. Switched on, a running scan hears the devices in range.</summary>
         public bool IsOn
         {
             get => isOn;
@@ -81,6 +81,7 @@ namespace Plugin.BLE.StandIn
             {
                 isOn = value;
                 if (!value) foreach (var device in ConnectedDevices) LoseConnectionAsync(device).Wait();
+                else foreach (var device in InRange.ToArray()) Task.Run(() => Advertise(device));
             }
         }
 
