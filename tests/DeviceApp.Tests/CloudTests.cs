@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using DeviceApp.Model.SyvoTor;
 using DeviceApp.Resource;
 using PhoneHost;
@@ -119,6 +120,9 @@ namespace DeviceApp.Tests
         /// Closes the upload popups (BG10) as they come (two uploads give two, in either order),
         /// until one holds every text given, for at most 15 s; returns that one, else the screen.
         /// </summary>
+        /// <summary>A ride of that many minutes, ending now, recorded on the unit; returns its log's name.</summary>
+        static string Ride(int minutes) => Regex.Match(Phone.Do("bike ride " + minutes), @"\d{8}_\d{6}\.fit").Value;
+
         static string UploadPopup(params string[] texts)
         {
             var until = DateTime.UtcNow.AddSeconds(15);
@@ -216,7 +220,7 @@ namespace DeviceApp.Tests
             var uploads = Store()["uploads"]!.AsArray().Count;
 
             // The newest ride, so its row comes first among the sent logs.
-            var log = BikeDevices.CycleComputer.Ride(DateTime.UtcNow.AddMinutes(-5), TimeSpan.FromMinutes(4));
+            var log = Ride(5);
             Assert.Contains(log, UploadPopup(AppResources.UploadedLogdataList, log));
             var kept = Store()["uploads"]!.AsArray().Last()!;
             Assert.Equal(log, (string)kept["file"]!);
@@ -245,7 +249,7 @@ namespace DeviceApp.Tests
             WifiOnly(true);
             UploadByApp();
 
-            var log = BikeDevices.CycleComputer.Ride(DateTime.UtcNow.AddMinutes(-30), TimeSpan.FromMinutes(10));
+            var log = Ride(30);
             var failed = UploadPopup(AppResources.LogUploadFailedFromOffline);
             Assert.Contains(AppResources.NextUploadMessageForWifiOnly, failed);
             Assert.False(Uploaded(log));
@@ -271,7 +275,7 @@ namespace DeviceApp.Tests
             Admin("expire_tokens=cloud");
             var clientTokens = Store()["tokens"]!.AsObject().Count(t => (string)t.Value!["kind"]! == "client");
 
-            var log = BikeDevices.CycleComputer.Ride(DateTime.UtcNow.AddMinutes(-90), TimeSpan.FromMinutes(15));
+            var log = Ride(90);
             Assert.Contains(AppResources.UploadFailedFromExpiredLogin, UploadPopup(AppResources.UploadFailedFromExpiredLogin));
 
             Phone.Do("sleep");

@@ -96,39 +96,30 @@ namespace DeviceApp.Tests
         [Fact]
         public void TakeOverCopiesAnOlderUnitsSettingsToThisOneAndSendsThem()
         {
-            // The rider's older unit: paired, its first bike named, then removed with its settings left in the app.
+            // The rider's older unit, in range: paired, its first bike named, then removed with its settings left in the app.
             Root();
-            var older = new CycleComputerStandIn(BikeDevices.IdOf("P-000002"), "P-000002");
-            BikeDevices.Adapter.InRange.Add(older);
-            try
-            {
-                Do("tap " + AppResources.G003AddNewDevice);
-                Do("tap SGX-CA600");
-                TestApp.WaitFor(10000, "P-000002");
-                Do("tap P-000002");
-                TestApp.WaitFor(30000, "alert: " + AppResources.G003DialogToWizard);
-                Do("answer " + AppResources.Cancel);
-                TestApp.WaitFor(30000, "alert: " + AppResources.C019SetupFinishedPopup);
-                Do("answer " + AppResources.OK);
-                Do("tap P-000002");
-                Do("tap " + AppResources.C001CycleComputerSettings);
-                Do("tap " + AppResources.C002BikeName);
-                Do("type editText OldBike");
-                Do("tap " + AppResources.Update);
-                Do("tap " + AppResources.Close);
-                Do("tap " + AppResources.C001DeleteDevice);
-                Do("answer " + AppResources.OK);
-                Assert.DoesNotContain("P-000002", Do("answer " + AppResources.C001Leave));
-            }
-            finally
-            {
-                BikeDevices.Adapter.InRange.Remove(older);
-            }
+            Do("tap " + AppResources.G003AddNewDevice);
+            Do("tap SGX-CA600");
+            TestApp.WaitFor(10000, "P-000003");
+            Do("tap P-000003");
+            TestApp.WaitFor(30000, "alert: " + AppResources.G003DialogToWizard);
+            Do("answer " + AppResources.Cancel);
+            TestApp.WaitFor(30000, "alert: " + AppResources.C019SetupFinishedPopup);
+            Do("answer " + AppResources.OK);
+            Do("tap P-000003");
+            Do("tap " + AppResources.C001CycleComputerSettings);
+            Do("tap " + AppResources.C002BikeName);
+            Do("type editText OldBike");
+            Do("tap " + AppResources.Update);
+            Do("tap " + AppResources.Close);
+            Do("tap " + AppResources.C001DeleteDevice);
+            Do("answer " + AppResources.OK);
+            Assert.DoesNotContain("P-000003", Do("answer " + AppResources.C001Leave));
 
             Menu();
             Do("tap " + AppResources.C001SetupWizard);
-            Assert.Contains("ID P-000002", Do("tap " + AppResources.C018TakeOverSetup));
-            Do("tap P-000002");
+            Assert.Contains("ID P-000003", Do("tap " + AppResources.C018TakeOverSetup));
+            Do("tap P-000003");
             Do("answer " + AppResources.C019SetupExecute);
             TestApp.WaitFor(30000, "(C025)");
             FinishWizardWithoutWifi();

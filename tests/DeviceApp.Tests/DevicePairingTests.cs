@@ -10,7 +10,6 @@ using DeviceApp.Resource;
 using DeviceApp.View;
 using DeviceApp.View.Popup;
 using PhoneHost;
-using Plugin.BLE;
 using Plugin.BLE.StandIn;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -41,7 +40,7 @@ namespace DeviceApp.Tests
             Platform.Ui.Invoke(() =>
             {
                 var list = Descendants(Screen.Top()).OfType<ListView>().Single();
-                var row = list.TemplatedItems.Single();
+                var row = list.TemplatedItems.First(); // P-000001, the first unit in range
                 list.NotifyRowTapped(0, row);
                 list.NotifyRowTapped(0, row);
             }).Wait();
@@ -60,20 +59,40 @@ namespace DeviceApp.Tests
         public void SearchingWithBluetoothOffGivesTheAlert()
         {
             Home();
-            var bluetooth = (StandInBluetoothLE)CrossBluetoothLE.Current;
             Phone.Do("tap " + AppResources.G003AddNewDevice);
-            bluetooth.IsOn = false;
+            Phone.Do("bluetooth off");
             try
             {
                 Assert.Contains("alert: " + AppResources.BluetoothDisableMessage, Phone.Do("tap " + AppResources.SGX_CA600));
             }
             finally
             {
-                bluetooth.IsOn = true;
+                Phone.Do("bluetooth on");
             }
             Assert.DoesNotContain("alert:", Phone.Do("answer " + AppResources.OK));
             Phone.Do("back");
             Assert.Contains("(G003)", Phone.Do("tap " + AppResources.Close));
+        }
+
+        /// <summary>BG3: Bluetooth switched off drops the unit; on resume the app gives its alert; switched on, the unit connects again.</summary>
+        [Fact]
+        public void BluetoothOffDropsTheUnitAndResumeGivesTheAlert()
+        {
+            TestApp.PairedCycleComputer();
+            Home();
+            Phone.Do("bluetooth off");
+            try
+            {
+                Assert.DoesNotContain($"ID {Unit} | {AppResources.Connected}", Phone.Show());
+                Phone.Do("sleep");
+                Assert.Contains("alert: " + AppResources.BluetoothDisableMessage, Phone.Do("resume"));
+                Phone.Do("answer " + AppResources.OK);
+            }
+            finally
+            {
+                Phone.Do("bluetooth on");
+            }
+            Assert.Contains($"ID {Unit} | {AppResources.Connected}", TestApp.WaitFor(10000, $"ID {Unit} | {AppResources.Connected}"));
         }
 
         /// <summary>

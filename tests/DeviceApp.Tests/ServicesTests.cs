@@ -266,8 +266,8 @@ namespace DeviceApp.Tests
 
         /// <summary>
         /// J28: a unit on older firmware than the server's latest is offered the update in C016;
-        /// under 51 % battery the app refuses, at 80 % it asks the unit to fetch the latest
-        /// version, which the unit then runs.
+        /// under 51 % battery the app refuses; at 80 % but on no Wi-Fi the unit cannot fetch it and
+        /// the app opens C026, where it joins a network; then the unit fetches the latest version and runs it.
         /// </summary>
         [Fact]
         public void FirmwareUpdateNeedsBatteryAndStartsOnTheUnit()
@@ -275,8 +275,8 @@ namespace DeviceApp.Tests
             TestApp.PairedCycleComputer();
             var unit = BikeDevices.CycleComputer;
             var latest = unit.SystemVersion;
-            unit.SystemVersion = "20180301.02.0.00";
-            unit.BatteryLevel = 50;
+            unit.SystemVersion = "20180301.02.0.00"; // no user action puts older firmware on a unit
+            Phone.Do("bike battery unit 50");
             try
             {
                 Resync();
@@ -286,9 +286,19 @@ namespace DeviceApp.Tests
                 Assert.Contains(latest, update);
                 Assert.Contains("alert: " + AppResources.LowBatteryRemainWarning, Phone.Do("tap " + AppResources.C016UpdateFirmwareVersion));
                 Phone.Do("answer " + AppResources.OK);
-                Assert.Equal("20180301.02.0.00", unit.SystemVersion);
 
-                unit.BatteryLevel = 80;
+                Phone.Do("bike battery unit 80");
+                Assert.Contains("alert: " + AppResources.C016AskFWUpdate, Phone.Do("tap " + AppResources.C016UpdateFirmwareVersion));
+                Assert.Contains("alert: " + AppResources.C016PopupWifiNotConnect, Phone.Do("answer " + AppResources.S004Update));
+                Phone.Do("answer " + AppResources.C016WifiSetting);
+                Assert.Contains("- lab-ap", TestApp.WaitFor(8000, "(C026)", "- lab-ap"));
+                Assert.Equal("20180301.02.0.00", unit.SystemVersion);
+                Phone.Do("tap lab-ap");
+                Phone.Do("type EntryInputPassword correct-horse");
+                Phone.Do("tap " + AppResources.Decision);
+                TestApp.WaitFor(8000, AppResources.C026SavedAccessPoint + "\n- lab-ap");
+                Phone.Do("back");
+
                 Assert.Contains("alert: " + AppResources.C016AskFWUpdate, Phone.Do("tap " + AppResources.C016UpdateFirmwareVersion));
                 Assert.Contains(AppResources.C016PopupStartUpdate, Phone.Do("answer " + AppResources.S004Update));
                 Phone.Do("answer " + AppResources.OK);
@@ -297,7 +307,7 @@ namespace DeviceApp.Tests
             finally
             {
                 unit.SystemVersion = latest;
-                unit.BatteryLevel = 100;
+                Phone.Do("bike battery unit 100");
                 Home();
                 Resync();
             }
@@ -343,7 +353,7 @@ namespace DeviceApp.Tests
                     Phone.Do("answer " + AppResources.OK);
                 }
                 CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-                Assert.True(BikeDevices.CycleComputer.NotifyLocationAsync(35.68, 139.76).Result);
+                Assert.Contains("sends its position", Phone.Do("bike gps 35.68 139.76"));
                 CultureInfo.CurrentCulture = culture;
                 byte[] weather = null;
                 TestApp.Until(15000, () => (weather = BikeDevices.CycleComputer.Received(CycleComputerBLEUUID.GenericCommunicationUUID)) != null && BitConverter.ToInt16(weather, 0) == 1);
