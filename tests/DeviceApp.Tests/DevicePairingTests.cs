@@ -74,7 +74,7 @@ namespace DeviceApp.Tests
             Assert.Contains("(G003)", Phone.Do("tap " + AppResources.Close));
         }
 
-        /// <summary>BG3: Bluetooth switched off drops the unit; on resume the app gives its alert; switched on, the unit connects again.</summary>
+        /// <summary>BG3: Bluetooth switched off drops the unit; on resume the app gives its alert; switched on, the unit connects again (then it is removed).</summary>
         [Fact]
         public void BluetoothOffDropsTheUnitAndResumeGivesTheAlert()
         {
@@ -93,6 +93,7 @@ namespace DeviceApp.Tests
                 Phone.Do("bluetooth on");
             }
             Assert.Contains($"ID {Unit} | {AppResources.Connected}", TestApp.WaitFor(10000, $"ID {Unit} | {AppResources.Connected}"));
+            RemoveCycleComputer();
         }
 
         /// <summary>
