@@ -55,9 +55,9 @@ namespace Plugin.BLE.StandIn
                 w.Write((byte)(0x40 | local)); w.Write((byte)0); w.Write((byte)0); w.Write(global); w.Write((byte)fields.Length);
                 foreach (var f in fields) { w.Write(f.Field); w.Write(f.Size); w.Write(f.Type); }
             }
-            // file_id: type 4 (activity), manufacturer 48 (Pioneer), time_created.
+            // file_id: type 4 (activity), manufacturer 255 (development), time_created.
             Define(0, 0, (0, 1, 0x00), (1, 2, 0x84), (4, 4, 0x86));
-            w.Write((byte)0); w.Write((byte)4); w.Write((ushort)48); w.Write(Time(start));
+            w.Write((byte)0); w.Write((byte)4); w.Write((ushort)255); w.Write(Time(start));
             // record: timestamp, position_lat, position_long, distance (cm), speed (mm/s), cadence, power; riding east.
             Define(1, 20, (253, 4, 0x86), (0, 4, 0x85), (1, 4, 0x85), (5, 4, 0x86), (6, 2, 0x84), (4, 1, 0x02), (7, 2, 0x84));
             const double lat = 35.6812, lon = 139.7671;

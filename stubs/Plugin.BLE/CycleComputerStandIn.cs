@@ -140,6 +140,9 @@ namespace Plugin.BLE.StandIn
                 }
         }
 
+        /// <summary>What Device Information reports of the maker and the model (the app shows them and checks neither).</summary>
+        public string Maker { get; set; } = "Stand-in devices";
+        public string Model { get; set; } = "CC-1";
         public string ProtocolVersion { get; set; } = "P_004.004";
         public byte DatabaseVersion { get; set; } = 6;
         public string SystemVersion { get; set; } = "20190625.03.0.00";
@@ -324,8 +327,8 @@ namespace Plugin.BLE.StandIn
             if (id == LogNotification) return UnsentLogCount();
             if (id == SyvoTorNickName) return Encoding.UTF8.GetBytes(SignedInAs ?? "");
             if (id == Bike(0x0808)) return BitConverter.GetBytes((ushort)(int.Parse(Digits) % 65536));
-            var text = id == Bike(0x0809) || id == Sig(0x2a25) ? Digits : id == Sig(0x2a24) ? "SGX-CA600" : id == Sig(0x2a27) ? "1"
-                : id == Sig(0x2a26) || id == Sig(0x2a28) ? SystemVersion : id == Sig(0x2a29) ? "PioneerCorporation" : null;
+            var text = id == Bike(0x0809) || id == Sig(0x2a25) ? Digits : id == Sig(0x2a24) ? Model : id == Sig(0x2a27) ? "1"
+                : id == Sig(0x2a26) || id == Sig(0x2a28) ? SystemVersion : id == Sig(0x2a29) ? Maker : null;
             return text == null ? null : Encoding.UTF8.GetBytes(text);
         }
 

@@ -29,6 +29,10 @@ namespace Plugin.BLE.StandIn
     {
         static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
         static Guid Numbered(Guid service, int n) => Guid.Parse(service.ToString().Substring(0, 7) + n + service.ToString().Substring(8));
+        // What the app's code requires of a sensor word for word, written only here: the maker and the model-number prefix that
+        // PedallingMonitorSensor's interface check compares, and (the constructor's model) the model key that BLEConnector looks
+        // for in the manufacturer data.
+        const string Maker = "PioneerCorporation", ModelPrefix = "SGY-";
         internal static readonly Guid Maintenance = Guid.Parse("83481400-4741-49EF-B97E-1B850FB4243B");
         static readonly Guid LivePedalling = Guid.Parse("E5FD1400-0D1A-41E8-A1C4-9CA68B089B42");
 
@@ -77,7 +81,7 @@ namespace Plugin.BLE.StandIn
 
         internal byte[] Information(Guid id)
         {
-            var text = id == Sig(0x2a29) ? "PioneerCorporation" : id == Sig(0x2a24) ? "SGY-" + Model : id == Sig(0x2a27) ? "1"
+            var text = id == Sig(0x2a29) ? Maker : id == Sig(0x2a24) ? ModelPrefix + Model : id == Sig(0x2a27) ? "1"
                 : id == Sig(0x2a25) ? $"PMS{(IsRight ? 'R' : 'L')}0{Digits}AA" : id == Sig(0x2a26) || id == Sig(0x2a28) ? FirmwareVersion : null;
             return text == null ? null : Encoding.UTF8.GetBytes(text);
         }

@@ -190,15 +190,17 @@ app.MapGet("/api/v2/devices/firmwares/{model}", (HttpRequest r, string model) =>
     if (Data("firmwares.json")[model] is not JsonArray list) return Error(404, 101, "No such model.");
     foreach (var f in list)
     {
-        var zip = new FileInfo(Path.Combine(dataDir, "firmwares", model, f!["firmware_version"] + ".zip"));
-        f["file_size"] = zip.Exists ? zip.Length : 0;
+        var zip = new FileInfo(Path.Combine(dataDir, "firmwares", (string)f!["file"]!));
+        (f["file_size"], f["model_number"]) = (zip.Exists ? zip.Length : 0, model);
+        f.AsObject().Remove("file");
     }
     return Json(list);
 });
 app.MapGet("/api/v2/devices/firmwares/{model}/{version}", (HttpRequest r, string model, string version) =>
 {
     if (Valid(Bearer(r), "cloud", "client") == null) return Error(401, 102, "The token is not valid.");
-    var zip = Path.Combine(dataDir, "firmwares", Path.GetFileName(model), Path.GetFileName(version) + ".zip");
+    var file = (Data("firmwares.json")[model] as JsonArray)?.FirstOrDefault(f => (string?)f!["firmware_version"] == version)?["file"];
+    var zip = file == null ? "" : Path.Combine(dataDir, "firmwares", (string)file!);
     return File.Exists(zip) ? Results.File(zip, "application/zip") : Error(404, 101, "No such firmware.");
 });
 

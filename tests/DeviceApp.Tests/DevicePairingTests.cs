@@ -26,6 +26,7 @@ namespace DeviceApp.Tests
         const string Unit = "P-000001", Left = "PowerSensor_L00001", Right = "PowerSensor_R00001";
 
         static CycleComputerAccessor Units => App.GetCycleComputerAccessor();
+        static string Model => BikeDevices.CycleComputer.Model;
 
         /// <summary>J2: G004 → G005 → the unit: it connects and syncs, and G003 lists it; a second tap while connecting does nothing.</summary>
         [Fact]
@@ -46,7 +47,7 @@ namespace DeviceApp.Tests
             }).Wait();
             var screen = AnswerSetupQuestions();
 
-            Assert.Contains($"- SGX-CA600 | ID {Unit} | {AppResources.Connected}", screen);
+            Assert.Contains($"- {Model} | ID {Unit} | {AppResources.Connected}", screen);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
             var unit = Units.GetRegisteredCycleComputer(Unit);
             Assert.True(unit.Value.IsConnect && unit.Value.IsInitialized);
@@ -108,7 +109,7 @@ namespace DeviceApp.Tests
             PairedSensorSet();
             var rows = Rows(Home());
             Assert.Equal(2, rows.Length);
-            Assert.Equal($"- SGX-CA600 | ID {Unit} | {AppResources.Connected}", rows[0]);
+            Assert.Equal($"- {Model} | ID {Unit} | {AppResources.Connected}", rows[0]);
             Assert.Equal($"- SGY-PM930 L | {Left} | {AppResources.MaintenanceInformation} | {AppResources.Connected} | SGY-PM930 R | {Right} | {AppResources.MaintenanceInformation} | {AppResources.Connected}", rows[1]);
 
             Phone.Do("tap " + Unit);
@@ -118,12 +119,12 @@ namespace DeviceApp.Tests
             Assert.DoesNotContain(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
             rows = Rows(Phone.Do("back"));
             Assert.Contains(Left, rows[0]);
-            Assert.Equal($"- SGX-CA600 | ID {Unit} | {AppResources.Disconnected}", rows[1]);
+            Assert.Equal($"- {Model} | ID {Unit} | {AppResources.Disconnected}", rows[1]);
 
             Phone.Do("tap " + Unit);
             Phone.Do("toggle SwitchId");
             TestApp.WaitFor(10000, "SwitchId: on", AppResources.Connected);
-            Assert.StartsWith("- SGX-CA600", Rows(Phone.Do("back"))[0]);
+            Assert.StartsWith("- " + Model, Rows(Phone.Do("back"))[0]);
             Assert.Contains(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
         }
 
