@@ -1,9 +1,9 @@
 // Stand-in for the Plugin.BLE package (2.x API), which NuGet does not serve here: only the members this app calls.
 // CrossBluetoothLE, and a plain implementation of the contracts: an adapter that scans, connects and
 // raises its events like the phone's, over the devices a host puts in range (none unless it does: the
-// machine has no Bluetooth; BikeDevices.Install puts the bike's devices there). Devices, services,
-// characteristics and descriptors keep the last bytes written to them and return them on read; a device
-// stand-in subclasses these to answer.
+// machine has no Bluetooth; BikeDevices.Install puts the bike's devices there), with the phone's Bluetooth
+// switch (IsOn). Devices, services, characteristics and descriptors keep the last bytes written to them and
+// return them on read; a device stand-in subclasses these to answer, and can keep its state in a file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,7 +88,7 @@ namespace Plugin.BLE.StandIn
         /// <summary>The devices advertising within reach, restricted to those advertising one of
         /// <paramref name="serviceUuids"/> when it is given.</summary>
         protected virtual IEnumerable<IDevice> DevicesInRange(Guid[] serviceUuids)
-            => InRange.ToArray().Where(d => IsOn).Where(d => serviceUuids == null || serviceUuids.Length == 0 || serviceUuids.Any(s => (d as StandInDevice)?.Advertises(s) == true));
+            => InRange.ToArray().Where(d => IsOn && (serviceUuids == null || serviceUuids.Length == 0 || serviceUuids.Any(s => (d as StandInDevice)?.Advertises(s) == true)));
 
         /// <summary>Runs a scan: reports each device in range, then ends after <see cref="ScanTimeout"/>
         /// ms (raising ScanTimeoutElapsed) or when cancelled or stopped. Returns when the scan ends.</summary>
