@@ -2,7 +2,8 @@
 // as a FIT activity file (file_id, then a record every 5 s: time, position, distance, speed, cadence,
 // power), computed from the ride's start, length and speed. Until the app has read a log to its last
 // chunk it counts as not yet sent: LogNotification reads and notifies that count (u16), and a log
-// downloaded in full leaves the list. A reset unit holds one ride, taken two hours before it came in range.
+// downloaded in full leaves the list. A reset unit holds none; a ride is recorded on the unit itself (the host's
+// `bike ride`).
 using System;
 using System.IO;
 using System.Linq;
@@ -22,6 +23,7 @@ namespace Plugin.BLE.StandIn
         {
             var name = start.ToUniversalTime().ToString("yyyyMMdd_HHmmss") + ".fit";
             files[name] = (LogFileType, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), RideLog(start.ToUniversalTime(), length, kmh));
+            Save();
             _ = LogCountCharacteristic().NotifyAsync(UnsentLogCount());
             return name;
         }
@@ -35,7 +37,10 @@ namespace Plugin.BLE.StandIn
         {
             if (c.Cursor * ChunkSize >= download.Length && readied != null && files.TryGetValue(readied, out var file) && file.Type == LogFileType
                 && files.TryRemove(readied, out _))
+            {
+                Save();
                 _ = LogCountCharacteristic().NotifyAsync(UnsentLogCount());
+            }
             return chunk;
         }
 
@@ -50,9 +55,9 @@ namespace Plugin.BLE.StandIn
                 w.Write((byte)(0x40 | local)); w.Write((byte)0); w.Write((byte)0); w.Write(global); w.Write((byte)fields.Length);
                 foreach (var f in fields) { w.Write(f.Field); w.Write(f.Size); w.Write(f.Type); }
             }
-            // file_id: type 4 (activity), manufacturer 48 (Pioneer), time_created.
+            // file_id: type 4 (activity), manufacturer 255 (development), time_created.
             Define(0, 0, (0, 1, 0x00), (1, 2, 0x84), (4, 4, 0x86));
-            w.Write((byte)0); w.Write((byte)4); w.Write((ushort)48); w.Write(Time(start));
+            w.Write((byte)0); w.Write((byte)4); w.Write((ushort)255); w.Write(Time(start));
             // record: timestamp, position_lat, position_long, distance (cm), speed (mm/s), cadence, power; riding east.
             Define(1, 20, (253, 4, 0x86), (0, 4, 0x85), (1, 4, 0x85), (5, 4, 0x86), (6, 2, 0x84), (4, 1, 0x02), (7, 2, 0x84));
             const double lat = 35.6812, lon = 139.7671;

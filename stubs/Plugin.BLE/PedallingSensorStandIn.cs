@@ -8,7 +8,8 @@
 //   the command: [0][command][1: done][sub-command on Maintenance, else 0][details], after the data the
 //   command asks for on the service's notify characteristic. The details come from the sensor's state,
 //   which the commands change (mode, magnet calibration, force preview); a switched mode takes effect on
-//   a restart, which drops the link.
+//   a restart, which drops the link. It keeps its mode, battery, magnet calibration and firmware between runs
+//   once a host gives it a file (BikeDevices.Install).
 // - Its crank turns at the rider's steady Cadence with a mean Torque (a plain pedalling model, Force):
 //   every 100 ms a force-preview sample while one is asked for, and at each revolution the magnet
 //   calibration's count while it runs, else a live-pedalling frame, on the notify characteristics that
@@ -28,6 +29,10 @@ namespace Plugin.BLE.StandIn
     {
         static Guid Sig(int n) => Guid.Parse($"{n:x8}-0000-1000-8000-00805f9b34fb");
         static Guid Numbered(Guid service, int n) => Guid.Parse(service.ToString().Substring(0, 7) + n + service.ToString().Substring(8));
+        // What the app's code requires of a sensor word for word, written only here: the maker and the model-number prefix that
+        // PedallingMonitorSensor's interface check compares, and (the constructor's model) the model key that BLEConnector looks
+        // for in the manufacturer data.
+        const string Maker = "PioneerCorporation", ModelPrefix = "SGY-";
         internal static readonly Guid Maintenance = Guid.Parse("83481400-4741-49EF-B97E-1B850FB4243B");
         static readonly Guid LivePedalling = Guid.Parse("E5FD1400-0D1A-41E8-A1C4-9CA68B089B42");
 
@@ -76,7 +81,7 @@ namespace Plugin.BLE.StandIn
 
         internal byte[] Information(Guid id)
         {
-            var text = id == Sig(0x2a29) ? "PioneerCorporation" : id == Sig(0x2a24) ? "SGY-" + Model : id == Sig(0x2a27) ? "1"
+            var text = id == Sig(0x2a29) ? Maker : id == Sig(0x2a24) ? ModelPrefix + Model : id == Sig(0x2a27) ? "1"
                 : id == Sig(0x2a25) ? $"PMS{(IsRight ? 'R' : 'L')}0{Digits}AA" : id == Sig(0x2a26) || id == Sig(0x2a28) ? FirmwareVersion : null;
             return text == null ? null : Encoding.UTF8.GetBytes(text);
         }
@@ -92,6 +97,14 @@ namespace Plugin.BLE.StandIn
             return BitConverter.GetBytes((short)0).Concat(BitConverter.GetBytes((short)user.Length)).Concat(BitConverter.GetBytes((short)16))
                 .Concat(user).Concat(new byte[16]).ToArray();
         }
+
+        protected override Dictionary<string, byte[]> SavedState() => new Dictionary<string, byte[]>
+        {
+            ["mode"] = new[] { Mode }, ["battery"] = new[] { Battery }, ["magnet"] = new[] { (byte)(MagnetCalibrated ? 1 : 0) }, ["firmware"] = Encoding.UTF8.GetBytes(FirmwareVersion),
+        };
+
+        protected override void Restore(Dictionary<string, byte[]> state)
+            => (Mode, Battery, MagnetCalibrated, FirmwareVersion) = (state["mode"][0], state["battery"][0], state["magnet"][0] == 1, Encoding.UTF8.GetString(state["firmware"]));
 
         internal byte[] Answer(Guid service, byte[] command)
         {
@@ -219,6 +232,7 @@ namespace Plugin.BLE.StandIn
                     var asked = sensor.Data(Service.Id, data);
                     if (asked != null) await notify.NotifyAsync(asked);
                     await NotifyAsync(sensor.Answer(Service.Id, data));
+                    sensor.Save();
                     // A switched mode takes effect on a restart, once the answer is out: the link drops,
                     // and the sensor is back in range at once.
                     if (Service.Id == PedallingSensorStandIn.Maintenance && data[0] == 0x03)

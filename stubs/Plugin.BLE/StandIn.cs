@@ -1,11 +1,12 @@
 // Stand-in for the Plugin.BLE package (2.x API), which NuGet does not serve here: only the members this app calls.
 // CrossBluetoothLE, and a plain implementation of the contracts: an adapter that scans, connects and
 // raises its events like the phone's, over the devices a host puts in range (none unless it does: the
-// machine has no Bluetooth; BikeDevices.Install puts the bike's devices there). Devices, services,
-// characteristics and descriptors keep the last bytes written to them and return them on read; a device
-// stand-in subclasses these to answer.
+// machine has no Bluetooth; BikeDevices.Install puts the bike's devices there), with the phone's Bluetooth
+// switch (IsOn). Devices, services, characteristics and descriptors keep the last bytes written to them and
+// return them on read; a device stand-in subclasses these to answer, and can keep its state in a file.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -29,14 +30,17 @@ namespace Plugin.BLE.StandIn
 {
     public class StandInBluetoothLE : IBluetoothLE
     {
-        public StandInBluetoothLE(IAdapter adapter = null, bool isOn = false)
+        readonly StandInAdapter adapter;
+
+        public StandInBluetoothLE(StandInAdapter adapter = null, bool isOn = false)
         {
-            Adapter = adapter ?? new StandInAdapter();
+            this.adapter = adapter ?? new StandInAdapter();
             IsOn = isOn;
         }
 
-        public virtual bool IsOn { get; set; }
-        public IAdapter Adapter { get; }
+        /// <summary>The phone's Bluetooth switch, which is the adapter's.</summary>
+        public virtual bool IsOn { get => adapter.IsOn; set => adapter.IsOn = value; }
+        public IAdapter Adapter => adapter;
     }
 
     /// <summary>
@@ -67,10 +71,24 @@ namespace Plugin.BLE.StandIn
         /// <summary>The devices within reach of the phone.</summary>
         public IList<IDevice> InRange { get; } = new List<IDevice>();
 
+        bool isOn = true;
+        /// <summary>Whether the phone's Bluetooth is on. Switched off, every link drops; until it is on again a scan
+        /// hears nothing and a connect fails. Switched on, a running scan hears the devices in range.</summary>
+        public bool IsOn
+        {
+            get => isOn;
+            set
+            {
+                isOn = value;
+                if (!value) foreach (var device in ConnectedDevices) LoseConnectionAsync(device).Wait();
+                else foreach (var device in InRange.ToArray()) Task.Run(() => Advertise(device));
+            }
+        }
+
         /// <summary>The devices advertising within reach, restricted to those advertising one of
         /// <paramref name="serviceUuids"/> when it is given.</summary>
         protected virtual IEnumerable<IDevice> DevicesInRange(Guid[] serviceUuids)
-            => InRange.ToArray().Where(d => serviceUuids == null || serviceUuids.Length == 0 || serviceUuids.Any(s => (d as StandInDevice)?.Advertises(s) == true));
+            => InRange.ToArray().Where(d => IsOn && (serviceUuids == null || serviceUuids.Length == 0 || serviceUuids.Any(s => (d as StandInDevice)?.Advertises(s) == true)));
 
         /// <summary>Runs a scan: reports each device in range, then ends after <see cref="ScanTimeout"/>
         /// ms (raising ScanTimeoutElapsed) or when cancelled or stopped. Returns when the scan ends.</summary>
@@ -145,7 +163,7 @@ namespace Plugin.BLE.StandIn
         /// <summary>Makes the link; throws DeviceConnectionException when it cannot.</summary>
         protected virtual Task ConnectNativeAsync(IDevice device, ConnectParameters connectParameters, CancellationToken cancellationToken)
         {
-            if (!(device is StandInDevice standIn)) throw new DeviceConnectionException($"Cannot connect to {device.Name} ({device.Id}).");
+            if (!(device is StandInDevice standIn) || !IsOn) throw new DeviceConnectionException($"Cannot connect to {device.Name} ({device.Id}).");
             standIn.State = DeviceState.Connected;
             return Task.CompletedTask;
         }
@@ -231,6 +249,37 @@ namespace Plugin.BLE.StandIn
             .OfType<StandInCharacteristic>().FirstOrDefault(c => c.Id == characteristicId)?.Received;
 
         public override string ToString() => Name ?? Id.ToString();
+
+        /// <summary>The file that keeps the device's state between runs, as the hardware keeps what it was told (null: none).</summary>
+        public string StateFile { get; private set; }
+
+        /// <summary>The device's state by name, as Save keeps it (SavedState) and Restore takes it back.</summary>
+        protected virtual Dictionary<string, byte[]> SavedState() => new Dictionary<string, byte[]>();
+        protected virtual void Restore(Dictionary<string, byte[]> state) { }
+
+        /// <summary>Keeps the device's state in <paramref name="file"/> from now on, after taking back what it holds.</summary>
+        public void KeepIn(string file)
+        {
+            StateFile = file;
+            if (!File.Exists(file)) return;
+            var state = new Dictionary<string, byte[]>();
+            using (var r = new BinaryReader(File.OpenRead(file)))
+                for (int n = r.ReadInt32(); n > 0; n--) state[r.ReadString()] = r.ReadBytes(r.ReadInt32());
+            Restore(state);
+        }
+
+        /// <summary>Writes the device's state to its StateFile, if it has one.</summary>
+        public void Save()
+        {
+            if (StateFile == null) return;
+            lock (this)
+                using (var w = new BinaryWriter(File.Create(StateFile)))
+                {
+                    var state = SavedState();
+                    w.Write(state.Count);
+                    foreach (var entry in state) { w.Write(entry.Key); w.Write(entry.Value.Length); w.Write(entry.Value); }
+                }
+        }
     }
 
     public class StandInService : IService

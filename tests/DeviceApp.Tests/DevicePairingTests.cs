@@ -10,7 +10,6 @@ using DeviceApp.Resource;
 using DeviceApp.View;
 using DeviceApp.View.Popup;
 using PhoneHost;
-using Plugin.BLE;
 using Plugin.BLE.StandIn;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -27,6 +26,7 @@ namespace DeviceApp.Tests
         const string Unit = "P-000001", Left = "PowerSensor_L00001", Right = "PowerSensor_R00001";
 
         static CycleComputerAccessor Units => App.GetCycleComputerAccessor();
+        static string Model => BikeDevices.CycleComputer.Model;
 
         /// <summary>J2: G004 → G005 → the unit: it connects and syncs, and G003 lists it; a second tap while connecting does nothing.</summary>
         [Fact]
@@ -41,13 +41,13 @@ namespace DeviceApp.Tests
             Platform.Ui.Invoke(() =>
             {
                 var list = Descendants(Screen.Top()).OfType<ListView>().Single();
-                var row = list.TemplatedItems.Single();
+                var row = list.TemplatedItems.First(); // P-000001, the first unit in range
                 list.NotifyRowTapped(0, row);
                 list.NotifyRowTapped(0, row);
             }).Wait();
             var screen = AnswerSetupQuestions();
 
-            Assert.Contains($"- SGX-CA600 | ID {Unit} | {AppResources.Connected}", screen);
+            Assert.Contains($"- {Model} | ID {Unit} | {AppResources.Connected}", screen);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
             var unit = Units.GetRegisteredCycleComputer(Unit);
             Assert.True(unit.Value.IsConnect && unit.Value.IsInitialized);
@@ -60,20 +60,41 @@ namespace DeviceApp.Tests
         public void SearchingWithBluetoothOffGivesTheAlert()
         {
             Home();
-            var bluetooth = (StandInBluetoothLE)CrossBluetoothLE.Current;
             Phone.Do("tap " + AppResources.G003AddNewDevice);
-            bluetooth.IsOn = false;
+            Phone.Do("bluetooth off");
             try
             {
                 Assert.Contains("alert: " + AppResources.BluetoothDisableMessage, Phone.Do("tap " + AppResources.SGX_CA600));
             }
             finally
             {
-                bluetooth.IsOn = true;
+                Phone.Do("bluetooth on");
             }
             Assert.DoesNotContain("alert:", Phone.Do("answer " + AppResources.OK));
             Phone.Do("back");
             Assert.Contains("(G003)", Phone.Do("tap " + AppResources.Close));
+        }
+
+        /// <summary>BG3: Bluetooth switched off drops the unit; on resume the app gives its alert; switched on, the unit connects again (then it is removed).</summary>
+        [Fact]
+        public void BluetoothOffDropsTheUnitAndResumeGivesTheAlert()
+        {
+            TestApp.PairedCycleComputer();
+            Home();
+            Phone.Do("bluetooth off");
+            try
+            {
+                Assert.DoesNotContain($"ID {Unit} | {AppResources.Connected}", Phone.Show());
+                Phone.Do("sleep");
+                Assert.Contains("alert: " + AppResources.BluetoothDisableMessage, Phone.Do("resume"));
+                Phone.Do("answer " + AppResources.OK);
+            }
+            finally
+            {
+                Phone.Do("bluetooth on");
+            }
+            Assert.Contains($"ID {Unit} | {AppResources.Connected}", TestApp.WaitFor(10000, $"ID {Unit} | {AppResources.Connected}"));
+            RemoveCycleComputer();
         }
 
         /// <summary>
@@ -88,7 +109,7 @@ namespace DeviceApp.Tests
             PairedSensorSet();
             var rows = Rows(Home());
             Assert.Equal(2, rows.Length);
-            Assert.Equal($"- SGX-CA600 | ID {Unit} | {AppResources.Connected}", rows[0]);
+            Assert.Equal($"- {Model} | ID {Unit} | {AppResources.Connected}", rows[0]);
             Assert.Equal($"- SGY-PM930 L | {Left} | {AppResources.MaintenanceInformation} | {AppResources.Connected} | SGY-PM930 R | {Right} | {AppResources.MaintenanceInformation} | {AppResources.Connected}", rows[1]);
 
             Phone.Do("tap " + Unit);
@@ -98,12 +119,12 @@ namespace DeviceApp.Tests
             Assert.DoesNotContain(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
             rows = Rows(Phone.Do("back"));
             Assert.Contains(Left, rows[0]);
-            Assert.Equal($"- SGX-CA600 | ID {Unit} | {AppResources.Disconnected}", rows[1]);
+            Assert.Equal($"- {Model} | ID {Unit} | {AppResources.Disconnected}", rows[1]);
 
             Phone.Do("tap " + Unit);
             Phone.Do("toggle SwitchId");
             Assert.Contains($"{BikeDevices.CycleComputer.BatteryLevel} %", TestApp.WaitFor(10000, "SwitchId: on", AppResources.Connected, " %"));
-            Assert.StartsWith("- SGX-CA600", Rows(Phone.Do("back"))[0]);
+            Assert.StartsWith("- " + Model, Rows(Phone.Do("back"))[0]);
             Assert.Contains(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
         }
 
