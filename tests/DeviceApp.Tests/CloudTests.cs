@@ -290,7 +290,7 @@ namespace DeviceApp.Tests
             Assert.Contains(AppResources.UploadFailedFromExpiredLogin, UploadPopup(AppResources.UploadFailedFromExpiredLogin));
             Assert.True(TestApp.Until(5000, () => Store()["tokens"]!.AsObject().Count(t => (string)t.Value!["kind"]! == "client") > clientTokens
                 && App.GetSyvoTorAccessor().GetCacheMaps().Continents.Count > 0
-                && DeviceApp.Model.DataProvider.DataProviderAccessor.GetCacheDataProvider().GetFirmwares("ca600").Any()));
+                && DeviceApp.Model.DataProvider.DataProviderAccessor.GetCacheDataProvider().GetFirmwares(DeviceApp.Model.SyvoTor.SyvoTorAccessor.CYCLO_SPHERE_FIRMWARE_CA600).Any()));
             Assert.False(Uploaded(log));
 
             SignIn();

@@ -491,7 +491,7 @@ namespace DeviceApp.Tests
             {
                 var info = Menu(AppResources.C001DeviceInformation);
                 Assert.Contains("(C017)", info);
-                Assert.Contains("CA600", info);
+                Assert.Contains(BikeDevices.CycleComputer.Model, info);
                 Assert.Contains("000001", info);
                 Assert.Contains(BikeDevices.CycleComputer.SystemVersion, info);
                 Assert.Equal(BikeDevices.CycleComputer.SystemVersion, Unit.Value.FirmwareVersion);

@@ -111,7 +111,7 @@ namespace DeviceApp.Tests
             // The rider's older unit, in range: paired, its first bike named, then removed with its settings left in the app.
             Root();
             Do("tap " + AppResources.G003AddNewDevice);
-            Do("tap SGX-CA600");
+            Do("tap " + AppResources.SGX_CA600);
             TestApp.WaitFor(10000, "P-000003");
             Do("tap P-000003");
             TestApp.WaitFor(30000, "alert: " + AppResources.G003DialogToWizard);

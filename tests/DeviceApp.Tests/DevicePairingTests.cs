@@ -110,7 +110,7 @@ namespace DeviceApp.Tests
             var rows = Rows(Home());
             Assert.Equal(2, rows.Length);
             Assert.Equal($"- {Model} | ID {Unit} | {AppResources.Connected}", rows[0]);
-            Assert.Equal($"- SGY-PM930 L | {Left} | {AppResources.MaintenanceInformation} | {AppResources.Connected} | SGY-PM930 R | {Right} | {AppResources.MaintenanceInformation} | {AppResources.Connected}", rows[1]);
+            Assert.Equal($"- {AppResources.SGY_PM930L} | {Left} | {AppResources.MaintenanceInformation} | {AppResources.Connected} | {AppResources.SGY_PM930R} | {Right} | {AppResources.MaintenanceInformation} | {AppResources.Connected}", rows[1]);
 
             Phone.Do("tap " + Unit);
             Phone.Do("toggle SwitchId");
@@ -161,7 +161,7 @@ namespace DeviceApp.Tests
             TestApp.WaitFor(10000, Left);
             Phone.Do("tap " + Left);
             TestApp.WaitFor(10000, "alert: " + AppResources.G003DialogToWizard);
-            Assert.Equal($"- SGY-PM930 L | {Left} | {AppResources.MaintenanceInformation} | {AppResources.Connected}", Rows(Phone.Do("answer " + AppResources.Cancel)).Single());
+            Assert.Equal($"- {AppResources.SGY_PM930L} | {Left} | {AppResources.MaintenanceInformation} | {AppResources.Connected}", Rows(Phone.Do("answer " + AppResources.Cancel)).Single());
 
             OpenSensor(Left);
             Phone.Do("tap " + AppResources.S001AddRightSensor);
@@ -180,7 +180,7 @@ namespace DeviceApp.Tests
             Assert.Contains("alert: " + AppResources.S001LeftRightIndependentDialogSingle, Phone.Do("tap " + AppResources.S001LeftRightIndependent));
             Phone.Do("answer " + AppResources.OK);
             var rows = Rows(WaitUntil(20000, screen => screen.Contains("(G003)") && Rows(screen).Length == 2));
-            Assert.Equal(new[] { $"- SGY-PM930 R | {Right}", $"- SGY-PM930 L | {Left}" }, rows.Select(r => r.Substring(0, r.IndexOf(" | ", 16))));
+            Assert.Equal(new[] { $"- {AppResources.SGY_PM930R} | {Right}", $"- {AppResources.SGY_PM930L} | {Left}" }, rows.Select(r => r.Substring(0, r.IndexOf(" | ", 16))));
             Assert.All(App.GetPedallingMonitorSensorAccessor().GetRegisteredPedallingMonitorSensors(), s => Assert.True(string.IsNullOrEmpty(s.PairDeviceId)));
 
             RemoveSensors();

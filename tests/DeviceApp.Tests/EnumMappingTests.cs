@@ -27,7 +27,7 @@ namespace DeviceApp.Tests
         public async Task LeftPedallingMonitorRecordIsReadAsPedallingMonitorSensor()
         {
             _ = TestApp.FirstScreen; // the BLE task queue posts each step to the phone's main thread
-            var device = new StandInDevice(Guid.NewGuid(), "CA600") { State = DeviceState.Connected };
+            var device = new StandInDevice(Guid.NewGuid(), "unit") { State = DeviceState.Connected };
             var service = new StandInService(Guid.NewGuid(), device);
             // Flags: enabled, connected, ANT, firmware and torque present; bike 1; sensor type 0x41
             // (PMS_L); battery 2; firmware 1234; torque -3; auto zero on; ANT id 12345; name "L".
@@ -48,8 +48,8 @@ namespace DeviceApp.Tests
             Assert.Equal("12345", details.DeviceID);
             Assert.Equal(DEVICE_STATUS.CONNECTED, details.DeviceStatus);
 
-            var table = Assert.IsType<BikePedallingMonitorSensorTable>(details.ToSensor(7, "maker", "SGY-PM930"));
-            Assert.Equal("SGY-PM930", table.ModelNumber);
+            var table = Assert.IsType<BikePedallingMonitorSensorTable>(details.ToSensor(7, "maker", "model"));
+            Assert.Equal("model", table.ModelNumber);
             Assert.Equal("1.234", table.FirmwareVersion);
             Assert.Equal(BATTERY_STATUS.GOOD, table.BatteryState);
         }

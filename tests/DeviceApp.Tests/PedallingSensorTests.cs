@@ -33,7 +33,7 @@ namespace DeviceApp.Tests
             if (list.Contains("PowerSensor_R00001"))
                 return list;
             Phone.Do("tap " + AppResources.G003AddNewDevice);
-            Phone.Do("tap SGY-PM930");
+            Phone.Do("tap " + AppResources.SGY_PM930);
             TestApp.WaitFor(10000, "PowerSensor_L00001");
             Phone.Do("tap PowerSensor_L00001");
             TestApp.WaitFor(20000, "PowerSensor_R00001");
@@ -256,7 +256,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J46: the firmware update downloads the server's pm930 firmware and flashes each side in
+        /// J46: the firmware update downloads the server's sensor firmware and flashes each side in
         /// turn through IDFUService, which leaves the sensors running the image's version; a sensor
         /// whose battery is low is refused first, with the app's message.
         /// </summary>
@@ -287,7 +287,7 @@ namespace DeviceApp.Tests
                 Assert.Contains("PowerSensor_L00001\nConnected\n" + AppResources.S004CurrentVersion + "\n1.002\n[" + AppResources.S004Latest + "]", done);
                 Assert.Contains("PowerSensor_R00001\nConnected\n" + AppResources.S004CurrentVersion + "\n1.002\n[" + AppResources.S004Latest + "]", done);
                 Assert.Equal(("1.002", "1.002"), (Left.FirmwareVersion, Right.FirmwareVersion));
-                Assert.True(File.Exists(Path.Combine(DeviceAppPath.GetFirmwareDirectory(), "pm930", "1.002.zip")));
+                Assert.True(File.Exists(Path.Combine(DeviceAppPath.GetFirmwareDirectory(), DeviceApp.Model.SyvoTor.SyvoTorAccessor.CYCLO_SPHERE_FIRMWARE_PMS930, "1.002.zip")));
             }
             finally
             {
@@ -314,7 +314,7 @@ namespace DeviceApp.Tests
             {
                 Phone.Do("tap PowerSensor_L00001");
                 var left = Phone.Do("tap " + AppResources.S001DeviceInfo);
-                Assert.Contains("SGY-PM930\n", left);
+                Assert.Contains(Left.Model + "\n", left);
                 Assert.Contains("PMSL000001AA", left);
                 Assert.Contains("\n" + Left.FirmwareVersion + "\n", left);
                 Assert.Contains("PMSR000001AA", Phone.Do("tap PowerSensor_R00001"));

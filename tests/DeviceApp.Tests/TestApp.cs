@@ -60,7 +60,7 @@ namespace DeviceApp.Tests
             if (list.Contains("P-000001"))
                 return list;
             Phone.Do("tap " + AppResources.G003AddNewDevice);
-            Phone.Do("tap SGX-CA600");
+            Phone.Do("tap " + AppResources.SGX_CA600);
             WaitFor(10000, "P-000001");
             Phone.Do("tap P-000001");
             WaitFor(30000, "alert: " + AppResources.G003DialogToWizard);
