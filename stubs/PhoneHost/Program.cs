@@ -2,8 +2,9 @@
 // App, load it), then reads the user's touch from standard input, one command a line, and prints
 // what the screen shows after each on standard output (the app's and the servers' logs go to
 // standard error):
-//   show | tab N | tap TEXT | type NAME TEXT | toggle NAME | pick NAME ITEM | answer TEXT | back
-//   wait MS | sleep | resume | open ARG | notify APP TITLE TEXT | quit   (end of input quits)
+//   show | tab N | tap TEXT | hold TEXT | type NAME TEXT | toggle NAME | pick NAME ITEM | slide NAME VALUE
+//   drag ROW POSITION | pull | answer TEXT | back | wait MS | sleep | resume | open ARG | notify APP TITLE TEXT
+//   quit   (end of input quits)
 // and what the user does outside the app (World.cs):
 //   bluetooth on|off                 the phone's Bluetooth switch (off drops every link; a scan finds nothing, a connect fails)
 //   bike gps LAT LON                 the cycle computer gets a GPS fix (its GPS-info record and location message report it)

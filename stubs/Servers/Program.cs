@@ -11,7 +11,7 @@
 //   /openweathermap/ api.openweathermap.org: data/2.5/weather
 //   /ublox/          offline-live1.services.u-blox.com: GetOfflineData.ashx (the A-GPS file)
 //   /google/, /facebook/  their oauth/{authorize,token} (Google, Facebook sign-in)
-//   /admin           a test's own switches (maintenance, Strava paid, legal version, token expiry)
+//   /admin           a test's own switches (maintenance, Strava paid, legal version, token expiry, a firmware release)
 //                    and a view of what the server keeps
 // Sign-in pages are not rebuilt: each oauth/authorize answers at once with the redirect that a
 // signed-in user would get (the user is login_hint, else the first account of data/cloud.json);
@@ -45,7 +45,7 @@ foreach (var seed in cloud["accounts"]!.AsArray())
     if (!accounts.ContainsKey((string)seed!["email"]!)) AddAccount((string)seed["email"]!, (string?)seed["password"], seed["profile"]?.AsObject());
 var defaultUser = (string)cloud["accounts"]![0]!["email"]!;
 // A test's switches last one run: each start is out of maintenance, unpaid, on the data's terms.
-state["maintenance"] = false; state["strava_paid"] = false; state["legal_version"] = (string)cloud["legal"]!["version"]!;
+state["maintenance"] = false; state["strava_paid"] = false; state["firmware_release"] = false; state["legal_version"] = (string)cloud["legal"]!["version"]!;
 Save();
 
 var builder = WebApplication.CreateSlimBuilder();
@@ -188,11 +188,15 @@ app.MapGet("/api/v2/devices/firmwares/{model}", (HttpRequest r, string model) =>
 {
     if (Valid(Bearer(r), "cloud", "client") == null) return Error(401, 102, "The token is not valid.");
     if (Data("firmwares.json")[model] is not JsonArray list) return Error(404, 101, "No such model.");
+    // A version marked "release" is listed once a test has released it (firmware_release=on).
+    foreach (var f in list.Where(f => f!["release"] != null && !(bool)state["firmware_release"]!).ToList())
+        list.Remove(f);
     foreach (var f in list)
     {
         var zip = new FileInfo(Path.Combine(dataDir, "firmwares", (string)f!["file"]!));
         (f["file_size"], f["model_number"]) = (zip.Exists ? zip.Length : 0, model);
         f.AsObject().Remove("file");
+        f.AsObject().Remove("release");
     }
     return Json(list);
 });
@@ -332,10 +336,11 @@ app.MapGet("/ublox/GetOfflineData.ashx", () => DataFile("", "agps.ubx", "applica
 app.MapGet("/admin", () => Json(state));
 app.MapPost("/admin", (HttpRequest r) =>
 {
-    // maintenance=on|off, strava_paid=true|false, legal_version=V, expire_tokens=SERVICE|all
+    // maintenance=on|off, strava_paid=true|false, legal_version=V, expire_tokens=SERVICE|all, firmware_release=on|off
     if (r.Query.ContainsKey("maintenance")) state["maintenance"] = r.Query["maintenance"] == "on";
     if (r.Query.ContainsKey("strava_paid")) state["strava_paid"] = r.Query["strava_paid"] == "true";
     if (r.Query.ContainsKey("legal_version")) state["legal_version"] = r.Query["legal_version"].ToString();
+    if (r.Query.ContainsKey("firmware_release")) state["firmware_release"] = r.Query["firmware_release"] == "on";
     var expire = r.Query["expire_tokens"].ToString();
     foreach (var t in tokens.Select(e => e.Value!).Where(t => (string?)t["kind"] is "access" or "user" or "client" && (expire == "all" || (string?)t["service"] == expire)))
         t["expired"] = true;

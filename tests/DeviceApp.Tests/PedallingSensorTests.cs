@@ -168,7 +168,7 @@ namespace DeviceApp.Tests
                 Assert.Contains(AppResources.S002LResult + AppResources.S002ResultSuccess, done);
                 Assert.Contains(AppResources.S002RResult + AppResources.S002ResultSuccess, done);
 
-                Right.Battery = 4;
+                Phone.Do("bike battery right 30");
                 Phone.Do("tap " + AppResources.S002Btn);
                 var failed = TestApp.WaitFor(10000, AppResources.S002ResultLowBattery);
                 Assert.Contains(AppResources.S002RResult + string.Format(AppResources.S002ResultFailure, 1), failed);
@@ -176,7 +176,8 @@ namespace DeviceApp.Tests
             }
             finally
             {
-                (Left.Cadence, Right.Cadence, Right.Battery) = (50, 50, 1);
+                (Left.Cadence, Right.Cadence) = (50, 50);
+                Phone.Do("bike battery right 100");
                 Phone.Do("tap " + AppResources.Close);
                 Phone.Do("back");
             }
@@ -264,7 +265,8 @@ namespace DeviceApp.Tests
         public void FirmwareUpdateFlashesTheServersImageAndRefusesALowBattery()
         {
             PairedSensors();
-            (Left.FirmwareVersion, Left.Battery, Right.FirmwareVersion) = ("1.000", 4, "1.000");
+            (Left.FirmwareVersion, Right.FirmwareVersion) = ("1.000", "1.000");
+            Phone.Do("bike battery left 30");
             Restart(Left);
             Restart(Right);
             try
@@ -277,7 +279,7 @@ namespace DeviceApp.Tests
                 Phone.Do("answer " + AppResources.OK);
                 Phone.Do("tap " + AppResources.Close);
 
-                Left.Battery = 1;
+                Phone.Do("bike battery left 100");
                 Restart(Left);
                 Phone.Do("tap " + AppResources.S001FWUpdate);
                 TestApp.WaitFor(5000, "alert: ");
@@ -291,7 +293,7 @@ namespace DeviceApp.Tests
             }
             finally
             {
-                Left.Battery = 1;
+                Phone.Do("bike battery left 100");
                 Phone.Do("tap " + AppResources.Close);
                 Phone.Do("back");
             }
@@ -307,7 +309,8 @@ namespace DeviceApp.Tests
         public void DeviceAndMaintenanceInformationShowWhatTheSensorsReport()
         {
             PairedSensors();
-            (Left.MagnetCalibrated, Right.MagnetCalibrated, Right.Battery) = (false, true, 4);
+            (Left.MagnetCalibrated, Right.MagnetCalibrated) = (false, true);
+            Phone.Do("bike battery right 30");
             Restart(Left);
             Restart(Right);
             try
@@ -335,7 +338,7 @@ namespace DeviceApp.Tests
             }
             finally
             {
-                Right.Battery = 1;
+                Phone.Do("bike battery right 100");
                 Restart(Right);
                 Phone.Do("tap " + AppResources.Close);
                 Phone.Do("back");

@@ -280,18 +280,19 @@ namespace DeviceApp.Tests
         [Fact]
         public void FirmwareUpdateNeedsBatteryAndStartsOnTheUnit()
         {
+            const string Latest = "20191001.01.0.00"; // the release in stubs/Servers/data/firmwares.json
             TestApp.PairedCycleComputer();
             var unit = BikeDevices.CycleComputer;
-            var latest = unit.SystemVersion;
-            unit.SystemVersion = "20180301.02.0.00"; // no user action puts older firmware on a unit
+            var running = unit.SystemVersion;
+            Admin("firmware_release=on");
             Phone.Do("bike battery unit 50");
             try
             {
                 Resync();
                 OpenC001();
                 var update = Phone.Do("tap " + AppResources.C001FirmwareUpdate);
-                Assert.Contains("20180301.02.0.00\n", update);
-                Assert.Contains(latest, update);
+                Assert.Contains(running + "\n", update);
+                Assert.Contains(Latest, update);
                 Assert.Contains("alert: " + AppResources.LowBatteryRemainWarning, Phone.Do("tap " + AppResources.C016UpdateFirmwareVersion));
                 Phone.Do("answer " + AppResources.OK);
 
@@ -300,7 +301,7 @@ namespace DeviceApp.Tests
                 Assert.Contains("alert: " + AppResources.C016PopupWifiNotConnect, Phone.Do("answer " + AppResources.S004Update));
                 Phone.Do("answer " + AppResources.C016WifiSetting);
                 Assert.Contains("- lab-ap", TestApp.WaitFor(8000, "(C026)", "- lab-ap"));
-                Assert.Equal("20180301.02.0.00", unit.SystemVersion);
+                Assert.Equal(running, unit.SystemVersion);
                 Phone.Do("tap lab-ap");
                 Phone.Do("type EntryInputPassword correct-horse");
                 Phone.Do("tap " + AppResources.Decision);
@@ -310,11 +311,11 @@ namespace DeviceApp.Tests
                 Assert.Contains("alert: " + AppResources.C016AskFWUpdate, Phone.Do("tap " + AppResources.C016UpdateFirmwareVersion));
                 Assert.Contains(AppResources.C016PopupStartUpdate, Phone.Do("answer " + AppResources.S004Update));
                 Phone.Do("answer " + AppResources.OK);
-                Assert.Equal(latest, unit.SystemVersion);
+                Assert.Equal(Latest, unit.SystemVersion);
             }
             finally
             {
-                unit.SystemVersion = latest;
+                Admin("firmware_release=off");
                 Phone.Do("bike battery unit 100");
                 Home();
                 Resync();
