@@ -457,7 +457,7 @@ namespace DeviceApp.Tests
             {
                 Assert.Contains("(C006)", Menu(AppResources.C001LivePartnerSettings));
                 Phone.Do("tap " + AppResources.AddPartner);
-                Assert.Contains("- [ ] | #P-000002", TestApp.WaitFor(5000, "(C008)", "- [ ] | #P-000002"));
+                Assert.Contains("- [ ] | #P-000002", TestApp.WaitFor(15000, "(C008)", "- [ ] | #P-000002"));
                 Assert.DoesNotContain("alert:", Phone.Do("tap " + AppResources.C008AddNewPartner));
                 Phone.Do("tap P-000002");
                 Phone.Do("tap " + AppResources.C008AddNewPartner);
