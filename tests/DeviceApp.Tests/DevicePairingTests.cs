@@ -180,7 +180,7 @@ namespace DeviceApp.Tests
             Assert.Contains("alert: " + AppResources.S001LeftRightIndependentDialogSingle, Phone.Do("tap " + AppResources.S001LeftRightIndependent));
             Phone.Do("answer " + AppResources.OK);
             var rows = Rows(WaitUntil(20000, screen => screen.Contains("(G003)") && Rows(screen).Length == 2));
-            Assert.Equal(new[] { $"- {AppResources.SGY_PM930R} | {Right}", $"- {AppResources.SGY_PM930L} | {Left}" }, rows.Select(r => r.Substring(0, r.IndexOf(" | ", 16))));
+            Assert.Equal(new[] { $"- {AppResources.SGY_PM930R} | {Right}", $"- {AppResources.SGY_PM930L} | {Left}" }, rows.Select(r => string.Join(" | ", r.Split(" | ").Take(2))));
             Assert.All(App.GetPedallingMonitorSensorAccessor().GetRegisteredPedallingMonitorSensors(), s => Assert.True(string.IsNullOrEmpty(s.PairDeviceId)));
 
             RemoveSensors();
