@@ -349,7 +349,7 @@ namespace DeviceApp.Tests
                 Menu(AppResources.C001DataFieldSettings);
                 Phone.Do("tap " + AppResources.C005SelectSamplePage);
                 // The filter (C033) opens by itself on the first visit; later C032's filter button opens it.
-                var screen = TestApp.WaitFor(1500, "(C033)");
+                var screen = TestApp.WaitFor(5000, "(C033)");
                 if (!screen.Contains("(C033)"))
                     Phone.Do("tap " + screen.Split('\n').Last(l => l.StartsWith("[")).Trim('[', ']'));
                 Assert.Contains("(C034)", Phone.Do("tap " + AppResources.C033SelectLayoutPatternButton));
@@ -456,8 +456,10 @@ namespace DeviceApp.Tests
             try
             {
                 Assert.Contains("(C006)", Menu(AppResources.C001LivePartnerSettings));
-                Phone.Do("tap " + AppResources.AddPartner);
-                Assert.Contains("- [ ] | #P-000002", TestApp.WaitFor(15000, "(C008)", "- [ ] | #P-000002"));
+                // The channel rows are grayed out (untappable) while C006 reads the unit's partners.
+                for (var until = DateTime.UtcNow.AddSeconds(10); Phone.Do("tap " + AppResources.AddPartner).StartsWith("nothing to tap") && DateTime.UtcNow < until;)
+                    Phone.Do("wait 200");
+                Assert.Contains("- [ ] | #P-000002", TestApp.WaitFor(5000, "(C008)", "- [ ] | #P-000002"));
                 Assert.DoesNotContain("alert:", Phone.Do("tap " + AppResources.C008AddNewPartner));
                 Phone.Do("tap P-000002");
                 Phone.Do("tap " + AppResources.C008AddNewPartner);

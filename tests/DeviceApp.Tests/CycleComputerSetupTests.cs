@@ -310,7 +310,8 @@ namespace DeviceApp.Tests
             Do("type editText HR-strap");
             Do("tap " + AppResources.Update);
             Do("toggle " + AppResources.HeartRate);
-            Assert.Contains("| HR-strap | " + AppResources.Disable + " | " + AppResources.OFF, Do("back"));
+            Do("back");
+            Assert.Contains("| HR-strap | " + AppResources.Disable + " | " + AppResources.OFF, TestApp.WaitFor(5000, "| HR-strap | " + AppResources.Disable + " | " + AppResources.OFF));
             var onUnit = (await sensors.GetSensorConfigable(SENSOR_TYPE.HEARTRATE)).Value;
             Assert.Equal(("HR-strap", false), (onUnit.Name, onUnit.Enable));
             Assert.Equal(("HR-strap", false), (sensors.GetRegisteredSensorConfigables().Single().Value.Name, sensors.GetRegisteredSensorConfigables().Single().Value.Enable));
