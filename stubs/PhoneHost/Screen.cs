@@ -108,7 +108,8 @@ namespace PhoneHost
         {
             var line = element switch
             {
-                VisualElement v when !v.IsVisible => "",
+                VisualElement v when Unseen(v) => "",
+                ViewCell { View: var view } when Unseen(view) => "",
                 Label label => TextOf(label),
                 Button button => "[" + TextOf(button) + "]",
                 InputView input => $"{NameOf(input)}: \"{input.Text}\"",
@@ -150,13 +151,16 @@ namespace PhoneHost
             };
         }
 
+        /// <summary>Hidden, or shrunk to no height (C019, G008 and the search page's "Dummy" rows).</summary>
+        static bool Unseen(Element element) => element is VisualElement v && (!v.IsVisible || v.HeightRequest == 0);
+
         static IEnumerable<Element> Visible(Element element) =>
-            element is VisualElement v && !v.IsVisible || element is Label { TextColor: var c } && c == Color.Transparent // drawn unseen (G003's idle log rows)
+            Unseen(element) || element is Label { TextColor: var c } && c == Color.Transparent // drawn unseen (G003's idle log rows)
                 ? Enumerable.Empty<Element>() : Children(element).SelectMany(Visible).Prepend(element);
 
         /// <summary>The visible elements in screen order, each after its children: the innermost match comes first.</summary>
         static IEnumerable<Element> InnermostFirst(Element element) =>
-            element is VisualElement v && !v.IsVisible ? Enumerable.Empty<Element>() : Children(element).SelectMany(InnermostFirst).Append(element);
+            Unseen(element) ? Enumerable.Empty<Element>() : Children(element).SelectMany(InnermostFirst).Append(element);
 
         static string NameOf(Element element) =>
             Names.TryGetValue(element, out var name) ? name : (element as InputView)?.Placeholder ?? (element as Picker)?.Title ?? element.GetType().Name;

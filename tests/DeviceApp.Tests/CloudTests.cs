@@ -231,6 +231,7 @@ namespace DeviceApp.Tests
             var list = Phone.Do("tap " + AppResources.G006SyvotorLog);
             var row = $"- {log.Replace(".fit", "")}\n(P-000001) | {AppResources.Sent} | {AppResources.G008ReUploadButton}";
             Assert.Contains(row, list);
+            Assert.DoesNotContain("Dummy", list);
 
             Phone.Do("tap " + AppResources.G008ReUploadButton);
             Assert.Contains(log, UploadPopup(AppResources.UploadedLogdataList, log));

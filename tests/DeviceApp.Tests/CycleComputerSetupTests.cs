@@ -130,7 +130,9 @@ namespace DeviceApp.Tests
 
             Menu();
             Do("tap " + AppResources.C001SetupWizard);
-            Assert.Contains("ID P-000003", Do("tap " + AppResources.C018TakeOverSetup));
+            var units = Do("tap " + AppResources.C018TakeOverSetup);
+            Assert.Contains("ID P-000003", units);
+            Assert.DoesNotContain("Dummy", units); // the list's last row, shrunk to no height
             Do("tap P-000003");
             Do("answer " + AppResources.C019SetupExecute);
             TestApp.WaitFor(30000, "(C025)");
@@ -150,6 +152,7 @@ namespace DeviceApp.Tests
             var found = Do("type searchBar wheel");
             Assert.Contains("- " + AppResources.WheelCircumference + " | " + AppResources.C001CycleComputerSettings, found);
             Assert.DoesNotContain(AppResources.C039DidntFindResults, found);
+            Assert.DoesNotContain("Dummy", found);
 
             Assert.Contains("(C002)", Do("tap " + AppResources.WheelCircumference));
             var scroll = ((Element)Screen.Top()).Descendants().OfType<ScrollView>().First();
@@ -206,6 +209,7 @@ namespace DeviceApp.Tests
             Root();
 
             Assert.Contains(AppResources.C002TurnGuide + "\nSwitchId: " + (guide ? "off" : "on"), page);
+            TestApp.Until(5000, () => Unit().CreateCourseConfig().Value.Navigation == !guide); // saved after the page flips
             var course = Unit().CreateCourseConfig();
             Assert.Equal((!guide, !guide), (course.Value.Navigation, (await course.ReadCharacteristicAsync()).Navigation));
         }

@@ -257,22 +257,27 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J46: the firmware update downloads the server's sensor firmware and flashes each side in
-        /// turn through IDFUService, which leaves the sensors running the image's version; a sensor
-        /// whose battery is low is refused first, with the app's message.
+        /// J46: once the maker releases a newer sensor firmware (the local server's release switch)
+        /// and the app has read the list again on resume, the update downloads it and flashes each
+        /// side in turn through IDFUService, which leaves the sensors running the image's version;
+        /// a sensor whose battery is low is refused first, with the app's message.
         /// </summary>
         [Fact]
         public void FirmwareUpdateFlashesTheServersImageAndRefusesALowBattery()
         {
+            const string Released = "1.003"; // the release in stubs/Servers/data/firmwares.json
             PairedSensors();
-            (Left.FirmwareVersion, Right.FirmwareVersion) = ("1.000", "1.000");
-            Phone.Do("bike battery left 30");
+            Release("on");
+            Phone.Do("sleep");
+            Phone.Do("resume");
+            TestApp.Until(10000, () => App.GetPedallingMonitorSensorAccessor().GetLatestFirmwareVersion().firmware_version == Released);
+            Phone.Do("bike battery left 10");
             Restart(Left);
             Restart(Right);
             try
             {
                 Phone.Do("tap PowerSensor_L00001");
-                Phone.Do("tap " + AppResources.S001FWUpdate);
+                Assert.Contains(AppResources.LatestFirmwareVersion + "\n" + Released, Phone.Do("tap " + AppResources.S001FWUpdate));
                 TestApp.WaitFor(5000, "alert: ");
                 Phone.Do("answer " + AppResources.S004Update);
                 Assert.Contains("alert: " + AppResources.LowBatteryRemainWarning, TestApp.WaitFor(5000, AppResources.LowBatteryRemainWarning));
@@ -286,17 +291,27 @@ namespace DeviceApp.Tests
                 Phone.Do("answer " + AppResources.S004Update);
                 var done = TestApp.WaitFor(20000, AppResources.ProcessDone);
                 Assert.Contains("progress: 100%\n" + AppResources.ProcessDone, done);
-                Assert.Contains("PowerSensor_L00001\nConnected\n" + AppResources.S004CurrentVersion + "\n1.002\n[" + AppResources.S004Latest + "]", done);
-                Assert.Contains("PowerSensor_R00001\nConnected\n" + AppResources.S004CurrentVersion + "\n1.002\n[" + AppResources.S004Latest + "]", done);
-                Assert.Equal(("1.002", "1.002"), (Left.FirmwareVersion, Right.FirmwareVersion));
-                Assert.True(File.Exists(Path.Combine(DeviceAppPath.GetFirmwareDirectory(), DeviceApp.Model.SyvoTor.SyvoTorAccessor.CYCLO_SPHERE_FIRMWARE_PMS930, "1.002.zip")));
+                Assert.Contains("PowerSensor_L00001\nConnected\n" + AppResources.S004CurrentVersion + "\n" + Released + "\n[" + AppResources.S004Latest + "]", done);
+                Assert.Contains("PowerSensor_R00001\nConnected\n" + AppResources.S004CurrentVersion + "\n" + Released + "\n[" + AppResources.S004Latest + "]", done);
+                Assert.True(File.Exists(Path.Combine(DeviceAppPath.GetFirmwareDirectory(), DeviceApp.Model.SyvoTor.SyvoTorAccessor.CYCLO_SPHERE_FIRMWARE_PMS930, Released + ".zip")));
+                Phone.Do("tap " + AppResources.Close);
+                Assert.Contains("\n" + Released + "\n", Phone.Do("tap " + AppResources.S001DeviceInfo));
             }
             finally
             {
+                Release("off");
                 Phone.Do("bike battery left 100");
                 Phone.Do("tap " + AppResources.Close);
                 Phone.Do("back");
             }
+        }
+
+        /// <summary>The maker releases its newer firmware, or takes it back (the local server's test switch).</summary>
+        static void Release(string state)
+        {
+            var server = DeviceApp.Model.SyvoTor.SyvoTorAccessor.CYCLO_SPHERE_URI;
+            using (var http = new System.Net.Http.HttpClient())
+                http.PostAsync(server.Substring(0, server.Length - "/portal/".Length) + "/admin?firmware_release=" + state, null).Result.EnsureSuccessStatusCode();
         }
 
         /// <summary>
