@@ -309,6 +309,7 @@ namespace DeviceApp.Tests
             var sensors = Unit().CreateCurrentBike().CreateBikeSensors();
             AddedOnUnit(sensors.BikeID, (byte)SENSOR_TYPE.HEARTRATE, 4242);
             Do("tap " + AppResources.Sensors);
+            TestApp.WaitFor(10000, "#4242"); // the unit's addition reaches the list a moment later
             Do("tap #4242");
             Do("tap " + AppResources.SensorName);
             Do("type editText HR-strap");
