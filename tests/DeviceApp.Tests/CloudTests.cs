@@ -22,7 +22,7 @@ namespace DeviceApp.Tests
         static string Server => SyvoTorAccessor.CYCLO_SPHERE_URI.Substring(0, SyvoTorAccessor.CYCLO_SPHERE_URI.Length - "/portal/".Length);
         static JsonObject Store() => JsonNode.Parse(Http.GetStringAsync(Server + "/admin").Result)!.AsObject();
         static JsonObject Profile() => Store()["accounts"]!["rider@example.com"]!["profile"]!.AsObject();
-        static void Admin(string query) => Http.PostAsync(Server + "/admin?" + query, null).Result.EnsureSuccessStatusCode();
+        internal static void Admin(string query) => Http.PostAsync(Server + "/admin?" + query, null).Result.EnsureSuccessStatusCode();
         static bool Uploaded(string log) => Store()["uploads"]!.AsArray().Any(u => (string)u!["file"]! == log);
 
         /// <summary>The Other tab's menu, with nothing pushed on it.</summary>

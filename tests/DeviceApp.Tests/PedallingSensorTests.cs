@@ -267,7 +267,7 @@ namespace DeviceApp.Tests
         {
             const string Released = "1.003"; // the release in stubs/Servers/data/firmwares.json
             PairedSensors();
-            Release("on");
+            CloudTests.Admin("firmware_release=on"); // the maker releases its newer firmware
             Phone.Do("sleep");
             Phone.Do("resume");
             TestApp.Until(10000, () => App.GetPedallingMonitorSensorAccessor().GetLatestFirmwareVersion().firmware_version == Released);
@@ -299,19 +299,11 @@ namespace DeviceApp.Tests
             }
             finally
             {
-                Release("off");
+                CloudTests.Admin("firmware_release=off");
                 Phone.Do("bike battery left 100");
                 Phone.Do("tap " + AppResources.Close);
                 Phone.Do("back");
             }
-        }
-
-        /// <summary>The maker releases its newer firmware, or takes it back (the local server's test switch).</summary>
-        static void Release(string state)
-        {
-            var server = DeviceApp.Model.SyvoTor.SyvoTorAccessor.CYCLO_SPHERE_URI;
-            using (var http = new System.Net.Http.HttpClient())
-                http.PostAsync(server.Substring(0, server.Length - "/portal/".Length) + "/admin?firmware_release=" + state, null).Result.EnsureSuccessStatusCode();
         }
 
         /// <summary>
