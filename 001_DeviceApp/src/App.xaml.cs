@@ -314,6 +314,8 @@ namespace DeviceApp
                     catch (AuthorizationException)
                     {
                         // アクセストークン有効期限切れの場合、アカウント情報の再取得によりリフレッシュを試みる
+                        try
+                        {
                         switch (account.AccountType)
                         {
                             // An account type not listed here keeps the old account and token, so
@@ -327,6 +329,11 @@ namespace DeviceApp
                             case ACCOUNT_TYPE.FACEBOOK:
                                 account = await GetSyvoTorAccessor().LoginFacebookAsync(account.id_token);
                                 break;
+                        }
+                        }
+                        catch (Exception e)
+                        {
+                            Logger.LogException(e);
                         }
                         // A login that returns null or an empty token skips the retry and leaves
                         // NotLoginOrExpiredAccessToken false.
@@ -384,7 +391,14 @@ namespace DeviceApp
                     catch (AuthorizationException)
                     {
                         // アクセストークン有効期限切れの場合、アカウント情報の再取得によりリフレッシュを試みる
-                        account = await GetSyvoTorAccessor().LoginAsync();
+                        try
+                        {
+                            account = await GetSyvoTorAccessor().LoginAsync();
+                        }
+                        catch (Exception e)
+                        {
+                            Logger.LogException(e);
+                        }
                         if (account != null && (account.access_token?.Length > 0))
                         {
                             try
