@@ -24,8 +24,11 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         {
             Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".", "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Bike/BikeFocus.cs", "ReadFocusedBikeIdAsync", 32);
             var readValue = await ReadCharacteristicAsync(TaskPriority.Middle);
-            // No empty-array check is made here, so an empty read throws instead of returning a
-            // failure value.
+            // An empty read returns a failure value.
+            if (readValue == null || readValue.Length <= BikeIdIdx)
+            {
+                return -1;
+            }
             var result = readValue[BikeIdIdx];
             return result;
         }
