@@ -25,8 +25,8 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
 
         public async Task<bool> StartSearchingSensorAsync()
         {
-            // The flag is static, so it is shared by every instance: a search started through one
-            // instance makes Start on another do nothing and return true.
+            // The flag is per instance: a search already started through this instance makes
+            // Start do nothing and return true.
             if (!IsStartSearch)
             {
                 // The handler is attached before notifications start so the first one is not lost.
@@ -81,7 +81,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         #region IDisposable Support
 
         /// <summary>
-        /// Dispose only detaches the handler; it does not stop notifications or reset the shared
+        /// Dispose only detaches the handler; it does not stop notifications or reset the
         /// flag.
         /// </summary>
         public void Dispose() => this.Characteristic.ValueUpdated -= this.SensorDiscoveredEvent;
@@ -96,7 +96,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         private static readonly int SensorNameIdx = 8;
 
         /// <summary> Indicate whether a search has started </summary>
-        private static bool IsStartSearch = false;
+        private bool IsStartSearch = false;
 
         #endregion Private Members
     }
