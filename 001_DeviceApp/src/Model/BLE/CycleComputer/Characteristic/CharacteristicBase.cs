@@ -214,9 +214,12 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic
 
             Logger.D($"Descriptor : WriteResult.");
             var bytes = await ReadDescriptorAsync(descriptor, TaskPriority.Middle);
-            // Unlike GetErrorCode, there is no null or empty check. A missing descriptor or
-            // exhausted retries gives an empty array, and indexing it throws
-            // IndexOutOfRangeException.
+            // As in GetErrorCode, a missing descriptor or exhausted retries gives an empty array,
+            // which is reported as a connection failure rather than parsed.
+            if (bytes == null || IsEmptyArray(bytes))
+            {
+                return new GenericWriteResultData(ERROR_CODE.CONNECTION_FAILED);
+            }
             return new GenericWriteResultData(bytes[0].FindFirstOrDefault<ERROR_CODE>());
         }
 
