@@ -57,7 +57,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Device {
                 // The reply echoes the info type in its first two bytes, little-endian. If it
                 // doesn't match, the method returns default(T) instead of parsing the wrong
                 // record.
-                if (BitConverter.ToUInt16(recieveBytes, 0) != infoType) {
+                if (recieveBytes == null || recieveBytes.Length < 2 || BitConverter.ToUInt16(recieveBytes, 0) != infoType) {
                     return default(T);
                 }
 
