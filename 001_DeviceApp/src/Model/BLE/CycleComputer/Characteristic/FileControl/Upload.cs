@@ -138,9 +138,8 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.FileControl
                     {
                         using (ZipArchive archive = new ZipArchive(outStream, ZipArchiveMode.Create))
                         {
-                            // The entry is named after the temporary zip file, not after the
-                            // original file.
-                            using (Stream stream = archive.CreateEntry(Path.GetFileName(zippedFile)).Open())
+                            // The entry is named after the original file.
+                            using (Stream stream = archive.CreateEntry(Path.GetFileName(targetPath)).Open())
                             {
                                 var bytes = new byte[1024];
                                 while (true)
