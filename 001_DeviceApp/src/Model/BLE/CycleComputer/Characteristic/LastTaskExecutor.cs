@@ -35,7 +35,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic
                 set
                 {
                     result = value;
-                    manualResetEvent.Set();
+                    try { manualResetEvent.Set(); } catch (ObjectDisposedException) { }
                 }
             }
 
@@ -47,7 +47,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic
                 set
                 {
                     exception = value;
-                    manualResetEvent.Set();
+                    try { manualResetEvent.Set(); } catch (ObjectDisposedException) { }
                 }
             }
 
@@ -120,6 +120,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic
                     {
                         await runAsync();
                     }
+                    throw new ObjectDisposedException(nameof(LastTaskExecutor<T>));
                 }
                 catch (ObjectDisposedException e)
                 {
