@@ -28,7 +28,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.LivePartner
         /// </summary>
         public async Task<bool> StartSearchingLivePartnerAsync()
         {
-            // IsStartSearch is static, so this state is shared across all FindPartner instances.
+            // IsStartSearch belongs to this FindPartner instance.
             if (!IsStartSearch)
             {
                 // The handler is attached before notifications start so that the first discovery
@@ -88,7 +88,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.LivePartner
         // BDアドレスのインデックス
         private static readonly int AddressIdx = 4;
 
-        private static bool IsStartSearch = false;
+        private bool IsStartSearch = false;
         #endregion field
     }
 }
