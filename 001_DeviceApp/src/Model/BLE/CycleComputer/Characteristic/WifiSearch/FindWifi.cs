@@ -41,9 +41,9 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.WifiSearch
 
         #region private member
         /// <summary>
-        /// Static, so the flag is shared by every FindWifi instance, not kept per device.
+        /// Kept per FindWifi instance, so each device has its own flag.
         /// </summary>
-        private static bool IsStartSearch = false;
+        private bool IsStartSearch = false;
         #endregion
 
         public event EventHandler<WifiDiscoveredEventArgs> WifiDiscovered;
