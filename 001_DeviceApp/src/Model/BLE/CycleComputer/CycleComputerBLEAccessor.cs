@@ -150,7 +150,7 @@ namespace DeviceApp.Model.BLE.CycleComputer
                     // bytes. A record that lists several UUIDs is skipped even if it contains
                     // ours.
                     if (advertisement.Data.Length != CYCLE_COMPUTER_REPRESENT_UUID.Length * 16) { continue; }
-                    // Advertised 128-bit UUIDs arrive with the whole 16 bytes reversed. The first
+                    // Advertised 128-bit UUIDs arrive in the order the UUID is written. The first
                     // three Guid fields are rebuilt by reversing 4, 2 and 2 bytes, and the last 8
                     // bytes are passed in the order received. This matches the byte layout
                     // System.Guid expects, so the result can be compared directly with the
@@ -189,19 +189,31 @@ namespace DeviceApp.Model.BLE.CycleComputer
             // NOTE: Prevents running parallel.
             if (CycomBLEAdapter.IsScanning || scanCanceller != null) { return; }
 
-            scanCanceller = new CancellationTokenSource();
+            var startedCanceller = scanCanceller = new CancellationTokenSource();
 
             Logger.D("Start Scanning CA600.");
             // TaskSerializer is given an infinite timeout here. The scan is ended either by the
             // adapter's own ScanTimeout or by scanCanceller.
-            await TaskSerializer.Run((canceller) =>
-                CycomBLEAdapter.StartScanningForDevicesAsync(
-                    CYCLE_COMPUTER_REPRESENT_UUID,
-                    null,
-                    allowDuplicatesKey: false,
-                    scanCanceller.Token),
-                Timeout.InfiniteTimeSpan
-            );
+            try
+            {
+                await TaskSerializer.Run((canceller) =>
+                    CycomBLEAdapter.StartScanningForDevicesAsync(
+                        CYCLE_COMPUTER_REPRESENT_UUID,
+                        null,
+                        allowDuplicatesKey: false,
+                        scanCanceller.Token),
+                    Timeout.InfiniteTimeSpan
+                );
+            }
+            catch
+            {
+                if (scanCanceller == startedCanceller)
+                {
+                    scanCanceller.Dispose();
+                    scanCanceller = null;
+                }
+                throw;
+            }
         }
 
         public async Task StopSearchAsync()
