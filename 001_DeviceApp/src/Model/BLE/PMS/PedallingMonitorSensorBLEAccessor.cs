@@ -426,6 +426,7 @@ namespace DeviceApp.Model.BLE.PMS
                         }
                         // All 5 attempts failed. If no discovered device matches the id, nothing
                         // is reported.
+                        isPairing = false;
                         Paired?.Invoke(this, new PedallingMonitorSensorBLEEventArgs(id, device.Name, GetSensorType(device.Name), GetPMSModel(id), ERROR.UNKNOWN_ERROR, new PMSError()));
                         return;
                     }
@@ -990,6 +991,11 @@ namespace DeviceApp.Model.BLE.PMS
                             //Connect error maintenance wait.
                             await Task.Delay(TimeSpan.FromSeconds(5));
                             Logger.LogException(exception);
+                            if (i == 4)
+                            {
+                                BLEAccessor.OnFirmwareUpdteProgress(dfuDevice.Id.ToString(), dfuDevice.Name, PMS_OPERATION.PMS_OPE_START, int.MaxValue, ERROR.UNKNOWN_ERROR, new PMSError());
+                                Wait.Set();
+                            }
                         }
                     }
                 }
