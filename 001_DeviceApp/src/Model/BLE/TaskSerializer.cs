@@ -22,6 +22,8 @@ namespace DeviceApp.Model.BLE
 
         private static TaskSerializer serializer = null;
 
+        private static readonly object instanceLock = new object();
+
         // 生産側
         private readonly ConcurrentBag<ITaskRunner> taskBuffer;
 
@@ -105,17 +107,20 @@ namespace DeviceApp.Model.BLE
         }
 
         /// <summary>
-        /// This lazy creation is unsynchronised, so concurrent first calls can each construct an
-        /// instance with its own consumer.
+        /// This lazy creation is synchronised, so concurrent first calls share one instance and
+        /// its single consumer.
         /// </summary>
         private static TaskSerializer GetInstance()
         {
-            if (TaskSerializer.serializer == null)
+            lock (TaskSerializer.instanceLock)
             {
-                TaskSerializer.serializer = new TaskSerializer();
-            }
+                if (TaskSerializer.serializer == null)
+                {
+                    TaskSerializer.serializer = new TaskSerializer();
+                }
 
-            return TaskSerializer.serializer;
+                return TaskSerializer.serializer;
+            }
         }
 
         public static Task<T> Run<T>(Func<CancellationTokenSource, Task<T>> func)
