@@ -198,6 +198,7 @@ namespace DeviceApp.Model.Common
 			catch (Exception ex)
 			{
 				DebugModeUtility.WriteWLog($"Failed to start BLE scanning : [{ex}]");
+				this.isScaning = false;
 			}
 		}
 
@@ -479,10 +480,18 @@ namespace DeviceApp.Model.Common
 			// request since.
 			if (this.isScaning)
 			{
-				using (Token = new CancellationTokenSource())
+				try
 				{
-					DebugModeUtility.WriteDLog("Restart BLE scanning.");
-					await this.bleAdapter.StartScanningForDevicesAsync(null, null, false, Token.Token);
+					using (Token = new CancellationTokenSource())
+					{
+						DebugModeUtility.WriteDLog("Restart BLE scanning.");
+						await this.bleAdapter.StartScanningForDevicesAsync(null, null, false, Token.Token);
+					}
+				}
+				catch (Exception)
+				{
+					DebugModeUtility.WriteDLog("Failed to restart BLE scanning.");
+					this.isScaning = false;
 				}
 			}
 		}
@@ -537,6 +546,7 @@ namespace DeviceApp.Model.Common
 								await App.ShowMessageForEachErrorAsync(ERROR.SERVICE_NOT_FOUND);
 								File.Delete(DeviceAppPath.UnhandledExceptionPath);
 								await StopScaning();
+								DoDeviceDisconnected(this, e.Device.Name);
 								return;
 							}
 							if (!await cycomObj.ConnectAsync())
@@ -552,10 +562,10 @@ namespace DeviceApp.Model.Common
 						{
 							if (!pmsObj.DeviceID.Equals(e.Device.Name))
 							{
-								// A named device that does not match this sensor ends the whole
-								// handler, so later targets in the list are not checked for this
+								// A named device that does not match this sensor is skipped, so
+								// later targets in the list are still checked for this
 								// advertisement.
-								return;
+								continue;
 							}
 							DebugModeUtility.WriteDLog("Discover target PMS : DeviceID[" + pmsObj.DeviceID + "]");
 							// The model is read from the manufacturer data as ASCII. When that
@@ -630,7 +640,7 @@ namespace DeviceApp.Model.Common
 		{
 			DebugModeUtility.WriteDLog($"BLE scanning timout elapsed : IsActive({IsActive}), isScanning({this.isScaning}), isPauseingCount({this.isPausingCount})");
 			// Once a scan times out it restarts only while a scan is still wanted and no pause is
-			// held. Failures are ignored, and the next discovery or state change tries again.
+			// held. A failure clears the scan request, and the next state change tries again.
 			if (this.IsActive && this.isScaning && this.isPausingCount == 0)
 			{
 				try
@@ -643,6 +653,8 @@ namespace DeviceApp.Model.Common
 				}
 				catch (Exception)
 				{
+					DebugModeUtility.WriteDLog("Failed to restart BLE scanning.");
+					this.isScaning = false;
 				}
 			}
 		}
