@@ -38,6 +38,8 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
             catch (Exception e)
             {
                 Logger.LogException(e);
+                IsHeartBeatObserverStarted = false;
+                bleAccessor.HeartBeated -= BleAccessor_HeartBeated;
             }
         }
 
