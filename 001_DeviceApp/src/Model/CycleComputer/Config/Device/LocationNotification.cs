@@ -80,7 +80,8 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
             // weather request runs at a time.
             if (isSendingWeatherInfo) return;
             isSendingWeatherInfo = true;
-            
+            try
+            {
             DebugModeUtility.WriteILog("Notify Location.");
 
             WeatherInfoDownloader.Result result;
@@ -137,11 +138,19 @@ namespace DeviceApp.Model.CycleComputer.Config.Device
 
             await CycleComputerAccessor.GetBLEAccessor()
                 .WriteWeatherInformationAsync(BleID, result);
-            // Cleared only after the write; if the write throws, the flag stays set and later
-            // position updates are ignored.
-            isSendingWeatherInfo = false;
 
             WeatherInfoUpdated?.Invoke(this, new EventArgs());
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException(ex);
+            }
+            finally
+            {
+                // Cleared after the reply whether or not it succeeded, so later position updates
+                // are handled.
+                isSendingWeatherInfo = false;
+            }
         }
     }
 }
