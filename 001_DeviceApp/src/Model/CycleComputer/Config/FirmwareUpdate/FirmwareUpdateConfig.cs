@@ -75,14 +75,13 @@ namespace DeviceApp.Model.CycleComputer.Config.FirmwareUpdate
                 //指定されているバージョンよりも新しいバージョンが見つかったら情報だけ渡して終了
                 foreach (FirmwareTable firmware in firmwares)
                 {
-                    // Versions are compared as digits with dots removed, e.g. "1.2.3" gives 123
-                    // against "1.2.10" giving 1210; the digit counts must match for this to order
-                    // correctly. A "D" in the target is removed too.
-                    var target = ulong.Parse(firmware.firmware_version.Replace(".", "").Replace("D", ""));
-                    var current = ulong.Parse(FirmwareVersion.Replace(".", ""));
+                    // Versions are compared number by number between the dots, e.g. "1.2.10" is
+                    // newer than "1.2.3". A "D" in the target is removed first.
+                    var target = firmware.firmware_version.Replace("D", "");
+                    var current = FirmwareVersion;
 
                     // Returns the first newer entry in list order, not necessarily the newest.
-                    if (target > current)
+                    if (CompareVersion(target, current) > 0)
                     {
                         return new FirmwareInfo(firmware);
                     }
@@ -94,6 +93,19 @@ namespace DeviceApp.Model.CycleComputer.Config.FirmwareUpdate
                 Logger.W("Firmwares can not be compared.");
                 return null;
             }
+        }
+
+        private static int CompareVersion(string a, string b)
+        {
+            var x = a.Split('.').Select(s => ulong.Parse(s)).ToArray();
+            var y = b.Split('.').Select(s => ulong.Parse(s)).ToArray();
+            for (int i = 0; i < Math.Max(x.Length, y.Length); i++)
+            {
+                var p = i < x.Length ? x[i] : 0UL;
+                var q = i < y.Length ? y[i] : 0UL;
+                if (p != q) return p.CompareTo(q);
+            }
+            return 0;
         }
     }
 }
