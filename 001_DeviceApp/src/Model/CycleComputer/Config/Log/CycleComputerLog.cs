@@ -356,7 +356,14 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
                         // UpdateUploadStatus stops the loop even if items remain.
                         while (IsUploadNow && uploadQueue.TryDequeue(out CycleComputerLog log))
                         {
-                            await UploadLogAsyncTask(log);
+                            try
+                            {
+                                await UploadLogAsyncTask(log);
+                            }
+                            catch (Exception e) when (!(e is ObjectDisposedException))
+                            {
+                                Logger.LogException(e);
+                            }
                         }
                         Logger.I("Stop uploading unsent logs.");
                         IsUploadNow = false;
@@ -416,8 +423,8 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
                 int networkStatus = json?.NetworkStatus ?? -1;
 
                 int status = json?.Status ?? -1;
-                // Only the first workout entry is read; an empty list throws here.
-                var workoutStatus = json?.Workouts?[0]?.Status;
+                // Only the first workout entry is read; an empty list gives no status.
+                var workoutStatus = json?.Workouts?.FirstOrDefault()?.Status;
 
                 int fileStataus = workoutStatus ?? -1;
                 // Workout status 112 is treated as success, the same as 0.
