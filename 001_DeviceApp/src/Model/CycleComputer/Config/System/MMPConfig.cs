@@ -22,14 +22,14 @@ namespace DeviceApp.Model.CycleComputer.Config.System
         {
             get
             {
-                // FromUnixTimeMilliseconds gives a UTC time, so its DateTime has Kind Unspecified;
+                // FromUnixTimeMilliseconds gives a UTC time, returned with Kind Utc;
                 // 0 gives 1970-01-01 00:00.
-                return DateTimeOffset.FromUnixTimeMilliseconds(this.Value.LastUpdateDate).DateTime;
+                return DateTimeOffset.FromUnixTimeMilliseconds(this.Value.LastUpdateDate).UtcDateTime;
             }
             set
             {
-                // new DateTimeOffset(value) treats a Local or Unspecified value as local time, so
-                // the stored milliseconds depend on the phone's time zone.
+                // new DateTimeOffset(value) treats a Utc value as UTC and a Local or Unspecified
+                // value as local time.
                 this.Value.LastUpdateDate = new DateTimeOffset(value).ToUnixTimeMilliseconds();
             }
         }
