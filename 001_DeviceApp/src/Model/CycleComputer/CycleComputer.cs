@@ -363,7 +363,7 @@ namespace DeviceApp.Model.CycleComputer
             }
 
             DebugModeUtility.WriteILog("Success to approval.");
-            if (CycleComputerUtility.FirmwareVersionChecker.IsOlder(statusData.SystemVersion, CA600Version.V_20190625_03))
+            if (statusData != null && CycleComputerUtility.FirmwareVersionChecker.IsOlder(statusData.SystemVersion, CA600Version.V_20190625_03))
             {
                 protocolVersioonData = CycleComputerUtility.ProtocolVersionChecker.GetProtocolVersionOfOldCA600(statusData.SystemVersion);
             }
@@ -741,7 +741,10 @@ namespace DeviceApp.Model.CycleComputer
                     }
                     else
                     {
-                        await DefaultSetting(statusData.SystemVersion);
+                        if (!await DefaultSetting(statusData.SystemVersion))
+                        {
+                            return ERROR.UNKNOWN_ERROR;
+                        }
                     }
                     // Set in both branches, so the next sync takes the date-compare path.
                     Value.IsInitialized = true;
@@ -1460,38 +1463,43 @@ namespace DeviceApp.Model.CycleComputer
             }
             finally
             {
-                // An initialized device restarts the log, battery and location notifications.
-                // Otherwise the unit is only marked initialized.
-                if (statusData.IsInitialized)
+                try
                 {
-                    await LogDownUploader.StartUnUploadLogNotificationAsync();
-                    await BatteryStatusNotification.StartBatteryNotificationAsync();
-                    await LocationNotification.StartLocationNotificationAsync();
-                    SyncCycleComputer.syncAll();
+                    // An initialized device restarts the log, battery and location notifications.
+                    // Otherwise the unit is only marked initialized.
+                    if (statusData.IsInitialized)
+                    {
+                        await LogDownUploader.StartUnUploadLogNotificationAsync();
+                        await BatteryStatusNotification.StartBatteryNotificationAsync();
+                        await LocationNotification.StartLocationNotificationAsync();
+                        SyncCycleComputer.syncAll();
+                    }
+                    else
+                    {
+                        Value.IsInitialized = true;
+                    }
+
+                    Value.FirmwareVersion = statusData.SystemVersion;
+                    if (!DataProviderAccessor.GetCacheDataProvider().RegisterCycleComputerConfig(Value))
+                    {
+                        Logger.E(Value);
+                    }
+
+                    await heartBeatNotification.StartHeartBeatObserver();
+                    DebugModeUtility.WriteILog($"Reflect settings.");
+
+                    UpdateFinishedSettingDateTime();
+
+                    if (raiseSyncEvent)
+                    {
+                        RaiseSyncEvent(statusData.IsInitialized, Sync.End, true);
+                    }
                 }
-                else
+                finally
                 {
-                    Value.IsInitialized = true;
+                    // Cleared last, so the guard holds through the whole save and start-up.
+                    IsReflecting = false;
                 }
-
-                Value.FirmwareVersion = statusData.SystemVersion;
-                if (!DataProviderAccessor.GetCacheDataProvider().RegisterCycleComputerConfig(Value))
-                {
-                    Logger.E(Value);
-                }
-
-                await heartBeatNotification.StartHeartBeatObserver();
-                DebugModeUtility.WriteILog($"Reflect settings.");
-
-                UpdateFinishedSettingDateTime();
-
-                if (raiseSyncEvent)
-                {
-                    RaiseSyncEvent(statusData.IsInitialized, Sync.End, true);
-                }
-
-                // Cleared last, so the guard holds through the whole save and start-up.
-                IsReflecting = false;
             }
 
             return isSuccess;
