@@ -481,7 +481,7 @@ namespace DeviceApp.Model.CycleComputer
         }
 
         /// <summary>
-        /// async void with no try: a failed sync ends the loop and the exception is unobserved.
+        /// async void: each unit's sync failure is logged and the loop continues.
         /// </summary>
         private async void ChangedDeviceAppConfig(object sender, DeviceAppConfig config)
         {
@@ -491,13 +491,20 @@ namespace DeviceApp.Model.CycleComputer
             {
                 // とりあえずアプリのトップ画面で Units 部分を変更するので System Config 1 / System Config 3 を書き込む
 
-                SystemConfig1 cc1Config = cycom.CreateSystemConfig1();
-                cc1Config.Value.UnitType = config.UnitType;
-                await cc1Config.SyncToCycleComputerAsync();
+                try
+                {
+                    SystemConfig1 cc1Config = cycom.CreateSystemConfig1();
+                    cc1Config.Value.UnitType = config.UnitType;
+                    await cc1Config.SyncToCycleComputerAsync();
 
-                SystemConfig3 cc3Config = cycom.CreateSystemConfig3();
-                cc3Config.Value.DateType = config.DateType;
-                await cc3Config.SyncToCycleComputerAsync();
+                    SystemConfig3 cc3Config = cycom.CreateSystemConfig3();
+                    cc3Config.Value.DateType = config.DateType;
+                    await cc3Config.SyncToCycleComputerAsync();
+                }
+                catch (Exception e)
+                {
+                    Logger.LogException(e);
+                }
             }
         }
 
