@@ -31,8 +31,8 @@ namespace DeviceApp.Model
                 return;
             }
             
-            // Any failure here leaves SearchParameters null or half-translated, and the exception
-            // is swallowed, so Search will then throw on a null document.
+            // Any failure here is logged and leaves SearchParameters null, so the next call loads
+            // it again.
             try
             {
                 var assemblyInfo = typeof(CycleComputerMenuSearcher).GetTypeInfo().Assembly;
@@ -76,7 +76,7 @@ namespace DeviceApp.Model
                                         {
                                             Logger.W("[" + attr.Value + "]" + "NotFound in AppResources.");
                                         }
-                                        attr.Value = yakudasu;
+                                        attr.Value = yakudasu ?? string.Empty;
                                     }
                                 }
                             }
@@ -84,8 +84,10 @@ namespace DeviceApp.Model
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.W("SearchParameters.xml load failed: " + ex.Message);
+                SearchParameters = null;
             }
         }
 
@@ -98,6 +100,10 @@ namespace DeviceApp.Model
             Read();
 
             var result = new List<MenuSearchResult>();
+            if (SearchParameters == null)
+            {
+                return result;
+            }
             var rootElements = SearchParameters.Descendants();
             foreach(var root in rootElements)
             {
