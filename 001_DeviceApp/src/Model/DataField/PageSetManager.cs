@@ -605,13 +605,10 @@ namespace DeviceApp.Model.DataField
             var hasLimitedPartAttributeSet = false;
             foreach (var targetPart in targetParts)
             {
-                foreach (var limitedAttribute in limitedPartAttributeSet)
-                {
-                    // Each attribute overwrites the flag, so only the last limited attribute
-                    // decides the result for the part.
-                    hasLimitedPartAttributeSet = targetPart.PartsAttributeSets.Any(at => at.Name == limitedAttribute.Name
-                                                                           && at.Value == limitedAttribute.Value);
-                }
+                // A part is limited only when it carries every attribute of the limited set.
+                hasLimitedPartAttributeSet = limitedPartAttributeSet.All(limitedAttribute =>
+                    targetPart.PartsAttributeSets.Any(at => at.Name == limitedAttribute.Name
+                                                         && at.Value == limitedAttribute.Value));
 
                 if (hasLimitedPartAttributeSet)
                 {
