@@ -130,7 +130,7 @@ namespace DeviceApp.Model.PMS
                     PMS_MODE newMode = OldMode;
                     // Only a PMS error state of 6 triggers polling; any other state takes the
                     // sensor's current mode as the result without reading it back.
-                    if (BLEPMSError.State == 6)
+                    if (BLEPMSError != null && BLEPMSError.State == 6)
                     {
                         max = 7;
                         CommandError = ERROR.SUCCESS;
