@@ -154,7 +154,7 @@ namespace DeviceApp.Model.PMS
                         PairDeviceId = "";
                         pairPMS = null;
                     }
-                    else { DataProviderAccessor.GetCacheDataProvider().RollbackTransaction(); }
+                    else { DataProviderAccessor.GetCacheDataProvider().RollbackTransaction(); return false; }
                 }
                 else
                 {
@@ -166,9 +166,8 @@ namespace DeviceApp.Model.PMS
             {
                 DataProviderAccessor.GetCacheDataProvider().RollbackTransaction();
                 Logger.LogException(ex);
+                return false;
             }
-            // Reached after an exception as well, so true does not prove that the unlink was
-            // saved.
             return true;
         }
 
