@@ -569,8 +569,8 @@ namespace DeviceApp.Model.RideWithGps
 
                     if (idObj.Type != JTokenType.Integer
                         || nameObj.Type != JTokenType.String
-                        || distanceObj.Type != JTokenType.Float
-                        || elevationObj.Type != JTokenType.Float
+                        || (distanceObj.Type != JTokenType.Float && distanceObj.Type != JTokenType.Integer)
+                        || (elevationObj.Type != JTokenType.Float && elevationObj.Type != JTokenType.Integer)
                         || updatedObj.Type != JTokenType.Date)
                     {
                         Logger.W("illegal json data:" + body);
@@ -578,8 +578,8 @@ namespace DeviceApp.Model.RideWithGps
                     }
                     long id = (long)(idObj.Value);
                     string name = ((JValue)nameObj).ToString();
-                    double distance = (double)(distanceObj.Value);
-                    double elevation = (double)(elevationObj.Value);
+                    double distance = Convert.ToDouble(distanceObj.Value);
+                    double elevation = Convert.ToDouble(elevationObj.Value);
                     var updated = ((JValue)updatedObj).ToString();
 
                     var directory = DeviceAppPath.GetCourseDirectory();
