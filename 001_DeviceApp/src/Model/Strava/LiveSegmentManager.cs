@@ -343,10 +343,9 @@ namespace DeviceApp.Model.Strava {
 
             //cheeck leaderboard
             var urlStravaLeaderBoard = URL_STRAVA_LEADERBOARD + segmentId + "/leaderboard?page=1&per_page=5&gender=" + gender;
-            var headers = MyHttpClient.DefaultRequestHeaders;
-            headers.Clear();
-            headers.Add("authorization", "Bearer " + accessToken);
-            var response = await MyHttpClient.GetAsync(urlStravaLeaderBoard, Cts.Token);
+            var request = new HttpRequestMessage(HttpMethod.Get, urlStravaLeaderBoard);
+            request.Headers.Add("authorization", "Bearer " + accessToken);
+            var response = await MyHttpClient.SendAsync(request, Cts.Token);
             if (response.StatusCode != HttpStatusCode.OK) {
                 Logger.E("response code ng:" + response.StatusCode + ":" + urlStravaLeaderBoard);
                 return DOWNLOAD_RESULT.FAILURE;
@@ -372,24 +371,22 @@ namespace DeviceApp.Model.Strava {
 
             var legerBoardPath = SyncCycleComputer.LeaderboardJsonPath(segmentId);
             if (File.Exists(legerBoardPath)) {
-                // If a stored leaderboard exists but has no readable first start_date, for example
-                // because its entries are empty, the whole segment fails instead of being
+                // If a stored or new leaderboard has no readable first start_date, for example
+                // because its entries are empty, the leaderboard counts as changed and is
                 // refreshed.
                 var oldStartDate = GetStartDate(File.ReadAllText(legerBoardPath));
                 if (oldStartDate == null) {
                     Logger.W("oldStartDate read failure");
-                    return DOWNLOAD_RESULT.FAILURE;
                 }
 
                 var newStartDate = GetStartDate(responseString);
                 if (newStartDate == null) {
                     Logger.W("newStartDate read failure");
-                    return DOWNLOAD_RESULT.FAILURE;
                 }
 
                 // The leaderboard counts as unchanged when the first entry's start_date is the
                 // same as before.
-                if (oldStartDate.Equals(newStartDate)) {
+                if (oldStartDate != null && oldStartDate.Equals(newStartDate)) {
                     Logger.D("same start_date:" + segmentId + "-->" + newStartDate);
                     sameLeaderboard = true;
                 }
@@ -397,10 +394,9 @@ namespace DeviceApp.Model.Strava {
 
             //check segments 
             urlStravaLeaderBoard = URL_STRAVA_LEADERBOARD + segmentId;
-            headers = MyHttpClient.DefaultRequestHeaders;
-            headers.Clear();
-            headers.Add("authorization", "Bearer " + accessToken);
-            response = await MyHttpClient.GetAsync(urlStravaLeaderBoard, Cts.Token);
+            request = new HttpRequestMessage(HttpMethod.Get, urlStravaLeaderBoard);
+            request.Headers.Add("authorization", "Bearer " + accessToken);
+            response = await MyHttpClient.SendAsync(request, Cts.Token);
             if (response.StatusCode != HttpStatusCode.OK) {
                 Logger.E("response code ng:" + response.StatusCode + ":" + urlStravaLeaderBoard);
                 return DOWNLOAD_RESULT.FAILURE;
@@ -458,10 +454,9 @@ namespace DeviceApp.Model.Strava {
             }
 
             urlStravaLeaderBoard = URL_STRAVA_LIVE + segmentId;
-            headers = MyHttpClient.DefaultRequestHeaders;
-            headers.Clear();
-            headers.Add("authorization", "Bearer " + accessToken);
-            response = await MyHttpClient.GetAsync(urlStravaLeaderBoard, Cts.Token);
+            request = new HttpRequestMessage(HttpMethod.Get, urlStravaLeaderBoard);
+            request.Headers.Add("authorization", "Bearer " + accessToken);
+            response = await MyHttpClient.SendAsync(request, Cts.Token);
             if (response.StatusCode != HttpStatusCode.OK) {
                 Logger.E("response code ng:" + response.StatusCode + ":" + urlStravaLeaderBoard);
                 return DOWNLOAD_RESULT.FAILURE;
