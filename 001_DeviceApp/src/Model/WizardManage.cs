@@ -109,7 +109,7 @@ namespace DeviceApp.Model
             // ウィザード終了
             SendFinishInitializedAsync();
             // SendFinishInitializedAsync is not awaited, so these fields change while it is still
-            // running and it may read a null TargetCycleComputer.
+            // running; it keeps its own reference to the target.
             IsWizardRunning = false;
             // ウィザードの操作対象を空ける
             TargetCycleComputer = null;
@@ -124,6 +124,7 @@ namespace DeviceApp.Model
         /// </summary>
         public static async Task SendFinishInitializedAsync()
         {
+            var target = TargetCycleComputer;
             try
             {
                 // 設定開始をしていた場合、設定中断・終了を送信する
@@ -131,10 +132,10 @@ namespace DeviceApp.Model
                 {
                     // The stop command is sent only when the start command was requested, and
                     // always before the finish-initialized command.
-                    await TargetCycleComputer.StopConfigAsync();
+                    await target.StopConfigAsync();
                 }
 
-                await TargetCycleComputer.SendFinishInitializedAsync();
+                await target.SendFinishInitializedAsync();
             }
             catch (Exception) { }
         }
