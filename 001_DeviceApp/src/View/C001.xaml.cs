@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DeviceApp.Common;
 using DeviceApp.Model;
 using DeviceApp.Model.BLE.CycleComputer.Data;
@@ -144,6 +145,7 @@ namespace DeviceApp.View
             base.OnDisappearing();
             if(!IsBackground)
             {
+                CycleComputerAccessor.ConnfigStatus -= OnConfigStatus;
                 this.DisconnectObserver.StopObserving();
                 if (cycleComputer.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                 {
@@ -165,10 +167,14 @@ namespace DeviceApp.View
             base.OnAppearing();
             if(WizardManage.IsWizardRunning)
             {
+                CycleComputerAccessor.ConnfigStatus -= OnConfigStatus;
                 this.DisconnectObserver.StopObserving();
                 await NavigationU.SafePopAsync(Navigation, typeof(C001), null, true);
                 return;
             }
+
+            CycleComputerAccessor.ConnfigStatus -= OnConfigStatus;
+            CycleComputerAccessor.ConnfigStatus += OnConfigStatus;
 
             if (this.cycleComputer.Value.IsConnect)
             {
@@ -444,11 +450,12 @@ namespace DeviceApp.View
             // gives true; the C001Delete button gives false.
             ret = await DisplayAlert("", Resource.AppResources.C001ConfirmationPopupMsg2, Resource.AppResources.C001Leave, Resource.AppResources.C001Delete);
 
+            ActiveIndicator popup = null;
             try
             {
                 this.DisconnectObserver.StopObserving();
 
-                var popup = new ActiveIndicator();
+                popup = new ActiveIndicator();
                 await PopupNavigation.Instance.PushAsync(popup);
                 // If deleting fails, observing resumes so the page keeps tracking a device that is
                 // still registered.
@@ -461,6 +468,11 @@ namespace DeviceApp.View
             catch(Exception error)
             {
                 Logger.LogException(error);
+                if (popup != null && PopupNavigation.Instance.PopupStack.Contains(popup))
+                {
+                    await PopupNavigation.Instance.RemovePageAsync(popup);
+                }
+                this.DisconnectObserver.StartObserving(true);
                 return;
             }
             await NavigationU.SafePopAsync(Navigation, typeof(C001), null, true);
@@ -487,6 +499,7 @@ namespace DeviceApp.View
                 var ret = await DisplayAlert(string.Empty, Resource.AppResources.C001FwUpdateRequired, DeviceApp.Resource.AppResources.OK, Resource.AppResources.Cancel);
                 if(ret)
                 {
+                    IsBackground = true;
                     await NavigationU.SafePushModalAsync(Navigation, new C016(), Device.RuntimePlatform == Device.iOS);
                 }
                 return;
