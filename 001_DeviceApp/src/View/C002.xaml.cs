@@ -584,11 +584,12 @@ namespace DeviceApp.View
                             if (CycleComputerConnectionStatePresenter != null)
                             {
                                 // Leaving the connection-state presenter is blocked while the bike
-                                // switch talks to the device. It is re-enabled only after Refresh
-                                // has been started. If any awaited step throws, CanEscape stays
-                                // false.
+                                // switch talks to the device. It is re-enabled after Refresh
+                                // has been started, or when any awaited step throws.
                                 CycleComputerConnectionStatePresenter.CanEscape = false;
                             }
+                            try
+                            {
                             // The new current ID is written to the device before the boot command
                             // and restart of sync. The two steps after it depend on the device
                             // already having the new bike selected.
@@ -608,9 +609,13 @@ namespace DeviceApp.View
 
                             //最後に表示更新
                             Refresh();
-                            if (CycleComputerConnectionStatePresenter != null)
+                            }
+                            finally
                             {
-                                CycleComputerConnectionStatePresenter.CanEscape = true;
+                                if (CycleComputerConnectionStatePresenter != null)
+                                {
+                                    CycleComputerConnectionStatePresenter.CanEscape = true;
+                                }
                             }
                         });
 #else
