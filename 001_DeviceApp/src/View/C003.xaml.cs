@@ -32,9 +32,9 @@ namespace DeviceApp.View
         public C003(bool isModal = false)
         {
             InitializeComponent();
-            // This lookup indexes the dictionary directly, so it throws before the ContainsKey
-            // check below when the key is absent; Cycom is what the connection-status code reads.
-            Cycom = Xamarin.Forms.Application.Current.Properties[PropertiesKey.ConfigurationTargetCycleComputer] as CycleComputer;
+            // This lookup leaves Cycom null when the key is absent; Cycom is what the
+            // connection-status code reads.
+            Cycom = Xamarin.Forms.Application.Current.Properties.TryGetValue(PropertiesKey.ConfigurationTargetCycleComputer, out var target) ? target as CycleComputer : null;
 
             var properties = Xamarin.Forms.Application.Current.Properties;
             if (properties.ContainsKey(PropertiesKey.ConfigurationTargetCycleComputer))
