@@ -142,6 +142,10 @@ namespace DeviceApp.View
 			if (cycleComputer.GetConnectionStatus() != DEVICE_STATUS.CONNECTED)
 			{
 				await ShowDisconnectedAlert();
+				if (isActive == false)
+				{
+					return;
+				}
 			}
 			// The handler is attached even when already disconnected, so the flag stays in step
 			// with OnDetachView.
@@ -162,16 +166,27 @@ namespace DeviceApp.View
 					case 1:
 						partner1 = config;
 						OnPropertyChanged("User1Visibility");
+						OnPropertyChanged("RegName1");
+						OnPropertyChanged("RegID1");
 						break;
 					case 2:
 						partner2 = config;
 						OnPropertyChanged("User2Visibility");
+						OnPropertyChanged("RegName2");
+						OnPropertyChanged("RegID2");
 						break;
 					case 3:
 						partner3 = config;
 						OnPropertyChanged("User3Visibility");
+						OnPropertyChanged("RegName3");
+						OnPropertyChanged("RegID3");
 						break;
 				}
+			}
+
+			if (isActive == false)
+			{
+				return;
 			}
 
 			await StartSearchLivePartners();
@@ -241,7 +256,12 @@ namespace DeviceApp.View
 			finally
 			{
 				// 追加開始ダイアログを閉じる
-				await PopupNavigation.Instance.RemovePageAsync(AddingPopup, true);
+				if (AddingPopup != null)
+				{
+					var popup = AddingPopup;
+					AddingPopup = null;
+					await PopupNavigation.Instance.RemovePageAsync(popup, true);
+				}
 			}
 
 			// Shown after the processing popup has closed, so the result alert is not hidden
@@ -321,7 +341,9 @@ namespace DeviceApp.View
 			// The processing popup is closed so it cannot cover the disconnect alert.
 			if (AddingPopup != null)
 			{
-				await PopupNavigation.Instance.RemovePageAsync(AddingPopup, true);
+				var popup = AddingPopup;
+				AddingPopup = null;
+				await PopupNavigation.Instance.RemovePageAsync(popup, true);
 			}
 
 			await DisconnectedAlert;
