@@ -180,16 +180,25 @@ namespace DeviceApp.View
             ai = new ActiveIndicator();
             await PopupNavigation.Instance.PushAsync(ai, true);
 
-            // The page set is written before the next step is pushed, so that step only opens
-            // after the write has finished.
-            await this.CyCom.CretePageSetConfig().SetPageSet(PageSets[PageSetIndex], PageSetIndex, 1);
+            try
+            {
+                // The page set is written before the next step is pushed, so that step only opens
+                // after the write has finished.
+                await this.CyCom.CretePageSetConfig().SetPageSet(PageSets[PageSetIndex], PageSetIndex, 1);
 
-            await NavigationU.SafePushAsync(this.Navigation, new C025(false), true);
-            // アクティブインジケーター消去
-            await PopupNavigation.Instance.RemovePageAsync(ai);
-            // Clearing the reference allows the button to work again. If any await above throws,
-            // this line is not reached and later taps keep returning early.
-            ai = null;
+                await NavigationU.SafePushAsync(this.Navigation, new C025(false), true);
+            }
+            catch (Exception)
+            {
+                // The write or navigation failed; the user stays on this page and may tap again.
+            }
+            finally
+            {
+                // アクティブインジケーター消去
+                await PopupNavigation.Instance.RemovePageAsync(ai);
+                // Clearing the reference allows the button to work again.
+                ai = null;
+            }
 
         }
         #endregion Methods
