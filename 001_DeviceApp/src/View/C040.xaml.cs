@@ -26,6 +26,7 @@ namespace DeviceApp.View
 		private System.Timers.Timer timer;
 		private bool isAppearing;
 		private bool isInitialized;
+		private bool isUpdating;
 
 		// メニュー表示用リスト
 		public ObservableCollection<C040SensorListData> SensorListData
@@ -254,12 +255,27 @@ namespace DeviceApp.View
 		}
 
 		/// <summary>
-		/// Runs on a thread-pool thread, so several refreshes can overlap if one read cycle takes
-		/// longer than the interval.
+		/// Raised on a thread-pool thread; the refresh runs on the main thread, and a tick is
+		/// skipped while the previous refresh is still running.
 		/// </summary>
-		private async void Timer_Elapsed(object sender, ElapsedEventArgs e)
+		private void Timer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			await UpdateSensorStatus();
+			Device.BeginInvokeOnMainThread(async () =>
+			{
+				if (this.isUpdating)
+				{
+					return;
+				}
+				this.isUpdating = true;
+				try
+				{
+					await UpdateSensorStatus();
+				}
+				finally
+				{
+					this.isUpdating = false;
+				}
+			});
 		}
 
 		// センサー一覧タップイベントハンドラー
