@@ -27,14 +27,14 @@ namespace DeviceApp.View.Controls
         }
 
         /// <summary>
-        /// Regular weight, 13-point dark grey text by default. A LineHeight of 0 leaves line
+        /// Regular weight, 13-point dark grey text by default. A LineHeight of -1 leaves line
         /// spacing unset.
         /// </summary>
         public CustomLabel()
         {
             FontStyle = FONT_STYLE.Regular;
             HorizontalOptions = LayoutOptions.Start;
-            LineHeight = 0;
+            LineHeight = -1;
             FontSize = 13;
             TextColor = Color.FromHex("#FF505050");
         }
