@@ -56,7 +56,7 @@ namespace DeviceApp.View
             float df = (e.Info.Width / 2 - w) * (this.Ratio / 100);
 
             var path = new SKPath();
-            path.LineTo(new SKPoint(halfScreen - lineWidth, halfScreen));
+            path.MoveTo(new SKPoint(halfScreen - lineWidth, halfScreen));
             path.LineTo(new SKPoint(halfScreen + lineWidth, halfScreen));
             path.LineTo(new SKPoint(halfScreen + lineWidth, halfScreen + df));
             // The pointed tip is drawn only for positive lengths; at zero or below the path stays
