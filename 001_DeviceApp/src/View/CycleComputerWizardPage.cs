@@ -9,6 +9,8 @@ namespace DeviceApp.View
 {
     public class CycleComputerWizardPage : ControlAppContentPage
     {
+        private CycleComputer subscribedCycleComputer;
+
         /// <summary>
         /// Any state other than CONNECTED ends the running setup, alerts the user and leaves the
         /// setup pages.
@@ -38,19 +40,21 @@ namespace DeviceApp.View
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // Subscribes only while setup runs; if setup ends while this page is visible,
-            // OnDisappearing skips the removal and the handler stays attached.
+            // Subscribes only while setup runs; the subscribed computer is kept so that
+            // OnDisappearing removes the handler even if setup has ended meanwhile.
             if (WizardManage.IsWizardRunning)
             {
-                WizardManage.TargetCycleComputer.ChangeConnectionStateEvent += ChangeConnectionState;
+                subscribedCycleComputer = WizardManage.TargetCycleComputer;
+                subscribedCycleComputer.ChangeConnectionStateEvent += ChangeConnectionState;
             }
         }
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            if (WizardManage.IsWizardRunning)
+            if (subscribedCycleComputer != null)
             {
-                WizardManage.TargetCycleComputer.ChangeConnectionStateEvent -= ChangeConnectionState;
+                subscribedCycleComputer.ChangeConnectionStateEvent -= ChangeConnectionState;
+                subscribedCycleComputer = null;
             }
         }
     }
