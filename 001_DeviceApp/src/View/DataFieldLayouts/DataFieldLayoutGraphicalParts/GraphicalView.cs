@@ -76,7 +76,7 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutGraphicalParts
                     view = new C6R8Cell { CellSize = cellSize, HeaderText = headerText, ImageSource = imageSource };
                     break;
                 default:
-                    break;
+                    return DataFieldLayoutNumericalParts.NumericalView.CreateUnknownView(cellSize);
             }
 
             // Reads the label pattern from the target cycle computer in
