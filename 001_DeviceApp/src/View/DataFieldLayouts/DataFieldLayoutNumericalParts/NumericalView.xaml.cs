@@ -516,8 +516,8 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
                 {
                     CacheDataProvider.GENDER gender = cycleComputer.CreateRiderConfig().Value.Gender;
                     parameter.Element("Label").Value = parameter.Element("Label").Value.Replace(
-                        gender == CacheDataProvider.GENDER.MALE ? "KOM" : "QOM",
-                        gender == CacheDataProvider.GENDER.MALE ? "QOM" : "KOM");
+                        gender == CacheDataProvider.GENDER.MALE ? "QOM" : "KOM",
+                        gender == CacheDataProvider.GENDER.MALE ? "KOM" : "QOM");
                 }
             }
 
@@ -607,7 +607,7 @@ namespace DeviceApp.View.DataFieldLayouts.DataFieldLayoutNumericalParts
                     // The label key for next-distance and next-text depends on the device
                     // protocol. Older firmware keeps the "T" variants ("DistT", "NextTTxt"), and
                     // newer firmware uses "DistN" and "NextTxt".
-                    bool nextCtrlDistRenewal = cycleComputer.HasOlderdProtocolVersionThan(ProtocolVersionProperties.DFRenewalCourseProtocolVersion);
+                    bool nextCtrlDistRenewal = !cycleComputer.HasOlderdProtocolVersionThan(ProtocolVersionProperties.DFRenewalCourseProtocolVersion);
                     switch (dataMode)
                     {
                         case "4":
