@@ -174,10 +174,8 @@ namespace DeviceApp.View
                         await deviceDataProvider.AddDevice(domainDevice);
                     }
 
-                    (appContext as MainAppContext).DisconnectBleDevice();
-
-                    // The selected identifier is set after the BLE disconnect, and the profile is
-                    // sent afterwards through the same bleDevice reference.
+                    // The selected identifier is set before the profile is sent through the same
+                    // bleDevice reference; the BLE device is disconnected after the send.
                     appContext.SelectedDeviceIdentifier = item.DeviceIdentifier;
 
                     /*added for delay issue of profile screen*/
@@ -189,10 +187,17 @@ namespace DeviceApp.View
 
                     (appContext as MainAppContext).DeviceInfoLoaded = false;
 
-                    var devSdkSer = new DeviceSdkService(appContext.SecurityContext);
-                    var configuration = await devSdkSer.GetDeviceConfigurationForServerSync(item.DeviceIdentifier, MessageCodes.SetManageProfileReq);
+                    try
+                    {
+                        var devSdkSer = new DeviceSdkService(appContext.SecurityContext);
+                        var configuration = await devSdkSer.GetDeviceConfigurationForServerSync(item.DeviceIdentifier, MessageCodes.SetManageProfileReq);
 
-                    var devConResponse = await configDataProvider.SetManageProfile(bleDevice, configuration);
+                        var devConResponse = await configDataProvider.SetManageProfile(bleDevice, configuration);
+                    }
+                    finally
+                    {
+                        (appContext as MainAppContext).DisconnectBleDevice();
+                    }
                 }
             }
         }
