@@ -320,9 +320,11 @@ namespace DeviceApp.View
                     string updateVersion = cc.CreateFirmwareUpdateConfig().GetUpdateFirmwareVersion();
                     device.HasFirmwareUpdate = !updateVersion.Length.Equals(0);
                     device.FirmwareUpdateMaintenance = device.HasFirmwareUpdate ? AppResources.FirmwareUpdateAvailable : string.Empty;
-                    // Handlers are added on every appearance without a prior removal, so a unit
-                    // seen on several appearances gets this handler once per appearance.
+                    // Handlers are removed before being added, so a unit seen on several
+                    // appearances keeps a single subscription.
+                    cc.ChangeConnectionStateEvent -= ChageConnectionStateCycleComputer;
                     cc.ChangeConnectionStateEvent += ChageConnectionStateCycleComputer;
+                    cc.LogDownUploader.DownloadStateChanged -= OnChangedLogState;
                     cc.LogDownUploader.DownloadStateChanged += OnChangedLogState; // ダウンロードの状態を監視する
                     device.IsDownloading = cc.LogDownUploader.IsDownloading;
                     // Counted as uploading if any log from this unit is still uploading; the
@@ -359,8 +361,9 @@ namespace DeviceApp.View
                         device.FirmwareUpdateMaintenance = string.Empty;
                     }
 
-                    // Same as for cycle computers: this subscription is repeated on each
-                    // appearance.
+                    // Same as for cycle computers: the handler is removed before being added on
+                    // each appearance.
+                    pms.ChangeConnectionStateEvent -= ChageConnectionStatePMS;
                     pms.ChangeConnectionStateEvent += ChageConnectionStatePMS;
 
                     device.Model = device.FirmwareUpdateMaintenance == AppResources.FailedUpdatePMS ? AppResources.FirmwareError : pms.PMSModel.ToModelName(pms.SensorType);
@@ -417,6 +420,7 @@ namespace DeviceApp.View
                         }
 
                         ignorePMSList.Add(pms.PairDeviceId);
+                        pms2.ChangeConnectionStateEvent -= ChageConnectionStatePMS;
                         pms2.ChangeConnectionStateEvent += ChageConnectionStatePMS;
                     }
                 }
