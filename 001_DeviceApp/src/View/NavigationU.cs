@@ -36,25 +36,35 @@ namespace DeviceApp.View
 			doingAction = true;
 
 			ActiveIndicator indicator = null;
-			if (showActiveIndicator)
+			try
 			{
-				indicator = new ActiveIndicator();
-				await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(indicator, true);
+				try
+				{
+					if (showActiveIndicator)
+					{
+						indicator = new ActiveIndicator();
+						await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(indicator, true);
+					}
+
+					if (action != null)
+					{
+						await action();
+					}
+				}
+				finally
+				{
+					// Cleared before the push is awaited, so another call can start while the page
+					// transition is still animating.
+					doingAction = false;
+				}
+				await navigation.PushAsync(page, animated);
 			}
-
-			if (action != null)
+			finally
 			{
-				await action();
-			}
-
-			// Cleared before the push is awaited, so another call can start while the page
-			// transition is still animating.
-			doingAction = false;
-			await navigation.PushAsync(page, animated);
-
-			if (showActiveIndicator && indicator != null)
-			{
-				await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(indicator, true);
+				if (showActiveIndicator && indicator != null)
+				{
+					await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(indicator, true);
+				}
 			}
 		}
 
@@ -93,23 +103,33 @@ namespace DeviceApp.View
 			doingAction = true;
 
 			ActiveIndicator indicator = null;
-			if (showActiveIndicator)
+			try
 			{
-				indicator = new ActiveIndicator();
-				await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(indicator, true);
+				try
+				{
+					if (showActiveIndicator)
+					{
+						indicator = new ActiveIndicator();
+						await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(indicator, true);
+					}
+
+					if (action != null)
+					{
+						await action();
+					}
+				}
+				finally
+				{
+					doingAction = false;
+				}
+				await navigation.PopAsync(animated);
 			}
-
-			if (action != null)
+			finally
 			{
-				await action();
-			}
-
-			doingAction = false;
-			await navigation.PopAsync(animated);
-
-			if (showActiveIndicator && indicator != null)
-			{
-				await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(indicator, true);
+				if (showActiveIndicator && indicator != null)
+				{
+					await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(indicator, true);
+				}
 			}
 		}
 
@@ -138,12 +158,17 @@ namespace DeviceApp.View
 			}
 
 			doingAction = true;
-			if (action != null)
+			try
 			{
-				await action();
+				if (action != null)
+				{
+					await action();
+				}
 			}
-
-			doingAction = false;
+			finally
+			{
+				doingAction = false;
+			}
 			await navigation.PushModalAsync(new ControlAppNavigationPage(page), animated);
 		}
 
@@ -168,12 +193,17 @@ namespace DeviceApp.View
 			}
 
 			doingAction = true;
-			if (action != null)
+			try
 			{
-				await action();
+				if (action != null)
+				{
+					await action();
+				}
 			}
-
-			doingAction = false;
+			finally
+			{
+				doingAction = false;
+			}
 			await navigation.PopModalAsync(animated);
 		}
 	}
