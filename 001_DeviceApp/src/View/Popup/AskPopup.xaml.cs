@@ -26,11 +26,11 @@ namespace DeviceApp.View.Popup
         }
 
         /// <summary>
-        /// Returning true keeps a tap on the dimmed background from closing the popup.
+        /// Returning false keeps a tap on the dimmed background from closing the popup.
         /// </summary>
         protected override bool OnBackgroundClicked()
         {
-            return true;
+            return false;
         }
 
         private async void OkButton_Clicked(object sender, EventArgs e)
