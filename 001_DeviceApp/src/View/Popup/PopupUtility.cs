@@ -36,9 +36,15 @@ namespace DeviceApp.View.Popup
 
 
             await PopupNavigation.Instance.PushAsync(popup);
-            // If func throws, the line below is skipped and the indicator stays on screen.
-            await func();
-            await PopupNavigation.Instance.RemovePageAsync(popup);
+            // The indicator is removed whether or not func throws.
+            try
+            {
+                await func();
+            }
+            finally
+            {
+                await PopupNavigation.Instance.RemovePageAsync(popup);
+            }
         }
 
         public static void PushAndPop(string message, Func<Task> callback, bool allowOverlap = false)
