@@ -82,7 +82,7 @@ namespace DeviceApp.View
 
                 // Status labels are refreshed even when IsIgnore is set, so the connection display
                 // never goes stale.
-                UpdateConnectionStatus();
+                UpdateConnectionStatus(e.PMS, e.State);
 
                 if (IsIgnore) { return; }
 
@@ -139,6 +139,29 @@ namespace DeviceApp.View
                     rightState.Text = AppResources.Searching;
                     rightIndicator.IsVisible = true;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Refreshes both sides, then applies the state received with the event to its own sensor.
+        /// </summary>
+        private void UpdateConnectionStatus(object pms, CacheDataProvider.DEVICE_STATUS state)
+        {
+            UpdateConnectionStatus();
+            bool connected = state == CacheDataProvider.DEVICE_STATUS.CONNECTED;
+            if (LeftPms != null && Equals(pms, LeftPms))
+            {
+                leftIcon.Source = connected ? "p0511_icon.png" : "";
+                leftIcon.IsVisible = connected;
+                leftState.Text = connected ? AppResources.Connected : AppResources.Searching;
+                leftIndicator.IsVisible = !connected;
+            }
+            else if (RightPms != null && Equals(pms, RightPms))
+            {
+                rightIcon.Source = connected ? "p0511_icon.png" : "";
+                rightIcon.IsVisible = connected;
+                rightState.Text = connected ? AppResources.Connected : AppResources.Searching;
+                rightIndicator.IsVisible = !connected;
             }
         }
 
