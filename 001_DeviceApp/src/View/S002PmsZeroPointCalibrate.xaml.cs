@@ -36,6 +36,7 @@ namespace DeviceApp.View
         PedallingMonitorSensor RightPms = null;
         PMSDisconnectObserver PMSDisconnectObserver;
         bool IsIgnore { get; set; }
+        bool disappearedDuringCalibration = false;
 
         IList<PedallingMonitorSensor> forcePreviewTargets = new List<PedallingMonitorSensor>();
         IList<PedallingMonitorSensor> forcePreviewedTargets = new List<PedallingMonitorSensor>();
@@ -108,6 +109,7 @@ namespace DeviceApp.View
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            disappearedDuringCalibration = false;
 
             // Subscribes the three sensor events and starts the observer that DoDisappearing undoes.
             if (LeftPms != null)
@@ -148,6 +150,10 @@ namespace DeviceApp.View
             if (zeroCalibratings.Count == 0 && zeroCalibrationTargets.Count == 0)
             {
                 await DoDisappearing();
+            }
+            else
+            {
+                disappearedDuringCalibration = true;
             }
         }
 
@@ -490,6 +496,11 @@ namespace DeviceApp.View
             {
                 zeroCalibrationTargets.Remove(LeftPms);
             }
+            if (zeroCalibrationTargets.Count == 0)
+            {
+                PopupUtility.ClosePopup(ref ZeroCalibrationPopup);
+                return;
+            }
 
             // Calibration is not started directly. It begins in the PMS_OPE_STOP branch of
             // OnForcePreviewEvent once all stops are acknowledged.
@@ -620,7 +631,7 @@ namespace DeviceApp.View
 
                             // キャンセル実行の際には、補正結果取得が行われないため、処理中フラグの解除は無通信用のComunicatingイベントで行われる。
                             // そのため、キャンセルが行われていない場合には、即座に待機フラグの解除、接続を実施する。
-                            if (App.IsActive)
+                            if (App.IsActive && !disappearedDuringCalibration)
                             {
                                 App.GetBLEConnector().UnsetProcessing(BLEConnector.PROCESSING_TYPE.ZERO_CALIBRATION);
                                 App.GetBLEConnector().Connect(BLEConnector.TARGET.PMS, false);
@@ -633,7 +644,17 @@ namespace DeviceApp.View
                             else
                             {
                                 // The teardown skipped in OnDisappearing during calibration is
-                                // carried out here.
+                                // carried out here. A page that has gone gets no OnResume, so the
+                                // busy flag is cleared here as well.
+                                if (disappearedDuringCalibration)
+                                {
+                                    App.GetBLEConnector().UnsetProcessing(BLEConnector.PROCESSING_TYPE.ZERO_CALIBRATION);
+                                    if (App.IsActive)
+                                    {
+                                        App.GetBLEConnector().Connect(BLEConnector.TARGET.PMS, false);
+                                    }
+                                }
+                                disappearedDuringCalibration = false;
                                 await DoDisappearing();
                             }
                         }
