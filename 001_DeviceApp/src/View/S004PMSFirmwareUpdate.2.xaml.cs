@@ -92,6 +92,7 @@ namespace DeviceApp.View
                         // sensor, so the buttons become usable again.
                         UpdatingPMS = null;
                         State = STATUS.IDLE;
+                        this.UpdateButton();
                         return;
                     }
                 }
