@@ -134,6 +134,8 @@ namespace DeviceApp.View
             }
             else
             { // 取得設備列表所有設備
+                leftObject = null;
+                rightObject = null;
                 foreach (var newDevice in newDevices)
                 {
                     // Only PMS models fill a side. The first one found goes left while leftObject
@@ -141,8 +143,8 @@ namespace DeviceApp.View
                     // last one wins the right side.
                     if (CommValueUtil.IsDevicePMS(newDevice.model))
                     {
-                        // leftObject is not cleared on an empty list, so once set, every PMS
-                        // device in a later list is assigned to the right side.
+                        // Both sides are cleared before the loop, so each refresh assigns the
+                        // sides from the current list only.
                         if (leftObject == null)
                         {
                             leftObject = newDevice;
