@@ -484,7 +484,14 @@ namespace DeviceApp.View
                     {
                         App.GetBLEConnector().UnsetProcessing(BLEConnector.PROCESSING_TYPE.FIRMWARE_UPDATE);
                         App.GetBLEConnector().Connect(BLEConnector.TARGET.PMS);
-                        PMSDisconnectObserver.StartObserving(true);
+                        if (IsForeground)
+                        {
+                            PMSDisconnectObserver.StartObserving(true);
+                        }
+                        else
+                        {
+                            DoDisappearing();
+                        }
                     }
                     else
                     {
@@ -532,6 +539,7 @@ namespace DeviceApp.View
                     App.GetBLEConnector().Connect(BLEConnector.TARGET.PMS);
                     // This is a one-shot 30-second watchdog. It reports a failure only if no later
                     // DoNextUpdate call has set IsTimerCancel by then.
+                    IsTimerCancel = false;
                     Device.StartTimer(TimeSpan.FromSeconds(30), () =>
                     {
                         Device.BeginInvokeOnMainThread(async () =>
