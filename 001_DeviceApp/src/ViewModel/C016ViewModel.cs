@@ -281,9 +281,14 @@ namespace DeviceApp.ViewModel
                 await PopupNavigation.Instance.PushAsync(new ActiveIndicator());
 
                 // FirstOrDefault gives null when no registered entry has the selected version
-                // string, and info.firmware_version below would then throw.
+                // string, and the update is then not started.
                 var info = ConnectToVeri ? this.RegisteredFirmwareInfoList.FirstOrDefault(i => i.firmware_version.Equals(SelectedFirmwareVersion))
                                         : cycleComputer.CreateFirmwareUpdateConfig().GetUpdateFirmwareInfo();
+                if (info == null)
+                {
+                    await PopupNavigation.Instance.PopAsync();
+                    return;
+                }
                 ERROR_CODE startUpdate = ERROR_CODE.NO_ERROR;
                 // The update call runs on a worker thread while the indicator popup stays up, and
                 // it is popped before any result dialog is shown.
