@@ -129,6 +129,7 @@ namespace DeviceApp.ViewModel
 			}
 
 			// サイクルコンピュータ接続監視開始
+			this.cycleComputer.ChangeConnectionStateEvent -= this.ChangeConnectionStateCycleComputer;
 			this.cycleComputer.ChangeConnectionStateEvent += this.ChangeConnectionStateCycleComputer;
 
 			// センサー登録済み
