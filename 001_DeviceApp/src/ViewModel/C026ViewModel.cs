@@ -108,9 +108,9 @@ namespace DeviceApp.ViewModel
 
             await RequestSwitchWifiStatus(bWifiEnable);
 
-            WiFiSwitchProcessing = false;
+            ((Switch)sender).IsToggled = IsWifiEnabled;
 
-            ((Switch)sender).IsToggled = bWifiEnable;
+            WiFiSwitchProcessing = false;
         }
 
         private async Task RequestSwitchWifiStatus(bool bWifiEnable)
