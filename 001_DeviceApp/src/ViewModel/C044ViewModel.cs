@@ -346,9 +346,9 @@ namespace DeviceApp.ViewModel
                         if (!arg.Update)
                             return;
 
-                        // This sets the sprocket flag, not the chainring flag, even though only
-                        // the inner chainring changes here.
-                        IsDefaultSprockets = true;
+                        // This sets the chainring flag, since only the inner chainring
+                        // changes here.
+                        IsDefaultChainRings = true;
                         Inner = pickerList[arg.SelectedIndex];
 
                         await bikeChainRing.SyncToCycleComputerAsync();
