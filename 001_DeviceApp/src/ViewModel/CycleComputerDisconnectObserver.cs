@@ -165,8 +165,8 @@ namespace DeviceApp.ViewModel
         /// </summary>
         public void ClosePopup()
         {
-            // This check is outside the queued action; two quick calls can both queue, and the
-            // second then removes a null popup reference.
+            // This check is outside the queued action; two quick calls can both queue, so the
+            // queued action checks the popup reference again.
             if (DeviceDisconnectingPopup != null)
             {
                 Device.BeginInvokeOnMainThread(async () =>
@@ -175,6 +175,10 @@ namespace DeviceApp.ViewModel
                     // The field is cleared before the await so that a disconnect arriving
                     // meanwhile can open a fresh popup.
                     ProcessingPopup popup = DeviceDisconnectingPopup;
+                    if (popup == null)
+                    {
+                        return;
+                    }
                     DeviceDisconnectingPopup = null;
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(popup);
                 });
