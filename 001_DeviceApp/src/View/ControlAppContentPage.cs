@@ -107,7 +107,7 @@ namespace DeviceApp.View
                     break;
                 case CycleComputer.Sync.End:
                     Logger.D("Sync End @" + GetType().Name);
-                    if (prevBike == null)
+                    if (prevBike == null || e.Item2 == null)
                     {
                         break;
                     }

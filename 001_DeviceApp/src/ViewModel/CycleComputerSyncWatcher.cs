@@ -161,7 +161,7 @@ namespace DeviceApp.ViewModel
                 // screen.
                 ClosePopupAsync();
                 await App.GetBLEConnector().ReStartScanningAsync();
-                SyncEvent?.Invoke(this, new Tuple<CycleComputer.Sync, Model.CycleComputer.Config.Bikes.Bike>(CycleComputer.Sync.End, CurrentCycleComputer.CreateCurrentBike()));
+                SyncEvent?.Invoke(this, new Tuple<CycleComputer.Sync, Model.CycleComputer.Config.Bikes.Bike>(CycleComputer.Sync.End, CurrentCycleComputer?.CreateCurrentBike()));
 
                 // The flag is cleared last so that the End event handlers still see a sync in
                 // progress.
