@@ -181,6 +181,7 @@ namespace DeviceApp.ViewModel
                 // only on refresh or sync end.
                 if (CycleComputers.Any())
                 {
+                    CycleComputers.First().ChangeConnectionStateEvent -= OnChangeConnectionStateCycleComputer;
                     CycleComputers.First().ChangeConnectionStateEvent += OnChangeConnectionStateCycleComputer;
                 }
                 // Removing before adding keeps a single subscription when the screen appears more
@@ -455,6 +456,12 @@ namespace DeviceApp.ViewModel
             }
             CycomLoginInfoList.Clear();
             CycleComputers = new List<CycleComputer>(CycleComputerAccessor.GetRegisteredCycleComputer());
+
+            if (CycleComputers.Any())
+            {
+                CycleComputers.First().ChangeConnectionStateEvent -= OnChangeConnectionStateCycleComputer;
+                CycleComputers.First().ChangeConnectionStateEvent += OnChangeConnectionStateCycleComputer;
+            }
 
             var cycomLoginInfoList = await CreateLoginInfoList(CycleComputers);
             foreach (var i in cycomLoginInfoList)
