@@ -208,11 +208,11 @@ namespace DeviceApp.ViewModel
 		}
 		/// <summary>
 		/// System.Timers raises Elapsed on a pool thread, so this refresh and the property changes
-		/// it causes do not run on the UI thread.
+		/// it causes are moved to the UI thread.
 		/// </summary>
-		private async void OnElapsedTimer(object sender, ElapsedEventArgs e)
+		private void OnElapsedTimer(object sender, ElapsedEventArgs e)
 		{
-			await RefreshDetails();
+			Device.BeginInvokeOnMainThread(async () => await RefreshDetails());
 		}
 
 
