@@ -229,7 +229,7 @@ namespace DeviceApp.ViewModel
             // The last character of the one-decimal text is the tenths digit, e.g. 12.34 formats
             // as "12.3" and gives 3.
             var values = string.Format("{0:.0}", targetValue);
-            NumberPlace1Value = (int)targetValue;
+            NumberPlace1Value = (int)float.Parse(values);
             NumberPlace2Value = int.Parse(values[values.Length - 1].ToString());
         }
 
