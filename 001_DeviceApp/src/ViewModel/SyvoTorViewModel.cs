@@ -115,7 +115,10 @@ namespace DeviceApp.ViewModel
                 // Wifi errors from the cycle computer are not logged or stored in Exception here;
                 // they are rethrown for the caller to handle. The popup is null when showIndicator
                 // is false.
-                await PopupNavigation.Instance.RemovePageAsync(popup, true);
+                if (popup != null)
+                {
+                    await PopupNavigation.Instance.RemovePageAsync(popup, true);
+                }
                 // Throwing the caught variable resets the stack trace to this line.
                 throw e;
             }
@@ -194,7 +197,10 @@ namespace DeviceApp.ViewModel
             }
             catch (CycleComputerWifiException e)
             {
-                await PopupNavigation.Instance.RemovePageAsync(popup, true);
+                if (popup != null)
+                {
+                    await PopupNavigation.Instance.RemovePageAsync(popup, true);
+                }
                 throw e;
             }
             catch (Exception e)
