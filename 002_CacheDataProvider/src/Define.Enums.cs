@@ -193,6 +193,6 @@ namespace CacheDataProvider {
         /// <summary>
         /// ALL is a fixed number, so a new flag must be added to it as well.
         /// </summary>
-        ALL = 4153233342449L
+        ALL = 4157528309745L
     }
 }
