@@ -17,8 +17,7 @@ namespace CacheDataProvider.Table
         public bool Email { get; set; }
         public bool IsAndroid { get; set; }
         /// <summary>
-        /// ANCSDisplayTime is copied by neither the copy constructor nor the Copy methods. A copied
-        /// record keeps its own display time.
+        /// ANCSDisplayTime is copied by the copy constructor and the Copy methods.
         /// </summary>
         public ANCS_DISPLAY_TIME ANCSDisplayTime { get; set; }
         /// <summary>
@@ -41,6 +40,7 @@ namespace CacheDataProvider.Table
             this.Schedule = table.Schedule;
             this.Email = table.Email;
             this.IsAndroid = table.IsAndroid;
+            this.ANCSDisplayTime = table.ANCSDisplayTime;
             this.Uuid = table.Uuid;
         }
 
@@ -58,6 +58,7 @@ namespace CacheDataProvider.Table
                 this.Schedule = t.Schedule;
                 this.Email = t.Email;
                 this.IsAndroid = t.IsAndroid;
+                this.ANCSDisplayTime = t.ANCSDisplayTime;
                 this.Uuid = t.Uuid;
             }
         }
@@ -76,6 +77,7 @@ namespace CacheDataProvider.Table
                 this.Schedule = t.Schedule;
                 this.Email = t.Email;
                 this.IsAndroid = t.IsAndroid;
+                this.ANCSDisplayTime = t.ANCSDisplayTime;
                 this.Uuid = t.Uuid;
             }
         }
