@@ -66,8 +66,8 @@ namespace CacheDataProvider.Table
         /// <param name="table">MMPテーブル</param>
         public MMPTable(MMPTable table)
         {
-            // This constructor does not chain to the copy base constructor, so the base keys are
-            // not copied from the source table.
+            // The base keys are copied from the source table first.
+            base.Copy(table);
             this.MMPTenSec = table.MMPTenSec;
             this.MMPThirtySec = table.MMPThirtySec;
             this.MMPOneMin = table.MMPOneMin;
