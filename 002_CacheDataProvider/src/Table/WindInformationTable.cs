@@ -32,9 +32,12 @@ namespace CacheDataProvider.Table {
         /// A null source throws in the base constructor before this check is reached.
         /// </summary>
         public WindInformationTable(WindInformationTable table) : base(table) {
-            // Latitude, Longitude and SeaLevel are not copied here or in Copy and CopyConfig.
+            // Latitude, Longitude and SeaLevel are copied here and in Copy and CopyConfig.
             if (table != null) {
                 this.EnableAutoWind = table.EnableAutoWind;
+                this.Latitude = table.Latitude;
+                this.Longitude = table.Longitude;
+                this.SeaLevel = table.SeaLevel;
                 this.LastRegisteredWindInfoDateTime = table.LastRegisteredWindInfoDateTime;
                 this.WindDirection = table.WindDirection;
                 this.WindVelocity = table.WindVelocity;
@@ -47,6 +50,9 @@ namespace CacheDataProvider.Table {
             var windinfo = table as WindInformationTable;
             if (windinfo != null) {
                 this.EnableAutoWind = windinfo.EnableAutoWind;
+                this.Latitude = windinfo.Latitude;
+                this.Longitude = windinfo.Longitude;
+                this.SeaLevel = windinfo.SeaLevel;
                 this.LastRegisteredWindInfoDateTime = windinfo.LastRegisteredWindInfoDateTime;
                 this.WindDirection = windinfo.WindDirection;
                 this.WindVelocity = windinfo.WindVelocity;
@@ -59,6 +65,9 @@ namespace CacheDataProvider.Table {
             var windinfo = table as WindInformationTable;
             if (windinfo != null) {
                 this.EnableAutoWind = windinfo.EnableAutoWind;
+                this.Latitude = windinfo.Latitude;
+                this.Longitude = windinfo.Longitude;
+                this.SeaLevel = windinfo.SeaLevel;
                 this.LastRegisteredWindInfoDateTime = windinfo.LastRegisteredWindInfoDateTime;
                 this.WindDirection = windinfo.WindDirection;
                 this.WindVelocity = windinfo.WindVelocity;
