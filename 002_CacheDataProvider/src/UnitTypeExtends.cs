@@ -7,9 +7,9 @@ namespace CacheDataProvider
 		/// </summary>
 		public static string ToDistance(this UNIT_TYPE unitType, int meter) {
 			if (unitType == UNIT_TYPE.NOT_SI) {
-				// 0.62137 is miles per kilometre, yet it is applied to metres here, so 1000 gives
-				// "621.4 mile".
-				return (meter * 0.62137f).ToString("F1") + " mile";
+				// 0.62137 is miles per kilometre, so metres are converted to kilometres first; 1000 gives
+				// "0.6 mile".
+				return (meter / 1000f * 0.62137f).ToString("F1") + " mile";
 			} else {
 				if (meter < 1000) return $"{meter} m";
 				// Integer division truncates: 1999 m shows as "1 km".
