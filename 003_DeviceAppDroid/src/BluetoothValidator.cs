@@ -42,7 +42,7 @@ namespace DeviceApp.Droid
                     wait.Set();
                 });
 
-                wait.Wait(TimeSpan.FromSeconds(30));
+                await Task.Run(() => wait.Wait(TimeSpan.FromSeconds(30)));
                 // Returns false when the adapter is still not off after the timeout, and no enable
                 // request is made.
                 if (blutoothAdapter.State != State.Off)
