@@ -112,9 +112,12 @@ namespace DeviceApp.Droid
                         }
                     }
                     C005DataFieldPagesViewCellContent currentCell = Adapter.GetCell(position);
-                    // This expects the cell at this position to be instantiated already, because
-                    // GetCell returns null for pages that were never created.
-                    currentCell.Selected = true;
+                    // The cell at this position may not be instantiated, because GetCell returns
+                    // null for pages that were never created or whose cells were dropped.
+                    if (currentCell != null)
+                    {
+                        currentCell.Selected = true;
+                    }
                     Element.SelectedIndex = position;
                 });
 
@@ -148,12 +151,12 @@ namespace DeviceApp.Droid
             var layout = Android.Views.View.Inflate(context, Resource.Layout.view_c005_datafield, null);
             if (Count > 0)
             {
-                // An adapter created over an empty list gets zero-length arrays, so they are sized
-                // again once items exist.
-                if (Items.Length == 0)
+                // The arrays are sized when the adapter is created, so they are grown again once
+                // the list holds more items.
+                if (Items.Length < Count)
                 {
-                    Items = new C005DataFieldPagesViewCellContent[Count];
-                    NativeViews = new Android.Views.ViewGroup[Count];
+                    Array.Resize(ref Items, Count);
+                    Array.Resize(ref NativeViews, Count);
                 }
                 if (Items[position] == null)
                 {
@@ -196,7 +199,7 @@ namespace DeviceApp.Droid
 
         public C005DataFieldPagesViewCellContent GetCell(int index)
         {
-            return Items[index];
+            return index < Items.Length ? Items[index] : null;
         }
 
         public C005DataFieldPagesViewCellContent[] GetAllCell()
@@ -210,9 +213,8 @@ namespace DeviceApp.Droid
             {
                 return;
             }
-            // This uses the current item count against the original array length. If the list grew
-            // since the adapter was created, the index can run past the arrays.
-            for (int i = 0; i < PageView.Items.Count; i++)
+            // This walks every cached cell in the arrays.
+            for (int i = 0; i < Items.Length; i++)
             {
                 Items[i]?.Dispose();
                 Items[i] = null;
