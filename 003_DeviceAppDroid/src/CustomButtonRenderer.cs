@@ -24,7 +24,7 @@ namespace DeviceApp.Droid
                 Android.Graphics.Color textColor = btn.CustomTextColor.ToAndroid();
                 // The disabled state uses the same RGB at alpha 77 out of 255, which is about 30%
                 // opacity.
-                Android.Graphics.Color halfTextColor = Android.Graphics.Color.Argb(77, (int)btn.CustomTextColor.R, (int)btn.CustomTextColor.G, (int)btn.CustomTextColor.B);
+                Android.Graphics.Color halfTextColor = Android.Graphics.Color.Argb(77, textColor.R, textColor.G, textColor.B);
                 // A negative attribute in a ColorStateList means "state not set", so the first row
                 // matches disabled buttons.
                 int[][] states =
