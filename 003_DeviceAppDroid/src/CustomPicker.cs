@@ -20,15 +20,17 @@ namespace DeviceApp.Droid
             get => items;
             set
             {
-                // MaxValue is set before MinValue and the displayed values. An empty list gives
-                // MaxValue -1.
+                // The displayed values are cleared before the range changes. An empty list keeps
+                // MaxValue at 0 with no displayed values.
                 if (items != value)
                 {
                     items = value;
 
-                    MaxValue = items.Count - 1;
+                    SetDisplayedValues(null);
                     MinValue = 0;
-                    SetDisplayedValues(items.ToArray());
+                    MaxValue = System.Math.Max(0, items.Count - 1);
+                    if (items.Count > 0)
+                        SetDisplayedValues(items.ToArray());
                 }
             }
         }
