@@ -23,11 +23,14 @@ namespace DeviceApp.Droid
                 if (items != value)
                 {
                     items = ConvertToEllipsizeItems(value);
-                    // Sets MaxValue before SetDisplayedValues so the range matches the array
-                    // length.
-                    this.MaxValue = items.Count - 1;
+                    // Clears the old values, then sets MaxValue before SetDisplayedValues so the
+                    // range matches the array length. An empty list keeps MaxValue at 0 with no
+                    // displayed values.
+                    this.SetDisplayedValues(null);
+                    this.MaxValue = System.Math.Max(0, items.Count - 1);
                     this.MinValue = 0;
-                    this.SetDisplayedValues(items.ToArray());
+                    if (items.Count > 0)
+                        this.SetDisplayedValues(items.ToArray());
                 }
             }
         }
