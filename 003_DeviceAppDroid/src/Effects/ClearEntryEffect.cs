@@ -98,7 +98,7 @@ namespace DeviceApp.Droid.Effects
 
 					// The icon's hit area is its own width measured back from the view's right
 					// edge in window coordinates, compared with the raw screen X of the touch.
-					if (e.RawX >= (v.Right + xLocation) - editText.GetCompoundDrawables()[2].Bounds.Width())
+					if (e.RawX >= (v.Width + xLocation) - editText.GetCompoundDrawables()[2].Bounds.Width())
 					{
 						// Clearing the text fires OnTextChanged, which removes the icon again.
 						editText.Text = string.Empty;
