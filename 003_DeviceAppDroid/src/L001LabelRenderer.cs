@@ -28,7 +28,7 @@ namespace DeviceApp.Droid
                 // Without padding and font padding, the text sits tight against its bounds.
                 Control.SetIncludeFontPadding(false);
 
-                var fontFamily = e.NewElement.FontFamily?.ToLower();
+                var fontFamily = e.NewElement?.FontFamily?.ToLower();
                 if (fontFamily != null)
                 {
                     // The lower-case copy is used only for the extension test. The asset is loaded
