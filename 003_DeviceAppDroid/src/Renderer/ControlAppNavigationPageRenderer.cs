@@ -82,6 +82,7 @@ namespace DeviceApp.Droid.Renderer
                 title.Paint.TextScaleX = scale;
                 textWidth = (int)title.Paint.MeasureText(text);
             }
+            title.Paint.TextScaleX = 1;
             title.ScaleX = scale;
 
         }
