@@ -33,12 +33,12 @@ namespace DeviceApp.Droid.Renderer
                 if (e.NewElement.IsPassword == true)
                 {
                     // パスワード入力
-                    Control.SetRawInputType(InputTypes.TextVariationPassword);
+                    Control.SetRawInputType(InputTypes.ClassText | InputTypes.TextVariationPassword | InputTypes.TextFlagNoSuggestions);
                 }
                 else
                 {
                     // 通常入力
-                    Control.SetRawInputType(InputTypes.ClassText);
+                    Control.SetRawInputType(InputTypes.ClassText | InputTypes.TextFlagNoSuggestions);
                 }
             }
         }
