@@ -70,7 +70,7 @@ namespace DeviceApp.Droid.Renderer
             if (e.PropertyName == "Text")
             {
                 // ラベルに文字列がセットされたら実行する。
-                var text = label.Text;
+                var text = label.Text ?? string.Empty;
                 // Sets the width to the measured text width on each change so short text is not
                 // cut.
                 var width = Control.Paint.MeasureText(text);
