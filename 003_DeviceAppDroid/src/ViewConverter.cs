@@ -9,9 +9,15 @@ namespace DeviceApp.Droid
         {
             // Obtains the renderer's native view before laying out the Forms view, so the layout
             // is applied to a view that already has a renderer.
-            var nativeView = RendererFactory.GetRenderer(view).View;
+            var renderer = RendererFactory.GetRenderer(view);
+            var nativeView = renderer.View;
 
             view.Layout(size);
+
+            // The size is in Forms units; the native layout parameters take pixels.
+            var context = nativeView.Context;
+            nativeView.LayoutParameters = new Android.Views.ViewGroup.LayoutParams((int)context.ToPixels(size.Width), (int)context.ToPixels(size.Height));
+            renderer.Tracker?.UpdateLayout();
 
             return (Android.Views.ViewGroup)nativeView;
         }
