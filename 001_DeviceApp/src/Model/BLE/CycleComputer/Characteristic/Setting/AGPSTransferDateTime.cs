@@ -24,6 +24,11 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
             Logger.D($"[{Device.Name}:{Device.Id}] Read {GetType().Name}.");
 
             byte[] bytes = await ReadCharacteristicAsync(TaskPriority.Middle);
+            // An empty read returns the "no transfer time" value.
+            if (IsEmptyArray(bytes))
+            {
+                return new DateTime(0);
+            }
             // Needs at least 8 bytes, read in the platform's byte order; the result's Kind is
             // Unspecified, holding the UTC clock time. Example: 1000 becomes one second past
             // 1970-01-01 00:00.
