@@ -317,8 +317,8 @@ namespace DeviceApp.Model.Strava {
                     JValue jStarred = (JValue)j["starred"];
                     if (jId.Type != JTokenType.Integer
                         || jName.Type != JTokenType.String
-                        || jDistance.Type != JTokenType.Float
-                        || jElevationGain.Type != JTokenType.Float
+                        || (jDistance.Type != JTokenType.Float && jDistance.Type != JTokenType.Integer)
+                        || (jElevationGain.Type != JTokenType.Float && jElevationGain.Type != JTokenType.Integer)
                         || jUpdate_at.Type != JTokenType.Date
                         || jStarred.Type != JTokenType.Boolean) {
                         Common.Logger.W("illegal json data:" + responseStr);
@@ -326,8 +326,8 @@ namespace DeviceApp.Model.Strava {
                     }
                     long id = (long)jId.Value;
                     string name = ((object)jName).ToString();
-                    double distance = (double)jDistance.Value;
-                    double elevationGain = (double)jElevationGain.Value;
+                    double distance = Convert.ToDouble(jDistance.Value);
+                    double elevationGain = Convert.ToDouble(jElevationGain.Value);
                     string updatedAt = ((object)jUpdate_at).ToString();
 
                     // The starred flag is checked only after all fields are validated, so a
