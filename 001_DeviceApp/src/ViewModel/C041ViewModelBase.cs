@@ -308,15 +308,19 @@ namespace DeviceApp.ViewModel
         }
 
         /// <summary>
-        /// Async void timer handler. Ticks are not serialized, so a slow read can overlap the next
-        /// tick, which the semaphore then queues or times out.
+        /// Raised on a thread-pool thread; the refresh runs on the main thread. Ticks are not
+        /// serialized, so a slow read can overlap the next tick, which the semaphore then queues
+        /// or times out.
         /// </summary>
-        private async void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            if (IsConnected)
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                await UpdateSensorStatusAsync(false);
-            }
+                if (IsConnected)
+                {
+                    await UpdateSensorStatusAsync(false);
+                }
+            });
         }
 
         private void CycleComputer_ChangeConnectionStateEvent(object sender, CycleComputerEventArgs e)
