@@ -18,7 +18,7 @@ namespace DeviceApp.Droid
         protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
         {
             base.OnElementChanged(e);
-            if (Control != null)
+            if (Control != null && e.NewElement != null)
             {
                 CustomButton btn = e.NewElement as CustomButton;
                 Android.Graphics.Color textColor = btn.CustomTextColor.ToAndroid();

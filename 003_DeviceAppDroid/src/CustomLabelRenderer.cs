@@ -14,7 +14,7 @@ namespace DeviceApp.Droid
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Label> e)
         {
             base.OnElementChanged(e);
-            if (Control != null)
+            if (Control != null && e.NewElement != null)
             {
                 // This assumes the element is a CustomLabel. Any other Label would give null here.
                 CustomLabel l = e.NewElement as CustomLabel;

@@ -19,7 +19,7 @@ namespace DeviceApp.Droid
         {
             base.OnElementChanged(e);
 
-            if (this.Control != null)
+            if (this.Control != null && e.NewElement != null)
             {
                 DataFeildCellLabel formsLabel = e.NewElement as DataFeildCellLabel;
                 // The font is loaded from assets each time the element changes.

@@ -17,7 +17,7 @@ namespace DeviceApp.Droid.Renderer
         protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
         {
             base.OnElementChanged(e);
-            if (Control != null)
+            if (Control != null && e.NewElement != null)
             {
                 //アンダーラインの無効化
                 var gd = new GradientDrawable();

@@ -23,7 +23,7 @@ namespace DeviceApp.Droid.Renderer
         {
             base.OnElementChanged (e);
             // 省略表示処理
-            if (null != this.Control) 
+            if (null != this.Control && null != e.NewElement) 
             {
                 // Assumes the element is a TailEllipsizeLabel; any other Label would throw here.
                 TailEllipsizeLabel label = e.NewElement as TailEllipsizeLabel;
