@@ -57,5 +57,30 @@ namespace DeviceApp.Tests
             // The app keeps the bike's lights row (BikeSensors reuses its id) after the last light goes: drop it for the other tests.
             DataProviderAccessor.GetCacheDataProvider().DeleteBikeSensors<BikeLightTable>(sensors.CycleComputerID, sensors.BikeID);
         }
+
+        /// <summary>The link dropped during the sensor search and back again, a new search on the new link finds the sensors.</summary>
+        [Fact]
+        public void SearchAfterTheLinkDroppedFindsTheSensors()
+        {
+            TestApp.PairedCycleComputer();
+            Do("tap P-000001");
+            if (TestApp.WaitFor(3000, "(C001)").Contains(AppResources.C001ConnectToCycleComputer + "\nSwitchId: off"))
+                Do("toggle " + AppResources.C001ConnectToCycleComputer);
+            TestApp.WaitFor(15000, "\n" + AppResources.Connected + "\n");
+            Do("tap " + AppResources.C001CycleComputerSettings);
+            Do("tap " + AppResources.Sensors);
+            Do("tap " + AppResources.C040AddSensor);
+            TestApp.WaitFor(10000, "#12345");
+            Do("bluetooth off");
+            TestApp.WaitFor(10000, "alert: ");
+            Do("answer " + AppResources.OK);
+            Do("bluetooth on");
+            TestApp.WaitFor(30000, "(C002)");
+            Do("tap " + AppResources.Sensors);
+            Do("tap " + AppResources.C040AddSensor);
+            Assert.Contains("#12345", TestApp.WaitFor(10000, "#12345"));
+            Do("back");
+            Do("back");
+        }
     }
 }
