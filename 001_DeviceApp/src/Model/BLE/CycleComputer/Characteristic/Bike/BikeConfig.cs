@@ -29,7 +29,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         // 自転車設定リード
         public async Task<BikeConfigTable> ReadBikeConfigAsync()
         {
-            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".", "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Bike/BikeConfig.cs", "ReadBikeConfigAsync", 41);
+            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".");
             var readValue = await ReadCharacteristicAsync(TaskPriority.Middle);
             if (IsEmptyArray(readValue))
             {
@@ -57,7 +57,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
             // cleared.
             var configBytes = new System.Collections.Generic.List<byte>(){ConvertToByteArray(configBits)[0],System.Convert.ToByte(bikeConfigTable.CurrentBikeID)};
 
-            Logger.D(string.Format("[{0}:{1}] Write {2}.", Device.Name, Device.Id, GetType().Name), "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Bike/BikeConfig.cs", "WriteBikeConfigAsync", 78);
+            Logger.D(string.Format("[{0}:{1}] Write {2}.", Device.Name, Device.Id, GetType().Name));
             return await WriteCharacteristicAsync(configBytes.ToArray(), TaskPriority.Middle);
         }
         #endregion

@@ -22,7 +22,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         // フォーカス自転車情報リード
         public async Task<int> ReadFocusedBikeIdAsync()
         {
-            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".", "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Bike/BikeFocus.cs", "ReadFocusedBikeIdAsync", 32);
+            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".");
             var readValue = await ReadCharacteristicAsync(TaskPriority.Middle);
             // An empty read returns a failure value.
             if (readValue == null || readValue.Length <= BikeIdIdx)
@@ -36,7 +36,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         // フォーカス自転車情報ライト
         public async Task<bool> WriteFocusedBikeIdAsync(int focusedId)
         {
-            Logger.D(string.Format("[{0}:{1}] Write ", Device.Name, Device.Id) + GetType().Name + ".", "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Bike/BikeFocus.cs", "WriteFocusedBikeIdAsync", 45);
+            Logger.D(string.Format("[{0}:{1}] Write ", Device.Name, Device.Id) + GetType().Name + ".");
             // The ID is cast to byte, so values outside 0 to 255 wrap silently.
             return await WriteCharacteristicAsync(new byte[] {(byte) focusedId}, TaskPriority.Middle);
         }

@@ -33,7 +33,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         // 自転車情報1リード
         public async Task<BikeInformation1Table> ReadBikeInformation1Async(int bikeId)
         {
-            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".", "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Bike/BikeInformation1.cs", "ReadBikeInformation1Async", 43);
+            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".");
             var readValue = await ReadCharacteristicAsync(TaskPriority.Middle);
             if (IsEmptyArray(readValue))
             {
@@ -62,7 +62,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
             // packet.
             writeValue.AddRange(Encoding.UTF8.GetBytes(bikeInformation1Table.BikeName));
 
-            Logger.D(string.Format("[{0}:{1}] Write {2}.", Device.Name, Device.Id, GetType().Name), "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Bike/BikeInformation1.cs", "WriteBikeInformation1Async", 84);
+            Logger.D(string.Format("[{0}:{1}] Write {2}.", Device.Name, Device.Id, GetType().Name));
             return await WriteCharacteristicAsync(writeValue.ToArray(), TaskPriority.Middle);
         }
 

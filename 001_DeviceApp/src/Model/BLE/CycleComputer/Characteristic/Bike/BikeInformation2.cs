@@ -31,7 +31,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
         // 自転車情報2リード
         public async Task<BikeInformation2Table> ReadBikeInformation2Async(int bikeId)
         {
-            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".", "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Bike/BikeInformation2.cs", "ReadBikeInformation2Async", 42);
+            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".");
             var readValue = await ReadCharacteristicAsync(TaskPriority.Middle);
             if (IsEmptyArray(readValue))
             {
@@ -59,7 +59,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Bike
                 writeValue.AddRange(BitConverter.GetBytes(bikeInformation2Table.Distance));
                 writeValue.AddRange(BitConverter.GetBytes(bikeInformation2Table.Time));
 
-                Logger.D(string.Format("[{0}:{1}] Write {2}.", Device.Name, Device.Id, GetType().Name), "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Bike/BikeInformation2.cs", "WriteBikeInformation2Async", 85);
+                Logger.D(string.Format("[{0}:{1}] Write {2}.", Device.Name, Device.Id, GetType().Name));
                 // After a successful write the device's own result is read back. Only a transport
                 // failure maps straight to FAILED_COMMUNICATION.
                 if (await WriteCharacteristicAsync(writeValue.ToArray(), TaskPriority.Middle))

@@ -31,7 +31,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Device
                 // The handler is attached before updates start, so no notification that arrives
                 // right after StartUpdatesAsync is missed.
                 Characteristic.ValueUpdated += NotifyUnUploadedLogCount;
-                Logger.D(string.Format("[{0}:{1}] Start notify {2}.", Device.Name, Device.Id, GetType().Name), "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Device/LogNotification.cs", "StartUnuploadedLogNotificationAsync", 46);
+                Logger.D(string.Format("[{0}:{1}] Start notify {2}.", Device.Name, Device.Id, GetType().Name));
                 await StartUpdatesAsync();
             }
         }
@@ -45,7 +45,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Device
                 // The handler is detached before updates stop; Dispose detaches it again, which
                 // has no effect if it is already gone.
                 Characteristic.ValueUpdated -= NotifyUnUploadedLogCount;
-                Logger.D(string.Format("[{0}:{1}] Stop notify {2}.", Device.Name, Device.Id, GetType().Name), "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Device/LogNotification.cs", "StopUnuploadedLogNotificationAsync", 61);
+                Logger.D(string.Format("[{0}:{1}] Stop notify {2}.", Device.Name, Device.Id, GetType().Name));
                 await StopUpdatesAsync();
             }
         }
@@ -56,7 +56,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Device
             // The first two bytes hold the count as an unsigned 16-bit value in platform byte
             // order, so the range is 0 to 65535.
             var unuploadedLogCount = BitConverter.ToUInt16(e.Characteristic.Value, 0);
-            Logger.I(string.Format("Notify Unuploaded Log Count:{0}", unuploadedLogCount), "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Device/LogNotification.cs", "NotifyUnUploadedLogCount", 77);
+            Logger.I(string.Format("Notify Unuploaded Log Count:{0}", unuploadedLogCount));
 
             // 登録ObserverにNotify
             LogCountNotified?.Invoke(this, new LogCountNotifiedEventArgs(Device.Name, Device.Id.ToString(), unuploadedLogCount));
@@ -66,7 +66,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Device
         // 戻り値： 未アップロードログ件数 or -1(取得失敗)
         public async Task<int> ReadUnUploadedLogCountAsync()
         {
-            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".", "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Device/LogNotification.cs", "ReadUnUploadedLogCountAsync", 88);
+            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".");
             // An empty read is treated as a failure. A read of one byte is not checked and would
             // make ToUInt16 throw.
             var readValue = await base.ReadCharacteristicAsync(TaskPriority.Middle);

@@ -35,7 +35,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Device
         // 戻り値： true = 設定中、false = 設定中でない
         public async Task<bool> ReadCurrentSettingStatusAsync()
         {
-            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".", "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Device/SettingControl.cs", "ReadCurrentSettingStatusAsync", 40);
+            Logger.D(string.Format("[{0}:{1}] Read ", Device.Name, Device.Id) + GetType().Name + ".");
             var readValue = await ReadCharacteristicAsync(TaskPriority.Higher);
             if (IsEmptyArray(readValue))
             {
@@ -69,7 +69,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Device
                 // 設定中情報、端末OS、タイムゾーンIDリストを作成
                 globalSettingBytes.AddRange(Encoding.UTF8.GetBytes(timezoneId));
 
-                Logger.D(string.Format("[{0}:{1}] Write {2}.", Device.Name, Device.Id, GetType().Name), "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Device/SettingControl.cs", "WriteCurrentSettingStatusAsync", 72);
+                Logger.D(string.Format("[{0}:{1}] Write {2}.", Device.Name, Device.Id, GetType().Name));
                 if (await WriteCharacteristicAsync(globalSettingBytes.ToArray(), TaskPriority.Middle))
                 {
                     return ERROR_CODE.NO_ERROR;

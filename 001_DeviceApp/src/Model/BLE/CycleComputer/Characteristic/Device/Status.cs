@@ -67,7 +67,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Device
         // ステータスデータ取得
         public async Task<StatusData> ReadStatusDataAsync()
         {
-            Logger.D(string.Format("[{0}:{1}] Read {2}.", Device.Name, Device.Id, GetType().Name), "/Users/valronor/Documents/ControlAppProject/20210927_ControlApp_1.9.1/DeviceApp/Model/BLE/CycleComputer/Characteristic/Device/Status.cs", "ReadStatusDataAsync", 61);
+            Logger.D(string.Format("[{0}:{1}] Read {2}.", Device.Name, Device.Id, GetType().Name));
             var readValue = await ReadCharacteristicAsync(TaskPriority.Middle);
             if (IsEmptyArray(readValue))
             {
