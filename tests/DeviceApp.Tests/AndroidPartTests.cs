@@ -16,7 +16,7 @@ using Xunit;
 namespace DeviceApp.Tests
 {
     /// <summary>
-    /// The shared halves of the Android part's jobs (issue 16), with PhoneHost's `notify` and
+    /// The shared halves of the Android part's jobs, with PhoneHost's `notify` and
     /// `open` doing what 003's notification listener and activities do.
     /// </summary>
     public class AndroidPartTests

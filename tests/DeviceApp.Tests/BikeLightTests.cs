@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DeviceApp.Tests
 {
-    /// <summary>J12: the bike's lights (C040 → C041AllLightMenu → C041BikeLightMenu), as a user runs it from the device tab.</summary>
+    /// <summary>The bike's lights (C040 → C041AllLightMenu → C041BikeLightMenu), as a user runs it from the device tab.</summary>
     public class BikeLightTests
     {
         static string Do(string command) => Phone.Do(command);

@@ -12,7 +12,7 @@ using Xunit;
 namespace DeviceApp.Tests
 {
     /// <summary>
-    /// The cloud jobs (issue 13) from the start, against the local replacement of the cloud service
+    /// The cloud jobs from the start, against the local replacement of the cloud service
     /// (stubs/Servers, its seeded account rider@example.com / pedal-on): sign-in, profile, log upload
     /// and the sent-logs list, app settings and terms, and the background checks.
     /// </summary>
@@ -117,7 +117,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// Closes the upload popups (BG10) as they come (two uploads give two, in either order),
+        /// Closes the upload popups as they come (two uploads give two, in either order),
         /// until one holds every text given, for at most 15 s; returns that one, else the screen.
         /// </summary>
         /// <summary>A ride of that many minutes, ending now, recorded on the unit; returns its log's name.</summary>
@@ -139,7 +139,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J35: a wrong password typed on the service's sign-in page comes back as the app's
+        /// A wrong password typed on the service's sign-in page comes back as the app's
         /// message and leaves the app signed out; the right one signs the app in, and the account
         /// is sent to the connected cycle computer, which signs in as the same rider.
         /// </summary>
@@ -164,7 +164,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J39: the nickname, birthday and weight edited on G007 are what the cloud keeps; an
+        /// The nickname, birthday and weight edited on G007 are what the cloud keeps; an
         /// empty nickname can't be sent (Update stays disabled);
         /// a pull on G007 shows what the cloud keeps.
         /// </summary>
@@ -207,7 +207,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J37, J38, BG10: a ride on the cycle computer is downloaded and uploaded by the app; the
+        /// A ride on the cycle computer is downloaded and uploaded by the app; the
         /// server keeps the unit's file, the success popup names it and G008 lists it as sent. A
         /// second upload of the same file is answered "uploaded before" (112), which counts as sent.
         /// Deleting its row (long press, confirmed) takes it off the list.
@@ -247,7 +247,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// BG10, BG8: with uploads held to Wi-Fi (and no Wi-Fi here), the log fails as offline
+        /// With uploads held to Wi-Fi (and no Wi-Fi here), the log fails as offline
         /// with the Wi-Fi-only advice; once the limit is lifted, the waiting log is sent.
         /// </summary>
         [Fact]
@@ -269,7 +269,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// BG11, BG6: an upload with an expired token fails as "login expired". On resume the log is
+        /// An upload with an expired token fails as "login expired". On resume the log is
         /// tried again (still expired), and the cloud refresh gets a new app token and fetches the
         /// firmware lists and map catalogue again (the app drops them on sleep); after signing in
         /// again, the next resume sends the log.
@@ -303,7 +303,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// BG5: while the cloud is under maintenance (503, status 130) the resume check notices it,
+        /// While the cloud is under maintenance (503, status 130) the resume check notices it,
         /// and the cloud pages give the maintenance message instead of calling it; once it is over,
         /// the next resume clears the state.
         /// </summary>
@@ -337,7 +337,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J48: the unit of measure chosen on G010 is kept and sent to the cloud profile; the
+        /// The unit of measure chosen on G010 is kept and sent to the cloud profile; the
         /// legal pages open at the cloud's documents; a new terms version on the server is seen
         /// as new until agreed.
         /// </summary>

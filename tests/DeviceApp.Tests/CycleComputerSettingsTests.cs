@@ -12,8 +12,8 @@ using Xunit;
 namespace DeviceApp.Tests
 {
     /// <summary>
-    /// Issue 12: the cycle computer's settings, data-field pages, WiFi, notifications, live partners
-    /// and information (jobs J16-J25, J31-J34), each run from the device list as a user runs it; the
+    /// The cycle computer's settings, data-field pages, WiFi, notifications, live partners
+    /// and information, each run from the device list as a user runs it; the
     /// screen, the app's database (its own config classes) and the unit (read back through the app's
     /// Bluetooth code) must agree.
     /// </summary>
@@ -84,7 +84,7 @@ namespace DeviceApp.Tests
         static bool IsSI => Unit.CreateSystemConfig1().Value.UnitType == UNIT_TYPE.SI;
 
         [Fact]
-        public async Task J16_MaximumPowerAlertReachesTheUnit()
+        public async Task MaximumPowerAlertReachesTheUnit()
         {
             try
             {
@@ -123,7 +123,7 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public async Task J17_UnitsOfMeasureReachTheUnitAndTheAppSettings()
+        public async Task UnitsOfMeasureReachTheUnitAndTheAppSettings()
         {
             try
             {
@@ -147,7 +147,7 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public async Task J18_AutoSleepTimeReachesTheUnit()
+        public async Task AutoSleepTimeReachesTheUnit()
         {
             try
             {
@@ -165,7 +165,7 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public async Task J19_AutoLapByDistanceReachesTheUnit()
+        public async Task AutoLapByDistanceReachesTheUnit()
         {
             try
             {
@@ -189,7 +189,7 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public async Task J20_AveragesMmpAndLiveSegmentReachTheUnit()
+        public async Task AveragesMmpAndLiveSegmentReachTheUnit()
         {
             try
             {
@@ -221,9 +221,9 @@ namespace DeviceApp.Tests
             finally { BackToDeviceList(); }
         }
 
-        /// <summary>J21: the rider's weight, its decimal too, reaches the unit; outside 20-400 kg the picker refuses it.</summary>
+        /// <summary>The rider's weight, its decimal too, reaches the unit; outside 20-400 kg the picker refuses it.</summary>
         [Fact]
-        public async Task J21_RiderWeightReachesTheUnitAndOutOfRangeIsRefused()
+        public async Task RiderWeightReachesTheUnitAndOutOfRangeIsRefused()
         {
             try
             {
@@ -244,7 +244,7 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public async Task J22_CloudSyncOptionReachesTheUnit()
+        public async Task CloudSyncOptionReachesTheUnit()
         {
             try
             {
@@ -257,9 +257,9 @@ namespace DeviceApp.Tests
             finally { BackToDeviceList(); }
         }
 
-        /// <summary>J23: the page set and page chosen on C005, and the label theme, reach the unit.</summary>
+        /// <summary>The page set and page chosen on C005, and the label theme, reach the unit.</summary>
         [Fact]
-        public async Task J23_PageSetPageAndThemeReachTheUnit()
+        public async Task PageSetPageAndThemeReachTheUnit()
         {
             try
             {
@@ -314,9 +314,9 @@ namespace DeviceApp.Tests
             return (field, screen);
         }
 
-        /// <summary>J24: a field chosen on C038 is saved in the page-set file, the file uploaded, then the current page written.</summary>
+        /// <summary>A field chosen on C038 is saved in the page-set file, the file uploaded, then the current page written.</summary>
         [Fact]
-        public async Task J24_EditedFieldIsUploadedThenThePageWritten()
+        public async Task EditedFieldIsUploadedThenThePageWritten()
         {
             try
             {
@@ -338,7 +338,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J24 by a sample page: C032's filter (C033) by a layout pattern (C034) offers only samples
+        /// A field by a sample page: C032's filter (C033) by a layout pattern (C034) offers only samples
         /// of that layout, and the one applied to a page reaches the unit in the page-set file.
         /// </summary>
         [Fact]
@@ -389,7 +389,7 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public async Task J25_WifiJoinsWithItsPasswordIsRefusedWhileRecordingAndIsForgotten()
+        public async Task WifiJoinsWithItsPasswordIsRefusedWhileRecordingAndIsForgotten()
         {
             var unit = BikeDevices.CycleComputer;
             try
@@ -433,7 +433,7 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public async Task J31_NotificationCategoryReachesTheUnit()
+        public async Task NotificationCategoryReachesTheUnit()
         {
             try
             {
@@ -449,9 +449,9 @@ namespace DeviceApp.Tests
             finally { BackToDeviceList(); }
         }
 
-        /// <summary>J32-J33: a partner found in range is added to a channel, renumbered and deleted.</summary>
+        /// <summary>A partner found in range is added to a channel, renumbered and deleted.</summary>
         [Fact]
-        public async Task J32_J33_LivePartnerIsAddedRenumberedAndDeleted()
+        public async Task LivePartnerIsAddedRenumberedAndDeleted()
         {
             try
             {
@@ -487,7 +487,7 @@ namespace DeviceApp.Tests
         }
 
         [Fact]
-        public void J34_DeviceInformationShowsWhatTheUnitReports()
+        public void DeviceInformationShowsWhatTheUnitReports()
         {
             try
             {

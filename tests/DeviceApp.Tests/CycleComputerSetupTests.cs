@@ -13,8 +13,8 @@ using Xunit;
 namespace DeviceApp.Tests
 {
     /// <summary>
-    /// Issue 11: the cycle computer's setup wizard, take-over, settings search, bike, course,
-    /// sensors, tools, gears, GPS, display and sound (J6-J15), each from the device tab as a user
+    /// The cycle computer's setup wizard, take-over, settings search, bike, course,
+    /// sensors, tools, gears, GPS, display and sound, each from the device tab as a user
     /// runs it, checked on the screen, in the app's database and on the stand-in unit.
     /// </summary>
     public class CycleComputerSetupTests
@@ -407,7 +407,7 @@ namespace DeviceApp.Tests
             Assert.Equal((!click, !click, volume, volume), (sound.Value.ClickSound, heard.ClickSound, sound.Value.Volume, heard.Volume));
         }
 
-        /// <summary>J13: in C043 the GPS-speed row dragged to the top sends the new speed priority to the unit.</summary>
+        /// <summary>In C043 the GPS-speed row dragged to the top sends the new speed priority to the unit.</summary>
         [Fact]
         public async System.Threading.Tasks.Task SpeedPriorityDraggedToTheTopReachesTheUnit()
         {

@@ -18,8 +18,7 @@ using Xunit;
 namespace DeviceApp.Tests
 {
     /// <summary>
-    /// Issue 10: the device tab's jobs (J1-J5) and the background work on the devices (BG2, BG9,
-    /// BG12, BG13, BG15), run through the start with the stand-in cycle computer and sensors.
+    /// The device tab's jobs and the background work on the devices, run through the start with the stand-in cycle computer and sensors.
     /// </summary>
     public class DevicePairingTests
     {
@@ -75,7 +74,7 @@ namespace DeviceApp.Tests
             Assert.Contains("(G003)", Phone.Do("tap " + AppResources.Close));
         }
 
-        /// <summary>BG3: Bluetooth switched off drops the unit; on resume the app gives its alert; switched on, the unit connects again (then it is removed).</summary>
+        /// <summary>Bluetooth switched off drops the unit; on resume the app gives its alert; switched on, the unit connects again (then it is removed).</summary>
         [Fact]
         public void BluetoothOffDropsTheUnitAndResumeGivesTheAlert()
         {
@@ -128,7 +127,7 @@ namespace DeviceApp.Tests
             Assert.Contains(BikeDevices.CycleComputer, BikeDevices.Adapter.ConnectedDevices);
         }
 
-        /// <summary>J3: a left+right set pairs left, then right, into one row; a sensor of a pair is refused with the app's alert.</summary>
+        /// <summary>A left+right set pairs left, then right, into one row; a sensor of a pair is refused with the app's alert.</summary>
         [Fact]
         public void PairingASensorSetMakesOnePairAndRefusesAPairedSensor()
         {
@@ -216,7 +215,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// BG13 with BG9 and BG12: a unit that drops out of reach is connected again; one that
+        /// A unit that drops out of reach is connected again; one that
         /// dropped while the app slept is connected on resume, synced under the watcher's popup,
         /// and given the phone's new time zone.
         /// </summary>
@@ -260,7 +259,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// BG15: while the unit was off, a setting changed on it and others in the app; when it
+        /// While the unit was off, a setting changed on it and others in the app; when it
         /// connects again, each side takes the newer one, and the app's store and the unit agree.
         /// </summary>
         [Fact]
@@ -295,7 +294,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// BG2's cap, which start and resume apply: logs waiting for upload past 100 MB give the
+        /// The cap on waiting logs, which start and resume apply: logs waiting for upload past 100 MB give the
         /// "log is full" alert, and are kept.
         /// </summary>
         [Fact]

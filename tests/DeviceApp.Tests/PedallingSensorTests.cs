@@ -12,7 +12,7 @@ using Xunit;
 namespace DeviceApp.Tests
 {
     /// <summary>
-    /// The pedalling-monitor sensor jobs (issue 15: J36, J42-J47) from the start, on the stand-in
+    /// The pedalling-monitor sensor jobs from the start, on the stand-in
     /// pair PowerSensor_L00001 / PowerSensor_R00001, whose cranks turn at the rider's cadence and
     /// torque that a test sets.
     /// </summary>
@@ -90,7 +90,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J36: the Live tab shows what the app computes from the pair's frames: the higher
+        /// The Live tab shows what the app computes from the pair's frames: the higher
         /// cadence, the power of each side (torque × cadence × 2π/60: 12 N·m at 60 rpm gives
         /// 75 W, 8 N·m at 55 rpm 46 W), their balance and each side's efficiency; when both
         /// sensors drop, the app searches for them, and stops searching once they are back.
@@ -121,7 +121,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J42: the setup wizard from S001: S004 (the update declined), S003, S005 (the magnet
+        /// The setup wizard from S001: S004 (the update declined), S003, S005 (the magnet
         /// calibration skipped), S002 (zero calibration); its last Next returns to the device list
         /// with the wizard's closing alert and, the pair monitoring pedalling, opens the Live tab.
         /// </summary>
@@ -147,7 +147,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J43: with the cranks at rest the force preview reads 0 N on both sides; calibrating, both
+        /// With the cranks at rest the force preview reads 0 N on both sides; calibrating, both
         /// sensors succeed;
         /// a sensor whose battery is low fails, with the app's low-battery message.
         /// </summary>
@@ -184,7 +184,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J44: dual power mode switches both sensors (the right one told the left one's ANT id,
+        /// Dual power mode switches both sensors (the right one told the left one's ANT id,
         /// 00001); each restarts and the app reads its mode back. From dual, pedalling-monitor mode
         /// goes to the right sensor only, and a second tap brings the left one. With a side gone,
         /// the page searches for it and nothing can be switched.
@@ -224,7 +224,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J45: the magnet calibration counts each side's crank turns from its start; turning too
+        /// The magnet calibration counts each side's crank turns from its start; turning too
         /// fast brings the app's warning, turning slowly again clears it; after five turns on each
         /// side Save stores the calibration, which the app reads back from the sensor.
         /// </summary>
@@ -257,7 +257,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J46: once the maker releases a newer sensor firmware (the local server's release switch)
+        /// Once the maker releases a newer sensor firmware (the local server's release switch)
         /// and the app has read the list again on resume, the update downloads it and flashes each
         /// side in turn through IDFUService, which leaves the sensors running the image's version;
         /// a sensor whose battery is low is refused first, with the app's message.
@@ -307,7 +307,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J47: S006 shows each side's device information as the sensor reports it (the left one,
+        /// S006 shows each side's device information as the sensor reports it (the left one,
         /// then the right one on a tap); S007 shows the maintenance information read at connection,
         /// with the app's diagnosis (a low battery asks for a new one, an uncalibrated magnet for
         /// the calibration), and copies both sides' raw data to the clipboard.

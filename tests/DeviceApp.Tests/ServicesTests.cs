@@ -19,7 +19,7 @@ using Xunit;
 namespace DeviceApp.Tests
 {
     /// <summary>
-    /// Issue 14: the linked services (Strava, TrainingPeaks, RideWithGPS), their downloads sent to
+    /// The linked services (Strava, TrainingPeaks, RideWithGPS), their downloads sent to
     /// the cycle computer, the saved files, maps, firmware, A-GPS and wind, against the local
     /// servers and the stand-in unit. The machine has no Wi-Fi, so the tests that download turn the
     /// app's Wi-Fi-only setting (G010) off and back.
@@ -30,7 +30,7 @@ namespace DeviceApp.Tests
         static readonly HttpClient Http = new HttpClient();
 
         /// <summary>
-        /// J40: from G006 → C009, Strava and TrainingPeaks sign in through their authorize and
+        /// From G006 → C009, Strava and TrainingPeaks sign in through their authorize and
         /// token endpoints (Strava, unpaid, tells that live segments are for subscribers), and
         /// RideWithGPS through its login form, where a wrong password gives the app's failure
         /// message; each shows as authorized with the server's token stored. Switching each off
@@ -77,7 +77,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// BG7: once linked, the downloads on resume and the sync that follows put the Strava and
+        /// Once linked, the downloads on resume and the sync that follows put the Strava and
         /// RideWithGPS routes and today's TrainingPeaks workout (named by its day, yyyyMMdd) on the
         /// unit. Live segments stay off it while Strava answers unpaid; once the account is paid,
         /// the starred ride segments go to the unit, listed under their digests (the run segment
@@ -114,7 +114,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J41: G006 → G012 counts what the unit holds of the saved courses, live segments and
+        /// G006 → G012 counts what the unit holds of the saved courses, live segments and
         /// training menus; G009, G014 and G013 list them with the transferred mark, the training
         /// menu with its day. A downloaded (Strava) course can't be deleted: the app says so.
         /// </summary>
@@ -157,7 +157,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J41, the course-file import (the `open` command doing CourceFitReceiveActivity's part):
+        /// The course-file import (the `open` command doing CourceFitReceiveActivity's part):
         /// a FIT file handed to the app is named, registered, and sent to the unit when G009 opens;
         /// there it carries the transferred mark, and deleting it (confirmed) removes it from the
         /// app and, on the next transfer, from the unit.
@@ -197,7 +197,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J26-J27: C001 → C010 → C012 → C013: with nothing selected, the continent's areas go to the
+        /// C001 → C010 → C012 → C013: with nothing selected, the continent's areas go to the
         /// unit (AddArea) and C010 lists the continent; a selected area that does not fit in the
         /// free space is refused, and with nothing left to download the app says so. An area the
         /// unit holds in an older version is updated from C011; one area is deleted from its row's
@@ -273,7 +273,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J28: a unit on older firmware than the server's latest is offered the update in C016;
+        /// A unit on older firmware than the server's latest is offered the update in C016;
         /// under 51 % battery the app refuses; at 80 % but on no Wi-Fi the unit cannot fetch it and
         /// the app opens C026, where it joins a network; then the unit fetches the latest version and runs it.
         /// </summary>
@@ -323,7 +323,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J29: turning A-GPS on in C014 fetches the assistance file and sends it to the unit;
+        /// Turning A-GPS on in C014 fetches the assistance file and sends it to the unit;
         /// turning it off deletes the app's copy.
         /// </summary>
         [Fact]
@@ -344,7 +344,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J30: with auto wind on in C061, the unit's location message is answered with the
+        /// With auto wind on in C061, the unit's location message is answered with the
         /// weather service's wind for that place, even on a phone whose language writes a decimal
         /// comma; C061 shows it.
         /// </summary>
