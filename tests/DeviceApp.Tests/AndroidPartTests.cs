@@ -65,7 +65,7 @@ namespace DeviceApp.Tests
         public void CourseFileIsImportedAndRegistered()
         {
             TestApp.PastTerms();
-            var folder = Directory.CreateTempSubdirectory("j16-").FullName;
+            var folder = Directory.CreateTempSubdirectory("course-").FullName;
             var tcx = Path.Combine(folder, "Hill repeats.tcx");
             File.WriteAllText(tcx, "<?xml version=\"1.0\"?><TrainingCenterDatabase><Courses><Course><Name>Hill repeats</Name></Course></Courses></TrainingCenterDatabase>");
             File.WriteAllText(Path.Combine(folder, "notes.txt"), "x");

@@ -166,7 +166,7 @@ namespace DeviceApp.Tests
         public void ImportedCourseIsSentAndDeleted()
         {
             TestApp.PairedCycleComputer();
-            var fit = Path.Combine(Directory.CreateTempSubdirectory("j14-").FullName, "Lake ride.fit");
+            var fit = Path.Combine(Directory.CreateTempSubdirectory("course-").FullName, "Lake ride.fit");
             File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "trainingpeaks", "endurance.fit"), fit);
             Phone.Do("open " + fit);
             var imported = Phone.Do("tap " + AppResources.Update);
