@@ -76,7 +76,7 @@ namespace DeviceApp.View
         private string TotalDistanceFormat;
         private bool isSecond;
 
-#if C002_OTHER_VERSION // another version's format fields: C002.4.xaml.cs holds this version's
+#if C002_OTHER_VERSION // another version's format fields: C002.BikeSelection.cs holds this version's
         /// <summary>
         /// Index {0} is never used in this format. The picker text only shows the name ({1}), while
         /// the number argument is still passed so the text lines up with the bike position.
@@ -578,7 +578,7 @@ namespace DeviceApp.View
                     var changedBikeId = arg.SelectedIndex + 1;
                     if (arg.Update && AllBikes.Value.CurrentBikeID != changedBikeId)
                     {
-#if C002_OTHER_VERSION // another version's bike switch: C002.4.xaml.cs's ChangeSelectBikeAsync is this version's
+#if C002_OTHER_VERSION // another version's bike switch: C002.BikeSelection.cs's ChangeSelectBikeAsync is this version's
                         await PopupUtility.ExecuteAsyncTaskWithActiveIndicatiorAsync(async () =>
                         {
                             if (CycleComputerConnectionStatePresenter != null)

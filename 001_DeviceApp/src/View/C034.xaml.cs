@@ -14,7 +14,7 @@ namespace DeviceApp.View
         /// </summary>
         public static C034TransitionSource TransitionSource { get; set; }
 
-#if C034_REPEAT // a repeat of the constructor: C034.2.xaml.cs holds the one that is built
+#if C034_REPEAT // a repeat of the constructor: C034.Layout.cs holds the one that is built
         public C034()
         {
             InitializeComponent();

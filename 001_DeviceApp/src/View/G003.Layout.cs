@@ -13,7 +13,7 @@ namespace DeviceApp.View
         private StackLayout noDeviceLabel;
         private ListView list;
 
-#if G003_3_OTHER_VERSION // another product's constructor: G003.xaml.cs and G003.2 hold this version's
+#if G003_OTHER_VERSION // another product's constructor: G003.xaml.cs and G003.Handlers hold this version's
         public G003()
         {
             InitializeComponent();
@@ -103,7 +103,7 @@ namespace DeviceApp.View
             return (string)((IMarkupExtension)new TranslateExtension { Key = key }).ProvideValue(null);
         }
 
-#if G003_3_OTHER_VERSION // another product's handlers and list template: G003.xaml.cs and G003.2 hold this version's
+#if G003_OTHER_VERSION // another product's handlers and list template: G003.xaml.cs and G003.Handlers hold this version's
         async void List_ItemTapped(object sender, ItemTappedEventArgs e)
         {
 

@@ -20,7 +20,7 @@ namespace DeviceApp.View
             InitializeComponent();
 
             Title = AppResources.C034Title;
-#if C034_2_OTHER_PRODUCT // another product's settings flag: AppInformationManager exists nowhere in this tree
+#if C034_OTHER_PRODUCT // another product's settings flag: AppInformationManager exists nowhere in this tree
             // Cleared on every page construction, before any selection is made.
             AppInformationManager.TempSettingsFlag = false;
 #endif

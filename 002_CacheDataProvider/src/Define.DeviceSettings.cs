@@ -1,5 +1,5 @@
 namespace CacheDataProvider {
-#if DEFINE2_SENSOR_TYPE // a second SENSOR_TYPE; TableAlwaysSearchDevice.cs holds the stored codes that the tables and the device use
+#if SECOND_SENSOR_TYPE // a second SENSOR_TYPE; TableAlwaysSearchDevice.cs holds the stored codes that the tables and the device use
     /// <summary>
     /// Some members are pinned to values, so the numbering has gaps: CYCLE_COMPUTER is 13 and
     /// INVALID is 16.
