@@ -214,7 +214,7 @@ namespace DeviceApp.ViewModel
             {
                 pTotalDownloadedSize += item.DownloadedFileSize;
             }
-            this.TotalDownloadedSize = (long)pTotalDownloadedSize;
+            this.TotalDownloadedSize = pTotalDownloadedSize;
         }
 
         private async Task UpdateManageRegionListAsync(IList<Continent> Continents, bool getFromCycleComputer)

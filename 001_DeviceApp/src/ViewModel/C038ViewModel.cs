@@ -208,7 +208,7 @@ namespace DeviceApp.ViewModel
 			}
 			if (sensorConfigable != null)
 			{
-				this.lightDetailsSensorList = await ((BikeLightsSensor)(object)sensorConfigable).GetRegisteredLightDetailsSensors();
+				this.lightDetailsSensorList = await ((BikeLightsSensor)sensorConfigable).GetRegisteredLightDetailsSensors();
 			}
 
 			this.SetLightDetails();

@@ -404,7 +404,7 @@ namespace DeviceApp.ViewModel
             }
             // Running time is stored in seconds and shown in hours to one decimal, e.g. 5400 →
             // "1.5 hour". The decimal separator follows the current culture.
-            float fValue = (float)(info.BatteryRunningTime / 3600f);
+            float fValue = info.BatteryRunningTime / 3600f;
             BatteryRunTime = fValue.ToString("F1") + " hour";
 
             // power meterで片方の取得値ならキャリブレーションステータス非対応を表示
@@ -434,7 +434,7 @@ namespace DeviceApp.ViewModel
                 IsCalibratedStyle = info.MagnetCalibrated ? CustomLabel.FONT_STYLE.Regular : CustomLabel.FONT_STYLE.Bold;
             }
 
-            fValue = (float)(info.TotalRunningTime / 3600f);
+            fValue = info.TotalRunningTime / 3600f;
             TotalTime = fValue.ToString("F1") + " hour";
 
             // This must run after the battery and calibration colours are set. It compares their

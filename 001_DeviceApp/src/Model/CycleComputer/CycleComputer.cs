@@ -284,7 +284,7 @@ namespace DeviceApp.Model.CycleComputer
                 // built with the earlier ID.
                 Value.ID = registeredCycloshpere.CycleComputerID;
                 LogDownUploader.Value.CycleComputerID = Value.ID;
-                LocationNotification.CycomID = (int)Value.ID;
+                LocationNotification.CycomID = Value.ID;
                 App.GetCycleComputerAccessor().Add(this);
                 await App.GetCycleComputerAccessor().SwitchCurrentCycleComputerAsync(this, true);
             }
@@ -485,92 +485,92 @@ namespace DeviceApp.Model.CycleComputer
 
         public AGPSConfig CreateAGPSConfig()
         {
-            return new AGPSConfig((int)this.ID);
+            return new AGPSConfig(this.ID);
         }
 
         public AverageConfig CreateAverageConfig()
         {
-            return new AverageConfig((int)this.ID, BleID);
+            return new AverageConfig(this.ID, BleID);
         }
 
         public CourseConfig CreateCourseConfig()
         {
-            return new CourseConfig((int)this.ID, BleID);
+            return new CourseConfig(this.ID, BleID);
         }
 
         public SyvoTorSyncConfig CreateSyvoTorSyncConfig()
         {
-            return new SyvoTorSyncConfig((int)this.ID, BleID);
+            return new SyvoTorSyncConfig(this.ID, BleID);
         }
 
         public DeviceConfig CreateDeviceConfig()
         {
-            return new DeviceConfig((int)this.ID, BleID);
+            return new DeviceConfig(this.ID, BleID);
         }
 
         public LiveSegmentConfig CreateLiveSegmentConfig()
         {
-            return new LiveSegmentConfig((int)this.ID, BleID);
+            return new LiveSegmentConfig(this.ID, BleID);
         }
 
         public LogConfig CreateLogConfig()
         {
-            return new LogConfig((int)this.ID, BleID);
+            return new LogConfig(this.ID, BleID);
         }
 
         public MMPConfig CreateMMPConfig()
         {
-            return new MMPConfig((int)this.ID, BleID);
+            return new MMPConfig(this.ID, BleID);
         }
 
         public RiderConfig CreateRiderConfig()
         {
-            return new RiderConfig((int)this.ID, BleID);
+            return new RiderConfig(this.ID, BleID);
         }
 
         public TrainingAlertConfig CreateTrainingAlertConfig()
         {
-            return new TrainingAlertConfig((int)this.ID, BleID);
+            return new TrainingAlertConfig(this.ID, BleID);
         }
 
         public TrainingConfig CreateTrainingConfig()
         {
-            return new TrainingConfig((int)this.ID, BleID);
+            return new TrainingConfig(this.ID, BleID);
         }
 
         public SystemConfig1 CreateSystemConfig1()
         {
-            return new SystemConfig1((int)this.ID, BleID);
+            return new SystemConfig1(this.ID, BleID);
         }
 
         public SystemConfig2 CreateSystemConfig2()
         {
-            return new SystemConfig2((int)this.ID, BleID);
+            return new SystemConfig2(this.ID, BleID);
         }
 
         public SystemConfig3 CreateSystemConfig3()
         {
-            return new SystemConfig3((int)this.ID, BleID);
+            return new SystemConfig3(this.ID, BleID);
         }
 
         public BLEChannelConfig CreateBLEChannelConfig()
         {
-            return new BLEChannelConfig((int)this.ID, BleID);
+            return new BLEChannelConfig(this.ID, BleID);
         }
 
         public WifiConfig CreateWifiConfig()
         {
-            return new WifiConfig((int)this.ID, BleID);
+            return new WifiConfig(this.ID, BleID);
         }
 
         public WifiAccessPoints CreateWifiAccessPoints()
         {
-            return new WifiAccessPoints((int)this.ID, BleID);
+            return new WifiAccessPoints(this.ID, BleID);
         }
 
         public DownloadedMaps CreateDownloadedMaps()
         {
-            return new DownloadedMaps((int)this.ID, BleID);
+            return new DownloadedMaps(this.ID, BleID);
         }
 
         /// <summary>
@@ -605,37 +605,37 @@ namespace DeviceApp.Model.CycleComputer
 
         public RideWIthGPSConfig CreateRideWIthGPSConfig()
         {
-            return new RideWIthGPSConfig((int)this.ID);
+            return new RideWIthGPSConfig(this.ID);
         }
 
         public StravaConfig CreateStravaConfig()
         {
-            return new StravaConfig((int)this.ID);
+            return new StravaConfig(this.ID);
         }
 
         public TrainingPeaksConfig CreateTrainingPeaksConfig()
         {
-            return new TrainingPeaksConfig((int)this.ID);
+            return new TrainingPeaksConfig(this.ID);
         }
 
         public WindInformation CreateWindInformation()
         {
-            return new WindInformation((int)this.ID);
+            return new WindInformation(this.ID);
         }
 
         public GpsInformationConfig CreateGpsInformationConfig()
         {
-            return new GpsInformationConfig((int)this.ID, BleID);
+            return new GpsInformationConfig(this.ID, BleID);
         }
 
         public AvailableMapSize CreateAvailableMapSize()
         {
-            return new AvailableMapSize((int)this.ID, this.BleID);
+            return new AvailableMapSize(this.ID, this.BleID);
         }
 
         public AGPSTransferDateTimeConfig CreateAGPSTransferDateTimeConfig()
         {
-            return new AGPSTransferDateTimeConfig((int)this.ID, BleID);
+            return new AGPSTransferDateTimeConfig(this.ID, BleID);
         }
 
         /// <summary>

@@ -325,10 +325,10 @@ namespace DeviceApp.Model.Strava {
                         return null;
                     }
                     long id = (long)jId.Value;
-                    string name = ((object)jName).ToString();
+                    string name = jName.ToString();
                     double distance = Convert.ToDouble(jDistance.Value);
                     double elevationGain = Convert.ToDouble(jElevationGain.Value);
-                    string updatedAt = ((object)jUpdate_at).ToString();
+                    string updatedAt = jUpdate_at.ToString();
 
                     // The starred flag is checked only after all fields are validated, so a
                     // malformed unstarred item still fails the list.

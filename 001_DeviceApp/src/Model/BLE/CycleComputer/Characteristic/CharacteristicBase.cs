@@ -58,7 +58,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic
         {
             // Integer division drops any trailing partial byte, so a 12-bit array yields one byte.
             // Callers need a count that is a multiple of 8.
-            var byteArray = new byte[bitArray.Count / 8];
+            var byteArray = new byte[bitArray.Count / BitsOfByte];
             bitArray.CopyTo(byteArray, 0);
             return byteArray;
         }

@@ -58,7 +58,7 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.Setting
             // If Resolution is an integer, this division truncates before the float cast.
             result.VoxTwoMax = (float)(BitConverter.ToUInt16(resultVs, index) / Resolution);
             index += WidthOf2Byte;
-            result.Gender = EnumUtility.FindFirstOrDefault<GENDER>((byte)Convert.ToByte(resultVs[index]));
+            result.Gender = EnumUtility.FindFirstOrDefault<GENDER>(Convert.ToByte(resultVs[index]));
             index += WidthOf1Byte;
             result.BirthdayYear = BitConverter.ToUInt16(resultVs, index);
             index += WidthOf2Byte;
