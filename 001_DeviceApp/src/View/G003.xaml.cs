@@ -295,7 +295,7 @@ namespace DeviceApp.View
             this.list.IsVisible = bleObjects.Count != 0;
 
             //--------------------------------------
-            // #5399 念のためイベントハンドラの紐づけを修正を他の画面にもかけておく
+            // 念のためイベントハンドラの紐づけを修正を他の画面にもかけておく
             // 画面遷移のたびにハンドラが足されてハンドラが複数紐づくのを回避する
             CycleComputerLog.UploadStateChanged -= OnChangedLogState;
             CycleComputerLog.UploadStateChanged += OnChangedLogState;
@@ -460,7 +460,7 @@ namespace DeviceApp.View
                 }
 
                 // 新CA起動後初回の表示時、不正なFWを検出していた際にアイコンの個所にお知らせを実施する
-                if (TransitionSource == G003TransitionSource.G002 || TransitionSource == G003TransitionSource.G005) //#3176
+                if (TransitionSource == G003TransitionSource.G002 || TransitionSource == G003TransitionSource.G005)
                 {
                     await NotificationFirmwareUpdate();
                 }

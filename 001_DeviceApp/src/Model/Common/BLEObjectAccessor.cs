@@ -107,8 +107,7 @@ namespace DeviceApp.Model.Common
         {
             // The result is a UTC DateTime. Callers that display it must convert it to local time,
             // for example through MetricsConverter.
-            var dt = System.DateTimeOffset.FromUnixTimeSeconds(unixTimeSec).UtcDateTime;
-            return dt;
+            return System.DateTimeOffset.FromUnixTimeSeconds(unixTimeSec).UtcDateTime;
         }
 
         /*
@@ -118,8 +117,7 @@ namespace DeviceApp.Model.Common
          */
         public static System.DateTime ConvertUnixMilliTimeToDateTime(long unixTimeMillisecond)
         {
-            var dt = System.DateTimeOffset.FromUnixTimeMilliseconds(unixTimeMillisecond).UtcDateTime;
-            return dt;
+            return System.DateTimeOffset.FromUnixTimeMilliseconds(unixTimeMillisecond).UtcDateTime;
         }
 
         /*

@@ -29,8 +29,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
         {
             try
             {
-                var r = await BleAccessor.WriteAverageAsync(BleID, this.Value);
-                return r;
+                return await BleAccessor.WriteAverageAsync(BleID, this.Value);
             }
             catch (Exception e)
             {

@@ -38,8 +38,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
             {
                 // The device call already returns an ERROR_CODE, which is passed through
                 // unchanged.
-                var r = await BleAccessor.WriteCourseNaviConfigAsync(BleID, this.Value);
-                return r;
+                return await BleAccessor.WriteCourseNaviConfigAsync(BleID, this.Value);
             }
             catch (Exception e)
             {

@@ -21,8 +21,7 @@ namespace DeviceApp.Model.CycleComputer.Config.System
             try
             {
                 // Any read exception is logged and becomes null, so nothing is stored.
-                var r = await BleAccessor.ReadGPSInformationAsync(this.BleID);
-                return r;
+                return await BleAccessor.ReadGPSInformationAsync(this.BleID);
             }
             catch (Exception e)
             {
