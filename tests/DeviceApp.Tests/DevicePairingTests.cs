@@ -27,7 +27,7 @@ namespace DeviceApp.Tests
         static CycleComputerAccessor Units => App.GetCycleComputerAccessor();
         static string Model => BikeDevices.CycleComputer.Model;
 
-        /// <summary>J2: G004 → G005 → the unit: it connects and syncs, and G003 lists it; a second tap while connecting does nothing.</summary>
+        /// <summary>G004 → G005 → the unit: it connects and syncs, and G003 lists it; a second tap while connecting does nothing.</summary>
         [Fact]
         public void PairingTheCycleComputerSyncsItOnceAndListsIt()
         {
@@ -54,7 +54,7 @@ namespace DeviceApp.Tests
             Assert.True(BikeDevices.CycleComputer.IsInitialized);
         }
 
-        /// <summary>J2, Bluetooth off: the search for a cycle computer ends in the app's alert.</summary>
+        /// <summary>Bluetooth off: the search for a cycle computer ends in the app's alert.</summary>
         [Fact]
         public void SearchingWithBluetoothOffGivesTheAlert()
         {
@@ -97,7 +97,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J1 with J4's auto-connect switch: the pair is one row, marked for its uncalibrated
+        /// The device list with C001's auto-connect switch: the pair is one row, marked for its uncalibrated
         /// magnets, after the connected unit; switched off in C001, the unit disconnects and its
         /// row moves below the connected pair; switched on, it connects again.
         /// </summary>
@@ -147,7 +147,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J5 (S001), from a left sensor paired alone (J3): adding the right side makes the pair,
+        /// S001, from a left sensor paired alone: adding the right side makes the pair,
         /// the switch turns it off and on, "independent" splits it (the right side switches to
         /// single mode and restarts), and delete removes each.
         /// </summary>
@@ -187,7 +187,7 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
-        /// J4 (C001 delete): keeping the settings leaves the unit's row marked deleted, and a new
+        /// C001's delete: keeping the settings leaves the unit's row marked deleted, and a new
         /// pairing asks whether to restore them; deleting them removes the row and its data-field
         /// folder, and a new pairing asks nothing.
         /// </summary>
