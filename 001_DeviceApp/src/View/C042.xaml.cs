@@ -336,11 +336,11 @@ namespace DeviceApp.View
             {
                 if (arg.Update)
                 {
-                    var num = int.Parse(values[arg.SelectedIndex]);
+                    var leftBalance = int.Parse(values[arg.SelectedIndex]);
                     // The picker edits the left share and only its complement is stored. For
                     // example, picking 60 stores 40 and shows "60 : 40".
-                    this.BikeToolConfig.Value.RightPedalBalance = 100 - num;
-                    this.balanceValue.Value = num.ToString() + " : " + (100 - num).ToString();
+                    this.BikeToolConfig.Value.RightPedalBalance = 100 - leftBalance;
+                    this.balanceValue.Value = leftBalance.ToString() + " : " + (100 - leftBalance).ToString();
 
                     await this.BikeToolConfig.SyncToCycleComputerAsync();
                 }

@@ -198,22 +198,22 @@ namespace DeviceApp.View
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        string ret = "";
-                        string ret2 = "";
+                        string leftUpdateVersion = "";
+                        string rightUpdateVersion = "";
                         if (LeftPms != null && LeftPms.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                         {
-                            ret = LeftPms.GetUpdateFirmwareVersion();
+                            leftUpdateVersion = LeftPms.GetUpdateFirmwareVersion();
                         }
                         if (RightPms != null && RightPms.GetConnectionStatus() == DEVICE_STATUS.CONNECTED)
                         {
-                            ret2 = RightPms.GetUpdateFirmwareVersion();
+                            rightUpdateVersion = RightPms.GetUpdateFirmwareVersion();
                         }
                         // An empty string or null from both sides means neither connected sensor
                         // needs an update, so no alert is shown.
-                        if ((ret != null && !ret.Equals(""))
-                            || (ret2 != null && !ret2.Equals("")))
+                        if ((leftUpdateVersion != null && !leftUpdateVersion.Equals(""))
+                            || (rightUpdateVersion != null && !rightUpdateVersion.Equals("")))
                         {
-                            UpdateAlertAsync(ret, ret2);
+                            UpdateAlertAsync(leftUpdateVersion, rightUpdateVersion);
                         }
                     });
                     // Returning false keeps the timer from repeating.
@@ -223,7 +223,7 @@ namespace DeviceApp.View
             PMSDisconnectObserver.StartObserving(true);
         }
 
-        private async void UpdateAlertAsync(string ret, string ret2)
+        private async void UpdateAlertAsync(string leftUpdateVersion, string rightUpdateVersion)
         {
             bool update = false;
 
@@ -252,13 +252,13 @@ namespace DeviceApp.View
 
             if (update)
             {
-                if (ret != null && !ret.Equals(""))
+                if (leftUpdateVersion != null && !leftUpdateVersion.Equals(""))
                 {
                     // Targets is keyed by DeviceID, so adding the same sensor again replaces it
                     // rather than queueing it twice.
                     Targets[LeftPms.DeviceID] = LeftPms;
                 }
-                if (ret2 != null && !ret2.Equals(""))
+                if (rightUpdateVersion != null && !rightUpdateVersion.Equals(""))
                 {
                     Targets[RightPms.DeviceID] = RightPms;
                 }

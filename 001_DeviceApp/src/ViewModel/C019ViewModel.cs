@@ -93,15 +93,15 @@ namespace DeviceApp.ViewModel
                 return;
             }
 
-            bool result1 = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", string.Format(AppResources.C019SetupConfirmPopup, data.ID.ToString(), data.Date)
+            bool setupConfirmed = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", string.Format(AppResources.C019SetupConfirmPopup, data.ID.ToString(), data.Date)
                 , AppResources.C019SetupExecute, AppResources.Cancel);
-            if (result1)
+            if (setupConfirmed)
             {
-                ProcessingPopup popupA = new ProcessingPopup(AppResources.SettingPopup);
+                ProcessingPopup processingPopup = new ProcessingPopup(AppResources.SettingPopup);
 
                 try
                 {
-                    await PopupNavigation.Instance.PushAsync(popupA);
+                    await PopupNavigation.Instance.PushAsync(processingPopup);
 
                     bool complete = await this.cycleComputer.CopyFromAsync(data.Computer);
                     if (!complete)
@@ -118,7 +118,7 @@ namespace DeviceApp.ViewModel
                 {
                     // The popup is removed even when copying throws. The flow then continues to
                     // C025 on failure too, and an exception is only logged.
-                    await PopupNavigation.Instance.RemovePageAsync(popupA);
+                    await PopupNavigation.Instance.RemovePageAsync(processingPopup);
                 }
 
                 await NavigationU.SafePushAsync(this.Navigation, new C025(false), true);

@@ -738,11 +738,11 @@ namespace DeviceApp.ViewModel
                     // The value is read from the plain list while the popup shows the
                     // unit-labelled list at the same index, so the two lists from MakeRange must
                     // stay index-aligned. The plain entry must also parse as an int.
-                    var num = pickerList[arg.SelectedIndex];
+                    var picked = pickerList[arg.SelectedIndex];
                     // The model is written first, then the bound string. The string setter does
                     // not sync, so the explicit sync below is what sends the change to the device.
-                    TrainingAlert.Value.MaxPower = int.Parse(num);
-                    this.MaxPower = num;
+                    TrainingAlert.Value.MaxPower = int.Parse(picked);
+                    this.MaxPower = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -760,9 +760,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.MinPower = int.Parse(num);
-                    this.MinPower = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.MinPower = int.Parse(picked);
+                    this.MinPower = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -779,9 +779,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.MaxHeartRate = int.Parse(num);
-                    this.MaxHeartRate = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.MaxHeartRate = int.Parse(picked);
+                    this.MaxHeartRate = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -799,9 +799,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.MinHeartRate = int.Parse(num);
-                    this.MinHeartRate = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.MinHeartRate = int.Parse(picked);
+                    this.MinHeartRate = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -817,9 +817,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.MaxCadence = int.Parse(num);
-                    this.MaxCadence = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.MaxCadence = int.Parse(picked);
+                    this.MaxCadence = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -837,9 +837,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.MinCadence = int.Parse(num);
-                    this.MinCadence = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.MinCadence = int.Parse(picked);
+                    this.MinCadence = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -857,9 +857,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.AutoTargetPower = int.Parse(num);
-                    this.AutoTargetPower = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.AutoTargetPower = int.Parse(picked);
+                    this.AutoTargetPower = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -875,9 +875,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.AutoTargetHeartRate = int.Parse(num);
-                    this.AutoTargetHeartRate = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.AutoTargetHeartRate = int.Parse(picked);
+                    this.AutoTargetHeartRate = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -893,9 +893,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.AutoTargetCadence = int.Parse(num);
-                    this.AutoTargetCadence = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.AutoTargetCadence = int.Parse(picked);
+                    this.AutoTargetCadence = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -913,9 +913,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.IntensityAlert1 = int.Parse(num);
-                    this.IntensityAlert1 = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.IntensityAlert1 = int.Parse(picked);
+                    this.IntensityAlert1 = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -934,9 +934,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.IntensityAlert2 = int.Parse(num);
-                    this.IntensityAlert2 = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.IntensityAlert2 = int.Parse(picked);
+                    this.IntensityAlert2 = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });
@@ -954,9 +954,9 @@ namespace DeviceApp.ViewModel
             {
                 if (arg.Update)
                 {
-                    var num = pickerList[arg.SelectedIndex];
-                    TrainingAlert.Value.IntensityAlert3 = int.Parse(num);
-                    this.IntensityAlert3 = num;
+                    var picked = pickerList[arg.SelectedIndex];
+                    TrainingAlert.Value.IntensityAlert3 = int.Parse(picked);
+                    this.IntensityAlert3 = picked;
                     await TrainingAlert.SyncToCycleComputerAsync();
                 }
             });

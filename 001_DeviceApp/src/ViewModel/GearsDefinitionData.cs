@@ -74,10 +74,10 @@ namespace DeviceApp.ViewModel
                     var modelNumber = int.Parse(Regex.Replace(model, "-speed.*", string.Empty));
 
                     // chain rings
-                    var chainRings = element.Element("chain_rings").Elements("chain_ring").Select(item2 =>
+                    var chainRings = element.Element("chain_rings").Elements("chain_ring").Select(chainRing =>
                     {
-                        var outer = ToIntGearString(item2.Attribute("outer").Value);
-                        var inner = ToIntGearString(item2.Attribute("inner").Value);
+                        var outer = ToIntGearString(chainRing.Attribute("outer").Value);
+                        var inner = ToIntGearString(chainRing.Attribute("inner").Value);
                         return new Gear.ChainRing(outer, inner);
                     });
 
@@ -86,14 +86,14 @@ namespace DeviceApp.ViewModel
                     if (!model.Contains("single"))
                     {
                         // multi
-                        sprockets = element.Element("sprockets").Elements("sprocket").Select(item2 =>
+                        sprockets = element.Element("sprockets").Elements("sprocket").Select(sprocket =>
                         {
-                            var top = ToIntGearString(item2.Attribute("top").Value);
-                            var low = ToIntGearString(item2.Attribute("low").Value);
+                            var top = ToIntGearString(sprocket.Attribute("top").Value);
+                            var low = ToIntGearString(sprocket.Attribute("low").Value);
                             // Sprocket list order is low, the detail values, then top, e.g. low
                             // 11, details 13 15, top 28 gives 11,13,15,28; Low and Top read the
                             // first and last entry.
-                            var details = item2.Element("details").Elements("detail").Select(x => ToIntGearString(x.Value)).ToList();
+                            var details = sprocket.Element("details").Elements("detail").Select(x => ToIntGearString(x.Value)).ToList();
                             details.Add(top);
                             details.Insert(0, low);
                             return new Gear.Sprocket(details);

@@ -351,7 +351,7 @@ namespace DeviceApp.ViewModel
         public int ProcessNumber(int value, int old, string position)
         {
             // 各ピッカから、変更の可能性のある値についての最大値のチェック
-            float num = 0;
+            float composedValue = 0;
             // Builds the whole value with the new digit in place of the old one, because the
             // backing field is not yet updated. For example, digits 1,2,3,4,5 give
             // 1000+200+30+4+0.5 = 1234.5.
@@ -360,19 +360,19 @@ namespace DeviceApp.ViewModel
                 case "NumberPlace1Value":
                     // The tenths digit is cast to float before dividing; integer division by 10
                     // would always give 0.
-                    num = (value * 1000) + (NumberPlace2Value * 100) + (NumberPlace3Value * 10) + NumberPlace4Value + ((float)NumberPlace5Value / 10);
+                    composedValue = (value * 1000) + (NumberPlace2Value * 100) + (NumberPlace3Value * 10) + NumberPlace4Value + ((float)NumberPlace5Value / 10);
                     break;
                 case "NumberPlace2Value":
-                    num = (NumberPlace1Value * 1000) + (value * 100) + (NumberPlace3Value * 10) + NumberPlace4Value + ((float)NumberPlace5Value / 10);
+                    composedValue = (NumberPlace1Value * 1000) + (value * 100) + (NumberPlace3Value * 10) + NumberPlace4Value + ((float)NumberPlace5Value / 10);
                     break;
                 case "NumberPlace3Value":
-                    num = (NumberPlace1Value * 1000) + (NumberPlace2Value * 100) + (value * 10) + NumberPlace4Value + ((float)NumberPlace5Value / 10);
+                    composedValue = (NumberPlace1Value * 1000) + (NumberPlace2Value * 100) + (value * 10) + NumberPlace4Value + ((float)NumberPlace5Value / 10);
                     break;
                 case "NumberPlace4Value":
-                    num = (NumberPlace1Value * 1000) + (NumberPlace2Value * 100) + (NumberPlace3Value * 10) + value + ((float)NumberPlace5Value / 10);
+                    composedValue = (NumberPlace1Value * 1000) + (NumberPlace2Value * 100) + (NumberPlace3Value * 10) + value + ((float)NumberPlace5Value / 10);
                     break;
                 case "NumberPlace5Value":
-                    num = (NumberPlace1Value * 1000) + (NumberPlace2Value * 100) + (NumberPlace3Value * 10) + NumberPlace4Value + ((float)value / 10);
+                    composedValue = (NumberPlace1Value * 1000) + (NumberPlace2Value * 100) + (NumberPlace3Value * 10) + NumberPlace4Value + ((float)value / 10);
                     break;
                 // The position must be one of the five property names; any other string throws
                 // NotSupportedException.
@@ -380,7 +380,7 @@ namespace DeviceApp.ViewModel
                     throw new NotSupportedException();
             }
             // Both bounds are inclusive, so a value equal to Min or Max is accepted.
-            if (num > Max || num < Min)
+            if (composedValue > Max || composedValue < Min)
             {
                 this.SetUpdateDisable(this.ErrMsg);
                 // Returns the unchanged digit; the range check only affects the button state and

@@ -387,29 +387,29 @@ namespace DeviceApp.ViewModel
         public int ProcessNumber(int value, int old, string position)
         {
             // 各ピッカから、変更の可能性のある値についての最大値のチェック
-            Int32 num = 0;
+            Int32 composedValue = 0;
             // Recomposes the six-digit value with the incoming digit, since the backing field
             // still holds the old one. For example, digits 0,0,1,2,3,4 give 1234. The largest
             // possible value, 999999, fits in Int32.
             switch (position)
             {
                 case "NumberPlace1Value":
-                    num = (value * 100000) + (NumberPlace2Value * 10000) + (NumberPlace3Value * 1000) + (NumberPlace4Value * 100) + (NumberPlace5Value * 10) + NumberPlace6Value;
+                    composedValue = (value * 100000) + (NumberPlace2Value * 10000) + (NumberPlace3Value * 1000) + (NumberPlace4Value * 100) + (NumberPlace5Value * 10) + NumberPlace6Value;
                     break;
                 case "NumberPlace2Value":
-                    num = (NumberPlace1Value * 100000) + (value * 10000) + (NumberPlace3Value * 1000) + (NumberPlace4Value * 100) + (NumberPlace5Value * 10) + NumberPlace6Value;
+                    composedValue = (NumberPlace1Value * 100000) + (value * 10000) + (NumberPlace3Value * 1000) + (NumberPlace4Value * 100) + (NumberPlace5Value * 10) + NumberPlace6Value;
                     break;
                 case "NumberPlace3Value":
-                    num = (NumberPlace1Value * 100000) + (NumberPlace2Value * 10000) + (value * 1000) + (NumberPlace4Value * 100) + (NumberPlace5Value * 10) + NumberPlace6Value;
+                    composedValue = (NumberPlace1Value * 100000) + (NumberPlace2Value * 10000) + (value * 1000) + (NumberPlace4Value * 100) + (NumberPlace5Value * 10) + NumberPlace6Value;
                     break;
                 case "NumberPlace4Value":
-                    num = (NumberPlace1Value * 100000) + (NumberPlace2Value * 10000) + (NumberPlace3Value * 1000) + (value * 100) + (NumberPlace5Value * 10) + NumberPlace6Value;
+                    composedValue = (NumberPlace1Value * 100000) + (NumberPlace2Value * 10000) + (NumberPlace3Value * 1000) + (value * 100) + (NumberPlace5Value * 10) + NumberPlace6Value;
                     break;
                 case "NumberPlace5Value":
-                    num = (NumberPlace1Value * 100000) + (NumberPlace2Value * 10000) + (NumberPlace3Value * 1000) + (NumberPlace4Value * 100) + (value * 10) + NumberPlace6Value;
+                    composedValue = (NumberPlace1Value * 100000) + (NumberPlace2Value * 10000) + (NumberPlace3Value * 1000) + (NumberPlace4Value * 100) + (value * 10) + NumberPlace6Value;
                     break;
                 case "NumberPlace6Value":
-                    num = (NumberPlace1Value * 100000) + (NumberPlace2Value * 10000) + (NumberPlace3Value * 1000) + (NumberPlace4Value * 100) + (NumberPlace5Value * 10) + value;
+                    composedValue = (NumberPlace1Value * 100000) + (NumberPlace2Value * 10000) + (NumberPlace3Value * 1000) + (NumberPlace4Value * 100) + (NumberPlace5Value * 10) + value;
                     break;
 
                 // Only the six property names are accepted; any other position throws
@@ -419,7 +419,7 @@ namespace DeviceApp.ViewModel
             }
             // Comparing an int with a uint widens both to long, so a negative sum would compare
             // below Min. Both bounds are inclusive.
-            if (num > Max || num < Min)
+            if (composedValue > Max || composedValue < Min)
             {
                 this.SetUpdateDisable(this.ErrMsg);
                 // The digit is kept even when out of range; only the button state and the caution

@@ -57,15 +57,15 @@ namespace DeviceApp.Model.CycleComputer
 
                 // 入力の値はdate.XY.c.dd これを数値化
                 // XYのみ
-                var split1 = currentVersion.Split('.');
+                var versionParts = currentVersion.Split('.');
                 // Date plus second field, e.g. "20190320.03.1.00" gives "20190320.03", compared as
                 // a string against "20190320.03" from the enum name.
-                var intfirewForCa600X = split1[0] + "." + split1[1];
+                var currentDateXY = versionParts[0] + "." + versionParts[1];
                 // 数値化する
-                var castForCa600Y = targetVersion.ToString().Replace("V_", "").Replace("_", ".");
+                var targetDateXY = targetVersion.ToString().Replace("V_", "").Replace("_", ".");
                 // Ordinal-like string comparison works only while both sides keep the same
                 // fixed-width yyyyMMdd.XX form.
-                if (intfirewForCa600X.CompareTo(castForCa600Y) < 0)
+                if (currentDateXY.CompareTo(targetDateXY) < 0)
                 {
                     // 古い
                     Logger.I($"{currentVersion} is older than {targetVersion}");

@@ -519,13 +519,13 @@ namespace DeviceApp.Model.BLE.PMS.Service
                     }
                     normalAvg /= FORCE_PREVIEW_AVERAGE_COUNT;
                     tangentAvg /= FORCE_PREVIEW_AVERAGE_COUNT;
-                    bool b = IsForcePreview && Device.State == DeviceState.Connected;
-                    if (b)
+                    bool keepRunning = IsForcePreview && Device.State == DeviceState.Connected;
+                    if (keepRunning)
                     {
                         BLEAccessor.OnForcePreview(Device.Id.ToString(), Device.Name, PMS_OPERATION.PMS_OPE_NOTIFY, tangentAvg, normalAvg, ERROR.SUCCESS, new PMSError());
                         Logger.I(string.Format("OnForcePreview[{0}], TangentAvg({1}), NormalAvg({2})", Device.Name, tangentAvg, normalAvg));
                     }
-                    return b;
+                    return keepRunning;
                 });
                 // The blocking wait runs on a pool thread so the caller's thread is not held for
                 // up to 30 seconds.
@@ -619,14 +619,14 @@ namespace DeviceApp.Model.BLE.PMS.Service
                 PMSError.Clear();
                 // GetPressureAsync returns double.MaxValue when no reading is available. In that
                 // case 0xFFFF is sent in place of a pressure value.
-                double d = await Xamarin.Forms.DependencyService.Get<IAltimeter>().GetPressureAsync();
+                double pressureHpa = await Xamarin.Forms.DependencyService.Get<IAltimeter>().GetPressureAsync();
                 byte[] pressure = new byte[2] { 0xff, 0xff };
-                if (!d.Equals(double.MaxValue))
+                if (!pressureHpa.Equals(double.MaxValue))
                 {
                     // The value is sent scaled by 100 with 50000 subtracted, as a little-endian
                     // ushort. For example, 1013.25 gives 101325 - 50000 = 51325.
-                    ushort u = (ushort)(d * 100 - 50000);
-                    pressure = BitConverter.GetBytes(u);
+                    ushort scaledPressure = (ushort)(pressureHpa * 100 - 50000);
+                    pressure = BitConverter.GetBytes(scaledPressure);
                 }
                 // Subscribing before the write keeps a fast reply from being missed.
                 await StartZeroCalibrationResponseReceiving();

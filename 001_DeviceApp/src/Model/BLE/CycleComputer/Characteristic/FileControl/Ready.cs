@@ -44,15 +44,15 @@ namespace DeviceApp.Model.BLE.CycleComputer.Characteristic.FileControl
                     // Bytes past the error code are parsed only on NO_ERROR: a two-byte
                     // little-endian chunk count at 1 and the name from byte 3 on.
                     var errCode = EnumUtility.FindFirstOrDefault<ERROR_CODE>(Convert.ToByte(value[ErrorCodeIdx]));
-                    var num = 0;
-                    var str = "";
+                    var splitDataCount = 0;
+                    var setFileName = "";
                     if (errCode == ERROR_CODE.NO_ERROR)
                     {
-                        num = System.BitConverter.ToUInt16(value, SplitedFileCountIdx);
-                        str = Encoding.UTF8.GetString(value, SetFileNameIdx, value.Length - SetFileNameIdx);
+                        splitDataCount = System.BitConverter.ToUInt16(value, SplitedFileCountIdx);
+                        setFileName = Encoding.UTF8.GetString(value, SetFileNameIdx, value.Length - SetFileNameIdx);
                     }
 
-                    return new ReadyData(errCode, num, str);
+                    return new ReadyData(errCode, splitDataCount, setFileName);
                 }, GetType().Name, 5000, 3);
 
 
