@@ -1,10 +1,10 @@
 #!/usr/bin/env bash
-# 003's Android resources: Debian's aapt compiles 003's manifest and Resources/ against the
+# DeviceApp.Droid's Android resources: Debian's aapt compiles DeviceApp.Droid's manifest and Resources/ against the
 # framework's resources and makes R; each Resource.Layout/Id/Drawable/Color/Mipmap/Style/String name
-# and each "@kind/name" that 003's C# uses must be in that R. Installs aapt and
+# and each "@kind/name" that DeviceApp.Droid's C# uses must be in that R. Installs aapt and
 # android-framework-res (Debian packages) where they are missing.
 set -euo pipefail
-cd "$(dirname "$0")/../003_DeviceAppDroid"
+cd "$(dirname "$0")/../DeviceApp.Droid"
 framework=/usr/share/android-framework-res/framework-res.apk
 if ! command -v aapt >/dev/null || [ ! -f "$framework" ]; then
     apt-get update -qq
@@ -23,7 +23,7 @@ used=$(grep -rhoP '(?<!Android\.)Resource\.(Layout|Id|Drawable|Color|Mipmap|Styl
     | sed -E 's/^Resource\.([A-Za-z]+)\./\L\1\//; s/^"@//; s/\./_/g' | sort -u)
 missing=$(comm -23 <(echo "$used") <(echo "$defined" | sort -u))
 if [ -n "$missing" ]; then
-    echo "003's C# uses resources that are not in R:" $missing >&2
+    echo "DeviceApp.Droid's C# uses resources that are not in R:" $missing >&2
     exit 1
 fi
-echo "003's resources: all $(echo "$used" | wc -l) names that its C# uses are in R"
+echo "DeviceApp.Droid's resources: all $(echo "$used" | wc -l) names that its C# uses are in R"

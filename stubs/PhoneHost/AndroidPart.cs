@@ -1,4 +1,4 @@
-// The phone's part of 003's activities and notification listener, for the `open` and `notify`
+// The phone's part of DeviceApp.Droid's activities and notification listener, for the `open` and `notify`
 // commands: what CustomUrlSchemeInterceptorActivity and CourceFitReceiveActivity do with the address
 // or the file the phone hands the app, and what ControlAppNotificationService and
 // MyNotificationReceiver do with a posted notification before ANCSAgentFork raises it. The shared

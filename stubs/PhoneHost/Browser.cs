@@ -3,7 +3,7 @@
 // opens (SignIn). The cloud's sign-in page (account/authorize) is not rebuilt: the
 // browser asks for what the user types into it, "E-MAIL PASSWORD", as a prompt on the screen (Cancel
 // closes the browser), loads the page with them (login_hint, password), and hands the redirect that
-// the service answers with to the app through 003's CustomUrlSchemeInterceptorActivity (AndroidPart.Open).
+// the service answers with to the app through DeviceApp.Droid's CustomUrlSchemeInterceptorActivity (AndroidPart.Open).
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -27,7 +27,7 @@ namespace PhoneHost
 
         /// <summary>
         /// The phone's browser sign-in of the other services, not rebuilt: the replacement's authorize page answers at once
-        /// with the redirect a signed-in user gets, whose Location goes to the authenticator as 003's redirect activity hands it.
+        /// with the redirect a signed-in user gets, whose Location goes to the authenticator as DeviceApp.Droid's redirect activity hands it.
         /// </summary>
         public static async void SignIn(Authenticator authenticator)
         {

@@ -1,4 +1,4 @@
-// The phone's part of starting the app, as 003's MainActivity and Xamarin.Forms' LoadApplication
+// The phone's part of starting the app, as DeviceApp.Droid's MainActivity and Xamarin.Forms' LoadApplication
 // do it, and the commands that stand for the user's touch (see Program.cs for the list).
 using System;
 using System.Linq;

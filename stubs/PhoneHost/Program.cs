@@ -1,4 +1,4 @@
-// PhoneHost: runs the app as a phone would (003's MainActivity: initialise Xamarin.Forms, create
+// PhoneHost: runs the app as a phone would (DeviceApp.Droid's MainActivity: initialise Xamarin.Forms, create
 // App, load it), then reads the user's touch from standard input, one command a line, and prints
 // what the screen shows after each on standard output (the app's and the servers' logs go to
 // standard error):

@@ -1,10 +1,10 @@
 // The phone's screen and touch as text: what is on top (the top popup, else the current page of
 // the selected tab, through the navigation and modal stacks), listed line by line, and what a
-// tap, typing, a switch or a picker does there, as the Android renderers (003) do it. A data-field
+// tap, typing, a switch or a picker does there, as the Android renderers (DeviceApp.Droid) do it. A data-field
 // cell shows the text its canvases draw, a tappable image its file; a page carousel lists its pages
 // ("NAME: 1 *2 3", picked by number as a swipe selects one; "page" picks the first carousel).
 // A long-pressed row shows its context actions; pickers of one name are numbered (NAME#N); a check
-// image shows [x] or [ ]; 003's CustomListViewRenderer's part: a CustomListView lists ListItem's
+// image shows [x] or [ ]; DeviceApp.Droid's CustomListViewRenderer's part: a CustomListView lists ListItem's
 // rows, a drag reorders them and reports the order to its Listener.
 using System;
 using System.Collections.Generic;

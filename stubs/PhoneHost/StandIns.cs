@@ -1,5 +1,5 @@
-// Stand-ins for the services that the Android project (003) hands the shared code through
-// DependencyService and nothing in 001 implements: ILocalize, IAppVersionAndBuild,
+// Stand-ins for the services that the Android project (DeviceApp.Droid) hands the shared code through
+// DependencyService and nothing in DeviceApp implements: ILocalize, IAppVersionAndBuild,
 // IBluetoothValidator, ILocationValidator, INativeNavigateService, ISleepScreen, IANCSFork,
 // IDFUService, IAltimeter, IPluginDevice. Each answers from this machine's state where it has one;
 // where the phone would open a system screen, the line it prints says so.
@@ -68,7 +68,7 @@ namespace PhoneHost
         public string DeviceName => Environment.MachineName;
     }
 
-    /// <summary>003's BluetoothValidator asks the user to turn Bluetooth on and reports true.</summary>
+    /// <summary>DeviceApp.Droid's BluetoothValidator asks the user to turn Bluetooth on and reports true.</summary>
     sealed class BluetoothValidator : IBluetoothValidator
     {
         public bool Validate()
@@ -111,7 +111,7 @@ namespace PhoneHost
             TimeZoneInfo.TryFindSystemTimeZoneById(timeZoneId, out var zone) ? zone.StandardName : "GMT";
     }
 
-    /// <summary>003's SleepScreen holds a wake lock: here only the state is kept.</summary>
+    /// <summary>DeviceApp.Droid's SleepScreen holds a wake lock: here only the state is kept.</summary>
     sealed class SleepScreen : ISleepScreen
     {
         public bool KeptOn { get; private set; }
@@ -119,7 +119,7 @@ namespace PhoneHost
         public void DisableSleep() => KeptOn = true;
     }
 
-    /// <summary>003's ANCSAgentFork: notification access is granted; notifications are delivered while listening.</summary>
+    /// <summary>DeviceApp.Droid's ANCSAgentFork: notification access is granted; notifications are delivered while listening.</summary>
     sealed class ANCSFork : IANCSFork
     {
         public event EventHandler<NotificationEventArgs> Notification;

@@ -17,7 +17,7 @@ namespace DeviceApp.Tests
 {
     /// <summary>
     /// The shared halves of the Android part's jobs, with PhoneHost's `notify` and
-    /// `open` doing what 003's notification listener and activities do.
+    /// `open` doing what DeviceApp.Droid's notification listener and activities do.
     /// </summary>
     public class AndroidPartTests
     {
