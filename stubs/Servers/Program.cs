@@ -299,12 +299,14 @@ var rwgpsDenied = Results.Json(new { error = "Unauthorized" }, statusCode: 401);
 JsonObject RwgpsUser(string? token) => new() { ["user"] = new JsonObject
     { ["id"] = (int)rwgps["user"]!["id"]!, ["email"] = (string?)rwgps["user"]!["email"], ["name"] = (string?)rwgps["user"]!["name"], ["auth_token"] = token } };
 app.MapGet("/ridewithgps/users/current.json", (HttpRequest r) =>
-    (string?)r.Query["email"] == (string?)rwgps["user"]!["email"] && (string?)r.Query["password"] == (string?)rwgps["user"]!["password"]
-        ? Json(RwgpsUser(Issue("ridewithgps", "access", (string)r.Query["email"]!)))
-        : Valid(r.Query["auth_token"], "ridewithgps", "access") != null ? Json(RwgpsUser(r.Query["auth_token"])) : rwgpsDenied);
+    Valid(r.Query["auth_token"], "ridewithgps", "access") != null ? Json(RwgpsUser(r.Query["auth_token"])) : rwgpsDenied);
+// The login form (email and password) is taken in the body only.
 app.MapPost("/ridewithgps/users/current.json", async (HttpRequest r) =>
 {
-    var token = r.HasFormContentType ? (string?)(await r.ReadFormAsync())["auth_token"] : null;
+    var form = r.HasFormContentType ? await r.ReadFormAsync() : null;
+    var token = (string?)form?["auth_token"];
+    if ((string?)form?["email"] == (string?)rwgps["user"]!["email"] && (string?)form?["password"] == (string?)rwgps["user"]!["password"])
+        return Json(RwgpsUser(Issue("ridewithgps", "access", (string)form!["email"]!)));
     return Valid(token, "ridewithgps", "access") != null ? Json(RwgpsUser(token)) : rwgpsDenied;
 });
 app.MapGet("/ridewithgps/users/{id:int}/routes.json", (HttpRequest r, int id) =>

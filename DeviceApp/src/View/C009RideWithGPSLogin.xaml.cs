@@ -108,20 +108,20 @@ namespace DeviceApp.View
                 ["apikey"] = "YOUR_RIDEWITHGPS_API_KEY",
                 ["version"] = "2"
             };
-            var content =await new FormUrlEncodedContent(param).ReadAsStringAsync();
-            await Get(OAuthAccountSignIn.Constants.RideWithGPSAuthorizeUrl + content);
+            // The credentials go in the request body, not in the address.
+            await Post(OAuthAccountSignIn.Constants.RideWithGPSAuthorizeUrl, new FormUrlEncodedContent(param));
 
             IsLogging = false;
         }
 
-        private async Task<string> Get(string url)
+        private async Task<string> Post(string url, HttpContent content)
         {
             var client = new HttpClient();
             HttpResponseMessage response = null;
             Task<string> httpTask = null;
             try
             {
-                response = await client.GetAsync(url);
+                response = await client.PostAsync(url, content);
                 httpTask = response.Content.ReadAsStringAsync();
             }
             catch (Exception e)

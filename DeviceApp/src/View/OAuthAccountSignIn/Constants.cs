@@ -25,9 +25,9 @@ namespace DeviceApp.View.OAuthAccountSignIn
         public static string Google_AuthorizeUrl { get; set; } = "https://accounts.google.com/o/oauth2/auth";
         public static string Google_AccessTokenUrl { get; set; } = "https://www.googleapis.com/oauth2/v4/token";
 
-        // RideWithGPS (the login form's fields follow the '?')
+        // RideWithGPS (the login form is posted to this address)
         public static string RideWithGPSServerUrl { get; set; } = "https://ridewithgps.com/";
-        public static string RideWithGPSAuthorizeUrl => RideWithGPSServerUrl + "users/current.json?";
+        public static string RideWithGPSAuthorizeUrl => RideWithGPSServerUrl + "users/current.json";
 
         // Strava
         public static string StravaServerUrl { get; set; } = "https://www.strava.com/";
