@@ -322,12 +322,10 @@ namespace DeviceApp.Common
 		{
 		    switch (dateType)
 		    {
-		        // Each date type maps to the resource named here. The resource names are used as
-		        // they stand.
 		        case DATE_TYPE.MMDDYYYY:
-		            return Resource.AppResources.Msg_Date_Type_ddMMyyyy;
-		        case DATE_TYPE.DDMMYYYY:
 		            return Resource.AppResources.Msg_Date_Type_MMddyyyy;
+		        case DATE_TYPE.DDMMYYYY:
+		            return Resource.AppResources.Msg_Date_Type_ddMMyyyy;
 		        case DATE_TYPE.YYYYMMDD:
 		            return Resource.AppResources.Msg_Date_Type_yyyyMMdd;
 		        default:
