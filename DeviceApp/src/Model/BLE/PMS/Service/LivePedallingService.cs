@@ -496,7 +496,10 @@ namespace DeviceApp.Model.BLE.PMS.Service
                 // a previous answer nor previous samples leak into this session.
                 ForcePreviewWait.Reset();
                 PMSError.Clear();
-                ForcePreviews.Clear();
+                lock (ForcePreviews)
+                {
+                    ForcePreviews.Clear();
+                }
                 await StartForcePreviewResponseReceiving();
                 await StartForcePreviewMonitoring();
                 ICharacteristic characteristic = GetCharacteristic(PedallingMonitorSensorBLEUUID.LivePedallingUUID);
@@ -512,10 +515,14 @@ namespace DeviceApp.Model.BLE.PMS.Service
                 {
                     float normalAvg = 0;
                     float tangentAvg = 0;
-                    foreach (var forcePreview in ForcePreviews)
+                    // The samples arrive on the Bluetooth thread (NotifyForcePreviewEvent).
+                    lock (ForcePreviews)
                     {
-                        normalAvg += forcePreview.NormalVector;
-                        tangentAvg += forcePreview.TangentVector;
+                        foreach (var forcePreview in ForcePreviews)
+                        {
+                            normalAvg += forcePreview.NormalVector;
+                            tangentAvg += forcePreview.TangentVector;
+                        }
                     }
                     normalAvg /= FORCE_PREVIEW_AVERAGE_COUNT;
                     tangentAvg /= FORCE_PREVIEW_AVERAGE_COUNT;
@@ -613,6 +620,7 @@ namespace DeviceApp.Model.BLE.PMS.Service
         }
         public async Task ZeroCalibrationAsync()
         {
+            ERROR error = ERROR.SUCCESS;
             try
             {
                 ZeroCalibrationWait.Reset();
@@ -636,22 +644,25 @@ namespace DeviceApp.Model.BLE.PMS.Service
                 BLEAccessor.OnZeroCalibration(Device.Id.ToString(), Device.Name, PMS_OPERATION.PMS_OPE_START, ERROR.SUCCESS, PMSError);
                 await System.Threading.Tasks.Task.Run(() =>
                 {
-                    // A timeout is not reported separately. The final report relies on PMSError,
-                    // which was cleared at the start.
                     ZeroCalibrationWait.Wait(TimeSpan.FromSeconds(30.0));
                 });
+                if (!ZeroCalibrationWait.IsSet)
+                {
+                    error = ERROR.TIMEOUT_ERROR;
+                }
             }
             catch (Exception exception)
             {
                 Logger.LogException(exception);
+                error = ERROR.UNKNOWN_ERROR;
             }
             finally
             {
                 await StopZeroCalibrationResponseReceiving();
-                // Only a state of 4 is treated as a sensor error, and any other state, including
-                // the cleared state after a timeout, is reported as SUCCESS.
+                // A state of 4 from the sensor is an error; a timeout or a failure before the
+                // answer keeps its own error.
                 BLEAccessor.OnZeroCalibration(Device.Id.ToString(), Device.Name, PMS_OPERATION.PMS_OPE_STOP,
-                    (PMSError.State == 4) ? ERROR.UNKNOWN_ERROR : ERROR.SUCCESS,
+                    (PMSError.State == 4) ? ERROR.UNKNOWN_ERROR : error,
                     PMSError);
             }
         }
@@ -779,13 +790,16 @@ namespace DeviceApp.Model.BLE.PMS.Service
         {
             byte[] bytes = args.Characteristic.Value;
             Logger.I("Notify Force Preview Event[" + Device.Name + "], byte : " + BitConverter.ToString(bytes));
-            // A 2-byte payload means the sensor ended the preview itself. This reports a stop but
-            // leaves IsForcePreview set, so the timer keeps running.
+            // A 2-byte payload means the sensor ended the preview itself. The flag is cleared,
+            // which ends the timer, and the handlers are detached before the stop is reported.
             if (bytes.Length == 2)
             {
                 if (bytes.SequenceEqual(PMS_OPE_TIMEOUT) ||
                     bytes.SequenceEqual(PMS_OPE_INTERRUPT))
                 {
+                    IsForcePreview = false;
+                    StopForcePreviewMonitoring(false);
+                    StopForcePreviewResponseReceiving(false);
                     BLEAccessor.OnForcePreview(Device.Id.ToString(), Device.Name, PMS_OPERATION.PMS_OPE_STOP, float.MaxValue, float.MaxValue, ERROR.SUCCESS, new PMSError());
                 }
             }
@@ -794,11 +808,14 @@ namespace DeviceApp.Model.BLE.PMS.Service
                 ForcePreview forcePreview = new ForcePreview();
                 forcePreview.NormalVector = (float)(BitConverter.ToInt16(bytes, 2 + 0) / NEWTON);
                 forcePreview.TangentVector = (float)(BitConverter.ToInt16(bytes, 4 + 0) / NEWTON);
-                if (ForcePreviews.Count >= FORCE_PREVIEW_AVERAGE_COUNT)
+                lock (ForcePreviews)
                 {
-                    ForcePreviews.Dequeue();
+                    if (ForcePreviews.Count >= FORCE_PREVIEW_AVERAGE_COUNT)
+                    {
+                        ForcePreviews.Dequeue();
+                    }
+                    ForcePreviews.Enqueue(forcePreview);
                 }
-                ForcePreviews.Enqueue(forcePreview);
             }
         }
 
