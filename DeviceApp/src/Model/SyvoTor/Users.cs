@@ -47,11 +47,10 @@ namespace DeviceApp.Model.SyvoTor
         /// </summary>
         public float FtpValue { get { return Self.ftp.value; } set { EditFlag |= (int)CONFIG_ITEM.FTP; if(Self.ftp == null) { Self.ftp = new UsersJson.Ftp(); } Self.ftp.value = value; Self.ftp.timestamp = null; } }
         /// <summary>
-        /// A null ftp or timestamp reads as Unix time 0. The setter stores only value.Second
-        /// (0-59), not a Unix time, so a value written here does not read back as the same
-        /// DateTime.
+        /// A null ftp or timestamp reads as Unix time 0. The setter stores the time as Unix
+        /// milliseconds, as the getter reads it.
         /// </summary>
-        public DateTime FtpUpdate { get { return Common.Utility.ConvertUnixMilliTimeToDateTime(Self.ftp == null || Self.ftp.timestamp == null ? 0 : Self.ftp.timestamp.Value); } set { EditFlag |= (int)CONFIG_ITEM.FTP; if (Self.ftp == null) { Self.ftp = new UsersJson.Ftp(); } Self.ftp.timestamp = value.Second; } }
+        public DateTime FtpUpdate { get { return Common.Utility.ConvertUnixMilliTimeToDateTime(Self.ftp == null || Self.ftp.timestamp == null ? 0 : Self.ftp.timestamp.Value); } set { EditFlag |= (int)CONFIG_ITEM.FTP; if (Self.ftp == null) { Self.ftp = new UsersJson.Ftp(); } Self.ftp.timestamp = Common.Utility.ConvertDateTimeToUnixMilliTime(value); } }
         public GENDER Gender { get { return Self.gender.GetValueOrDefault(); } set { EditFlag |= (int)CONFIG_ITEM.GENDER; Self.gender = value; } }
         public string LanguageCode { get { return Self.language_code; } set { EditFlag |= (int)CONFIG_ITEM.LANGUAGE_CODE; Self.language_code = value; } }
         public int MeasurementUnit { get { return Self.measurement_unit.GetValueOrDefault(); } set { EditFlag |= (int)CONFIG_ITEM.MEASUREMENT_UNIT; Self.measurement_unit = value; } }
@@ -65,9 +64,9 @@ namespace DeviceApp.Model.SyvoTor
         /// </summary>
         public float WeightValue { get { return Self.weight.value; } set { EditFlag |= (int)CONFIG_ITEM.WEIGHT; if (Self.weight == null) { Self.weight = new UsersJson.Weight(); } Self.weight.value = value; Self.weight.timestamp = null; } }
         /// <summary>
-        /// Same as FtpUpdate: stores only the seconds part (0-59) of the given time.
+        /// Same as FtpUpdate: stores the time as Unix milliseconds.
         /// </summary>
-        public DateTime WeightUpdate { get { return Common.Utility.ConvertUnixMilliTimeToDateTime(Self.weight == null || Self.weight.timestamp == null ? 0 : Self.weight.timestamp.Value); } set { EditFlag |= (int)CONFIG_ITEM.WEIGHT; if (Self.weight == null) { Self.weight = new UsersJson.Weight(); } Self.weight.timestamp = value.Second; } }
+        public DateTime WeightUpdate { get { return Common.Utility.ConvertUnixMilliTimeToDateTime(Self.weight == null || Self.weight.timestamp == null ? 0 : Self.weight.timestamp.Value); } set { EditFlag |= (int)CONFIG_ITEM.WEIGHT; if (Self.weight == null) { Self.weight = new UsersJson.Weight(); } Self.weight.timestamp = Common.Utility.ConvertDateTimeToUnixMilliTime(value); } }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Users"/> class.
