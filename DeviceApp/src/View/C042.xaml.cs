@@ -466,9 +466,9 @@ namespace DeviceApp.View
             await PopupUtility.ExecuteAsyncTaskWithActiveIndicatiorAsync(async () =>
             {
                 // RegisteredSensorList is filled only by the asynchronous load in UpdateScreen
-                // when the computer is connected. If a toggle arrives before that load finishes,
-                // or while disconnected, the list is null.
-                var channel = this.RegisteredSensorList.Where(sensor => sensor.Value.SensorType != SENSOR_TYPE.POWER_METER).ToList();
+                // when the computer is connected. Before that load finishes, or while
+                // disconnected, the list is null and no channel counts as occupied.
+                var channel = this.RegisteredSensorList?.Where(sensor => sensor.Value.SensorType != SENSOR_TYPE.POWER_METER).ToList() ?? new List<ISensorConfigable>();
                 // Every registered sensor except the power meter counts as an occupied ANT
                 // channel. When the count has reached Define.MAX_ANT_CHANNELS, re-sending cannot
                 // be added, so the switch is forced back off.
