@@ -186,9 +186,12 @@ namespace DeviceApp.View
                     {
                         bool answer = await DisplayAlert("", AppResources.S003ForceSwitchSingle, AppResources.OK, AppResources.Cancel);
                         // The alert awaits user input; if the page left the foreground meanwhile,
-                        // the queued targets stay and no command is sent.
+                        // no command is sent: the queue is emptied and the teardown that
+                        // OnDisappearing skipped for it runs now.
                         if (!IsForeground)
                         {
+                            modeChangeTargets.Clear();
+                            DoDisappearing();
                             return;
                         }
                         if (answer)
@@ -647,9 +650,9 @@ namespace DeviceApp.View
 
         public override void OnResume()
         {
-            // Reconnects only when no change is queued; during a change the completion path
-            // restores the connector.
-            if (modeChangeTargets.Count == 0)
+            // Reconnects only when no change is queued or running; during a change the
+            // completion path restores the connector.
+            if (modeChangings.Count == 0 && modeChangeTargets.Count == 0)
             {
                 App.GetBLEConnector().UnsetProcessing(Model.Common.BLEConnector.PROCESSING_TYPE.MODE_CHANGE);
                 App.GetBLEConnector().Connect(Model.Common.BLEConnector.TARGET.PMS);
