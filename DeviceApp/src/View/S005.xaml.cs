@@ -40,6 +40,8 @@ namespace DeviceApp.View
         private PopupPage SavePopup = null;
         private IList<PedallingMonitorSensor> StartStopTargets = new List<PedallingMonitorSensor>();
         private IList<PedallingMonitorSensor> SaveTargets = new List<PedallingMonitorSensor>();
+        private ERROR SaveError = ERROR.SUCCESS;
+        private PMSError SavePMSError;
         private uint LastWarningRightCadence = uint.MaxValue;
         private uint LastWarningLeftCadence = uint.MaxValue;
 
@@ -454,18 +456,24 @@ namespace DeviceApp.View
 
         private async Task Completed(ERROR error, PMSError pmsError)
         {
+            // The first failed answer of a save is kept, so a later success does not hide it.
+            if (SaveError == ERROR.SUCCESS)
+            {
+                SaveError = error;
+                SavePMSError = pmsError;
+            }
             // This acts only once the last save target has answered and calibration is running.
             // Clearing IsStart makes any later calls, for example from a disconnect, do nothing.
             if (SaveTargets.Count() == 0 && IsStart)
             {
                 IsCompleted = true;
-                if (error == ERROR.SUCCESS)
+                if (SaveError == ERROR.SUCCESS)
                 {
                     calibration.Text = AppResources.S005Saved;
                 }
                 else
                 {
-                    calibration.Text = AppResources.Failure + pmsError.ToString();
+                    calibration.Text = AppResources.Failure + SavePMSError.ToString();
 
                 }
                 calibration.IsEnabled = false;
@@ -541,14 +549,14 @@ namespace DeviceApp.View
                 switch (eventArgs.State)
                 {
                     case DEVICE_STATUS.DISCONNECTED:
-                        if (SaveTargets.Contains(eventArgs.PMS))
-                        {
-                            SaveTargets.Remove(eventArgs.PMS);
-                        }
                         // A disconnect finishes the save with a disconnect error. It has an effect
                         // only if that side was the last outstanding save target and calibration
                         // had started.
-                        await Completed(ERROR.DISCONNECTED_ERROR, new PMSError());
+                        if (SaveTargets.Contains(eventArgs.PMS))
+                        {
+                            SaveTargets.Remove(eventArgs.PMS);
+                            await Completed(ERROR.DISCONNECTED_ERROR, new PMSError());
+                        }
                         if (StartStopTargets.Contains(eventArgs.PMS))
                         {
                             StartStopTargets.Remove(eventArgs.PMS);
@@ -630,6 +638,7 @@ namespace DeviceApp.View
                 calibration.IsEnabled = false;
 
                 SaveTargets.Clear();
+                SaveError = ERROR.SUCCESS;
                 if (LeftPms != null)
                 {
                     SaveTargets.Add(LeftPms);
