@@ -538,9 +538,8 @@ namespace DeviceApp.ViewModel
                 {
                     if (arg.Update)
                     {
+                        // The name has no update time of its own; FTP's is left as it is.
                         this.riderConfig.Value.Name = arg.EditText;
-                        //最終更新日時は現在時刻とする
-                        this.riderConfig.FTPUpdateDateTime = DateTime.UtcNow;
                         this.Name = arg.EditText;
 
                         // The change is written to the device first and then sent to the online
