@@ -53,6 +53,10 @@ namespace DeviceApp.ViewModel
 
             // CycleComputerLogにも開始を伝える
             this.CycleComputerLog.StartUpload();
+            // The re-upload button and the progress bar read the log's status, changed only now.
+            OnPropertyChanged("IsReuploadButtonVisible");
+            OnPropertyChanged("IsReuploadButtonEnabled");
+            OnPropertyChanged("IsProgressVisible");
         }
 
         /// <summary>
@@ -78,8 +82,8 @@ namespace DeviceApp.ViewModel
             get { return this.status; }
             set
             {
-                // The derived getters read CycleComputerLog.UploadStatus. Changing Status is the
-                // only thing that triggers their notifications.
+                // The derived getters read CycleComputerLog.UploadStatus. Changing Status and
+                // StartUpload are what trigger their notifications.
                 if (this.status != value)
                 {
                     this.status = value;
