@@ -61,9 +61,9 @@ namespace DeviceApp.Droid
             Logger.I(string.Format("DisplayMetrics For Android({0}/{1}/{2}x{3}", dm.Density, dm.DensityDpi, dm.WidthPixels, dm.HeightPixels));
             Rg.Plugins.Popup.Popup.Init(Instance);
 
-            // app is static and survives the activity being recreated. One-time setup, the
-            // permission request and the receiver registration run only for the first instance in
-            // the process.
+            // app is static and survives the activity being recreated. One-time setup and the
+            // permission request run only for the first instance in the process; every instance
+            // registers its receiver, as OnDestroy unregisters it.
             if (app == null)
             {
                 Xamarin.Forms.Forms.Init(Instance, savedInstanceState);
@@ -111,15 +111,14 @@ namespace DeviceApp.Droid
                     }
                 }
 
-                mReceiver = new MyNotificationReceiver();
-                IntentFilter intentFilter = new IntentFilter();
-                // Must match the action in MyNotificationReceiver's IntentFilter, or its
-                // broadcasts are not received here.
-                intentFilter.AddAction("DeviceApp.Droid.NOTIFICATION");
-                this.RegisterReceiver(mReceiver, intentFilter);
-
                 app = new App();
             }
+            mReceiver = new MyNotificationReceiver();
+            IntentFilter intentFilter = new IntentFilter();
+            // Must match the action in MyNotificationReceiver's IntentFilter, or its
+            // broadcasts are not received here.
+            intentFilter.AddAction("DeviceApp.Droid.NOTIFICATION");
+            this.RegisterReceiver(mReceiver, intentFilter);
             LoadApplication(app);
             this.Window.SetSoftInputMode(SoftInput.AdjustResize);
         }
@@ -128,8 +127,7 @@ namespace DeviceApp.Droid
         {
             base.OnDestroy();
 
-            // Unregisters only what this instance registered. A later instance skips registration
-            // while app is set, so its mReceiver stays null.
+            // Unregisters what this instance registered.
             if (mReceiver != null)
             {
                 this.UnregisterReceiver(mReceiver);
