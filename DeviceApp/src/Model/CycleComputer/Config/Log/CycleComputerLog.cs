@@ -495,7 +495,7 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
         public bool RegisterConfig()
         {
             // TryAdd is the duplicate check: false means a log with this path already exists, and
-            // the caller then deletes this instance.
+            // the caller then drops this instance.
             lock (this)
             {
                 if (allCycleComputerLogs.TryAdd(FullPath, this))

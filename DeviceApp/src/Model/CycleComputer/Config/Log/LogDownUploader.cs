@@ -161,16 +161,13 @@ namespace DeviceApp.Model.CycleComputer.Config.Log
                 if (await DownloadLogFileAsync(logFile.FileName))
                 {
                     DebugModeUtility.WriteDLog($"Log file download is success {logFile.FileName}");
-                    // A false result means the path is already registered, so the new instance is
-                    // deleted and no second upload starts.
+                    // A false result means the path is already registered, so no second upload
+                    // starts. The new instance is not deleted: its row and file are the
+                    // registered log's.
                     if (log.RegisterConfig())
                     {
                         LogDownloaded?.Invoke(this, new LogEventArgs(log));
                         log.StartUpload();
-                    }
-                    else
-                    {
-                        log.Delete();
                     }
                 }
                 else
