@@ -113,11 +113,12 @@ namespace DeviceApp.ViewModel
                 catch (Exception e)
                 {
                     Common.Logger.LogException(e);
+                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(string.Empty, AppResources.ProcessFailed, AppResources.OK);
                 }
                 finally
                 {
-                    // The popup is removed even when copying throws. The flow then continues to
-                    // C025 on failure too, and an exception is only logged.
+                    // The popup is removed even when copying throws. A failure, returned or
+                    // thrown, is shown, and the flow then continues to C025 as well.
                     await PopupNavigation.Instance.RemovePageAsync(processingPopup);
                 }
 
