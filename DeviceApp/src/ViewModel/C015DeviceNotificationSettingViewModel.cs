@@ -273,7 +273,8 @@ namespace DeviceApp.ViewModel
             incomingConfig = cycleComputer.CreateIncomingNotification();
 
             // Setting the property can run the toggle handler and sync when the stored value
-            // differs. The remaining fields are set directly and raise no change notification.
+            // differs. The remaining fields are set directly, so no handler runs, and one
+            // notification at the end has every binding read them again.
             IsNotified = incomingConfig.Value.Validation;
             this.isNotified = incomingConfig.Value.Validation;
             this.isNotifiedIncoming = incomingConfig.Value.IncomingCall;
@@ -283,6 +284,7 @@ namespace DeviceApp.ViewModel
             // 表示時間
             this.displayTime = (incomingConfig.Value.ANCSDisplayTime == ANCS_DISPLAY_TIME.NONE) ? 5.ToString() : ((int)incomingConfig.Value.ANCSDisplayTime).ToString();
             this.isVisibleANCS = incomingConfig.Value.Validation;
+            OnPropertyChanged(string.Empty);
         }
 
         #region Switch切り替え時
