@@ -1301,7 +1301,16 @@ namespace DeviceApp.Model.SyvoTor
 			// 以下は失敗処理
 			var settings = new JsonSerializerSettings();
 			settings.NullValueHandling = NullValueHandling.Ignore;
-			var errResJson = Newtonsoft.Json.JsonConvert.DeserializeObject<ResponseErrorJson>( await response.Content.ReadAsStringAsync(), settings );
+			// An empty body, or one that is not the error JSON, carries no status or message.
+			ResponseErrorJson errResJson;
+			try
+			{
+				errResJson = Newtonsoft.Json.JsonConvert.DeserializeObject<ResponseErrorJson>( await response.Content.ReadAsStringAsync(), settings ) ?? new ResponseErrorJson();
+			}
+			catch ( JsonException )
+			{
+				errResJson = new ResponseErrorJson();
+			}
 			// Body status 101 and 405 are treated like bad-request or unauthorized responses and
 			// raised as HttpRequestException; every other failure becomes
 			// SyvoTorServiceException.
@@ -1375,7 +1384,17 @@ namespace DeviceApp.Model.SyvoTor
 				else
 				{
 					//Syvotorサーバーから非正常応答
-					var errResJson = Newtonsoft.Json.JsonConvert.DeserializeObject<ResponseErrorJson>(content, settings);
+					// An empty body, or one that is not the error JSON (a proxy's error page),
+					// carries no status or message; the status code alone then decides.
+					ResponseErrorJson errResJson;
+					try
+					{
+						errResJson = Newtonsoft.Json.JsonConvert.DeserializeObject<ResponseErrorJson>(content, settings) ?? new ResponseErrorJson();
+					}
+					catch (JsonException)
+					{
+						errResJson = new ResponseErrorJson();
+					}
 					Logger.I(errResJson.ToString());
 					switch (response.StatusCode)
 					{
