@@ -146,6 +146,22 @@ namespace DeviceApp.Tests
             finally { BackToDeviceList(); }
         }
 
+        /// <summary>The date format picked on C020, named by its own pattern, is the one the unit gets.</summary>
+        [Fact]
+        public async Task DateFormatReachesTheUnit()
+        {
+            try
+            {
+                Settings(AppResources.System, AppResources.C051DateTimeUnit);
+                var (other, pattern) = Unit.CreateSystemConfig3().Value.DateType == DATE_TYPE.DDMMYYYY ? (DATE_TYPE.MMDDYYYY, "MM/dd/yyyy") : (DATE_TYPE.DDMMYYYY, "dd/MM/yyyy");
+                Phone.Do("tap " + AppResources.DateFormat);
+                Pick(AppResources.DateFormat, pattern);
+                Assert.Contains(pattern, Phone.Do("tap " + AppResources.Update));
+                Assert.True(await Within(async () => (await Unit.CreateSystemConfig3().ReadCharacteristicAsync()).DateType == other));
+            }
+            finally { BackToDeviceList(); }
+        }
+
         [Fact]
         public async Task AutoSleepTimeReachesTheUnit()
         {
@@ -239,6 +255,24 @@ namespace DeviceApp.Tests
 
                 Assert.True(await Within(async () => Math.Abs((await Unit.CreateRiderConfig().ReadCharacteristicAsync()).Weight * perKg - whole - 0.5) < 0.06));
                 Assert.Equal(whole, Stored(whole, () => (int)(Unit.CreateRiderConfig().Value.Weight * perKg + 0.01)));
+            }
+            finally { BackToDeviceList(); }
+        }
+
+        /// <summary>The rider's name reaches the unit and leaves the FTP's update time as it was.</summary>
+        [Fact]
+        public async Task RiderNameReachesTheUnitAndLeavesTheFtpDate()
+        {
+            try
+            {
+                Settings(AppResources.Rider);
+                var ftpDate = Unit.CreateRiderConfig().Value.FTPLastUpdateDate;
+                var name = Unit.CreateRiderConfig().Value.Name == "Rider Two" ? "Rider Three" : "Rider Two";
+                Phone.Do("tap " + AppResources.Name);
+                Phone.Do("type editText " + name);
+                Assert.Contains(name, Phone.Do("tap " + AppResources.Update));
+                Assert.True(await Within(async () => (await Unit.CreateRiderConfig().ReadCharacteristicAsync()).Name == name));
+                Assert.Equal(ftpDate, Unit.CreateRiderConfig().Value.FTPLastUpdateDate);
             }
             finally { BackToDeviceList(); }
         }

@@ -257,6 +257,33 @@ namespace DeviceApp.Tests
         }
 
         /// <summary>
+        /// When the link drops during the magnet calibration and comes back before Save, the
+        /// calibration goes on to Save: no save was asked, so nothing ends as a failure.
+        /// </summary>
+        [Fact]
+        public void MagnetCalibrationGoesOnWhenTheLinkDropsBeforeSave()
+        {
+            Settings();
+            try
+            {
+                Phone.Do("tap " + AppResources.S001MagnetCalibration);
+                TestApp.WaitFor(5000, "alert: " + AppResources.S005Popup);
+                Phone.Do("answer " + AppResources.OK);
+                Phone.Do("tap " + AppResources.S005CalibrationStart);
+                Phone.Do("bluetooth off");
+                Phone.Do("wait 2000");
+                Phone.Do("bluetooth on");
+                Assert.Contains("[" + AppResources.S005Save + "]", TestApp.WaitFor(15000, "[" + AppResources.S005Save + "]"));
+            }
+            finally
+            {
+                Phone.Do("bluetooth on");
+                Phone.Do("tap " + AppResources.Close);
+                Phone.Do("back");
+            }
+        }
+
+        /// <summary>
         /// Once the maker releases a newer sensor firmware (the local server's release switch)
         /// and the app has read the list again on resume, the update downloads it and flashes each
         /// side in turn through IDFUService, which leaves the sensors running the image's version;
