@@ -87,6 +87,8 @@ namespace DeviceApp.Tests
             Do("tap PowerSensor_R00001");
             Do("tap #23456");
             Assert.Contains("(C024)", Do("tap " + AppResources.C023AddSensor));
+            // Next is disabled, and not shown, until C024 has read the unit's sensors.
+            TestApp.WaitFor(10000, "[" + AppResources.InitNext + "]");
             Assert.Contains("(C059)", Do("tap " + AppResources.InitNext));
             Assert.Contains("(C029)", Do("tap " + AppResources.C059SelectFromDefaultLayout));
             Assert.Contains("(C030)", Do("tap Page set 2"));
