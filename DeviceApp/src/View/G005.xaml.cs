@@ -681,8 +681,15 @@ namespace DeviceApp.View
 
                 if (e.Error != ERROR.SUCCESS)
                 {
-                    await App.GetCycleComputerAccessor().StopSearch();
-                    await App.GetPedallingMonitorSensorAccessor().StopSearchAsync(deviceType == DeviceType.PMS_L ? SENSOR_TYPE.PMS_L : SENSOR_TYPE.PMS_R);
+                    try
+                    {
+                        await App.GetCycleComputerAccessor().StopSearch();
+                        await App.GetPedallingMonitorSensorAccessor().StopSearchAsync(deviceType == DeviceType.PMS_L ? SENSOR_TYPE.PMS_L : SENSOR_TYPE.PMS_R);
+                    }
+                    catch (TimeoutException exception)
+                    {
+                        Logger.LogException(exception);
+                    }
 
                     await DisplayAlert("", AppResources.G005DialogConnectionFailed, AppResources.OK);
                     return;
