@@ -529,11 +529,11 @@ namespace DeviceApp.View
 
         private void CloseWarningPopup()
         {
-            // PopAsync removes the topmost popup, which is taken to be the warning popup.
+            // The warning popup itself is removed, even when an indicator has been pushed above it.
             if (WarningPopup != null && PopupNavigation.Instance.PopupStack.Count > 0)
             {
 
-                PopupNavigation.Instance.PopAsync(true);
+                PopupNavigation.Instance.RemovePageAsync(WarningPopup, true);
                 WarningPopup = null;
             }
             else if (WarningPopup != null && PopupNavigation.Instance.PopupStack.Count == 0)
