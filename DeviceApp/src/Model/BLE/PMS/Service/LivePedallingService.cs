@@ -550,6 +550,13 @@ namespace DeviceApp.Model.BLE.PMS.Service
                     // A response state of 1 counts as success for both start and stop.
                     error = (PMSError.State == 1) ? ERROR.SUCCESS : ERROR.UNKNOWN_ERROR;
                 }
+                // A start that failed ends the timer and detaches the handlers, as the catch does.
+                if (error != ERROR.SUCCESS)
+                {
+                    IsForcePreview = false;
+                    await StopForcePreviewMonitoring();
+                    await StopForcePreviewResponseReceiving();
+                }
                 // float.MaxValue in the force fields marks this as a status report, not a
                 // measurement.
                 BLEAccessor.OnForcePreview(Device.Id.ToString(), Device.Name, PMS_OPERATION.PMS_OPE_START, float.MaxValue, float.MaxValue, error, PMSError);
@@ -607,13 +614,12 @@ namespace DeviceApp.Model.BLE.PMS.Service
             catch (Exception e)
             {
                 Logger.LogException(e);
-                BLEAccessor.OnForcePreview(Device.Id.ToString(), Device.Name, PMS_OPERATION.PMS_OPE_STOP, float.MaxValue, float.MaxValue, ERROR.UNKNOWN_ERROR, new PMSError());
+                error = ERROR.UNKNOWN_ERROR;
             }
             finally
             {
-                // Runs on every path, so the caller always receives a final stop report. After an
-                // exception, that report follows the UNKNOWN_ERROR report, and its error is
-                // whatever was set before the failure.
+                // Runs on every path, so the caller always receives a final stop report; after an
+                // exception it carries UNKNOWN_ERROR.
                 await StopForcePreviewResponseReceiving();
                 BLEAccessor.OnForcePreview(Device.Id.ToString(), Device.Name, PMS_OPERATION.PMS_OPE_STOP, float.MaxValue, float.MaxValue, error, PMSError);
             }
