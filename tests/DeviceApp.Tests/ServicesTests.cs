@@ -457,7 +457,7 @@ namespace DeviceApp.Tests
                 Phone.Do("toggle strava");
                 Phone.Do("tap stravaAuth");
                 Phone.Do("answer " + AppResources.OK);
-                var page = TestApp.WaitFor(5000, AppResources.C003Auth);
+                var page = TestApp.WaitFor(5000, "alert: " + AppResources.NotAvailableStravaLiveSegment);
                 if (page.Contains("alert: " + AppResources.NotAvailableStravaLiveSegment))
                     Phone.Do("answer " + AppResources.OK);
             }
