@@ -104,7 +104,8 @@ namespace PhoneHost
             return note;
         }
 
-        /// <summary>Waits (at most 3 s) until the UI thread has had nothing to do for 100 ms.</summary>
+        /// <summary>Waits (at most 3 s) until the UI thread has had nothing to do for 100 ms and no
+        /// thread-pool work (a Bluetooth answer, an await's continuation) waits to run.</summary>
         static void Settle()
         {
             var end = Environment.TickCount64 + 3000;

@@ -24,8 +24,9 @@ namespace PhoneHost
 
         public bool IsCurrent => Thread.CurrentThread == thread;
 
-        /// <summary>True when nothing is queued or running and nothing ran for quietMs.</summary>
-        public bool IsIdle(int quietMs) => Volatile.Read(ref pending) == 0 && Environment.TickCount64 - lastWork >= quietMs;
+        /// <summary>True when nothing is queued or running and nothing ran for quietMs, and no
+        /// thread-pool work is queued (it may post here next).</summary>
+        public bool IsIdle(int quietMs) => Volatile.Read(ref pending) == 0 && Environment.TickCount64 - lastWork >= quietMs && ThreadPool.PendingWorkItemCount == 0;
 
         public override void Post(SendOrPostCallback d, object state)
         {
